@@ -1,0 +1,129 @@
+using System;
+using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Media;
+using System.Windows.Controls;
+
+namespace CyneRel
+{
+
+    /// <summary>
+    /// Shows a string with each case-insensitive occurrence of SearchText drawn in SearchTextColor.
+    /// The rendered TextBlock is rebuilt only when Status changes.
+    /// </summary>
+    public class SearchTextblock : ContentControl
+    {
+        public readonly DependencyProperty SearchTextProperty;
+        public SearchTextblock()
+        {
+            SearchTextProperty =
+            DependencyProperty.Register("SearchText",
+            typeof(string),
+            typeof(SearchTextblock),
+            new PropertyMetadata(null));
+            TextBlockStyleProperty =
+            DependencyProperty.Register("TextBlockStyle",
+            typeof(Style),
+            typeof(SearchTextblock),
+            new PropertyMetadata(null));
+            SearchTextColorProperty =
+            DependencyProperty.Register("SearchTextColor",
+            typeof(SolidColorBrush),
+            typeof(SearchTextblock),
+            new PropertyMetadata(new SolidColorBrush(Colors.Red)));
+
+        }
+        public SolidColorBrush SearchTextColor
+        {
+            get { return (SolidColorBrush)GetValue(SearchTextColorProperty); }
+            set { SetValue(SearchTextColorProperty, value); }
+        }
+        public readonly DependencyProperty TextBlockStyleProperty;
+        public readonly DependencyProperty SearchTextColorProperty;
+        public Style TextBlockStyle
+        {
+            get { return (Style)GetValue(TextBlockStyleProperty); }
+            set
+            {
+                SetValue(TextBlockStyleProperty, value);
+
+            }
+        }
+        public string Status
+        {
+            get { return GetValue(StatusProperty).ToString(); }
+            set
+            {
+                SetValue(StatusProperty, value);
+
+            }
+        }
+        public string SearchText
+        {
+            get
+            {
+                var value = GetValue(SearchTextProperty);
+                return value == null ? null : value.ToString();
+            }
+            set
+            {
+                SetValue(SearchTextProperty, value);
+            }
+        }
+        public static readonly DependencyProperty StatusProperty =
+        DependencyProperty.Register("Status",
+        typeof(string),
+        typeof(SearchTextblock),
+        new PropertyMetadata(null, (obj, e) =>
+        {
+            var dd = obj as SearchTextblock;
+            if (dd != null)
+            {
+                // SearchText and TextBlockStyle are read only here, so they must be set before
+                // Status. Changing them later keeps the old rendering.
+                var ss = e.NewValue.ToString();
+                var prevIndex = 0;
+                var index = 0;
+                var fif = new TextBlock();
+                fif.TextTrimming = TextTrimming.WordEllipsis;
+                fif.Style = dd.TextBlockStyle;
+                fif.TextWrapping = TextWrapping.Wrap;
+                // An empty search string would match at prevIndex again and again without
+                // advancing. So an empty search skips the loop and the whole text becomes one
+                // plain run.
+                if (!string.IsNullOrEmpty(dd.SearchText))
+                {
+                    while ((index = ss.IndexOf(dd.SearchText, prevIndex, StringComparison.InvariantCultureIgnoreCase)) >= 0)
+                    {
+
+
+                        if (index > prevIndex)
+                        {
+                            fif.Inlines.Add(new Run { Text = ss.Substring(prevIndex, index - prevIndex) });
+                        }
+                        var rd = new Run();
+                        // The coloured run takes its text from ss, so it keeps the status's own
+                        // casing, not the search string's.
+                        rd.Text = ss.Substring(index, dd.SearchText.Length);
+                        rd.Foreground = dd.SearchTextColor;
+                        fif.Inlines.Add(rd);
+
+                        // The next search starts after the match, so matches never overlap. For
+                        // "Anna and ann" with "ann" this gives a coloured "Ann", a plain "a and "
+                        // and a coloured "ann".
+                        prevIndex = index + dd.SearchText.Length;
+                        if (prevIndex > ss.Length)
+                            break;
+                    }
+                }
+                if (ss.Length > prevIndex)
+                {
+                    fif.Inlines.Add(new Run { Text = ss.Substring(prevIndex, ss.Length - prevIndex) });
+                }
+                dd.Content = fif;
+            }
+        }));
+        private static PropertyChangedCallback vw;
+    }
+
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using JalvabexUI.UserControls;
+
+namespace CyneRel.UserControls
+{
+    public partial class RemarkView : DialogBase
+    {
+        /// <summary>
+        /// Passes the dialog view model to DialogBase, then loads the XAML layout.
+        /// </summary>
+        public RemarkView(JalvabexUI.ViewModel.DialogViewModelBase viewModel)
+            :base(viewModel)
+        {
+            InitializeComponent();
+        }
+    }
+}

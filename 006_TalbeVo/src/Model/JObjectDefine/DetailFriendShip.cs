@@ -1,0 +1,19 @@
+using System.Xml.Serialization;
+using Utils;
+using Newtonsoft.Json.Linq;
+namespace TalbeVo.Model.JObjectDefine
+{
+    public enum DetailFriendShip
+    {
+        /// <summary>
+        /// Stranger is 0, and the rest count up in order.
+        /// </summary>
+        Stranger=0,
+         Fans,
+         Following,
+        FollowingByEachOther,
+        InBlacklist
+    }
+
+
+}
