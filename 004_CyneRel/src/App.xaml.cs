@@ -141,13 +141,13 @@ namespace CyneRel
                     // An invalid saved code throws here. The catch below then skips the skin, the
                     // network setup and the navigation service.
                     var cultureInfo = new CultureInfo(languageCode);
-                    WeiboLanguages.Culture = cultureInfo;
+                    TalnenexLanguages.Culture = cultureInfo;
                     Thread.CurrentThread.CurrentCulture = cultureInfo;
                     Thread.CurrentThread.CurrentUICulture = cultureInfo;
                 }
                 else
                 {
-                    WeiboLanguages.Culture = CultureInfo.CurrentUICulture;
+                    TalnenexLanguages.Culture = CultureInfo.CurrentUICulture;
                 }
 
                 // AdvancedDark is the default value. Only a different saved skin replaces the
@@ -161,7 +161,7 @@ namespace CyneRel
                     this.Resources.MergedDictionaries.Add(theme1);
                 }
 
-                // Must run after the language step, because it copies WeiboLanguages.Culture into
+                // Must run after the language step, because it copies TalnenexLanguages.Culture into
                 // NetEngine.
                 InitNetWork();
                 ViewModelLocator.Instance.CurrentNavigation = new JalvabexUI.Sevices.ApplicationFrameNavigationService(RootFrame);
@@ -187,7 +187,7 @@ namespace CyneRel
             ServiceData.From = Constants.From;
             ServiceData.WMValue = Constants.WmValue;
             NetEngine.UAValue = CommonUtils.UAInfo;
-            NetEngine.CurrentLanguage = WeiboLanguages.Culture.ToString();
+            NetEngine.CurrentLanguage = TalnenexLanguages.Culture.ToString();
             // The handler only updates the cached interface type. It is added once per startup.
             DeviceNetworkInformation.NetworkAvailabilityChanged += new EventHandler<NetworkNotificationEventArgs>(DeviceNetworkInformation_NetworkAvailabilityChanged);
         }

@@ -195,9 +195,9 @@ namespace CyneRel
                     // With no server message, falls back to the localized resource
                     // "Errcode{ErrCode}".
                     if (string.IsNullOrEmpty(errMsg))
-                        errMsg = Languages.WeiboLanguages.ResourceManager.GetString(string.Format("Errcode{0}", res.ErrCode));
+                        errMsg = Languages.TalnenexLanguages.ResourceManager.GetString(string.Format("Errcode{0}", res.ErrCode));
                 }
-                AnimateSystemTray(string.Format("{0}  {1}", Languages.WeiboLanguages.QueueSendFailed, errMsg), false);
+                AnimateSystemTray(string.Format("{0}  {1}", Languages.TalnenexLanguages.QueueSendFailed, errMsg), false);
             }
         }
 
@@ -218,14 +218,14 @@ namespace CyneRel
                         _mangoIndicator.IsIndeterminate = true;
                         if (IsNewWeibo)
                         {
-                            Text = Languages.WeiboLanguages.QueueNewWeiboTip + Languages.WeiboLanguages.QueueSendingNow;
+                            Text = Languages.TalnenexLanguages.QueueNewWeiboTip + Languages.TalnenexLanguages.QueueSendingNow;
                             // Cleared on a later dispatcher pass, so the new-post tip goes with
                             // only this update.
                             Deployment.Current.Dispatcher.BeginInvoke(() => IsNewWeibo = false);
                         }
                         else
                         {
-                            Text = Languages.WeiboLanguages.QueueSendingNow;
+                            Text = Languages.TalnenexLanguages.QueueSendingNow;
                         }
 
                     }
@@ -234,14 +234,14 @@ namespace CyneRel
                         _mangoIndicator.IsVisible = true;
                         _mangoIndicator.IsIndeterminate = true;
                         // Arguments are sent count then total, for example 1 and 3.
-                        Text = string.Format(Languages.WeiboLanguages.QueueSending, SendedCount,
+                        Text = string.Format(Languages.TalnenexLanguages.QueueSending, SendedCount,
                                              TotalCount);
                     }
                     else if (SendedCount == TotalCount && TotalCount != 0)//发送完毕
                     {
                         _mangoIndicator.IsVisible = true;
                         _mangoIndicator.IsIndeterminate = false;
-                        AnimateSystemTray(Languages.WeiboLanguages.QueueSendSuccess, true);
+                        AnimateSystemTray(Languages.TalnenexLanguages.QueueSendSuccess, true);
                     }
                     else if (TotalCount > 0 && SendedCount > 0)
                     {
@@ -284,7 +284,7 @@ namespace CyneRel
                 _timer.Interval = TimeSpan.FromSeconds(2);
                 _timer.Tick += (sender, e) =>
                 {
-                    if (_mangoIndicator != null && _mangoIndicator.Text == Languages.WeiboLanguages.QueueSendSuccess)
+                    if (_mangoIndicator != null && _mangoIndicator.Text == Languages.TalnenexLanguages.QueueSendSuccess)
                     {
                         Text = "";
                     }

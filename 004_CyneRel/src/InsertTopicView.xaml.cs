@@ -69,7 +69,7 @@ namespace CyneRel
             // An empty box gets the prompt text, selected, so typing replaces it.
             if (String.IsNullOrEmpty(this.wtbTopic.Text))
             {
-                this.wtbTopic.Text = WeiboLanguages.InsertCustomizedTopic;
+                this.wtbTopic.Text = TalnenexLanguages.InsertCustomizedTopic;
                 this.wtbTopic.SelectAll();
             }
         }
@@ -81,7 +81,7 @@ namespace CyneRel
             this.wtbTopic.TextChanged -= this.wtbTopic_TextChanged;
             // The prompt text counts as no input, so there is no matching and the visibility stays
             // as it is.
-            if (this.wtbTopic.Text == WeiboLanguages.InsertCustomizedTopic)
+            if (this.wtbTopic.Text == TalnenexLanguages.InsertCustomizedTopic)
             {
                 this.wtbTopic.TextChanged += this.wtbTopic_TextChanged;
                 return;

@@ -90,7 +90,7 @@ namespace TalbeVo
 
         public List<string> GetServerList()
         {
-            var list = TalnenexTool.LoadJson<List<string>>(DataMgr.Instance.GetAppDataDir() + SERVER_LIST_URI);
+            var list = WeiboTool.LoadJson<List<string>>(DataMgr.Instance.GetAppDataDir() + SERVER_LIST_URI);
             if (list == null || list.Count == 0)
             {
                 list = new List<string>();
@@ -102,7 +102,7 @@ namespace TalbeVo
         }
         public void SaveServerList(List<string> list)
         {
-            TalnenexTool.SaveJson<List<string>>(list, DataMgr.Instance.GetAppDataDir() + SERVER_LIST_URI);
+            WeiboTool.SaveJson<List<string>>(list, DataMgr.Instance.GetAppDataDir() + SERVER_LIST_URI);
         }
         /// <summary>
         /// 客户端使用的服务器地址
@@ -752,7 +752,7 @@ namespace TalbeVo
                                 res = JsonConvert.DeserializeObject<JStatus[]>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.SEARCH__MESSAGE_STATUSES:
-                                res = JsonConvert.DeserializeObject<SearchTalnenexResponse>(jsonStr);
+                                res = JsonConvert.DeserializeObject<SearchWeiboResponse>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.GET_FAVORITES:
                                 goto case NetDefine.ServiceType.REPOST_BY_ME;

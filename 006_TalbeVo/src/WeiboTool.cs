@@ -58,7 +58,7 @@ namespace TalbeVo
 			// A time later than now is shown as one second ago.
 			if ((DateTime.UtcNow - dt).TotalSeconds < 0)
 			{
-				return "1" + WeiboLanguages.Second + WeiboLanguages.Ago;
+				return "1" + TalnenexLanguages.Second + TalnenexLanguages.Ago;
 			}
 			// This shifts UTC to local time by the phone's current offset. For example, at UTC+8,
 			// 02:00 UTC becomes 10:00.
@@ -128,7 +128,7 @@ namespace TalbeVo
 			localDate.Minute.ToString() : string.Format("0{0}", localDate.Minute.ToString());
 			if (ts.TotalMilliseconds < 0)
 			{
-				return "1 " + WeiboLanguages.Second + WeiboLanguages.Ago;
+				return "1 " + TalnenexLanguages.Second + TalnenexLanguages.Ago;
 			}
 			if (localDate.Year != DateTime.Now.Year)
 			{
@@ -138,8 +138,8 @@ namespace TalbeVo
 					if (cur.ToString() == "zh-CN" || cur.ToString() == "zh-TW")
 					{
 						return localDate.Year + 
-						WeiboLanguages.Year + localDate.Month + 
-						WeiboLanguages.Month + localDate.Day + WeiboLanguages.Day;
+						TalnenexLanguages.Year + localDate.Month + 
+						TalnenexLanguages.Month + localDate.Day + TalnenexLanguages.Day;
 					}
 				}
 				return date + " " + localDate.Year;
@@ -153,8 +153,8 @@ namespace TalbeVo
 				{
 					if (cur.ToString() == "zh-CN" || cur.ToString() == "zh-TW")
 					{
-						return localDate.Month + WeiboLanguages.Month + 
-						localDate.Day + WeiboLanguages.Day;
+						return localDate.Month + TalnenexLanguages.Month + 
+						localDate.Day + TalnenexLanguages.Day;
 					}
 				}
 				return date;
@@ -169,28 +169,28 @@ namespace TalbeVo
 					if (cur.ToString() == "zh-CN" || cur.ToString() == "zh-TW")
 					{
 						return localDate.Month + 
-						WeiboLanguages.Month + localDate.Day + WeiboLanguages.Day + " " + localDate.Hour + ":" + min;
+						TalnenexLanguages.Month + localDate.Day + TalnenexLanguages.Day + " " + localDate.Hour + ":" + min;
 					}
 				}
 				return date + " " + localDate.Hour + ":" + min;
 			}
 			if (ts.Hours != 0)
 			{
-				return WeiboLanguages.Today + " " + localDate.Hour + ":" + min;
+				return TalnenexLanguages.Today + " " + localDate.Hour + ":" + min;
 			}
 			if (ts.Minutes != 0)
 			{
 				return ts.Minutes + 
-				" " + (ts.Minutes > 1 ? WeiboLanguages.Minutes : WeiboLanguages.Minute) + WeiboLanguages.Ago;
+				" " + (ts.Minutes > 1 ? TalnenexLanguages.Minutes : TalnenexLanguages.Minute) + TalnenexLanguages.Ago;
 			}
 			if (ts.Seconds != 0)
 			{
 				return ts.Seconds + 
 				" " + 
-				(ts.Seconds > 1 ? WeiboLanguages.Seconds : WeiboLanguages.Second) + WeiboLanguages.Ago;
+				(ts.Seconds > 1 ? TalnenexLanguages.Seconds : TalnenexLanguages.Second) + TalnenexLanguages.Ago;
 			}
 			// A difference of exactly zero also shows as one second.
-			return "1 " + WeiboLanguages.Second + WeiboLanguages.Ago;
+			return "1 " + TalnenexLanguages.Second + TalnenexLanguages.Ago;
 		}
 
 		/// <summary>

@@ -629,7 +629,7 @@ namespace CyneRel.DataBase
                 if (isHasLocation == null)
                 {
                     isHasLocation = false;
-                    if (Content.StartsWith(Langulage.WeiboLanguages.ShareLocation + "http"))
+                    if (Content.StartsWith(Langulage.TalnenexLanguages.ShareLocation + "http"))
                     {
                         isHasLocation = true;
                     }

@@ -16,7 +16,7 @@ namespace CyneRel.Helper
 
             if (!Utils.PersistData.GetValueOrDefault<bool>("IsLocationEnabled", false))
             {
-                var ret = MessageBox.Show(tip, WeiboLanguages.Tip, MessageBoxButton.OKCancel);
+                var ret = MessageBox.Show(tip, TalnenexLanguages.Tip, MessageBoxButton.OKCancel);
                 if (MessageBoxResult.OK != ret)
                 {
                     retCode = false;

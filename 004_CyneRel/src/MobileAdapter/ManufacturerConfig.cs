@@ -69,8 +69,8 @@ namespace CyneRel.MobileAdapter
                     string url = @"http://m.nokia.me/?app_id=YOUR_APP_ID&token=YOUR_TOKEN&c={0}&z=15&w=430&h=430&nord";
                     // Cultures zh-CN and zh-HK get Chinese map labels, and every other culture
                     // gets English.
-                    if (Languages.WeiboLanguages.Culture.Name.Equals("zh-cn", StringComparison.OrdinalIgnoreCase)
-                        || Languages.WeiboLanguages.Culture.Name.Equals("zh-hk", StringComparison.OrdinalIgnoreCase))
+                    if (Languages.TalnenexLanguages.Culture.Name.Equals("zh-cn", StringComparison.OrdinalIgnoreCase)
+                        || Languages.TalnenexLanguages.Culture.Name.Equals("zh-hk", StringComparison.OrdinalIgnoreCase))
                     {
 
                         url += "&ml=chi";

@@ -49,7 +49,7 @@ namespace CyneRel.Service
                 // answers.
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    MessageBoxResult result = MessageBox.Show(WeiboLanguages.NewVersionTip, WeiboLanguages.Tip, MessageBoxButton.OKCancel);
+                    MessageBoxResult result = MessageBox.Show(TalnenexLanguages.NewVersionTip, TalnenexLanguages.Tip, MessageBoxButton.OKCancel);
                     if (result == MessageBoxResult.OK)
                     {
                         MarketplaceDetailTask task = new MarketplaceDetailTask();

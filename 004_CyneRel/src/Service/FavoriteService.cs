@@ -30,7 +30,7 @@ namespace CyneRel.Service
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     AddCancelFavorite(obj as JFavorite, true);
-                    ToastPrompt.Show(WeiboLanguages.CancelCollectSuccess);
+                    ToastPrompt.Show(TalnenexLanguages.CancelCollectSuccess);
                     succeed(obj);
                 });
             }, (NetDefine.ErrorRes errInfo, NetDefine.ServiceType type) =>
@@ -71,7 +71,7 @@ namespace CyneRel.Service
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     AddCancelFavorite(obj as JFavorite, false);
-                    ToastPrompt.Show(WeiboLanguages.CancelCollectSuccess);
+                    ToastPrompt.Show(TalnenexLanguages.CancelCollectSuccess);
                     succeed(obj);
                 });
             }, (NetDefine.ErrorRes errInfo, NetDefine.ServiceType type) =>

@@ -58,7 +58,7 @@ namespace CyneRel.Service
                     // The message box and both callbacks must run on the UI thread.
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        MessageBoxResult isUseLocation = MessageBox.Show(Languages.WeiboLanguages.NoPositionTip, Languages.WeiboLanguages.Tip, MessageBoxButton.OKCancel);
+                        MessageBoxResult isUseLocation = MessageBox.Show(Languages.TalnenexLanguages.NoPositionTip, Languages.TalnenexLanguages.Tip, MessageBoxButton.OKCancel);
                         if (isUseLocation == MessageBoxResult.OK)
                         {
                             // ToString uses the current culture, so the decimal separator follows
@@ -99,7 +99,7 @@ namespace CyneRel.Service
                 {
                     failedLocationGot();
                     Logger.Info("No Gps data.");
-                    ToastPrompt.Show(Languages.WeiboLanguages.GetGpsFailed);
+                    ToastPrompt.Show(Languages.TalnenexLanguages.GetGpsFailed);
                 });
             }
             #endregion

@@ -713,14 +713,14 @@ namespace CyneRel.UIAdapter
               Deployment.Current.Dispatcher.BeginInvoke(delegate
               {
                 this.m_SourceList.Remove(message);
-                ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+                ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
               });
               rmLogic();
               return;
             }
             Deployment.Current.Dispatcher.BeginInvoke(delegate
             {
-              ToastPrompt.Show(WeiboLanguages.DeleteFailed);
+              ToastPrompt.Show(TalnenexLanguages.DeleteFailed);
             });
             return;
           }
@@ -742,7 +742,7 @@ namespace CyneRel.UIAdapter
       Deployment.Current.Dispatcher.BeginInvoke(delegate
       {
         this.m_SourceList.Remove(message);
-        ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+        ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
       });
     }
 

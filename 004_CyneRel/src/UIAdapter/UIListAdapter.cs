@@ -105,8 +105,8 @@ namespace CyneRel.UIAdapter
                 // items.
                 if (RefleshType.BY_CURSOR == refType || RefleshType.BY_PAGE == refType)
                 {
-                    // The delete is serialized with other code that takes TalnenexTool.syncIsolate.
-                    lock (TalnenexTool.syncIsolate)
+                    // The delete is serialized with other code that takes WeiboTool.syncIsolate.
+                    lock (WeiboTool.syncIsolate)
                     {
                         using (IsolatedStorageFile islf = IsolatedStorageFile.GetUserStoreForApplication())
                         {

@@ -106,7 +106,7 @@ namespace CyneRel.UserControls
                 HorizontalAlignment = HorizontalAlignment.Right,
                 VerticalAlignment = VerticalAlignment.Top,
                 Style = (Style)Application.Current.Resources["S_Btn_AddressFollow"],
-                Content = WeiboLanguages.UnlockBlackList
+                Content = TalnenexLanguages.UnlockBlackList
             };
             btnBuildRelation.Tap += btnBuildRelation_Tap;
             Grid.SetRowSpan(btnBuildRelation, 2);
@@ -159,11 +159,11 @@ namespace CyneRel.UserControls
             }
             if (this.Data.User != null)
             {
-                btnBuildRelation.Content = WeiboLanguages.AddFollow;
+                btnBuildRelation.Content = TalnenexLanguages.AddFollow;
             }
             else
             {
-                btnBuildRelation.Content = WeiboLanguages.Invite;
+                btnBuildRelation.Content = TalnenexLanguages.Invite;
             }
             if (!IsNoImage)
             {

@@ -119,7 +119,7 @@ namespace CyneRel.UserControls
                 VerticalAlignment = VerticalAlignment.Top,
                 Margin = IsNoImage ? new Thickness(0, -12, 0, 0) : new Thickness(10, -12, 0, 0),
                 Style = (Style)Application.Current.Resources["S_Btn_Follow"],
-                Content = WeiboLanguages.UnlockBlackList
+                Content = TalnenexLanguages.UnlockBlackList
             };
             Grid.SetColumn(btnUnBlock, 1);
             root.Children.Add(btnUnBlock);

@@ -480,11 +480,11 @@ namespace CyneRel.UserControls {
             cm.Unloaded += contextMenu_Unloaded;
             cm.Style = (Style)Application.Current.Resources["S_ContextMenu"];
             Style menuItemStyle = (Style)Application.Current.Resources["S_ContextMenuItem"];
-            this.miDelete = new MenuItem { Style = menuItemStyle, Header = Languages.WeiboLanguages.Delete };
+            this.miDelete = new MenuItem { Style = menuItemStyle, Header = Languages.TalnenexLanguages.Delete };
             miDelete.Click += miDelete_Click;
-            var miCopy = new MenuItem { Style = menuItemStyle, Header = Languages.WeiboLanguages.Copy };
+            var miCopy = new MenuItem { Style = menuItemStyle, Header = Languages.TalnenexLanguages.Copy };
             miCopy.Click += miCopy_Click;
-            this.miReport = new MenuItem { Style = menuItemStyle, Header = Languages.WeiboLanguages.ReportSpam };
+            this.miReport = new MenuItem { Style = menuItemStyle, Header = Languages.TalnenexLanguages.ReportSpam };
             miReport.Click += miReport_Click;
 
             cm.Items.Add(miDelete);

@@ -219,7 +219,7 @@ namespace CyneRel.UserControls {
 
             miDelete = new MenuItem {
                 Style = menuStyel,
-                Header = WeiboLanguages.Delete
+                Header = TalnenexLanguages.Delete
             };
 
             miDelete.Click += miDelete_Click;

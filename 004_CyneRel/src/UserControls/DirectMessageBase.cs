@@ -100,9 +100,9 @@ namespace CyneRel.UserControls
         {
             menu = new ContextMenu { Style = Application.Current.Resources["S_ContextMenu"] as Style};
             var MenuItemStyle = Application.Current.Resources["S_ContextMenuItem"] as Style;
-            miDelete = new MenuItem { Style = MenuItemStyle, Header = WeiboLanguages.Delete };
-            miCopy = new MenuItem { Style = MenuItemStyle, Header = WeiboLanguages.Copy };
-            miResend = new MenuItem { Style = MenuItemStyle, Header = WeiboLanguages.Copy };
+            miDelete = new MenuItem { Style = MenuItemStyle, Header = TalnenexLanguages.Delete };
+            miCopy = new MenuItem { Style = MenuItemStyle, Header = TalnenexLanguages.Copy };
+            miResend = new MenuItem { Style = MenuItemStyle, Header = TalnenexLanguages.Copy };
             
             miDelete.Click += miDelete_Click;
             miCopy.Click += miCopy_Click;

@@ -1066,23 +1066,23 @@ namespace CyneRel.UserControls
             miRepost = new MenuItem() 
             {
                 Style = menuItemStyle,
-                Header = WeiboLanguages.Repost
+                Header = TalnenexLanguages.Repost
             };
             miComment = new MenuItem() 
             {
                 Style = menuItemStyle,
-                Header = WeiboLanguages.Comment
+                Header = TalnenexLanguages.Comment
             };
 
             miFavorite = new MenuItem
             {
-                Header = WeiboLanguages.CancelFavorite,
+                Header = TalnenexLanguages.CancelFavorite,
                 Style = menuItemStyle
             };
             miCopyStatus = new MenuItem()
             {
                 Style = menuItemStyle,
-                Header = WeiboLanguages.Copy
+                Header = TalnenexLanguages.Copy
             };
 
             menu.Items.Add(miRepost);

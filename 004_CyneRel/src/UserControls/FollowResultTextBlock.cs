@@ -53,7 +53,7 @@ namespace CyneRel.UserControls
             ParagContent.TextAlignment = this.TextAlignment;
             ParagContent.Inlines.Add(new Run
             {
-                Text = WeiboLanguages.GuideWeclome,
+                Text = TalnenexLanguages.GuideWeclome,
                 Foreground = Application.Current.Resources["S_DraftCreateTime"] as SolidColorBrush,
             });
 
@@ -74,14 +74,14 @@ namespace CyneRel.UserControls
             {
                 tb.ParagContent.Inlines.Add(new Run
                 {
-                    Text = WeiboLanguages.GuideWeclome,
+                    Text = TalnenexLanguages.GuideWeclome,
                     Foreground = tb.TextBlockStyle,
                 });
 
                 return;
             }
 
-            string sourceStr = WeiboLanguages.GuideResult;
+            string sourceStr = TalnenexLanguages.GuideResult;
             // GuideResult must contain "{0}" before "{1}", or IndexOf returns -1 and Substring
             // throws. The 3 is the length of a placeholder. Example: "A{0}B{1}C" yields "A ", the
             // person count, " B ", the topic count and " C".

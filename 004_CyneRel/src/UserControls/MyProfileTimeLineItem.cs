@@ -85,10 +85,10 @@ namespace CyneRel.UserControls
             var menuStyle = Application.Current.Resources["S_ContextMenuItem"] as Style;
 
 
-            miRepost = new MenuItem() { Header = WeiboLanguages.Repost,Style = menuStyle};
-            miComment = new MenuItem() { Header = WeiboLanguages.Comment, Style = menuStyle };
+            miRepost = new MenuItem() { Header = TalnenexLanguages.Repost,Style = menuStyle};
+            miComment = new MenuItem() { Header = TalnenexLanguages.Comment, Style = menuStyle };
             miFavorite = new MenuItem() { Style = menuStyle };
-            deleteMenu = new MenuItem { Header = WeiboLanguages.Delete, Style = menuStyle };
+            deleteMenu = new MenuItem { Header = TalnenexLanguages.Delete, Style = menuStyle };
            
 
             cm.Items.Add(miRepost);

@@ -834,7 +834,7 @@ namespace CyneRel.UserControls
 
             // The unit text is appended to the raw number, e.g. Distance 350 gives "350" followed
             // by the localized meters text.
-            tbkDistance.Text = Data.Distance + Languages.WeiboLanguages.Meters;
+            tbkDistance.Text = Data.Distance + Languages.TalnenexLanguages.Meters;
 
             UpdateNewflag();
             tbkCreatedTime.Text = Data.DisplayCreateAt;
@@ -1063,11 +1063,11 @@ namespace CyneRel.UserControls
                 MenuItem item2 = menu.Items[2] as MenuItem;
                 if (Data.Favorited)
                 {
-                    item2.Header = Languages.WeiboLanguages.CancelFavorite;
+                    item2.Header = Languages.TalnenexLanguages.CancelFavorite;
                 }
                 else
                 {
-                    item2.Header = Languages.WeiboLanguages.Favorite;
+                    item2.Header = Languages.TalnenexLanguages.Favorite;
                 }
             }
         }
@@ -1085,19 +1085,19 @@ namespace CyneRel.UserControls
             miRepost = new MenuItem
             {
                 Style = menuItemStyle,
-                Header = Languages.WeiboLanguages.Repost
+                Header = Languages.TalnenexLanguages.Repost
             };
             miComment = new MenuItem
             {
                 Style = menuItemStyle,
-                Header = Languages.WeiboLanguages.Comment
+                Header = Languages.TalnenexLanguages.Comment
             };
 
             miFavorite = new MenuItem { Style = menuItemStyle, };
             miCopyStatus = new MenuItem
             {
                 Style = menuItemStyle,
-                Header = Languages.WeiboLanguages.Copy
+                Header = Languages.TalnenexLanguages.Copy
             };
 
             contextMenu.Items.Add(miRepost);

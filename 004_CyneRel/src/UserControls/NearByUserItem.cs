@@ -242,7 +242,7 @@ namespace CyneRel.UserControls
             tbkLastAtTime.Text = TalbeVo.WeiboTool.ConvertToRelativeDate(Data.LastAtTime.ToString());
             // The raw distance number is joined to the localized unit text, e.g. 350 becomes "350"
             // followed by the Meters string.
-            tbkDistance.Text = Data.Distance + Languages.WeiboLanguages.Meters;
+            tbkDistance.Text = Data.Distance + Languages.TalnenexLanguages.Meters;
             tbkDescription.Text = Utils.ChineseWordHelper.GetString(Data.Description, 18);
             // Badge precedence is personal, then enterprise, then DaRen. A verified user matching
             // none of the three keeps the badge visible with whatever Source it had before.

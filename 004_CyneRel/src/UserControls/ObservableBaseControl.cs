@@ -134,7 +134,7 @@ namespace CyneRel.UserControls
 
         public static readonly DependencyProperty LoadMoreContentProperty =
             DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(ObservableBaseControl<T>)
-            , new PropertyMetadata(Languages.WeiboLanguages.More));
+            , new PropertyMetadata(Languages.TalnenexLanguages.More));
 
 
         public ICommand LoadMoreCommand

@@ -48,12 +48,12 @@ namespace CyneRel.UserControls
 
         // Using a DependencyProperty as the backing store for LoadMoreContent.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty LoadMoreContentProperty =
-            DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(POIItem), new PropertyMetadata(Languages.WeiboLanguages.More));
+            DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(POIItem), new PropertyMetadata(Languages.TalnenexLanguages.More));
         // Using a DependencyProperty as the backing store for LoadMoreCommand.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty LoadMoreCommandProperty =
             DependencyProperty.Register("LoadMoreCommand", typeof(ICommand), typeof(POIItem), null);
         /// <summary>
-        /// Defaults to Languages.WeiboLanguages.More when nothing sets it.
+        /// Defaults to Languages.TalnenexLanguages.More when nothing sets it.
         /// </summary>
         public string LoadMoreContent
         {
@@ -237,7 +237,7 @@ namespace CyneRel.UserControls
             tbkAddress.Text = newValue.Address;
             // The text is filled even when the count is empty. The visibility below decides
             // whether it shows.
-            tbkNumber.Text = newValue.Checkin_user_num + " " + Languages.WeiboLanguages.Person;
+            tbkNumber.Text = newValue.Checkin_user_num + " " + Languages.TalnenexLanguages.Person;
 
             // An empty or null count hides the line. Otherwise it must parse as an integer: "0"
             // hides it, "12" shows it, and a non-numeric value makes Convert.ToInt32 throw

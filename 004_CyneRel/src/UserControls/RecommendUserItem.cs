@@ -126,7 +126,7 @@ namespace CyneRel.UserControls
                 FontSize = 16,
                 Margin = new Thickness(10, 0, 10, 0),
                 Foreground = ResourceConstants.FromForeground,
-                Text = Languages.WeiboLanguages.Followers
+                Text = Languages.TalnenexLanguages.Followers
             };
             
             tbkFollowerCount = new TextBlock

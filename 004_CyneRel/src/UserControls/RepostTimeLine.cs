@@ -338,11 +338,11 @@ namespace CyneRel.UserControls
                 if (e.NewValue != null && person.btnLoadMore != null)
                 {
                     person.btnLoadMore.SetCommand(e.NewValue as ICommand);
-                    person.btnLoadMore.Content = Languages.WeiboLanguages.More;
+                    person.btnLoadMore.Content = Languages.TalnenexLanguages.More;
                 }
             });
 
-        public static readonly DependencyProperty LoadMoreContentProperty = DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(RepostTimeLine), new PropertyMetadata(Languages.WeiboLanguages.More));
+        public static readonly DependencyProperty LoadMoreContentProperty = DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(RepostTimeLine), new PropertyMetadata(Languages.TalnenexLanguages.More));
         public static readonly DependencyProperty LoadMoreCommandProperty = DependencyProperty.Register("LoadMoreCommand", typeof(ICommand), typeof(RepostTimeLine), new PropertyMetadata(null, re));
 
         #endregion
@@ -358,10 +358,10 @@ namespace CyneRel.UserControls
             menu.Style = Application.Current.Resources["S_ContextMenu"] as Style;
             Style itemStyle = Application.Current.Resources["S_ContextMenuItem"] as Style;
 
-            miRepost = new MenuItem() { Header = Languages.WeiboLanguages.Repost, Style = itemStyle };
-            miDelete = new MenuItem() { Style = itemStyle, Header = Languages.WeiboLanguages.Delete };
+            miRepost = new MenuItem() { Header = Languages.TalnenexLanguages.Repost, Style = itemStyle };
+            miDelete = new MenuItem() { Style = itemStyle, Header = Languages.TalnenexLanguages.Delete };
             miDelete.Click += miDelete_Click;
-            var miViewProfile = new MenuItem() { Header = Languages.WeiboLanguages.Profile, Style = itemStyle };
+            var miViewProfile = new MenuItem() { Header = Languages.TalnenexLanguages.Profile, Style = itemStyle };
             miViewProfile.Click += miViewProfile_Click;
 
             menu.Items.Add(miViewProfile);

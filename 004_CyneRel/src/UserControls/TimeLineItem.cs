@@ -1244,11 +1244,11 @@ namespace CyneRel.UserControls
                 var mi = menu.Items[2] as MenuItem;
                 if (Data.Favorited)
                 {
-                    mi.Header = WeiboLanguages.CancelFavorite;
+                    mi.Header = TalnenexLanguages.CancelFavorite;
                 }
                 else
                 {
-                    mi.Header = WeiboLanguages.Favorite;
+                    mi.Header = TalnenexLanguages.Favorite;
                 }
             }
         }
@@ -1270,13 +1270,13 @@ namespace CyneRel.UserControls
                     miRepost = new MenuItem
                     {
                         Style = menuItemStyle,
-                        Header = WeiboLanguages.Repost,
+                        Header = TalnenexLanguages.Repost,
                     };
 
                     miComment = new MenuItem
                     {
                         Style = menuItemStyle,
-                        Header = WeiboLanguages.Comment,
+                        Header = TalnenexLanguages.Comment,
                     };
 
                     miFavorite = new MenuItem
@@ -1287,13 +1287,13 @@ namespace CyneRel.UserControls
             miCopyStatus = new MenuItem
                     {
                         Style = menuItemStyle,
-                        Header = WeiboLanguages.Copy,
+                        Header = TalnenexLanguages.Copy,
                     };
 
             miCommentOrigin = new MenuItem
                     {
                         Style = menuItemStyle,
-                        Header = WeiboLanguages.CommentOriginWeibo,
+                        Header = TalnenexLanguages.CommentOriginWeibo,
                     };
 
             menu.Items.Add(miRepost);

@@ -173,7 +173,7 @@ namespace CyneRel.UserControls
                 FontSize = 16,
                 Margin = new Thickness(10, 0, 10, 0),
                 Foreground = ResourceConstants.FromForeground,
-                Text = WeiboLanguages.Followers
+                Text = TalnenexLanguages.Followers
             };
 
             tbkFollowerCount = new TextBlock

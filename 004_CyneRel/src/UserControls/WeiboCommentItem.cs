@@ -48,12 +48,12 @@ namespace CyneRel.UserControls
                                                                                                         if (e.NewValue != null && uc.btnLoadMore != null)
                                                                                                         {
                                                                                                             uc.btnLoadMore.SetCommand(e.NewValue as ICommand);
-                                                                                                            uc.btnLoadMore.Content = Languages.WeiboLanguages.More;
+                                                                                                            uc.btnLoadMore.Content = Languages.TalnenexLanguages.More;
                                                                                                         }
                                                                                                     }));
 
         public static readonly DependencyProperty LoadMoreContentProperty = DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(WeiboCommentItem),
-                                                                                                new PropertyMetadata(Languages.WeiboLanguages.More));
+                                                                                                new PropertyMetadata(Languages.TalnenexLanguages.More));
 
         #region Fields
         private Grid root;
@@ -413,9 +413,9 @@ namespace CyneRel.UserControls
             ContextMenu menu = new ContextMenu();
             menu.Style = Application.Current.Resources["S_ContextMenu"] as Style;
             Style styMenuItem = Application.Current.Resources["S_ContextMenuItem"] as Style;
-            this.miRepost = new MenuItem() { Header = WeiboLanguages.ReplyCommentSmall, Style = styMenuItem };
-            this.miDelete = new MenuItem() { Header = WeiboLanguages.Delete, Style = styMenuItem };
-            this.miViewProfile = new MenuItem() { Header = WeiboLanguages.Profile, Style = styMenuItem };
+            this.miRepost = new MenuItem() { Header = TalnenexLanguages.ReplyCommentSmall, Style = styMenuItem };
+            this.miDelete = new MenuItem() { Header = TalnenexLanguages.Delete, Style = styMenuItem };
+            this.miViewProfile = new MenuItem() { Header = TalnenexLanguages.Profile, Style = styMenuItem };
             menu.Items.Add(miViewProfile);
             menu.Items.Add(miRepost);
             menu.Items.Add(miDelete);

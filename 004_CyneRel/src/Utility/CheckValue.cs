@@ -18,21 +18,21 @@ namespace CyneRel.Utility
             var tip = "";
             if (string.IsNullOrEmpty(groupName) || string.IsNullOrEmpty(groupName.Trim()))
             {
-                tip = WeiboLanguages.NullContentTip;
+                tip = TalnenexLanguages.NullContentTip;
             }
             else if (StringHelper.GetStringLength(groupName) > 8)
             {
-                tip = WeiboLanguages.GroupNameExceedTip;
+                tip = TalnenexLanguages.GroupNameExceedTip;
             }
 
             if (AddressBookService.IsGroupNameExits(groupName))
             {
-                tip = WeiboLanguages.GroupNameExists;
+                tip = TalnenexLanguages.GroupNameExists;
             }
 
             if (isAdd && AddressBookService.IsGroupExceed())
             {
-                tip = WeiboLanguages.GroupExceedTip;
+                tip = TalnenexLanguages.GroupExceedTip;
             }
             return tip;
         }

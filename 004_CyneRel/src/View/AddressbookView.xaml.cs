@@ -40,11 +40,11 @@ namespace CyneRel.View
 
         private void InitAppBar()
         {
-            // Built in code so the button label comes from the localized WeiboLanguages strings.
+            // Built in code so the button label comes from the localized TalnenexLanguages strings.
             ApplicationBar = new ApplicationBar();
 
             ApplicationBarIconButton btnrefresh = new ApplicationBarIconButton(new Uri(@"/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            btnrefresh.Text = WeiboLanguages.Refresh;
+            btnrefresh.Text = TalnenexLanguages.Refresh;
             btnrefresh.Click += (obj, arg) => { VM.RefreshCommand.Execute(null); };
             ApplicationBar.Buttons.Add(btnrefresh);
 

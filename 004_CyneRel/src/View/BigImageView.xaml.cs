@@ -55,12 +55,12 @@ namespace CyneRel.View
             
             // 刷新
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = WeiboLanguages.Refresh;
+            _refreshButton.Text = TalnenexLanguages.Refresh;
             _refreshButton.Click += _refreshButton_Click;
 
             // 保存
             _saveButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Save.png", UriKind.Relative));
-            _saveButton.Text = WeiboLanguages.Save;
+            _saveButton.Text = TalnenexLanguages.Save;
             _saveButton.Click += _saveButton_Click;
 
             ApplicationBar.Buttons.Add(_refreshButton);

@@ -34,7 +34,7 @@ namespace CyneRel.View
             var appbar = ApplicationBar as ApplicationBar;
 
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = WeiboLanguages.Refresh;
+            _refreshButton.Text = TalnenexLanguages.Refresh;
             _refreshButton.Click += (e1, e2) =>
                 {
                     // Scrolls the list back to the top before reloading. The ScrollViewer is found
@@ -51,7 +51,7 @@ namespace CyneRel.View
                 };
 
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = WeiboLanguages.NewWeibo;
+            _newWeiboButton.Text = TalnenexLanguages.NewWeibo;
             _newWeiboButton.Click += (e1, e2) =>
             {
                 // New post, search and settings run commands on the shared main-page view model,
@@ -60,19 +60,19 @@ namespace CyneRel.View
             };
 
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            _searchButton.Text = WeiboLanguages.Search;
+            _searchButton.Text = TalnenexLanguages.Search;
             _searchButton.Click += (e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.SearchCommand.Execute(null);
             };
 
-            _inviteFriendMenu = new ApplicationBarMenuItem(WeiboLanguages.SMSInviteFriend);
+            _inviteFriendMenu = new ApplicationBarMenuItem(TalnenexLanguages.SMSInviteFriend);
             _inviteFriendMenu.Click += (e1, e2) =>
                 {
                     ViewModelLocator.Instance.MyProfileVM.SmsInviteFriendCommand.Execute(null);
                 };
 
-            _settingsMenu = new ApplicationBarMenuItem(WeiboLanguages.Settings);
+            _settingsMenu = new ApplicationBarMenuItem(TalnenexLanguages.Settings);
             _settingsMenu.Click += (e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewSettingCommand.Execute(null);

@@ -86,7 +86,7 @@ namespace CyneRel.View
 
             // 保存
             _saveButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative));
-            _saveButton.Text = WeiboLanguages.Save;
+            _saveButton.Text = TalnenexLanguages.Save;
             _saveButton.Click += _saveButton_Click;
 
             appbar.Buttons.Add(_saveButton);

@@ -179,7 +179,7 @@ namespace CyneRel.View
             }
 
             this._emotionButton.IconUri = new Uri("/Skins/Image/Common/appbar_face.png", UriKind.RelativeOrAbsolute);
-            this._emotionButton.Text = Languages.WeiboLanguages.Emotion;
+            this._emotionButton.Text = Languages.TalnenexLanguages.Emotion;
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace CyneRel.View
 
             this._sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.RelativeOrAbsolute))
             {
-                Text = Languages.WeiboLanguages.PrivateMessage
+                Text = Languages.TalnenexLanguages.PrivateMessage
             };
             this._sendButton.Click += (e1, e2)=>
             {
@@ -266,7 +266,7 @@ namespace CyneRel.View
 
             this._insertPhotoButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_TakePhoto.png", UriKind.RelativeOrAbsolute))
             {
-                Text = Languages.WeiboLanguages.InsertPhoto
+                Text = Languages.TalnenexLanguages.InsertPhoto
             };
             this._insertPhotoButton.Click += (e1, e2) =>
             {
@@ -275,7 +275,7 @@ namespace CyneRel.View
 
             this._insertVoiceButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_record.png", UriKind.RelativeOrAbsolute))
             {
-                Text = Languages.WeiboLanguages.Voice
+                Text = Languages.TalnenexLanguages.Voice
             };
             this._insertVoiceButton.Click += (e1, e2) =>
             {
@@ -297,7 +297,7 @@ namespace CyneRel.View
 
             this._emotionButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_face.png", UriKind.RelativeOrAbsolute))
             {
-                Text = Languages.WeiboLanguages.Emotion
+                Text = Languages.TalnenexLanguages.Emotion
             };
             this._emotionButton.Click += (e1, e2) =>
             {
@@ -314,7 +314,7 @@ namespace CyneRel.View
                     }
                     this.EmotionPanelContainer.Focus();
                     this._emotionButton.IconUri = new Uri("/Skins/Image/Common/appbar_keyboard.png", UriKind.RelativeOrAbsolute);
-                    this._emotionButton.Text = Languages.WeiboLanguages.Keyboard;
+                    this._emotionButton.Text = Languages.TalnenexLanguages.Keyboard;
                     this.EmotionPanelContainer.Visibility = Visibility.Visible;
                     this.EmotionPanelContainer.Opacity = 1;
                 }
@@ -336,12 +336,12 @@ namespace CyneRel.View
                 this.ScrollToBottom();
             };
 
-            this._attachLocationMenu = new ApplicationBarMenuItem(Languages.WeiboLanguages.AttachLocation);
+            this._attachLocationMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.AttachLocation);
             this._attachLocationMenu.Click += (e1, e2) =>
             {
                 Vm.ShareLocation.Execute(null);
             };
-            this._attachMentionMenu = new ApplicationBarMenuItem(Languages.WeiboLanguages.At);
+            this._attachMentionMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.At);
             this._attachMentionMenu.Click += (e1, e2) =>
             {
                 // Voice mode is left before the mention picker opens.
@@ -370,14 +370,14 @@ namespace CyneRel.View
             if (!isRecording)
             {
                 Vm.IsReadyTalking = false;
-                this._insertVoiceButton.Text = Languages.WeiboLanguages.Voice;
+                this._insertVoiceButton.Text = Languages.TalnenexLanguages.Voice;
                 this._insertVoiceButton.IconUri = new Uri("/Skins/Image/Common/appbar_record.png", UriKind.RelativeOrAbsolute);
                 
             }
             else
             {
                 Vm.IsReadyTalking = true;
-                this._insertVoiceButton.Text = Languages.WeiboLanguages.Text;
+                this._insertVoiceButton.Text = Languages.TalnenexLanguages.Text;
                 this._insertVoiceButton.IconUri = new Uri("/Skins/Image/Common/appbar_DM_Text.png", UriKind.RelativeOrAbsolute);
             }
         }
@@ -385,13 +385,13 @@ namespace CyneRel.View
         {
             if (!isRecording)
             {
-                this._insertVoiceButton.Text = Languages.WeiboLanguages.Voice;
+                this._insertVoiceButton.Text = Languages.TalnenexLanguages.Voice;
                 this._insertVoiceButton.IconUri = new Uri("/Skins/Image/Common/appbar_record.png", UriKind.RelativeOrAbsolute);
 
             }
             else
             {
-                this._insertVoiceButton.Text = Languages.WeiboLanguages.Text;
+                this._insertVoiceButton.Text = Languages.TalnenexLanguages.Text;
                 this._insertVoiceButton.IconUri = new Uri("/Skins/Image/Common/appbar_DM_Text.png", UriKind.RelativeOrAbsolute);
             }
         }
@@ -614,7 +614,7 @@ namespace CyneRel.View
             {
                 this.EmotionPanelContainer.Visibility = Visibility.Collapsed;
                 this._emotionButton.IconUri = new Uri("/Skins/Image/Common/appbar_face.png", UriKind.RelativeOrAbsolute);
-                this._emotionButton.Text = Languages.WeiboLanguages.Emotion;
+                this._emotionButton.Text = Languages.TalnenexLanguages.Emotion;
             }
         }
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
@@ -634,7 +634,7 @@ namespace CyneRel.View
                 MessageBoxResult result = MessageBoxResult.Cancel;
                 try
                 {
-                    result = MessageBox.Show(Languages.WeiboLanguages.SureToQuitChat, "",
+                    result = MessageBox.Show(Languages.TalnenexLanguages.SureToQuitChat, "",
                        MessageBoxButton.OKCancel);
                 }
                 catch

@@ -97,7 +97,7 @@ namespace CyneRel.View
             appBar.MenuItems.Clear();
 
             this._saveButton = new ApplicationBarIconButton(new System.Uri("/Skins/Image/Common/appbar_Save.png", System.UriKind.Relative));
-            this._saveButton.Text = Languages.WeiboLanguages.Save;
+            this._saveButton.Text = Languages.TalnenexLanguages.Save;
             this._saveButton.Click += this._saveButton_Click;
             this.ApplicationBar.Buttons.Add(this._saveButton);
 

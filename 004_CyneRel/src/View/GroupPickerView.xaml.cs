@@ -51,11 +51,11 @@ namespace CyneRel.View
             }
 
             this._okButton = new ApplicationBarIconButton(new System.Uri("/Skins/Image/Common/appbar_publish.png", System.UriKind.Relative));
-            this._okButton.Text = Languages.WeiboLanguages.OK;
+            this._okButton.Text = Languages.TalnenexLanguages.OK;
             this._okButton.Click += this._okButton_Click;
 
             this._cancelButton = new ApplicationBarIconButton(new System.Uri("/Skins/Image/Common/appbar_cancel.png", System.UriKind.Relative));
-            this._cancelButton.Text = Languages.WeiboLanguages.Cancel;
+            this._cancelButton.Text = Languages.TalnenexLanguages.Cancel;
             this._cancelButton.Click += (e1, e2) =>
             {
                 // Cancel drops the unconfirmed pick in the locator's view model before leaving.

@@ -200,7 +200,7 @@ namespace CyneRel.View
             // This always replaces any existing bar, so Login is its only button.
             this.ApplicationBar = new ApplicationBar();
             this.appLogin = new ApplicationBarIconButton(new System.Uri("/Skins/Image/Common/appbar_loginConfirm.png", System.UriKind.Relative));
-            this.appLogin.Text = Languages.WeiboLanguages.Login;
+            this.appLogin.Text = Languages.TalnenexLanguages.Login;
             this.appLogin.Click += this.appLogin_Click;
             this.ApplicationBar.Buttons.Add(this.appLogin);
 

@@ -138,22 +138,22 @@ namespace CyneRel.View
             appBar.MenuItems.Clear();
 
             _refreshButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = WeiboLanguages.Refresh;
+            _refreshButton.Text = TalnenexLanguages.Refresh;
             _refreshButton.Click += _refreshButton_Click;
 
             _EditProfileButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_editProfile.png", UriKind.Relative));
-            _EditProfileButton.Text = WeiboLanguages.Edit;
+            _EditProfileButton.Text = TalnenexLanguages.Edit;
             _EditProfileButton.Click += _EditProfileButton_Click;
 
-            _settingsMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.Settings);
+            _settingsMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.Settings);
             _settingsMenu.Click += _settingsMenu_Click;
 
             _sendButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _sendButton.Text = WeiboLanguages.NewWeibo;
+            _sendButton.Text = TalnenexLanguages.NewWeibo;
             _sendButton.Click += _sendButton_Click;
 
             _searchButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            _searchButton.Text = WeiboLanguages.Search;
+            _searchButton.Text = TalnenexLanguages.Search;
             _searchButton.Click += _searchButton_Click;
 
             this.ApplicationBar.Buttons.Add(_refreshButton);
@@ -161,7 +161,7 @@ namespace CyneRel.View
             this.ApplicationBar.Buttons.Add(_sendButton);
             this.ApplicationBar.Buttons.Add(_searchButton);
 
-            _inviteFriendMenu = new ApplicationBarMenuItem(WeiboLanguages.SMSInviteFriend);
+            _inviteFriendMenu = new ApplicationBarMenuItem(TalnenexLanguages.SMSInviteFriend);
             _inviteFriendMenu.Click += _inviteFriendMenu_Click;
 
             this.ApplicationBar.MenuItems.Add(_settingsMenu);

@@ -37,19 +37,19 @@ namespace CyneRel.View
         {
             var appbar2 = new ApplicationBarMenuItem
                         {
-                            Text = Languages.WeiboLanguages.OpenMaphybrid,
+                            Text = Languages.TalnenexLanguages.OpenMaphybrid,
                         };
             appbar2.Click += (sender1, e1) =>
             {
                 if (MapControl.Mode != HybirdMap)
                 {
                     MapControl.Mode = HybirdMap;
-                    appbar2.Text = Languages.WeiboLanguages.CloseMaphybrid;
+                    appbar2.Text = Languages.TalnenexLanguages.CloseMaphybrid;
                 }
                 else
                 {
                     MapControl.Mode = NomarlDayMap;
-                    appbar2.Text = Languages.WeiboLanguages.OpenMaphybrid;
+                    appbar2.Text = Languages.TalnenexLanguages.OpenMaphybrid;
                 }
             };
             this.ApplicationBar.MenuItems.Add(appbar2);
@@ -70,7 +70,7 @@ namespace CyneRel.View
 
             var appbar1 = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_map_me.png", UriKind.Relative))
                         {
-                            Text = WeiboLanguages.MyLocation,
+                            Text = TalnenexLanguages.MyLocation,
                         };
             appbar1.Click += (s, e) =>
             {

@@ -38,21 +38,21 @@ namespace CyneRel.View
             this.ApplicationBar = new ApplicationBar();
 
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = WeiboLanguages.Refresh;
+            _refreshButton.Text = TalnenexLanguages.Refresh;
             _refreshButton.Click += appbar_btnRefresh_Click;
 
             _sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _sendButton.Text = WeiboLanguages.NewWeibo;
+            _sendButton.Text = TalnenexLanguages.NewWeibo;
             _sendButton.Click += appbar_btnSendWeibo_Click;
 
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            _searchButton.Text = WeiboLanguages.Search;
+            _searchButton.Text = TalnenexLanguages.Search;
             _searchButton.Click += appbar_btnSearch_Click;
 
-            _settingsMenu = new ApplicationBarMenuItem(WeiboLanguages.Settings);
+            _settingsMenu = new ApplicationBarMenuItem(TalnenexLanguages.Settings);
             _settingsMenu.Click += menu_Setting_Click;
 
-            _myProfileMenu = new ApplicationBarMenuItem(WeiboLanguages.MyProfile);
+            _myProfileMenu = new ApplicationBarMenuItem(TalnenexLanguages.MyProfile);
             _myProfileMenu.Click += _myProfileMenu_Click;
 
             this.ApplicationBar.Buttons.Add(_refreshButton);

@@ -96,7 +96,7 @@ namespace CyneRel.View
             ApplicationBar = new ApplicationBar();
 
             _sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative));
-            _sendButton.Text = Languages.WeiboLanguages.OK;
+            _sendButton.Text = Languages.TalnenexLanguages.OK;
             _sendButton.Click += (e1, e2) =>
             {
                 // Maps a negative angle to its positive equal before sending, e.g. -90 becomes
@@ -107,18 +107,18 @@ namespace CyneRel.View
             };
 
             _frameButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_repost.png", UriKind.Relative));
-            _frameButton.Text = Languages.WeiboLanguages.Frame;
+            _frameButton.Text = Languages.TalnenexLanguages.Frame;
             _frameButton.Click += _frameButton_Click;
 
             _rotateLeftButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_turnleft.png", UriKind.Relative));
-            _rotateLeftButton.Text = Languages.WeiboLanguages.RotateLeft;
+            _rotateLeftButton.Text = Languages.TalnenexLanguages.RotateLeft;
             _rotateLeftButton.Click += (e1, e2) =>
             {
                 ApplyRotateEffect(-90);
 
             };
             _rotateRightButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_turnright.png", UriKind.Relative));
-            _rotateRightButton.Text = Languages.WeiboLanguages.RotateRight;
+            _rotateRightButton.Text = Languages.TalnenexLanguages.RotateRight;
             _rotateRightButton.Click += (e1, e2) =>
             {
                 ApplyRotateEffect(90);

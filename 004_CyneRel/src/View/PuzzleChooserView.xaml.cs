@@ -44,11 +44,11 @@ namespace CyneRel.View
                 ApplicationBar = new ApplicationBar();
 
             _okButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative));
-            _okButton.Text = Languages.WeiboLanguages.OK;
+            _okButton.Text = Languages.TalnenexLanguages.OK;
             _okButton.Click += new EventHandler(_okButton_Click);
 
             _cancelButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_cancel.png", UriKind.Relative));
-            _cancelButton.Text = Languages.WeiboLanguages.Cancel;
+            _cancelButton.Text = Languages.TalnenexLanguages.Cancel;
             _cancelButton.Click += (e1, e2) =>
             {
                 // With no earlier page in the back stack, Cancel does nothing.

@@ -191,7 +191,7 @@ namespace CyneRel.View
                 e.Cancel = true;
                 return;
             }
-            if (MessageBox.Show(Languages.WeiboLanguages.AbandonPuzzle,Languages.WeiboLanguages.Tip, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+            if (MessageBox.Show(Languages.TalnenexLanguages.AbandonPuzzle,Languages.TalnenexLanguages.Tip, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
             {
                 e.Cancel = true;
                 return;
@@ -232,10 +232,10 @@ namespace CyneRel.View
                 this.ApplicationBar = new ApplicationBar();
             }
             _okButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative));
-            _okButton.Text = Languages.WeiboLanguages.OK;
+            _okButton.Text = Languages.TalnenexLanguages.OK;
             _okButton.Click += new EventHandler(_okButton_Click);
             _addCancelButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_cancel.png", UriKind.Relative));
-            _addCancelButton.Text = Languages.WeiboLanguages.Puzzle_AddDelete;
+            _addCancelButton.Text = Languages.TalnenexLanguages.Puzzle_AddDelete;
             _addCancelButton.Click += new EventHandler((e1, e2) =>
             {
                 if (this.NavigationService.CanGoBack)

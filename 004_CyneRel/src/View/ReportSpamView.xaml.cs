@@ -68,7 +68,7 @@ namespace CyneRel.View
             }
 
             _okButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative));
-            _okButton.Text = Languages.WeiboLanguages.OK;
+            _okButton.Text = Languages.TalnenexLanguages.OK;
             _okButton.Click += new EventHandler(_okButton_Click);
 
             this.ApplicationBar.Buttons.Add(_okButton);
@@ -96,7 +96,7 @@ namespace CyneRel.View
                 e.Cancel = true;
                 return;
             }
-            if (MessageBox.Show(Languages.WeiboLanguages.AbandonSend, Languages.WeiboLanguages.Tip, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+            if (MessageBox.Show(Languages.TalnenexLanguages.AbandonSend, Languages.TalnenexLanguages.Tip, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
             {
                 e.Cancel = true;
                 return;

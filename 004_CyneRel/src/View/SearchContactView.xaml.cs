@@ -35,11 +35,11 @@ namespace CyneRel.View
             this.ApplicationBar = new ApplicationBar();
 
             var confirmButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_loginConfirm.png", UriKind.Relative));
-            confirmButton.Text = Languages.WeiboLanguages.Confirm;
+            confirmButton.Text = Languages.TalnenexLanguages.Confirm;
             confirmButton.Click += (s, e) => { VM.ConfirmCommand.Execute(null); };
 
             var update = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            update.Text = Languages.WeiboLanguages.Update;
+            update.Text = Languages.TalnenexLanguages.Update;
             update.Click += new EventHandler(_refreshButton_Click);
             this.ApplicationBar.Buttons.Add(confirmButton);
             this.ApplicationBar.Buttons.Add(update);

@@ -67,12 +67,12 @@ namespace CyneRel.View {
                     var menuItem = ApplicationBar.MenuItems[1] as ApplicationBarMenuItem;
                     if (p) {
                         isAttachedLocation = true;
-                        menuItem.Text = WeiboLanguages.DeleteLocation;
+                        menuItem.Text = TalnenexLanguages.DeleteLocation;
 
                     }
                     else {
                         isAttachedLocation = false;
-                        menuItem.Text = WeiboLanguages.AttachLocation;
+                        menuItem.Text = TalnenexLanguages.AttachLocation;
                     }
                     SetFocus();
                 }
@@ -138,7 +138,7 @@ namespace CyneRel.View {
             // Focus in the text box means the keyboard is in use, so the button goes back to the
             // emotion icon.
             _emotionButton.IconUri = new Uri("/Skins/Image/Common/appbar_face.png", UriKind.Relative);
-            _emotionButton.Text = WeiboLanguages.Emotion;
+            _emotionButton.Text = TalnenexLanguages.Emotion;
             this.DisplayClearButtonOrNot();
         }
 
@@ -208,24 +208,24 @@ namespace CyneRel.View {
                 _publishButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative));
             }
 
-            _publishButton.Text = WeiboLanguages.Publish;
+            _publishButton.Text = TalnenexLanguages.Publish;
             _publishButton.Click += _publishButton_Click;
 
 
             _insertPhotoButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_TakePhoto.png", UriKind.Relative));
-            _insertPhotoButton.Text = WeiboLanguages.InsertPhoto;
+            _insertPhotoButton.Text = TalnenexLanguages.InsertPhoto;
             _insertPhotoButton.Click += _insertPhotoButton_Click;
 
             _metionButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_mention.png", UriKind.Relative));
-            _metionButton.Text = WeiboLanguages.At;
+            _metionButton.Text = TalnenexLanguages.At;
             _metionButton.Click += _metionButton_Click;
 
             _emotionButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_face.png", UriKind.Relative));
-            _emotionButton.Text = WeiboLanguages.Emotion;
+            _emotionButton.Text = TalnenexLanguages.Emotion;
             _emotionButton.Click += _emotionButton_Click;
 
 
-            _insertTopicMenu = new ApplicationBarMenuItem(WeiboLanguages.InsertTopic);
+            _insertTopicMenu = new ApplicationBarMenuItem(TalnenexLanguages.InsertTopic);
             _insertTopicMenu.Click += _insertTopicMenu_Click;
             // Button order is publish, photo, mention, emotion. When OnNavigatedTo adds the photo
             // button back, it is appended after emotion.
@@ -238,12 +238,12 @@ namespace CyneRel.View {
             // SendWeibo_Location handler looks for it.
             ApplicationBar.MenuItems.Add(_insertTopicMenu);
             if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
-                _attachLocationMenu = new ApplicationBarMenuItem(WeiboLanguages.AttachLocation);
+                _attachLocationMenu = new ApplicationBarMenuItem(TalnenexLanguages.AttachLocation);
                 _attachLocationMenu.Click += _attachLocationMenu_Click;
                 ApplicationBar.MenuItems.Add(_attachLocationMenu);
             }
             if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
-                _clearImageMenu = new ApplicationBarMenuItem(WeiboLanguages.ClearImage);
+                _clearImageMenu = new ApplicationBarMenuItem(TalnenexLanguages.ClearImage);
                 _clearImageMenu.Click += _clearImageMenu_Click;
                 ApplicationBar.MenuItems.Add(_clearImageMenu);
             }
@@ -251,7 +251,7 @@ namespace CyneRel.View {
             // The pin item is offered only for the Default type, and only while that page is not
             // already pinned.
             if (!ViewModelLocator.Instance.SendWeiBoViewModel.IsSendWeiboPined && ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
-                _pinToStart = new ApplicationBarMenuItem(WeiboLanguages.PinToStart);
+                _pinToStart = new ApplicationBarMenuItem(TalnenexLanguages.PinToStart);
                 _pinToStart.Click += _pinToStart_Click;
                 ApplicationBar.MenuItems.Add(_pinToStart);
             }
@@ -275,7 +275,7 @@ namespace CyneRel.View {
                 EmotionPanelContainer.Visibility = Visibility.Visible;
                 EmotionPanelContainer.Focus();
                 _emotionButton.IconUri = new Uri("/Skins/Image/Common/appbar_keyboard.png", UriKind.Relative);
-                _emotionButton.Text = WeiboLanguages.Keyboard;
+                _emotionButton.Text = TalnenexLanguages.Keyboard;
 
             }
             else {
@@ -342,7 +342,7 @@ namespace CyneRel.View {
             if (EmotionPanelContainer.Visibility == Visibility.Visible) {
                 EmotionPanelContainer.Visibility = Visibility.Collapsed;
                 _emotionButton.IconUri = new Uri("/Skins/Image/Common/appbar_face.png", UriKind.Relative);
-                _emotionButton.Text = WeiboLanguages.Emotion;
+                _emotionButton.Text = TalnenexLanguages.Emotion;
                 e.Cancel = true;
                 return;
             }
@@ -355,7 +355,7 @@ namespace CyneRel.View {
                         || ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.FeedBack) {
                         // For Default and FeedBack, OK saves a draft and Cancel drops the draft
                         // id. Either way the page still leaves.
-                        if (MessageBox.Show(WeiboLanguages.SaveDraft, "", MessageBoxButton.OKCancel) == MessageBoxResult.OK) {
+                        if (MessageBox.Show(TalnenexLanguages.SaveDraft, "", MessageBoxButton.OKCancel) == MessageBoxResult.OK) {
                             ViewModelLocator.Instance.SendWeiBoViewModel.SaveInDraftCommand.Execute(null);
                         }
                         else {
@@ -365,7 +365,7 @@ namespace CyneRel.View {
                     else {
                         // For the other types, Cancel keeps the user on the page. OK discards the
                         // text.
-                        if (MessageBox.Show(WeiboLanguages.AbandonSend, "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel) {
+                        if (MessageBox.Show(TalnenexLanguages.AbandonSend, "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel) {
                             e.Cancel = true;
                             return;
                         }

@@ -40,7 +40,7 @@ namespace CyneRel.View
             {
                 if ( PersistData.GetValueOrDefault(Logger.isWriteLog,false))
                 {
-                    var result = MessageBox.Show(Languages.WeiboLanguages.IfSendBackLog2,Languages.WeiboLanguages.Tip,MessageBoxButton.OKCancel);
+                    var result = MessageBox.Show(Languages.TalnenexLanguages.IfSendBackLog2,Languages.TalnenexLanguages.Tip,MessageBoxButton.OKCancel);
                     if (result == MessageBoxResult.OK)
                     {
                         CommonUtils.SendEmailLog();    

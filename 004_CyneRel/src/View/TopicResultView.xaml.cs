@@ -40,18 +40,18 @@ namespace CyneRel.View
             {
                 if (p == true)
                 {
-                    if (_followTopicButton.Text != Languages.WeiboLanguages.UnFollow)
+                    if (_followTopicButton.Text != Languages.TalnenexLanguages.UnFollow)
                     {
                         _followTopicButton.IconUri = new Uri("/Skins/Image/Common/appbar_UnFollowTopic.png", UriKind.Relative);
-                        _followTopicButton.Text = Languages.WeiboLanguages.UnFollow;
+                        _followTopicButton.Text = Languages.TalnenexLanguages.UnFollow;
                     }
                 }
                 else
                 {
-                    if (_followTopicButton.Text != Languages.WeiboLanguages.AddFollow)
+                    if (_followTopicButton.Text != Languages.TalnenexLanguages.AddFollow)
                     {
                         _followTopicButton.IconUri = new Uri("/Skins/Image/Common/appbar_FollowTopic.png", UriKind.Relative);
-                        _followTopicButton.Text = Languages.WeiboLanguages.AddFollow;
+                        _followTopicButton.Text = Languages.TalnenexLanguages.AddFollow;
                     }
                 }
             });
@@ -72,7 +72,7 @@ namespace CyneRel.View
             if (VM.TopicFromId == 1)
             {
                 _followTopicButton.IconUri = new Uri("/Skins/Image/Common/appbar_UnFollowTopic.png", UriKind.Relative);
-                _followTopicButton.Text = Languages.WeiboLanguages.UnFollow;
+                _followTopicButton.Text = Languages.TalnenexLanguages.UnFollow;
             }
         }
 
@@ -93,7 +93,7 @@ namespace CyneRel.View
             this.ApplicationBar = new ApplicationBar() as IApplicationBar;
 
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = Languages.WeiboLanguages.Refresh;
+            _refreshButton.Text = Languages.TalnenexLanguages.Refresh;
             _refreshButton.Click += new EventHandler((e1, e2) =>
             {
                 ScrollViewer scrollViewer = lbxSearchWeibo.FindChildOfType<ScrollViewer>();
@@ -102,26 +102,26 @@ namespace CyneRel.View
             });
 
             _sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _sendButton.Text = Languages.WeiboLanguages.NewWeibo;
+            _sendButton.Text = Languages.TalnenexLanguages.NewWeibo;
             _sendButton.Click += new EventHandler((e1, e2) =>
             {
                 VM.AttendTopic();
             });
 
             _followTopicButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_FollowTopic.png", UriKind.Relative));
-            _followTopicButton.Text = Languages.WeiboLanguages.AddFollow;
+            _followTopicButton.Text = Languages.TalnenexLanguages.AddFollow;
             _followTopicButton.Click += new EventHandler((e1, e2) =>
             {
                 VM.FollowTopic();
             });
 
-            _settingsMenu = new ApplicationBarMenuItem(Languages.WeiboLanguages.Settings);
+            _settingsMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.Settings);
             _settingsMenu.Click += new EventHandler((e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewSettingCommand.Execute(null);
             });
 
-            _profileMenu = new ApplicationBarMenuItem(Languages.WeiboLanguages.MyProfile);
+            _profileMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.MyProfile);
             _profileMenu.Click += new EventHandler((e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewProfileCommand.Execute(null);

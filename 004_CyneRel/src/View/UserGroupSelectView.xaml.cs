@@ -23,7 +23,7 @@ namespace CyneRel.View
         {
             this.ApplicationBar = new ApplicationBar() as IApplicationBar;
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            _searchButton.Text = Languages.WeiboLanguages.Search;
+            _searchButton.Text = Languages.TalnenexLanguages.Search;
             _searchButton.Click += new EventHandler((e1, e2) =>
                 {
                     // The shared search view model is set to add mode before navigating, so the

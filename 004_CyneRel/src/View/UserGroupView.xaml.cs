@@ -34,7 +34,7 @@ namespace CyneRel.View
         {
             this.ApplicationBar = new ApplicationBar() as IApplicationBar;
             _editButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_edit_group.png", UriKind.Relative));
-            _editButton.Text = Languages.WeiboLanguages.Edit;
+            _editButton.Text = Languages.TalnenexLanguages.Edit;
             _editButton.Click += new EventHandler((e1, e2) =>
                 {
                     // Editing is delegated entirely to the shared group view model.

@@ -74,7 +74,7 @@ namespace CyneRel.View
         private void initAppbar()
         {
             ApplicationBar = new ApplicationBar();
-            _finishButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative)) { Text = WeiboLanguages.Finish };
+            _finishButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_publish.png", UriKind.Relative)) { Text = TalnenexLanguages.Finish };
             _finishButton.Click += new EventHandler(_finishButton_Click);
             ApplicationBar.Buttons.Add(_finishButton);
 

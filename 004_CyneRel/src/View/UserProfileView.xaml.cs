@@ -11,7 +11,7 @@ using CyneRel.Model;
 using CyneRel.UserControls;
 using CyneRel.ViewModel;
 using TalbeVo.Model.JObjectDefine;
-using WeiboLanguages = Languages.WeiboLanguages;
+using TalnenexLanguages = Languages.TalnenexLanguages;
 using JalvabexUI.Sevices;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -181,11 +181,11 @@ namespace CyneRel.View
                     if (p == Constants.MaleString[0] || p == Constants.MaleString[1])
  
 	                {
-                        _mentionButton.Text = WeiboLanguages.AtHim;
+                        _mentionButton.Text = TalnenexLanguages.AtHim;
 	                }
                     else
                     {
-                        _mentionButton.Text = WeiboLanguages.AtHer;
+                        _mentionButton.Text = TalnenexLanguages.AtHer;
                     }
                 }
             }));
@@ -391,7 +391,7 @@ namespace CyneRel.View
 
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative))
                              {
-                                 Text = WeiboLanguages.Refresh
+                                 Text = TalnenexLanguages.Refresh
                              };
             _refreshButton.Click += _refreshButton_Click;
 
@@ -400,53 +400,53 @@ namespace CyneRel.View
             {
                 if (VM.SelectUser.Gender == Constants.MaleString[0] || VM.SelectUser.Gender == Constants.MaleString[1])
                 {
-                    _mentionButton.Text = WeiboLanguages.AtHim;
+                    _mentionButton.Text = TalnenexLanguages.AtHim;
                 }
                 else
                 {
-                    _mentionButton.Text = WeiboLanguages.AtHer;
+                    _mentionButton.Text = TalnenexLanguages.AtHer;
                 }
             }
             else
             {
-                _mentionButton.Text = WeiboLanguages.AtHer;
+                _mentionButton.Text = TalnenexLanguages.AtHer;
             }
             _mentionButton.Click += (e1, e2) => { VM.MentionCommand.Execute(null); };
 
             _editGroupButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Group.png", UriKind.Relative))
                                    {
-                                       Text = WeiboLanguages.SelectGroup
+                                       Text = TalnenexLanguages.SelectGroup
                                    };
             _editGroupButton.Click += (e1, e2) => { VM.GetGroup(); };
 
             _messageButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_message.png", UriKind.Relative))
             {
-                Text = WeiboLanguages.PrivateMessage
+                Text = TalnenexLanguages.PrivateMessage
             };
             _messageButton.Click += (e1, e2) => { VM.SendMessageCommand.Execute(null); };
 
-            _settingsMenu = new ApplicationBarMenuItem(WeiboLanguages.Settings);
+            _settingsMenu = new ApplicationBarMenuItem(TalnenexLanguages.Settings);
             _settingsMenu.Click += (e1, e2) => { ViewModelLocator.Instance.MainUserPageVM.ViewSettingCommand.Execute(null); };
 
-            _removeFollowerMenu = new ApplicationBarMenuItem(WeiboLanguages.RemoveFollower);
+            _removeFollowerMenu = new ApplicationBarMenuItem(TalnenexLanguages.RemoveFollower);
             _removeFollowerMenu.Click += (e1, e2) =>
             {
-                if (MessageBox.Show(WeiboLanguages.RemoveFollowerConfirm, string.Empty, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                if (MessageBox.Show(TalnenexLanguages.RemoveFollowerConfirm, string.Empty, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     VM.RemoveFollowerCommand.Execute(null);
                 }
             };
 
-            _dropBlackListMenu = new ApplicationBarMenuItem(WeiboLanguages.DropBlackList);
+            _dropBlackListMenu = new ApplicationBarMenuItem(TalnenexLanguages.DropBlackList);
             _dropBlackListMenu.Click += (e1, e2) => { VM.DropBlackListCommand.Execute(null); };
 
-            _recommendMenu = new ApplicationBarMenuItem(WeiboLanguages.RecommendUser);
+            _recommendMenu = new ApplicationBarMenuItem(TalnenexLanguages.RecommendUser);
             _recommendMenu.Click += (e1, e2) => { VM.RecommandCommand.Execute(null); };
 
-            _backToIndexMenu = new ApplicationBarMenuItem(WeiboLanguages.BackToIndexPage);
+            _backToIndexMenu = new ApplicationBarMenuItem(TalnenexLanguages.BackToIndexPage);
             _backToIndexMenu.Click += (e1, e2) => { VM.BackToIndexPageCommand.Execute(null); };
 
-            _pinToStartMenu = new ApplicationBarMenuItem(WeiboLanguages.PinToStart);
+            _pinToStartMenu = new ApplicationBarMenuItem(TalnenexLanguages.PinToStart);
             _pinToStartMenu.Click += (e1, e2) => { VM.PinToStartCommand.Execute(null); };
 
             // Only refresh and mention are added at first. The group and message buttons are added

@@ -47,7 +47,7 @@ namespace CyneRel.View
            
             if(Model.UserAccount.CurrentUser == null)
             {
-                weiboBrowserTitle.Text = Languages.WeiboLanguages.AppTitle; 
+                weiboBrowserTitle.Text = Languages.TalnenexLanguages.AppTitle; 
             }            
 
             Loaded += WeiboBrowserView_Loaded;
@@ -112,25 +112,25 @@ namespace CyneRel.View
             _applicationBar.Buttons.Clear();
             _applicationBar.MenuItems.Clear();
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = Languages.WeiboLanguages.Refresh;
+            _refreshButton.Text = Languages.TalnenexLanguages.Refresh;
             _refreshButton.Click += (e1, e2) =>
             {
                 VM.RefleshCommad.Execute(weiboBrowser);
             };
             _backButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_back.png", UriKind.Relative));
-            _backButton.Text = Languages.WeiboLanguages.GoBack;
+            _backButton.Text = Languages.TalnenexLanguages.GoBack;
             _backButton.Click += (e1, e2) =>
             {
                 VM.BackCommad.Execute(weiboBrowser);
             };
             _fowardButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Forward.png", UriKind.Relative));
-            _fowardButton.Text = Languages.WeiboLanguages.GoFoward;
+            _fowardButton.Text = Languages.TalnenexLanguages.GoFoward;
             _fowardButton.Click += (e1, e2) =>
             {
                 VM.ForwardCommad.Execute(weiboBrowser);
             };
             _ieButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_ie.png", UriKind.Relative));
-            _ieButton.Text = Languages.WeiboLanguages.OpenInIE;
+            _ieButton.Text = Languages.TalnenexLanguages.OpenInIE;
             _ieButton.Click += (e1, e2) =>
             {
                 VM.OpenIECommad.Execute(null);

@@ -288,12 +288,12 @@ namespace CyneRel.View
                 if (!isFavorite)
                 {
                     this._favoriteButton.IconUri = new Uri("/Skins/Image/Common/appbar_AddFavorite.png", UriKind.Relative);
-                    this._favoriteButton.Text = WeiboLanguages.Favorite;
+                    this._favoriteButton.Text = TalnenexLanguages.Favorite;
                 }
                 else
                 {
                     this._favoriteButton.IconUri = new Uri("/Skins/Image/Common/appbar_CancelFavorite.png", UriKind.Relative);
-                    this._favoriteButton.Text = WeiboLanguages.CancelFavorite;
+                    this._favoriteButton.Text = TalnenexLanguages.CancelFavorite;
                 }
             }
         }
@@ -471,33 +471,33 @@ namespace CyneRel.View
             // their handlers.
             this.ApplicationBar = new Microsoft.Phone.Shell.ApplicationBar();
             this._refreshButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            this._refreshButton.Text = WeiboLanguages.Refresh;
+            this._refreshButton.Text = TalnenexLanguages.Refresh;
             this._refreshButton.Click += new System.EventHandler(this.appbar_btnRefresh_Click);
             this._replyButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_comment.png", UriKind.Relative));
-            this._replyButton.Text = WeiboLanguages.Comment;
+            this._replyButton.Text = TalnenexLanguages.Comment;
             this._replyButton.Click += new System.EventHandler(this.appbar_btnCommentWeibo_Click);
             this._repostButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_repost.png", UriKind.Relative));
-            this._repostButton.Text = WeiboLanguages.Repost;
+            this._repostButton.Text = TalnenexLanguages.Repost;
             this._repostButton.Click += new System.EventHandler(this._repostButton_Click);
             // The button always starts in the "add" state. The real state arrives through the
             // "Favorite" message.
             this._favoriteButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_AddFavorite.png", UriKind.Relative));
-            this._favoriteButton.Text = WeiboLanguages.Favorite;
+            this._favoriteButton.Text = TalnenexLanguages.Favorite;
             this._favoriteButton.Click += new System.EventHandler(this._favoriteButton_Click);
-            this._EmailShareMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.EmailShare);
+            this._EmailShareMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.EmailShare);
             this._EmailShareMenu.Click += new System.EventHandler(this._EmailShareMenu_Click);
-            this._deleteStatusMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.DelWeibo);
+            this._deleteStatusMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.DelWeibo);
             this._deleteStatusMenu.Click += new System.EventHandler(this._deleteStatusMenu_Click);
-            this._SMSShareMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.SMSShare);
+            this._SMSShareMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.SMSShare);
             this._SMSShareMenu.Click += new System.EventHandler(this._SMSShareMenu_Click);
-            this._copyStatusMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.Copy);
+            this._copyStatusMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.Copy);
             this._copyStatusMenu.Click += new System.EventHandler(this._copyStatusMenu_Click);
-            this._repostToDirectMessage = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.RepostToMessage);
+            this._repostToDirectMessage = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.RepostToMessage);
             this._repostToDirectMessage.Click += (obj, arg) =>
             {
                 VM.RepostToDirectMessageCommand.Execute(null);
             };
-            this._reportSpamMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(WeiboLanguages.ReportSpam);
+            this._reportSpamMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.ReportSpam);
             this._reportSpamMenu.Click += (e1, e2) => {
                 VM.ReportSpam();
             };

@@ -78,7 +78,7 @@ namespace CyneRel.View
                 {
                     this.ApplicationBar.IsVisible = true; //广场页面 显示appBar
                     SquareAppbarBack.Visibility = Visibility.Collapsed;
-                    weiboSquareTitle.Text = WeiboLanguages.WeiboSquare.ToUpper();
+                    weiboSquareTitle.Text = TalnenexLanguages.WeiboSquare.ToUpper();
                 }
                 else
                 {
@@ -168,7 +168,7 @@ namespace CyneRel.View
                     // cancelled.
                     try
                     {
-                        result = MessageBox.Show(WeiboLanguages.SureToExitWeibo, "", MessageBoxButton.OKCancel);
+                        result = MessageBox.Show(TalnenexLanguages.SureToExitWeibo, "", MessageBoxButton.OKCancel);
                     }
                     catch (Exception ex)
                     {
@@ -241,32 +241,32 @@ namespace CyneRel.View
             var appBar = this.ApplicationBar as ApplicationBar;
 
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = WeiboLanguages.Refresh;
+            _refreshButton.Text = TalnenexLanguages.Refresh;
             _refreshButton.Click += new EventHandler(_refreshButton_Click);
 
             //發微博
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = WeiboLanguages.NewWeibo;
+            _newWeiboButton.Text = TalnenexLanguages.NewWeibo;
             _newWeiboButton.Click += new EventHandler(_newWeiboButton_Click);
 
             //搜索－
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            _searchButton.Text = WeiboLanguages.Search;
+            _searchButton.Text = TalnenexLanguages.Search;
             _searchButton.Click += new EventHandler(_searchButton_Click);
 
             _profileMenu = new ApplicationBarMenuItem();
-            _profileMenu.Text = WeiboLanguages.MyProfile;
+            _profileMenu.Text = TalnenexLanguages.MyProfile;
             _profileMenu.Click += new EventHandler(_profileMenu_Click);
             _settingsMenu = new ApplicationBarMenuItem();
-            _settingsMenu.Text = WeiboLanguages.Settings;
+            _settingsMenu.Text = TalnenexLanguages.Settings;
             _settingsMenu.Click += new EventHandler(_settingsMenu_Click);
 
             _loginButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_login.png", UriKind.Relative));
-            _loginButton.Text = WeiboLanguages.Login;
+            _loginButton.Text = TalnenexLanguages.Login;
             _loginButton.Click += new EventHandler(_loginButton_Click);
 
             _registerButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_register.png", UriKind.Relative));
-            _registerButton.Text = WeiboLanguages.Register;
+            _registerButton.Text = TalnenexLanguages.Register;
             _registerButton.Click += new EventHandler(_registerButton_Click);
 
             //AppBar

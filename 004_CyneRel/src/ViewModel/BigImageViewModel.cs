@@ -167,7 +167,7 @@ namespace CyneRel.ViewModel
                 {
                     if (this.IsGif)
                     {
-                        MessageBox.Show(Languages.WeiboLanguages.SaveGifAlert);
+                        MessageBox.Show(Languages.TalnenexLanguages.SaveGifAlert);
                     }
                     else
                     {
@@ -175,7 +175,7 @@ namespace CyneRel.ViewModel
                         // PC, and saving is refused with that message instead of being attempted.
                         if (Microsoft.Phone.Net.NetworkInformation.NetworkInterface.NetworkInterfaceType == Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceType.Ethernet)
                         {
-                            MessageBox.Show(Languages.WeiboLanguages.FunctionUselessConnectPc);
+                            MessageBox.Show(Languages.TalnenexLanguages.FunctionUselessConnectPc);
                             return;
                         }
 
@@ -487,7 +487,7 @@ namespace CyneRel.ViewModel
             }
             else
             {
-                ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
             }
             IsLoading = false;
             IsBusy = false;
@@ -507,7 +507,7 @@ namespace CyneRel.ViewModel
             }
             else
             {
-                ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
             }
             IsLoading = false;
             IsBusy = false;
@@ -576,11 +576,11 @@ namespace CyneRel.ViewModel
                         // otherwise the status id, or the message id for a private message.
                         library.SavePicture(string.Format("{0}.jpg", tempJPEG), data);
                     }
-                    message = Languages.WeiboLanguages.SavedSuccessfully;
+                    message = Languages.TalnenexLanguages.SavedSuccessfully;
                 }
                 catch (Exception ex)
                 {
-                    message = Languages.WeiboLanguages.SaveFailed;
+                    message = Languages.TalnenexLanguages.SaveFailed;
                     Utils.Logger.Fatal(string.Format("Save Image Faild: {0}", ex.Message));
 
                 }
@@ -664,7 +664,7 @@ namespace CyneRel.ViewModel
                             }
                             else
                             {
-                                ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                                ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                             }
                             IsLoading = false;
                             IsBusy = false;
@@ -750,7 +750,7 @@ namespace CyneRel.ViewModel
                             }
                             else
                             {
-                                ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                                ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                             }
 
 

@@ -73,7 +73,7 @@ namespace CyneRel.ViewModel
             }
         }
 
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
         public string RefreshLoadingTitle
         {
             get
@@ -109,7 +109,7 @@ namespace CyneRel.ViewModel
                 {
                     return UserAccount.CurrentUser.ScreenName;
                 }
-                else return Languages.WeiboLanguages.AppTitle;
+                else return Languages.TalnenexLanguages.AppTitle;
             }
         }
 
@@ -138,7 +138,7 @@ namespace CyneRel.ViewModel
                 //Here we use the lazy loading design pattern
                 return _refreshCommand ?? (_refreshCommand = new DelegateCommand(() =>
                 {
-                    RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                     LoadBlackList(true);
                 }));
             }
@@ -152,7 +152,7 @@ namespace CyneRel.ViewModel
                 //Here we use the lazy loading design pattern
                 return _getMoreCommand ?? (_getMoreCommand = new DelegateCommand(() =>
                 {
-                    RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     LoadBlackList(false);
                 }));
             }

@@ -61,7 +61,7 @@ namespace CyneRel.ViewModel
             }
         }
 
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.loading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.loading;
 
         public string RefreshLoadingTitle
         {
@@ -107,7 +107,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return string.Format("{0} ({1})", Languages.WeiboLanguages.Message, Languages.WeiboLanguages.Comment);
+                return string.Format("{0} ({1})", Languages.TalnenexLanguages.Message, Languages.TalnenexLanguages.Comment);
             }
         }
         private int _selectIndex;
@@ -169,7 +169,7 @@ namespace CyneRel.ViewModel
                 {
                     // Refresh and paging show different loading titles; with SelectIndex outside 0
                     // and 1 only the title changes.
-                    this.RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                    this.RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                     if (SelectIndex == 0)
                         LoadComment(true);
                     else if (SelectIndex == 1)
@@ -185,7 +185,7 @@ namespace CyneRel.ViewModel
             {
                 return _GetMoreCommand ?? (_GetMoreCommand = new DelegateCommand(() =>
                 {
-                    this.RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                    this.RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     if (SelectIndex == 0)
                         LoadComment(false);
                     else if (SelectIndex == 1)
@@ -201,8 +201,8 @@ namespace CyneRel.ViewModel
             {
                 return _deleteCommentCommand = new DelegateCommand<JComment>(p =>
                 {
-                    var result = MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg,
-                        Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
+                    var result = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg,
+                        Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
                     // Any result but OK leaves the comment in place.
                     if (result != MessageBoxResult.OK) return;
                     DeleteComment(p);
@@ -254,7 +254,7 @@ namespace CyneRel.ViewModel
             TalbeVo.DataMgr.Instance.DeleteSpecificDataIDFormJsonCache(NetDefine.ServiceType.GETCOMMSENTTO, cmt.Id, string.Empty);
 
             // The toast shows even when the comment was in neither list.
-            Deployment.Current.Dispatcher.BeginInvoke(()=>JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.DeleteSuccess));
+            Deployment.Current.Dispatcher.BeginInvoke(()=>JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.DeleteSuccess));
 
         }
 

@@ -115,7 +115,7 @@ namespace CyneRel.ViewModel
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.NicknameEmpty);
+                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.NicknameEmpty);
                         });
                         return;
                     }
@@ -125,7 +125,7 @@ namespace CyneRel.ViewModel
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.NicknameError);
+                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.NicknameError);
                         });
                         return;
                     }
@@ -139,7 +139,7 @@ namespace CyneRel.ViewModel
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.NicknameError);
+                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.NicknameError);
                         });
                         return;
                     }
@@ -185,7 +185,7 @@ namespace CyneRel.ViewModel
                                     // AccountActivate, and a message box follows it.
                                     Common.ErrorHandler.DisplayError(resObj, NetDefine.ServiceType.NullRequest);
 
-                                    MessageBox.Show(Languages.WeiboLanguages.RegactFail);
+                                    MessageBox.Show(Languages.TalnenexLanguages.RegactFail);
                                 }
 
                             });
@@ -211,7 +211,7 @@ namespace CyneRel.ViewModel
                 else
                 {
                     Logger.Info("failed!");
-                    MessageBox.Show(Languages.WeiboLanguages.RegactFail);
+                    MessageBox.Show(Languages.TalnenexLanguages.RegactFail);
                 }
             });
             Deployment.Current.Dispatcher.BeginInvoke(() =>

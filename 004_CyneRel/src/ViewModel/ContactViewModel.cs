@@ -27,7 +27,7 @@ namespace CyneRel.ViewModel
         /// append.
         /// </summary>
         private const int refreshRequestID = 1;
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.loading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.loading;
         private bool _isHasRecords = true;
         private bool isContactRequesting;
         /// <summary>
@@ -78,7 +78,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return Languages.WeiboLanguages.Message;
+                return Languages.TalnenexLanguages.Message;
             }
         }
 
@@ -130,7 +130,7 @@ namespace CyneRel.ViewModel
                 return _refreshCommand
                     ?? (_refreshCommand = new DelegateCommand(() =>
                     {
-                        RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                        RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                         Messenger.Default.Send(true, "ScrollToTop");
                         // Cursor 0 plus the refresh request id makes the callback clear the list
                         // before adding the first page.
@@ -153,7 +153,7 @@ namespace CyneRel.ViewModel
                 return _deleteContactCommand
                     ?? (_deleteContactCommand = new DelegateCommand<ContactUser>(p =>
                 {
-                    if (MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg, Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                    if (MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     {
                         DeleteUserDM(p.User.Id);
                     }
@@ -172,7 +172,7 @@ namespace CyneRel.ViewModel
                         // Load-more does nothing once the last page said no further pages exist.
                         if (IsDMMore)
                         {
-                            RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                            RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                             NetDefine.ContactListArg dm = new NetDefine.ContactListArg()
                             {
                                 PageSize = ViewModelLocator.Instance.SettingVM.DataCount,
@@ -324,7 +324,7 @@ namespace CyneRel.ViewModel
                             Deployment.Current.Dispatcher.BeginInvoke(action ?? (action = () =>
                             {
                                 ContactUsers.Remove(user);
-                                JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.DeleteSuccess);
+                                JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.DeleteSuccess);
                                 // The no-records state is recomputed after removal, so deleting
                                 // the last contact shows the empty view.
                                 IsHasRecords = ContactUsers.Count > 0 ? true : false;
@@ -370,7 +370,7 @@ namespace CyneRel.ViewModel
                     // with the send-failed text and the local time.
                     if (msg != null && msg.Date > TalbeVo.WeiboTool.ConvertStringToDateTime(user.Message.Time))
                     {
-                        user.Message.DisplayContentShort = Languages.WeiboLanguages.QueueSendFailed;
+                        user.Message.DisplayContentShort = Languages.TalnenexLanguages.QueueSendFailed;
                         // InvariantCulture keeps day and month names in English whatever the phone
                         // locale.
                         user.Message.Time = msg.Date.ToString("ddd MMM dd HH':'mm':'ss zzzz yyyy", System.Globalization.CultureInfo.InvariantCulture);//ddd MMM dd HH':'mm':'ss zzzz yyyy

@@ -229,7 +229,7 @@ namespace CyneRel.ViewModel
                     // shown, because UI elements must be touched from the UI thread.
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        string res = e2 == true ? Languages.WeiboLanguages.PushChangeSucess : Languages.WeiboLanguages.PushChangeFail;
+                        string res = e2 == true ? Languages.TalnenexLanguages.PushChangeSucess : Languages.TalnenexLanguages.PushChangeFail;
                         ToastPrompt.Show(res);
                     });
                 });
@@ -381,7 +381,7 @@ namespace CyneRel.ViewModel
                 switch (value)
                 {
                     case SettingType.DirectMessagePush:
-                        Title = Languages.WeiboLanguages.DirectMessageSetting;
+                        Title = Languages.TalnenexLanguages.DirectMessageSetting;
                         IsSettingDirectMessagePush = true;
                         IsSettingPush = false;
                         IsSettingLog = false;
@@ -393,7 +393,7 @@ namespace CyneRel.ViewModel
                         break;
                     case SettingType.Push:
                         IsSettingDirectMessagePush = false;
-                        Title = Languages.WeiboLanguages.MessageAlert;
+                        Title = Languages.TalnenexLanguages.MessageAlert;
                         IsSettingPush = true;
                         IsSettingLog = false;
                         IsSettingAutoRefresh = false;
@@ -405,7 +405,7 @@ namespace CyneRel.ViewModel
                     case SettingType.EnableLog:
 
                         IsSettingDirectMessagePush = false;
-                        Title = Languages.WeiboLanguages.LogName;
+                        Title = Languages.TalnenexLanguages.LogName;
                         IsSettingPush = false;
                         IsSettingLog = true;
                         IsSettingAutoRefresh = false;
@@ -415,7 +415,7 @@ namespace CyneRel.ViewModel
                         IsSettingExitConfirm = false;
                         break;
                     case SettingType.AutoRefreshAtStart:
-                        Title = Languages.WeiboLanguages.AutoRefresh;
+                        Title = Languages.TalnenexLanguages.AutoRefresh;
                         IsSettingDirectMessagePush = false;
                         IsSettingPush = false;
                         IsSettingLog = false;
@@ -426,7 +426,7 @@ namespace CyneRel.ViewModel
                         IsSettingExitConfirm = false;
                         break;
                     case SettingType.Orientation:
-                        Title = Languages.WeiboLanguages.OrientationSwitch;
+                        Title = Languages.TalnenexLanguages.OrientationSwitch;
                         IsSettingPush = false;
                         IsSettingLog = false;
                         IsSettingAutoRefresh = false;
@@ -437,7 +437,7 @@ namespace CyneRel.ViewModel
                         IsSettingDirectMessagePush = false;
                         break;
                     case SettingType.Location:
-                        Title = Languages.WeiboLanguages.Location;
+                        Title = Languages.TalnenexLanguages.Location;
                         IsSettingPush = false;
                         IsSettingLog = false;
                         IsSettingAutoRefresh = false;
@@ -448,7 +448,7 @@ namespace CyneRel.ViewModel
                         IsSettingDirectMessagePush = false;
                         break;
                     case SettingType.FullScreen:
-                        Title = Languages.WeiboLanguages.FullScreen;
+                        Title = Languages.TalnenexLanguages.FullScreen;
                         IsSettingPush = false;
                         IsSettingLog = false;
                         IsSettingAutoRefresh = false;
@@ -459,7 +459,7 @@ namespace CyneRel.ViewModel
                         IsSettingDirectMessagePush = false;
                         break;
                     case SettingType.ExitConfirm:
-                        Title = Languages.WeiboLanguages.ExitConfirm;
+                        Title = Languages.TalnenexLanguages.ExitConfirm;
                         IsSettingPush = false;
                         IsSettingLog = false;
                         IsSettingAutoRefresh = false;

@@ -49,7 +49,7 @@ namespace CyneRel.ViewModel
         /// </summary>
         private const int totalMessageCount = 300;
 
-        private string _refreshLoadingTitle =  Languages.WeiboLanguages.loading;
+        private string _refreshLoadingTitle =  Languages.TalnenexLanguages.loading;
         private string _ElapsedTime;
 
         public DirectMessageViewModel(INavigationService nav)
@@ -132,13 +132,13 @@ namespace CyneRel.ViewModel
                 _isTalking = value;
                 if (_isTalking)
                 {
-                    RecordStateTitle = Languages.WeiboLanguages.PleaseTalk;
-                    RecordButtonContent = Languages.WeiboLanguages.ReleaseAndSend;
+                    RecordStateTitle = Languages.TalnenexLanguages.PleaseTalk;
+                    RecordButtonContent = Languages.TalnenexLanguages.ReleaseAndSend;
                 }
                 else
                 {
-                    RecordStateTitle = Languages.WeiboLanguages.StopRecord;
-                    RecordButtonContent = Languages.WeiboLanguages.PressAndTalk;
+                    RecordStateTitle = Languages.TalnenexLanguages.StopRecord;
+                    RecordButtonContent = Languages.TalnenexLanguages.PressAndTalk;
                 }
                 Messenger.Default.Send(_isTalking, "IsTalking");
                 RaisePropertyChanged(() => IsTalking);
@@ -207,7 +207,7 @@ namespace CyneRel.ViewModel
             get{
                 // ToUpper is applied to the format string before the screen name is inserted, so
                 // the name keeps its own case.
-                return SelectUser == null ? "" : string.Format(Languages.WeiboLanguages.DirectMessageTitle.ToUpper(),SelectUser.ScreenName);
+                return SelectUser == null ? "" : string.Format(Languages.TalnenexLanguages.DirectMessageTitle.ToUpper(),SelectUser.ScreenName);
             }
         }
 
@@ -226,11 +226,11 @@ namespace CyneRel.ViewModel
                     _isBusy = value;
                     if (_isBusy)
                     {
-                        LoadMoreTitle = Languages.WeiboLanguages.loading;
+                        LoadMoreTitle = Languages.TalnenexLanguages.loading;
                     }
                     else
                     {
-                        LoadMoreTitle = Languages.WeiboLanguages.More;
+                        LoadMoreTitle = Languages.TalnenexLanguages.More;
                     }
                     RaisePropertyChanged("IsBusy");
                 }
@@ -360,7 +360,7 @@ namespace CyneRel.ViewModel
                     // The length limit is checked before the empty check.
                     if (totalMessageCount - Convert.ToInt32(Math.Ceiling(StringHelper.GetStringLength(SendTxt))) < 0)
                     {
-                        ToastPrompt.Show(Languages.WeiboLanguages.RetweetReasonOutOfLimit);
+                        ToastPrompt.Show(Languages.TalnenexLanguages.RetweetReasonOutOfLimit);
                         return;
                     }
                     if (string.IsNullOrEmpty(SendTxt))
@@ -368,7 +368,7 @@ namespace CyneRel.ViewModel
                         // Any exception from showing the tip is swallowed, and nothing is sent.
                         try
                         {
-                            MessageBox.Show(Languages.WeiboLanguages.NullContentTip);
+                            MessageBox.Show(Languages.TalnenexLanguages.NullContentTip);
                         }
                         catch { }
                         return;
@@ -613,7 +613,7 @@ namespace CyneRel.ViewModel
             {
                 return _shareLocation = new DelegateCommand(() =>
                 {
-                    if (!SettingHelper.IsAllowAccessLocation(Languages.WeiboLanguages.UseLocation + " ?"))
+                    if (!SettingHelper.IsAllowAccessLocation(Languages.TalnenexLanguages.UseLocation + " ?"))
                     {
                         return;
                     }
@@ -628,7 +628,7 @@ namespace CyneRel.ViewModel
                     {
                         latitude = la;
                         longitude = lo;
-                        var message = Languages.WeiboLanguages.ShareLocation + string.Format(locationURL, latitude, longitude);
+                        var message = Languages.TalnenexLanguages.ShareLocation + string.Format(locationURL, latitude, longitude);
                         SendDirectMsg(message);
                         IsBusy = false;
                     },
@@ -671,7 +671,7 @@ namespace CyneRel.ViewModel
                 return _deleteDMCommand = new DelegateCommand<MessageItem>((p) =>
                     {
                         // Nothing is deleted unless the user confirms.
-                        if (MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg, Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel) !=
+                        if (MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel) !=
                             MessageBoxResult.OK)
                         {
                             return;
@@ -701,7 +701,7 @@ namespace CyneRel.ViewModel
                         }
                         string str = p.DisplayContent;
                         Clipboard.SetText(str);
-                        ToastPrompt.Show(Languages.WeiboLanguages.CopySuccess);
+                        ToastPrompt.Show(Languages.TalnenexLanguages.CopySuccess);
                     }
                     catch (Exception ex)
                     {
@@ -718,7 +718,7 @@ namespace CyneRel.ViewModel
 
         #endregion Commands
 
-        private string _RecordButtonContent = Languages.WeiboLanguages.PressAndTalk;
+        private string _RecordButtonContent = Languages.TalnenexLanguages.PressAndTalk;
 
         public string RecordButtonContent
         {
@@ -903,7 +903,7 @@ namespace CyneRel.ViewModel
             // Recordings under one second are cancelled instead of sent.
             if (time.TotalSeconds < 1)
             {
-                ToastPrompt.Show(Languages.WeiboLanguages.RecordTimeShortTip);
+                ToastPrompt.Show(Languages.TalnenexLanguages.RecordTimeShortTip);
                 RecordWrapper.CancelRecord();
                 return;
             }
@@ -1054,7 +1054,7 @@ namespace CyneRel.ViewModel
                 fileName = fileName,
                 filePath = filePath,
                 ToUserId = SelectUser.Id,
-                content= Languages.WeiboLanguages.ShareVoice
+                content= Languages.TalnenexLanguages.ShareVoice
             };
             var ms = GetMsg(string.Empty);
             ms.MsgToSend = msgSend;
@@ -1087,7 +1087,7 @@ namespace CyneRel.ViewModel
                 fileName = fileName,
                 filePath = filePath,
                 ToUserId = SelectUser.Id,
-                content= Languages.WeiboLanguages.ShareImage
+                content= Languages.TalnenexLanguages.ShareImage
             };
             var ms = GetMsg(string.Empty);
             var bitmap = new BitmapImage();

@@ -91,7 +91,7 @@ namespace CyneRel.ViewModel
                 RaisePropertyChanged(() => IsBusy);
             }
         }
-        public string Title { get { return WeiboLanguages.EditGroupTitle; } }
+        public string Title { get { return TalnenexLanguages.EditGroupTitle; } }
         public ObservableCollection<EditGroupModel> Groups { get; set; }
 
         private EditGroupModel _selectGroup;
@@ -287,7 +287,7 @@ namespace CyneRel.ViewModel
                         if (!_isToastShowed)
                         {
                             _isToastShowed = true;
-                            ToastPrompt.Show(WeiboLanguages.SavedSuccessfully);
+                            ToastPrompt.Show(TalnenexLanguages.SavedSuccessfully);
                         }
                     }
                     else if (type == ServiceType.GROUP_QUIT)

@@ -89,7 +89,7 @@ namespace CyneRel.ViewModel
                      if (string.IsNullOrEmpty(Nickname))
                      {
                          Deployment.Current.Dispatcher.BeginInvoke(() => {
-                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.NicknameEmpty);
+                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.NicknameEmpty);
                         });
                          return;
                      }
@@ -97,14 +97,14 @@ namespace CyneRel.ViewModel
                      {
                          Deployment.Current.Dispatcher.BeginInvoke(() =>
                          {
-                             JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.NicknameError1);
+                             JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.NicknameError1);
                          });
                          return;
                      }
                      if (Helper.StringHelper.GetStringLength(Nickname) > 15)
                      {
                          Deployment.Current.Dispatcher.BeginInvoke(() => {
-                             JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.NicknameError);
+                             JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.NicknameError);
                          });
                          return;
                      }
@@ -112,7 +112,7 @@ namespace CyneRel.ViewModel
                      {
                          // A bio that is too long is reported with a blocking MessageBox, not a
                          // toast.
-                         MessageBox.Show(Languages.WeiboLanguages.DescriptionError);
+                         MessageBox.Show(Languages.TalnenexLanguages.DescriptionError);
                          return;
                      }
                      // Only verified users are asked to confirm a nickname change. Cancelling
@@ -121,7 +121,7 @@ namespace CyneRel.ViewModel
                      {
                          if (Model.UserAccount.CurrentUser.User.Verified)
                          {
-                             if (MessageBox.Show(Languages.WeiboLanguages.EditNicknameTips, "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+                             if (MessageBox.Show(Languages.TalnenexLanguages.EditNicknameTips, "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                              {
                                  return;
                              }
@@ -172,7 +172,7 @@ namespace CyneRel.ViewModel
             {
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.UpdateProfileSuccess);
+                    JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.UpdateProfileSuccess);
 
                     // The cached user is updated from this view model's fields, not from the
                     // returned JUser.

@@ -99,7 +99,7 @@ namespace CyneRel.ViewModel
                             user.Remark = Keywords;
                             parentVM.SelectUser = user;
                             Close();
-                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.EditRemarkSuccess);
+                            JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.EditRemarkSuccess);
                             //对于Timelieines 中的用户进行备注名修改
                             foreach (var item in ViewModelLocator.Instance.MainUserPageVM.Timelines)
                             {

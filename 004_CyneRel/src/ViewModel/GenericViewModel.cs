@@ -38,7 +38,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return Languages.WeiboLanguages.Message;
+                return Languages.TalnenexLanguages.Message;
             }
 
         }
@@ -63,7 +63,7 @@ namespace CyneRel.ViewModel
             }
         }
 
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.loading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.loading;
         public string RefreshLoadingTitle
         {
             get
@@ -138,7 +138,7 @@ namespace CyneRel.ViewModel
             {
                 return refreshCommand ?? (refreshCommand = new DelegateCommand(() =>
                 {
-                    RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                     // Refresh scrolls to the top, then asks the adapter for newer items (LIST_UP).
                     JalvabexUI.Messaging.Messenger.Default.Send<bool>(true, "ScrollToTop");
 
@@ -155,7 +155,7 @@ namespace CyneRel.ViewModel
             {
                 return getMoreCommand ?? (getMoreCommand = new DelegateCommand(() =>
                 {
-                    RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     IsBusy = true;
                     // LIST_DOWN asks the adapter for older items to append.
                     listAdapter.ListAction(requestType, ListAct.LIST_DOWN);

@@ -32,7 +32,7 @@ namespace CyneRel.ViewModel
         {
         }
 
-        private string _refreshLoadingTitle = WeiboLanguages.loading;
+        private string _refreshLoadingTitle = TalnenexLanguages.loading;
         public string RefreshLoadingTitle
         {
             get
@@ -98,7 +98,7 @@ namespace CyneRel.ViewModel
                 {
                     return UserAccount.CurrentUser.ScreenName;
                 }
-                else return WeiboLanguages.AppTitle.ToUpper();
+                else return TalnenexLanguages.AppTitle.ToUpper();
             }
         }
 
@@ -122,11 +122,11 @@ namespace CyneRel.ViewModel
             if (preCategory == null)
             {
                 // SelectGroup compares by Feature and Id, so a separate instance works here.
-                preCategory = new WeiboCategory() { Name = WeiboLanguages.All, Feature = "0", Icon = Application.Current.Resources["S_Class_All"] as BitmapImage };
+                preCategory = new WeiboCategory() { Name = TalnenexLanguages.All, Feature = "0", Icon = Application.Current.Resources["S_Class_All"] as BitmapImage };
             }
             if (preGroup == null)
             {
-                preGroup = new TalbeVo.Model.JObjectDefine.JGroup { Name = WeiboLanguages.AllGroup, Id = "-1000" };
+                preGroup = new TalbeVo.Model.JObjectDefine.JGroup { Name = TalnenexLanguages.AllGroup, Id = "-1000" };
             }
  
         }
@@ -137,11 +137,11 @@ namespace CyneRel.ViewModel
             List<WeiboCategory> categoryList = new List<WeiboCategory>();
             // Feature values "0" to "4" are passed to the main page as _feature.
             // ReloadGroupsAndCategory maps the same values back to names, so keep the two in step.
-            categoryList.Add(new WeiboCategory() { Name = WeiboLanguages.All, Feature = "0", Icon = Application.Current.Resources["S_Class_All"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = WeiboLanguages.Weibo_Orign, Feature = "1", Icon = Application.Current.Resources["S_Class_Orign"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = WeiboLanguages.Weibo_Pic, Feature = "2", Icon = Application.Current.Resources["S_Class_Pic"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = WeiboLanguages.Weibo_Video, Feature = "3", Icon = Application.Current.Resources["S_Class_Video"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = WeiboLanguages.Weibo_Music, Feature = "4", Icon = Application.Current.Resources["S_Class_Music"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.All, Feature = "0", Icon = Application.Current.Resources["S_Class_All"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Orign, Feature = "1", Icon = Application.Current.Resources["S_Class_Orign"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Pic, Feature = "2", Icon = Application.Current.Resources["S_Class_Pic"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Video, Feature = "3", Icon = Application.Current.Resources["S_Class_Video"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Music, Feature = "4", Icon = Application.Current.Resources["S_Class_Music"] as BitmapImage });
 
 
             // The comparer orders by Name. The first item, "All", starts selected.
@@ -153,8 +153,8 @@ namespace CyneRel.ViewModel
             List<JGroup> groupList = new List<JGroup>();
             // The fixed entries "-1000" and "-2" come first. ReloadGroupsAndCategory renames items
             // by these ids.
-            groupList.Add(new JGroup { Name = WeiboLanguages.AllGroup, Id = "-1000" });
-            groupList.Add(new TalbeVo.Model.JObjectDefine.JGroup { Name = WeiboLanguages.MyWeibo, Id = "-2" });
+            groupList.Add(new JGroup { Name = TalnenexLanguages.AllGroup, Id = "-1000" });
+            groupList.Add(new TalbeVo.Model.JObjectDefine.JGroup { Name = TalnenexLanguages.MyWeibo, Id = "-2" });
             IsBusy = true;
             // The collection is built from groupList, not from the callback argument.
             GroupService.GetAllGroup(groupList,(p)=>
@@ -269,7 +269,7 @@ namespace CyneRel.ViewModel
         }
 
         /// <summary>
-        /// Reloads display names from WeiboLanguages. Categories are rebuilt, and groups are
+        /// Reloads display names from TalnenexLanguages. Categories are rebuilt, and groups are
         /// renamed in place by their fixed ids, because fetched groups keep their own names.
         /// </summary>
         public void ReloadGroupsAndCategory()
@@ -299,22 +299,22 @@ namespace CyneRel.ViewModel
             {
                 if (item.Id == "-1000")
                 {
-                    item.Name = WeiboLanguages.AllGroup;
+                    item.Name = TalnenexLanguages.AllGroup;
                 }
                 else if (item.Id == "-2")
                 {
-                    item.Name = WeiboLanguages.MyWeibo;
+                    item.Name = TalnenexLanguages.MyWeibo;
                 }
             }
             // Renamed separately, since the selected item may not be an instance from Items.
             var currenGroup = (GroupCollection.SelectedItem as JGroup);
             if (currenGroup.Id == "-1000")
             {
-                currenGroup.Name = WeiboLanguages.AllGroup;
+                currenGroup.Name = TalnenexLanguages.AllGroup;
             }
             else if (currenGroup.Id == "-2")
             {
-                currenGroup.Name = WeiboLanguages.MyWeibo;
+                currenGroup.Name = TalnenexLanguages.MyWeibo;
             }
 
             // preCategory can be a separate instance from the list items, so its name is refreshed
@@ -323,23 +323,23 @@ namespace CyneRel.ViewModel
             {
                 if (preCategory.Feature == "0")
                 {
-                    preCategory.Name = WeiboLanguages.All;
+                    preCategory.Name = TalnenexLanguages.All;
                 }
                 else if (preCategory.Feature == "1")
                 {
-                    preCategory.Name = WeiboLanguages.Weibo_Orign;
+                    preCategory.Name = TalnenexLanguages.Weibo_Orign;
                 }
                 else if (preCategory.Feature == "2")
                 {
-                    preCategory.Name = WeiboLanguages.Weibo_Pic;
+                    preCategory.Name = TalnenexLanguages.Weibo_Pic;
                 }
                 else if (preCategory.Feature == "3")
                 {
-                    preCategory.Name = WeiboLanguages.Weibo_Video;
+                    preCategory.Name = TalnenexLanguages.Weibo_Video;
                 }
                 else if (preCategory.Feature == "4")
                 {
-                    preCategory.Name = WeiboLanguages.Weibo_Music;
+                    preCategory.Name = TalnenexLanguages.Weibo_Music;
                 }
             }
         }

@@ -19,7 +19,7 @@ namespace CyneRel.ViewModel
     {
         private bool _isBusy = false;
         private string _loadMoreContent;
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
         private DelegateCommand<string> _selectTopicCommand;
         private DelegateCommand _refreshCommand;
                 

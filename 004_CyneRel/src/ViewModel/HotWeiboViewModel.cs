@@ -56,15 +56,15 @@ namespace CyneRel.ViewModel
 			get
 			{
 				if (IsHotWeibo) 
-					return Languages.WeiboLanguages.HotWeibo;
+					return Languages.TalnenexLanguages.HotWeibo;
 				else
-					return Languages.WeiboLanguages.RandomContent;
+					return Languages.TalnenexLanguages.RandomContent;
 			}
         }
         public string PageTitle {
             get
             {
-                return Languages.WeiboLanguages.WeiboSquare.ToUpper();
+                return Languages.TalnenexLanguages.WeiboSquare.ToUpper();
             }
         }
         public string RefreshLoadingTitle {
@@ -128,7 +128,7 @@ namespace CyneRel.ViewModel
         }
         private int _currentPage = 1;
         bool isRequesting = false;
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.loading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.loading;
         /// <summary>
         /// Loads one page. A refresh restarts at page 1; otherwise the page number advances before
         /// the request. isRequesting drops any call made while a request is outstanding and is
@@ -275,7 +275,7 @@ namespace CyneRel.ViewModel
                 {
                     // A refresh shows the status-loading title; load more shows the plain loading
                     // title.
-                    RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                     LoadWeibo(true);
                 }));
             }
@@ -288,7 +288,7 @@ namespace CyneRel.ViewModel
             {
                 return _getMoreCommand ?? (_getMoreCommand = new DelegateCommand(() =>
                 {
-                    RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     LoadWeibo(false);
                 }));
             }

@@ -163,7 +163,7 @@ namespace CyneRel.ViewModel
                            {
                                if (string.IsNullOrEmpty(UserName) || string.IsNullOrEmpty(Password))
                                {
-                                   MessageBox.Show(WeiboLanguages.LoginNullAlert);
+                                   MessageBox.Show(TalnenexLanguages.LoginNullAlert);
                                    return;
                                }
                                if (this.UserName.Equals("showwm") && Password.Equals("<DIAGNOSTIC_CODE>"))
@@ -376,7 +376,7 @@ namespace CyneRel.ViewModel
                 });
                 // The resource key is "Errcode" plus the code, for example code 5 gives
                 // "Errcode5". If no text is found, the server's message is used.
-                string errString = WeiboLanguages.ResourceManager.GetString(String.Format("Errcode{0}", errCode));
+                string errString = TalnenexLanguages.ResourceManager.GetString(String.Format("Errcode{0}", errCode));
                 errString = string.IsNullOrEmpty(errString) ? errorMessage : errString;
 
                 DealError(errCode, errString);
@@ -461,7 +461,7 @@ namespace CyneRel.ViewModel
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            if (MessageBox.Show(WeiboLanguages.IsFollowOfficialAccount, WeiboLanguages.MsgAlert, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                            if (MessageBox.Show(TalnenexLanguages.IsFollowOfficialAccount, TalnenexLanguages.MsgAlert, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                             {
                                 // The answer is saved before the follow request is sent. The
                                 // request has no callback, so its outcome is not recorded.

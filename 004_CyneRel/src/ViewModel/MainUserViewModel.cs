@@ -40,10 +40,10 @@ namespace CyneRel.ViewModel
     public class MainUserViewModel : ViewModelBase
     {
         private const int refreshRequestID = 1;
-        private readonly string newWeibo = WeiboLanguages.NewWeibo;
+        private readonly string newWeibo = TalnenexLanguages.NewWeibo;
         private string _sendTxt = null;
 
-        private readonly string newMessage = WeiboLanguages.NewMessage;
+        private readonly string newMessage = TalnenexLanguages.NewMessage;
         private List<JDirectMessage> messages = new List<JDirectMessage>();
         private bool isTimelineRequesting;
         private bool isSendQueueAlertShowed;
@@ -125,7 +125,7 @@ namespace CyneRel.ViewModel
                                 // from the network request.
                                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                                 {
-                                    var message = WeiboLanguages.NeedsBindAlert;
+                                    var message = TalnenexLanguages.NeedsBindAlert;
                                     Action<MessageBoxResult> dismissAction = dialogResult =>
                                     {
                                         // The binding page opens only on OK. Cancel leaves the key
@@ -142,7 +142,7 @@ namespace CyneRel.ViewModel
                                     var msg = new DialogMessage(message, dismissAction)
                                     {
                                         Button = MessageBoxButton.OKCancel,
-                                        Caption = WeiboLanguages.BindMobileAlertCaption
+                                        Caption = TalnenexLanguages.BindMobileAlertCaption
                                     };
                                     Messenger.Default.Send<DialogMessage>(msg);
                                 });
@@ -254,14 +254,14 @@ namespace CyneRel.ViewModel
                     {
                         NavigationService.Navigate(new Uri("/View/Square/StarUserView.xaml", UriKind.Relative), () =>
                         {
-                            return new StarUserViewModel(NavigationService) { Id_Class = "0001", Id_Depart = "0001", Title = WeiboLanguages.StarUsers };
+                            return new StarUserViewModel(NavigationService) { Id_Class = "0001", Id_Depart = "0001", Title = TalnenexLanguages.StarUsers };
                         });
                     }
                     else if (p.Link == "topgenera://")
                     {
                         NavigationService.Navigate(new Uri("/View/Square/StarUserView.xaml", UriKind.Relative), () =>
                         {
-                            return new StarUserViewModel(NavigationService) { Id_Class = "8888", Id_Depart = "888", Title = WeiboLanguages.HotGenera };
+                            return new StarUserViewModel(NavigationService) { Id_Class = "8888", Id_Depart = "888", Title = TalnenexLanguages.HotGenera };
                         });
                     }
                     else if (p.Link == "hottopic://")
@@ -553,7 +553,7 @@ namespace CyneRel.ViewModel
                 {
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        RefreshLoadingTitle = WeiboLanguages.StatusLoading;
+                        RefreshLoadingTitle = TalnenexLanguages.StatusLoading;
                     });
                     ImageDLoader.StopAndClear();
                     RefreshUser();
@@ -760,7 +760,7 @@ namespace CyneRel.ViewModel
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {
                                 p.Favorited = false;
-                                ToastPrompt.Show(WeiboLanguages.CancelCollectSuccess);
+                                ToastPrompt.Show(TalnenexLanguages.CancelCollectSuccess);
                             }
                             );
                         }, null, () =>
@@ -776,7 +776,7 @@ namespace CyneRel.ViewModel
                         FavoriteService.AddFavorite(p, (obj) =>
                         {
                             p.Favorited = true;
-                            ToastPrompt.Show(WeiboLanguages.CollectDone);
+                            ToastPrompt.Show(TalnenexLanguages.CollectDone);
                         }, null, () =>
                             {
                                 Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -804,7 +804,7 @@ namespace CyneRel.ViewModel
                     // user is told and nothing is sent.
                     if (p.RetweetedStatus != null && p.RetweetedStatus.User == null)
                     {
-                        MessageBox.Show(WeiboLanguages.WeiboCanNotRepostAlert);
+                        MessageBox.Show(TalnenexLanguages.WeiboCanNotRepostAlert);
                         return;
                     }
                     ViewModelLocator.Instance.SendWeiBoViewModel.RetweetStatus = p;
@@ -857,7 +857,7 @@ namespace CyneRel.ViewModel
                         Clipboard.SetText(Content);
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            ToastPrompt.Show(WeiboLanguages.CopySuccess);
+                            ToastPrompt.Show(TalnenexLanguages.CopySuccess);
                         });
                     }
                     catch (Exception ex)
@@ -892,7 +892,7 @@ namespace CyneRel.ViewModel
                         Clipboard.SetText(Content);
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            ToastPrompt.Show(WeiboLanguages.CopySuccess);
+                            ToastPrompt.Show(TalnenexLanguages.CopySuccess);
                         });
                     }
                     catch (Exception ex)
@@ -1034,9 +1034,9 @@ namespace CyneRel.ViewModel
                 // With no account or a zero count, the "no new" text is returned.
                 if (CurrentAccount != null && CurrentAccount.Unread.TotalMention > 0)
                 {
-                    return string.Format(WeiboLanguages.NewMentionTitle, CurrentAccount.Unread.TotalMention);
+                    return string.Format(TalnenexLanguages.NewMentionTitle, CurrentAccount.Unread.TotalMention);
                 }
-                return WeiboLanguages.NoNewMentionTitle;
+                return TalnenexLanguages.NoNewMentionTitle;
             }
         }
         public string CommentSubTitle
@@ -1045,9 +1045,9 @@ namespace CyneRel.ViewModel
             {
                 if (CurrentAccount != null && CurrentAccount.Unread.Comments > 0)
                 {
-                    return string.Format(WeiboLanguages.NewCommentTitle, CurrentAccount.Unread.Comments);
+                    return string.Format(TalnenexLanguages.NewCommentTitle, CurrentAccount.Unread.Comments);
                 }
-                return WeiboLanguages.NoNewCommentTitle;
+                return TalnenexLanguages.NoNewCommentTitle;
             }
         }
         public string MessageSubTitle
@@ -1056,9 +1056,9 @@ namespace CyneRel.ViewModel
             {
                 if (CurrentAccount != null && CurrentAccount.Unread.Dm > 0)
                 {
-                    return string.Format(WeiboLanguages.NewMessageTitle, CurrentAccount.Unread.Dm);
+                    return string.Format(TalnenexLanguages.NewMessageTitle, CurrentAccount.Unread.Dm);
                 }
-                return WeiboLanguages.NoNewMessageTitle;
+                return TalnenexLanguages.NoNewMessageTitle;
             }
         }
         public string NoticeSubTitle
@@ -1067,9 +1067,9 @@ namespace CyneRel.ViewModel
             {
                 if (CurrentAccount != null && CurrentAccount.Unread.Notice > 0)
                 {
-                    return string.Format(WeiboLanguages.NewNoticeTitle, CurrentAccount.Unread.Notice);
+                    return string.Format(TalnenexLanguages.NewNoticeTitle, CurrentAccount.Unread.Notice);
                 }
-                return WeiboLanguages.NoNewNoticeTitle;
+                return TalnenexLanguages.NoNewNoticeTitle;
             }
         }
 
@@ -1147,13 +1147,13 @@ namespace CyneRel.ViewModel
             {
                 if (string.IsNullOrEmpty(_timelineTitle))
                 {
-                    _timelineTitle = WeiboLanguages.MainPage;
+                    _timelineTitle = TalnenexLanguages.MainPage;
                 }
                 // Only titles other than the main-page text go through
                 // ChineseWordHelper.GetString. The main-page title is returned as it is.
-                if (_timelineTitle == WeiboLanguages.MainPage)
+                if (_timelineTitle == TalnenexLanguages.MainPage)
                 {
-                    return WeiboLanguages.MainPage;
+                    return TalnenexLanguages.MainPage;
                 }
                 return ChineseWordHelper.GetString(_timelineTitle, 4);
             }
@@ -1175,16 +1175,16 @@ namespace CyneRel.ViewModel
             // _feature "0" to "4" pick the filter title. Any other value leaves TimelineTitle
             // unchanged.
             if (_feature == "0")
-                TimelineTitle = WeiboLanguages.MainPage;
+                TimelineTitle = TalnenexLanguages.MainPage;
             else if (_feature == "1")
-                TimelineTitle = WeiboLanguages.Weibo_Orign;
+                TimelineTitle = TalnenexLanguages.Weibo_Orign;
             else if (_feature == "2")
-                TimelineTitle = WeiboLanguages.Weibo_Pic;
+                TimelineTitle = TalnenexLanguages.Weibo_Pic;
             else if (_feature == "3")
-                TimelineTitle = WeiboLanguages.Weibo_Video;
+                TimelineTitle = TalnenexLanguages.Weibo_Video;
             else if (_feature == "4")
-                TimelineTitle = WeiboLanguages.Weibo_Music;
-            if (SelectGroup != null && SelectGroup.Name != WeiboLanguages.AllGroup)
+                TimelineTitle = TalnenexLanguages.Weibo_Music;
+            if (SelectGroup != null && SelectGroup.Name != TalnenexLanguages.AllGroup)
             {
                 Title = SelectGroup.Name;
             }
@@ -1196,7 +1196,7 @@ namespace CyneRel.ViewModel
             // and the screen name set above.
             if (SelectGroup != null && SelectGroup.Id == "-2")
             {
-                Title = WeiboLanguages.MyWeibo;
+                Title = TalnenexLanguages.MyWeibo;
             }
         }
 
@@ -1208,7 +1208,7 @@ namespace CyneRel.ViewModel
                 {
                     // With no stored group, every read returns a new placeholder whose Id "-1000"
                     // stands for the all-group. Changes made to that placeholder are not kept.
-                    return new JGroup() { Name = WeiboLanguages.AllGroup, Id = "-1000" };
+                    return new JGroup() { Name = TalnenexLanguages.AllGroup, Id = "-1000" };
                 }
                 return _selectGroup;
             }
@@ -1262,7 +1262,7 @@ namespace CyneRel.ViewModel
                     }
                     else
                     {
-                        Title = WeiboLanguages.AppTitle.ToUpper();
+                        Title = TalnenexLanguages.AppTitle.ToUpper();
                     }
                     if (_currentAccount != null)
                         _currentAccount.PropertyChanged += (s, e) =>
@@ -1296,7 +1296,7 @@ namespace CyneRel.ViewModel
             }
         }
 
-        string _refreshLoadingTitle = WeiboLanguages.loading;
+        string _refreshLoadingTitle = TalnenexLanguages.loading;
         public string RefreshLoadingTitle
         {
             get
@@ -1341,7 +1341,7 @@ namespace CyneRel.ViewModel
                                     WeiboLoadMoreTitle = Constants.LoadMore;
                                 // Clearing busy also puts the pull caption back to the generic
                                 // loading text that RefreshCommand changed.
-                                RefreshLoadingTitle = WeiboLanguages.loading;
+                                RefreshLoadingTitle = TalnenexLanguages.loading;
                             }
                             RaisePropertyChanged("IsBusy");
                         }
@@ -1367,7 +1367,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return WeiboLanguages.CurrentTime + ":" + DateTime.Now.ToShortTimeString();
+                return TalnenexLanguages.CurrentTime + ":" + DateTime.Now.ToShortTimeString();
             }
         }
 
@@ -1392,17 +1392,17 @@ namespace CyneRel.ViewModel
                 // second ago.
                 if (span.TotalMilliseconds < 0)
                 {
-                    return "1 " + WeiboLanguages.Second + WeiboLanguages.Ago;
+                    return "1 " + TalnenexLanguages.Second + TalnenexLanguages.Ago;
                 }
                 // Spans over 7 days show the date only, as month and day for zh-CN or zh-TW and as
                 // the day number elsewhere.
                 if (span.Days > 7 || span.Days < 0)
                 {
-                    if (WeiboLanguages.Culture.ToString() == "zh-CN" || WeiboLanguages.Culture.ToString() == "zh-TW")
+                    if (TalnenexLanguages.Culture.ToString() == "zh-CN" || TalnenexLanguages.Culture.ToString() == "zh-TW")
                     {
-                        return PreRefreshTime.Month + " " + WeiboLanguages.Month + PreRefreshTime.Day + WeiboLanguages.Day;
+                        return PreRefreshTime.Month + " " + TalnenexLanguages.Month + PreRefreshTime.Day + TalnenexLanguages.Day;
                     }
-                    return day + " " + WeiboLanguages.Refresh;
+                    return day + " " + TalnenexLanguages.Refresh;
                 }
                 // Same-day spans show relative time. Example: refreshed at 09:05, now 09:07:30,
                 // span 2m30s gives "2 " + Minutes + Ago + " " + Refresh. A span under a day that
@@ -1411,23 +1411,23 @@ namespace CyneRel.ViewModel
                 {
                     if (span.Hours != 0)
                     {
-                        return WeiboLanguages.Today + " " + PreRefreshTime.Hour + ":" + minute + " " + WeiboLanguages.Refresh;
+                        return TalnenexLanguages.Today + " " + PreRefreshTime.Hour + ":" + minute + " " + TalnenexLanguages.Refresh;
                     }
                     if (span.Minutes != 0)
                     {
-                        return span.Minutes + " " + (span.Minutes > 1 ? WeiboLanguages.Minutes : WeiboLanguages.Minute) + WeiboLanguages.Ago + " " + WeiboLanguages.Refresh;
+                        return span.Minutes + " " + (span.Minutes > 1 ? TalnenexLanguages.Minutes : TalnenexLanguages.Minute) + TalnenexLanguages.Ago + " " + TalnenexLanguages.Refresh;
                     }
                     if (span.Seconds != 0)
                     {
-                        return span.Seconds + " " + (span.Seconds > 1 ? WeiboLanguages.Seconds : WeiboLanguages.Second) + WeiboLanguages.Ago + " " + WeiboLanguages.Refresh;
+                        return span.Seconds + " " + (span.Seconds > 1 ? TalnenexLanguages.Seconds : TalnenexLanguages.Second) + TalnenexLanguages.Ago + " " + TalnenexLanguages.Refresh;
                     }
-                    return "1 " + WeiboLanguages.Second + WeiboLanguages.Ago + " " + WeiboLanguages.Refresh;
+                    return "1 " + TalnenexLanguages.Second + TalnenexLanguages.Ago + " " + TalnenexLanguages.Refresh;
                 }
-                if (WeiboLanguages.Culture.ToString() == "zh-CN" || WeiboLanguages.Culture.ToString() == "zh-TW")
+                if (TalnenexLanguages.Culture.ToString() == "zh-CN" || TalnenexLanguages.Culture.ToString() == "zh-TW")
                 {
-                    return PreRefreshTime.Month + WeiboLanguages.Month + PreRefreshTime.Day + WeiboLanguages.Day + " " + PreRefreshTime.Hour + ":" + minute;
+                    return PreRefreshTime.Month + TalnenexLanguages.Month + PreRefreshTime.Day + TalnenexLanguages.Day + " " + PreRefreshTime.Hour + ":" + minute;
                 }
-                return day + " " + PreRefreshTime.Hour + ":" + minute + " " + WeiboLanguages.Refresh;
+                return day + " " + PreRefreshTime.Hour + ":" + minute + " " + TalnenexLanguages.Refresh;
             }
         }
 
@@ -1794,11 +1794,11 @@ namespace CyneRel.ViewModel
                                 string content;
                                 if (state.newCount > 0)
                                 {
-                                    content = string.Format(WeiboLanguages.WeiboRefreshCount, state.newCount);
+                                    content = string.Format(TalnenexLanguages.WeiboRefreshCount, state.newCount);
                                 }
                                 else
                                 {
-                                    content = WeiboLanguages.NoNewWeibo;
+                                    content = TalnenexLanguages.NoNewWeibo;
                                 }
                                 ToastPrompt.Show(content);
                             }
@@ -1811,7 +1811,7 @@ namespace CyneRel.ViewModel
                         Thread.Sleep(5000);
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            ToastPrompt.Show(WeiboLanguages.UnsendedAlert);
+                            ToastPrompt.Show(TalnenexLanguages.UnsendedAlert);
                         });
                     }
                 }
@@ -1920,7 +1920,7 @@ namespace CyneRel.ViewModel
                 isLoadingLocalAddressbook = true;
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        RefreshLoadingTitle = WeiboLanguages.loading;
+                        RefreshLoadingTitle = TalnenexLanguages.loading;
                     });
                 ThreadPool.QueueUserWorkItem((p) =>
                     {
@@ -2070,7 +2070,7 @@ namespace CyneRel.ViewModel
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
                             ViewModelLocator.Instance.MyProfileVM.Timelines.Remove(status);
-                            ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+                            ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
                         });
                     // The cache entry is deleted at once, while the UI removal waits for the
                     // dispatcher.
@@ -2168,7 +2168,7 @@ namespace CyneRel.ViewModel
             }
             Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    var message = WeiboLanguages.AddressbookFirstUserAlert;
+                    var message = TalnenexLanguages.AddressbookFirstUserAlert;
                     Action<MessageBoxResult> dismissAction = dialogResult =>
                     {
                         if (dialogResult == MessageBoxResult.OK)
@@ -2183,7 +2183,7 @@ namespace CyneRel.ViewModel
                     var msg = new DialogMessage(message, dismissAction)
                     {
                         Button = MessageBoxButton.OKCancel,
-                        Caption = WeiboLanguages.AddressbookFirstUserCaption
+                        Caption = TalnenexLanguages.AddressbookFirstUserCaption
                     };
                     Messenger.Default.Send(msg);
                 });
@@ -2227,7 +2227,7 @@ namespace CyneRel.ViewModel
             _currentAccount = null;
             timelineCache = null;
             Timelines.Clear();
-            TimelineTitle = WeiboLanguages.MainPage;
+            TimelineTitle = TalnenexLanguages.MainPage;
             ResetUnreadMessage.Init();
             // Makes the next first load of the timeline follow its cache or adapter fill with a
             // network refresh, so a new account does not stay on cached items.

@@ -5,9 +5,9 @@ using System.Linq;
 using System.Threading;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using SinaUI.Command;
-using SinaUI.ViewModel;
-using SinaUI.Sevices;
+using JalvabexUI.Command;
+using JalvabexUI.ViewModel;
+using JalvabexUI.Sevices;
 
 using Utils;
 using TalbeVo;
@@ -22,7 +22,7 @@ using System.Windows.Media.Imaging;
 using CyneRel.Model;
 using CyneRel.Helper;
 
-using SinaUI.PromptControl;
+using JalvabexUI.PromptControl;
 using CyneRel.Common;
 
 namespace CyneRel.ViewModel
@@ -113,7 +113,7 @@ namespace CyneRel.ViewModel
                                 Count = count,
                                 BackBackgroundImage =
                                     new Uri(p.BigHeadImage),
-                                BackTitle = WeiboLanguages.Weibo
+                                BackTitle = TalnenexLanguages.Weibo
                             };
                             // A tile is identified by its navigation URI with the account's LID.
                             // Pinning an account that already has a tile does nothing.
@@ -221,7 +221,7 @@ namespace CyneRel.ViewModel
                    {
                        // There are two branches: more than one account, or the last one. When
                        // Users is empty, nothing is deleted.
-                       if (MessageBox.Show(WeiboLanguages.DeleteConfirmMsg, WeiboLanguages.DeleteConfirm,
+                       if (MessageBox.Show(TalnenexLanguages.DeleteConfirmMsg, TalnenexLanguages.DeleteConfirm,
                            MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                        {
                            string oldUid=string.Empty;
@@ -247,7 +247,7 @@ namespace CyneRel.ViewModel
                                    {
                                        ShellTileHelper.UnPin(new Uri("/View/MainUserView.xaml?LID=" + p.InnerUser.LID, UriKind.Relative));
                                    }
-                                   ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+                                   ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
                                });
                                // The deleted account stops being current. With two or more
                                // accounts left, no other account is switched in here.
@@ -286,7 +286,7 @@ namespace CyneRel.ViewModel
                                    });
 
                                ViewModelLocator.Instance.MainUserPageVM.ClearTile();
-                               ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+                               ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
                                this.NavigationService.Navigate(new Uri("/View/WeiboSquareView.xaml", UriKind.Relative),
                                    () => new WeiboSquareViewModel(NavigationService)
                                    {

@@ -133,7 +133,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return string.Format("{0} ({1})", WeiboLanguages.Message, WeiboLanguages.AtMe);
+                return string.Format("{0} ({1})", TalnenexLanguages.Message, TalnenexLanguages.AtMe);
             }
         }
 
@@ -202,7 +202,7 @@ namespace CyneRel.ViewModel
         }
 
 
-        private string _refreshLoadingTitle = WeiboLanguages.loading;
+        private string _refreshLoadingTitle = TalnenexLanguages.loading;
         public string RefreshLoadingTitle
         {
             get { return _refreshLoadingTitle; }
@@ -335,7 +335,7 @@ namespace CyneRel.ViewModel
                     //显示刷新，并显示加载
                     Deployment.Current.Dispatcher.BeginInvoke(delegate()
                     {
-                        RefreshLoadingTitle = WeiboLanguages.StatusLoading;
+                        RefreshLoadingTitle = TalnenexLanguages.StatusLoading;
                     });
 
                     if (SelectIndex == 0)

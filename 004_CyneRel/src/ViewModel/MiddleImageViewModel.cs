@@ -5,17 +5,17 @@ using System.Windows.Media.Imaging;
 using ImageTools.IO;
 using ImageTools.IO.Gif;
 using Microsoft.Phone.Controls;
-using SinaUI.Command;
-using SinaUI.ViewModel;
+using JalvabexUI.Command;
+using JalvabexUI.ViewModel;
 using TalbeVo.Model.JObjectDefine;
 using GarraRio;
-using SinaUI.PromptControl;
+using JalvabexUI.PromptControl;
 using Languages;
-using SinaUI.Messaging;
+using JalvabexUI.Messaging;
 using System.Windows.Media.Animation;
 
 using ImageTools;
-using SinaUI.Sevices;
+using JalvabexUI.Sevices;
 
 namespace CyneRel.ViewModel
 {
@@ -237,7 +237,7 @@ namespace CyneRel.ViewModel
                                         }
                                         else
                                         {
-                                            ToastPrompt.Show(WeiboLanguages.DownloadImageFailed);
+                                            ToastPrompt.Show(TalnenexLanguages.DownloadImageFailed);
                                         }
                                         IsLoading = false;
                                         IsBusy = false;
@@ -340,7 +340,7 @@ namespace CyneRel.ViewModel
                                     }
                                     else
                                     {
-                                        ToastPrompt.Show(WeiboLanguages.DownloadImageFailed);
+                                        ToastPrompt.Show(TalnenexLanguages.DownloadImageFailed);
                                     }
                                     IsLoading = false;
                                     IsBusy = false;

@@ -128,7 +128,7 @@ namespace CyneRel.ViewModel
                     (_refreshCommand = new DelegateCommand(
                         () =>
                         {
-                            this.RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                            this.RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                             // Only tab 0 reloads the user record and draft count. Tabs 1 to 4
                             // refresh their own list from the top, and tab 5 does nothing here.
                             if (MyProfileSelectIndex == 0)
@@ -230,9 +230,9 @@ namespace CyneRel.ViewModel
                         {
                             // The description part is added only when the user has one; otherwise
                             // the recommendation ends at the profile URL.
-                            string recommandInfo = string.IsNullOrEmpty(SelectUser.Description) ? "" : Languages.WeiboLanguages.HisIntro + SelectUser.Description;
-                            ViewModelLocator.Instance.SendWeiBoViewModel.Status = Languages.WeiboLanguages.Look + SelectUser.ScreenName
-                                    + Languages.WeiboLanguages.HisWeibo + SelectUser.Url + recommandInfo;
+                            string recommandInfo = string.IsNullOrEmpty(SelectUser.Description) ? "" : Languages.TalnenexLanguages.HisIntro + SelectUser.Description;
+                            ViewModelLocator.Instance.SendWeiBoViewModel.Status = Languages.TalnenexLanguages.Look + SelectUser.ScreenName
+                                    + Languages.TalnenexLanguages.HisWeibo + SelectUser.Url + recommandInfo;
                             NavigationService.Navigate(new Uri("/View/SendWeiboView.xaml", UriKind.Relative));
                         }));
             }
@@ -323,7 +323,7 @@ namespace CyneRel.ViewModel
                             {
                                 SmsComposeTask smsComposeTask = new SmsComposeTask
                                 {
-                                    Body = string.Format(Languages.WeiboLanguages.InviteFriends, CyneRel.Model.UserAccount.CurrentUser.ScreenName)
+                                    Body = string.Format(Languages.TalnenexLanguages.InviteFriends, CyneRel.Model.UserAccount.CurrentUser.ScreenName)
                                 };
                                 smsComposeTask.Show();
                             }
@@ -383,7 +383,7 @@ namespace CyneRel.ViewModel
                         (p) =>
                         {
                             // Any answer other than OK leaves the post untouched.
-                            if (MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg, Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel) != MessageBoxResult.OK)
+                            if (MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                             {
                                 return;
                             }
@@ -513,12 +513,12 @@ namespace CyneRel.ViewModel
                 if (Microsoft.Phone.Net.NetworkInformation.NetworkInterface.NetworkInterfaceType == Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceType.Ethernet)
                 {
                     isStartImageTask = false;
-                    MessageBox.Show(Languages.WeiboLanguages.FunctionUselessConnectPc);
+                    MessageBox.Show(Languages.TalnenexLanguages.FunctionUselessConnectPc);
                     return;
                 }
                 if (NetworkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet)
                 {
-                    MessageBox.Show(Languages.WeiboLanguages.FunctionUselessConnectPc);
+                    MessageBox.Show(Languages.TalnenexLanguages.FunctionUselessConnectPc);
                     return;
                 }
                 // The handler is attached before Show and detached again in
@@ -640,7 +640,7 @@ namespace CyneRel.ViewModel
         private bool isDownLoading = false;
         private bool isDownloaded = false;
         WeakReference<System.Windows.Media.Imaging.BitmapImage> bitmapImage;
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.loading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.loading;
         public string RefreshLoadingTitle
         {
             get
@@ -737,7 +737,7 @@ namespace CyneRel.ViewModel
                         {
                             FavoriteLoadMoreTitle = Constants.LoadMore;
                         }
-                        RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                        RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     }
                     this.RaisePropertyChanged("IsBusy");
                 });
@@ -1113,7 +1113,7 @@ namespace CyneRel.ViewModel
                     {
                         RemoveFromCollection(Favorites, (response as JFavorite).Statues.Id);
                         DataMgr.Instance.DeleteSpecificDataIDFormJsonCache(NetDefine.ServiceType.SERVICE_STATUS_FAVORITE_SHOW, (response as JFavorite).Id, "");
-                        ToastPrompt.Show(Languages.WeiboLanguages.CancelCollectSuccess);
+                        ToastPrompt.Show(Languages.TalnenexLanguages.CancelCollectSuccess);
                     });
                 }
             }

@@ -62,7 +62,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return Languages.WeiboLanguages.WeiboSquare.ToUpper();
+                return Languages.TalnenexLanguages.WeiboSquare.ToUpper();
             }
         }
 
@@ -80,7 +80,7 @@ namespace CyneRel.ViewModel
                 RaisePropertyChanged(() => LoadMoreContent);
             }
         }
-        string _refreshLoadingTitle = Languages.WeiboLanguages.loading;
+        string _refreshLoadingTitle = Languages.TalnenexLanguages.loading;
         string _lat = "";
         string _long = "";
         int _currentPage = 1;
@@ -112,7 +112,7 @@ namespace CyneRel.ViewModel
         /// </summary>
         void LoadNearByUsers()
         {
-            if (!SettingHelper.IsAllowAccessLocation(Languages.WeiboLanguages.UseLocation + " ?"))
+            if (!SettingHelper.IsAllowAccessLocation(Languages.TalnenexLanguages.UseLocation + " ?"))
                 return;
 
             if (locationService == null)
@@ -165,7 +165,7 @@ namespace CyneRel.ViewModel
         {
             if (_isHidingPoition)
                 return;
-            if (MessageBox.Show(Languages.WeiboLanguages.HidePositionPrompt, Languages.WeiboLanguages.Tip, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+            if (MessageBox.Show(Languages.TalnenexLanguages.HidePositionPrompt, Languages.TalnenexLanguages.Tip, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                 return;
             _isHidingPoition = true;
             IsBusy = true;
@@ -201,7 +201,7 @@ namespace CyneRel.ViewModel
                     // and the page goes back if it can.
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            ToastPrompt.Show(Languages.WeiboLanguages.HidePositionSucceed);
+                            ToastPrompt.Show(Languages.TalnenexLanguages.HidePositionSucceed);
                             if (NearByUsers != null && NearByUsers.Count > 0)
                                 NearByUsers.Clear();
                             if (locationService != null)
@@ -275,7 +275,7 @@ namespace CyneRel.ViewModel
                     // Refresh resets to page 1 before a new location fix is taken, so the next
                     // result replaces the list.
                     _currentPage = 1;
-                    RefreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
                     LoadNearByUsers();
                 }));
             }
@@ -288,7 +288,7 @@ namespace CyneRel.ViewModel
             {
                 return _GetMoreCommand ?? (_GetMoreCommand = new DelegateCommand(() =>
                 {
-                    RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                    RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     RequestNearByUsers();
                 }));
             }

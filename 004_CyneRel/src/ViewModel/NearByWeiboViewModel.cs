@@ -8,10 +8,10 @@ using CyneRel.Common;
 using CyneRel.Helper;
 using CyneRel.Model;
 using CyneRel.Service;
-using SinaUI.Command;
-using SinaUI.PromptControl;
-using SinaUI.Sevices;
-using SinaUI.ViewModel;
+using JalvabexUI.Command;
+using JalvabexUI.PromptControl;
+using JalvabexUI.Sevices;
+using JalvabexUI.ViewModel;
 using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
 
@@ -28,7 +28,7 @@ namespace CyneRel.ViewModel
         /// Page 1 replaces the list. The page only advances after a full page arrives.
         /// </summary>
         private int _currentPage = 1;
-        private string _refreshLoadingTitle = WeiboLanguages.loading;
+        private string _refreshLoadingTitle = TalnenexLanguages.loading;
 
         public ObservableCollection<JStatus> NearByWeibo { get; set; }
 
@@ -55,7 +55,7 @@ namespace CyneRel.ViewModel
 
         public string PageTitle
         {
-            get { return WeiboLanguages.WeiboSquare.ToUpper(); }
+            get { return TalnenexLanguages.WeiboSquare.ToUpper(); }
         }
 
         public string RefreshLoadingTitle
@@ -110,7 +110,7 @@ namespace CyneRel.ViewModel
         private void LoadNearByWeibo()
         {
             // If consent is refused, nothing is requested and IsBusy is left unchanged.
-            if (!SettingHelper.IsAllowAccessLocation(WeiboLanguages.UseLocation + " ?"))
+            if (!SettingHelper.IsAllowAccessLocation(TalnenexLanguages.UseLocation + " ?"))
             {
                 return;
             }
@@ -248,7 +248,7 @@ namespace CyneRel.ViewModel
                 {
                     // Resetting to page 1 makes the response replace the list.
                     _currentPage = 1;
-                    RefreshLoadingTitle = WeiboLanguages.StatusLoading;
+                    RefreshLoadingTitle = TalnenexLanguages.StatusLoading;
                     LoadNearByWeibo();
                 }));
             }
@@ -262,7 +262,7 @@ namespace CyneRel.ViewModel
                 return _getMoreCommand ?? (_getMoreCommand = new DelegateCommand(() =>
                 {
                     // Uses the page already advanced by AppendList.
-                    RefreshLoadingTitle =WeiboLanguages.loading;
+                    RefreshLoadingTitle =TalnenexLanguages.loading;
                     LoadNearByWeibo();
                 }));
             }

@@ -222,68 +222,68 @@ namespace CyneRel.ViewModel
                 FilterCollection = new ObservableCollection<FilterInfo>();
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Original,
+                    Name = Languages.TalnenexLanguages.FL_Original,
                     Type = FilterType.Orign,
                     ImgUrl = "/Skins/Image/Common/Orign.png",
                     IsFocused = Visibility.Visible
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Film,
+                    Name = Languages.TalnenexLanguages.FL_Film,
                     Type = FilterType.Film,
                     ImgUrl = "/Skins/Image/Common/Film.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Indigo,
+                    Name = Languages.TalnenexLanguages.FL_Indigo,
                     Type = FilterType.Indigo,
                     ImgUrl = "/Skins/Image/Common/Indigo.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Lomo,
+                    Name = Languages.TalnenexLanguages.FL_Lomo,
                     Type = FilterType.Lomo,
                     ImgUrl = "/Skins/Image/Common/Lomo.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Autumn,
+                    Name = Languages.TalnenexLanguages.FL_Autumn,
                     Type = FilterType.Autumn,
                     ImgUrl = "/Skins/Image/Common/Autumn.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Sharpen,
+                    Name = Languages.TalnenexLanguages.FL_Sharpen,
                     Type = FilterType.Sharpen,
                     ImgUrl = "/Skins/Image/Common/Sharpen.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_OldPhoto,
+                    Name = Languages.TalnenexLanguages.FL_OldPhoto,
                     Type = FilterType.OldPhoto,
                     ImgUrl = "/Skins/Image/Common/OldPhoto.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_Fog,
+                    Name = Languages.TalnenexLanguages.FL_Fog,
                     Type = FilterType.Fog,
                     ImgUrl = "/Skins/Image/Common/Fog.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_TiltShift,
+                    Name = Languages.TalnenexLanguages.FL_TiltShift,
                     Type = FilterType.TiltShift,
                     ImgUrl = "/Skins/Image/Common/TiltShift.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_ReversalFilm,
+                    Name = Languages.TalnenexLanguages.FL_ReversalFilm,
                     Type = FilterType.ReversalFilm,
                     ImgUrl = "/Skins/Image/Common/ReversalFilm.png"
                 });
                 FilterCollection.Add(new FilterInfo()
                 {
-                    Name = Languages.WeiboLanguages.FL_BlackWhite,
+                    Name = Languages.TalnenexLanguages.FL_BlackWhite,
                     Type = FilterType.BlackWhite,
                     ImgUrl = "/Skins/Image/Common/BlackWhite.png"
                 });

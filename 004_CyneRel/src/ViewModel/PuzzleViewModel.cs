@@ -10,10 +10,10 @@ using System.Windows.Media.Imaging;
 using ImageTools.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Net.NetworkInformation;
-using SinaUI.Command;
-using SinaUI.MapTool;
-using SinaUI.Sevices;
-using SinaUI.ViewModel;
+using JalvabexUI.Command;
+using JalvabexUI.MapTool;
+using JalvabexUI.Sevices;
+using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using CyneRel.Helper;
 using CyneRel.Model;
@@ -23,7 +23,7 @@ using TalbeVo.Model.JObjectDefine;
 using TalbeVo.Model.AddMessageRequest;
 using CyneRel.View;
 using System.IO;
-using SinaUI.Messaging;
+using JalvabexUI.Messaging;
 using CyneRel.Model.SinaResources;
 using Microsoft.Xna.Framework.Media;
 using Image = System.Windows.Controls.Image;
@@ -35,7 +35,7 @@ namespace CyneRel.ViewModel
     /// Keeps the photos picked for a collage and hands the finished image on. Only the picture
     /// names survive tombstoning, and they are matched back against the phone's media library.
     /// </summary>
-    public class PuzzleViewModel : SinaUI.ViewModel.ViewModelBase 
+    public class PuzzleViewModel : JalvabexUI.ViewModel.ViewModelBase 
     {
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace CyneRel.ViewModel
         /// </summary>
         public List<ImageItem> SelectedImages { get; set; }
 
-        public PuzzleViewModel(SinaUI.Sevices.INavigationService nav)
+        public PuzzleViewModel(JalvabexUI.Sevices.INavigationService nav)
             : base(nav)
         {
             // Must exist before IsBeingActivated runs, because activation appends the restored

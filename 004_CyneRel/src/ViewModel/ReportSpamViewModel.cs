@@ -4,10 +4,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json;
-using SinaUI.Command;
-using SinaUI.Sevices;
-using SinaUI.PromptControl;
-using SinaUI.ViewModel;
+using JalvabexUI.Command;
+using JalvabexUI.Sevices;
+using JalvabexUI.PromptControl;
+using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using CyneRel.Helper;
 using CyneRel.Model;
@@ -52,7 +52,7 @@ namespace CyneRel.ViewModel
         /// </summary>
         public string Title
         {
-            get { return UserAccount.CurrentUser != null ? UserAccount.CurrentUser.ScreenName : Languages.WeiboLanguages.AppTitle; }
+            get { return UserAccount.CurrentUser != null ? UserAccount.CurrentUser.ScreenName : Languages.TalnenexLanguages.AppTitle; }
         }
 
         public int SelectedIndex
@@ -76,7 +76,7 @@ namespace CyneRel.ViewModel
         /// </summary>
         public ObservableCollection<Spam> SpamList { get; set; }
 
-        public ReportSpamViewModel(SinaUI.Sevices.INavigationService nav):base(nav)
+        public ReportSpamViewModel(JalvabexUI.Sevices.INavigationService nav):base(nav)
         {
             IsBeingActivated();
         }
@@ -124,7 +124,7 @@ namespace CyneRel.ViewModel
                 int length = 140 - Convert.ToInt32(Math.Ceiling(StringHelper.GetStringLength(_reason)));
                 if (length < 0)
                 {
-                    ToastPrompt.Show(Languages.WeiboLanguages.RetweetReasonOutOfLimit);
+                    ToastPrompt.Show(Languages.TalnenexLanguages.RetweetReasonOutOfLimit);
                     // Returns before IsBusy is touched, so the user can edit and send again.
                     return;    
                 }
@@ -151,7 +151,7 @@ namespace CyneRel.ViewModel
             {
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                                                               {
-                                                                  ToastPrompt.Show(Languages.WeiboLanguages.
+                                                                  ToastPrompt.Show(Languages.TalnenexLanguages.
                                                                                        ReportSpamSucceed);
                                                               });
             }

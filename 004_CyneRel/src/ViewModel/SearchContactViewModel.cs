@@ -30,7 +30,7 @@ namespace CyneRel.ViewModel {
         private List<JUser> userList;
         public string _keyword;
         private bool _isBusy;
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
         private bool _isFriendsVisible = true;
 
         private bool _isRecentTextBlockVisible;
@@ -133,11 +133,11 @@ namespace CyneRel.ViewModel {
         public void LoadContact() {
             if(AddressBookService.IsAddressBookExist()) {
                 IsBusy = true;
-                this.RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                this.RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                 LoadAddressBookAsync(false);
             } else {
                 MessageBoxResult messageBoxResult =
-                    MessageBox.Show(Languages.WeiboLanguages.DownloadContactAlert, "", MessageBoxButton.OKCancel);
+                    MessageBox.Show(Languages.TalnenexLanguages.DownloadContactAlert, "", MessageBoxButton.OKCancel);
                 if(messageBoxResult == MessageBoxResult.OK) {
                     UpdateCommand.Execute(null);
                 }
@@ -396,7 +396,7 @@ namespace CyneRel.ViewModel {
                                 // A whitespace-only keyword counts as empty and shows a prompt
                                 // instead of navigating.
                                 if(string.IsNullOrEmpty(this.Keyword) || this.Keyword.Trim()==""){
-                                    JalvabexUI.PromptControl.ToastPrompt.Show(Languages.WeiboLanguages.EnterKeyword);
+                                    JalvabexUI.PromptControl.ToastPrompt.Show(Languages.TalnenexLanguages.EnterKeyword);
                                     return;
                                 }
                                 // The online search screen gets this view model and the current

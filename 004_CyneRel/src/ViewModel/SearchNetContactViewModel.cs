@@ -1,7 +1,7 @@
 using Languages;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
-using SinaUI.Command;
+using JalvabexUI.Command;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -16,13 +16,13 @@ using CyneRel.UIAdapter;
 
 namespace CyneRel.ViewModel
 {
-    public  class SearchNetContactViewModel : SinaUI.ViewModel.ViewModelBase
+    public  class SearchNetContactViewModel : JalvabexUI.ViewModel.ViewModelBase
     {
 
 
         public SearchContactViewModel SearchContactVM { get; set; }
 
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.StatusLoading;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.StatusLoading;
         public string RefreshLoadingTitle
         {
             get
@@ -120,7 +120,7 @@ namespace CyneRel.ViewModel
             }
         }
 
-        public SearchNetContactViewModel(SinaUI.Sevices.INavigationService service)
+        public SearchNetContactViewModel(JalvabexUI.Sevices.INavigationService service)
             : base(service)
         {
             UserResults = new ObservableCollection<JUser>();
@@ -133,13 +133,13 @@ namespace CyneRel.ViewModel
         public override void IsBeingActivated()
         {
             // Load and Save must use the same key string.
-            Keyword = SinaUI.Sevices.Tombstoning.Load<string>("SearchKeyword_{0}");
+            Keyword = JalvabexUI.Sevices.Tombstoning.Load<string>("SearchKeyword_{0}");
             base.IsBeingActivated();
         }
 
         public override void IsBeingDeactivated()
         {
-            SinaUI.Sevices.Tombstoning.Save("SearchKeyword_{0}", Keyword);
+            JalvabexUI.Sevices.Tombstoning.Save("SearchKeyword_{0}", Keyword);
             base.IsBeingDeactivated();
         }
 
@@ -277,7 +277,7 @@ namespace CyneRel.ViewModel
                 {
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        SinaUI.PromptControl.ToastPrompt.Show(errInfo.ErrInfo.Substring(6));
+                        JalvabexUI.PromptControl.ToastPrompt.Show(errInfo.ErrInfo.Substring(6));
                     });
                 }
                 else

@@ -10,10 +10,10 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Net.NetworkInformation;
-using SinaUI.Command;
-using SinaUI.Messaging;
-using SinaUI.MapTool;
-using SinaUI.PromptControl;
+using JalvabexUI.Command;
+using JalvabexUI.Messaging;
+using JalvabexUI.MapTool;
+using JalvabexUI.PromptControl;
 using CyneRel.Common;
 using CyneRel.Helper;
 using System.Windows.Threading;
@@ -32,7 +32,7 @@ namespace CyneRel.ViewModel
     /// Searches posts (tab index 0) or users (tab index 1) one page at a time. It also tracks
     /// whether the searched topic is followed.
     /// </summary>
-    public class SearchViewModel : SinaUI.ViewModel.ViewModelBase
+    public class SearchViewModel : JalvabexUI.ViewModel.ViewModelBase
     {
         /// <summary>
         /// One flag per request kind. netCallback clears each one by service type, so at most one
@@ -62,7 +62,7 @@ namespace CyneRel.ViewModel
 
         private string _keyword;
 
-        private string _refreshLoadingTitle = Languages.WeiboLanguages.Searching;
+        private string _refreshLoadingTitle = Languages.TalnenexLanguages.Searching;
 
         private int _searchSelectIndex;
 
@@ -79,7 +79,7 @@ namespace CyneRel.ViewModel
         int weiboStartPage = 1;
         int userStartPage = 1;
 
-        public SearchViewModel(SinaUI.Sevices.INavigationService nav, string pageUri)
+        public SearchViewModel(JalvabexUI.Sevices.INavigationService nav, string pageUri)
             : base(nav)
         {
             this.WeiboResults = new ObservableCollection<JStatus>();
@@ -92,7 +92,7 @@ namespace CyneRel.ViewModel
 
         public override void IsBeingActivated()
         {
-            Keyword = SinaUI.Sevices.Tombstoning.Load<string>(string.Format("SearchKeyword_{0}", currentPageUri), null);
+            Keyword = JalvabexUI.Sevices.Tombstoning.Load<string>(string.Format("SearchKeyword_{0}", currentPageUri), null);
             // The keyword must be loaded first. Setting the index then starts a post search when a
             // keyword was restored and the post list is empty.
             SearchSelectIndex = 0;
@@ -101,7 +101,7 @@ namespace CyneRel.ViewModel
 
         public override void IsBeingDeactivated()
         {
-            SinaUI.Sevices.Tombstoning.Save(string.Format("SearchKeyword_{0}", currentPageUri), Keyword);
+            JalvabexUI.Sevices.Tombstoning.Save(string.Format("SearchKeyword_{0}", currentPageUri), Keyword);
             base.IsBeingDeactivated();
         }
 
@@ -221,7 +221,7 @@ namespace CyneRel.ViewModel
                 // Loads the next page onto the existing results without clearing them.
                 return this._getMoreCommand ?? (this._getMoreCommand = new DelegateCommand(() =>
                 {
-                    this.RefreshLoadingTitle = Languages.WeiboLanguages.loading;
+                    this.RefreshLoadingTitle = Languages.TalnenexLanguages.loading;
                     if (this.SearchSelectIndex == 0)
                     {
                         this.SearchWeibo();
@@ -242,7 +242,7 @@ namespace CyneRel.ViewModel
                 {
                     if (!string.IsNullOrEmpty(Keyword))
                     {
-                        this.RefreshLoadingTitle = Languages.WeiboLanguages.Searching;
+                        this.RefreshLoadingTitle = Languages.TalnenexLanguages.Searching;
                         if (this.SearchSelectIndex == 0)
                         {
                             // Refresh restarts from page 1 with an empty list for the current tab.
@@ -277,7 +277,7 @@ namespace CyneRel.ViewModel
             {
                 return this._searchCommand ?? (this._searchCommand = new DelegateCommand(() =>
                 {
-                    this.RefreshLoadingTitle = Languages.WeiboLanguages.Searching;
+                    this.RefreshLoadingTitle = Languages.TalnenexLanguages.Searching;
                     this.DoSearch(true);
                 }));
             }
@@ -572,7 +572,7 @@ namespace CyneRel.ViewModel
                     CurTopicId = (response as TalbeVo.Model.JObjectDefine.TopicId).Value;
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        ToastPrompt.Show(Languages.WeiboLanguages.FollowSuccess);
+                        ToastPrompt.Show(Languages.TalnenexLanguages.FollowSuccess);
                         Messenger.Default.Send<bool>(true, "SearchIsFollowedTopic");
                     }
                                 );
@@ -582,7 +582,7 @@ namespace CyneRel.ViewModel
                     CurTopicId = "";
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        ToastPrompt.Show(Languages.WeiboLanguages.CancelFollowSuccess);
+                        ToastPrompt.Show(Languages.TalnenexLanguages.CancelFollowSuccess);
                         Messenger.Default.Send<bool>(false, "SearchIsFollowedTopic");
                     });
                 }

@@ -1,21 +1,21 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using SinaUI.ViewModel;
-using SinaUI.Sevices;
+using JalvabexUI.ViewModel;
+using JalvabexUI.Sevices;
 using TalbeVo.Model.JObjectDefine;
 using CyneRel.UIAdapter;
 using TalbeVo;
-using SinaUI.Command;
+using JalvabexUI.Command;
 using GB2312;
 using TalbeVo.Model;
 using CyneRel.Model;
 using System.Windows;
-using SinaUI.Messaging;
+using JalvabexUI.Messaging;
 
 namespace CyneRel.ViewModel
 {
-    public class SelectChatUserViewModel : SinaUI.ViewModel.ViewModelBase
+    public class SelectChatUserViewModel : JalvabexUI.ViewModel.ViewModelBase
     {
         private ObservableCollection<JUser> _followersDisplay;
 

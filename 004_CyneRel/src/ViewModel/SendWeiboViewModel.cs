@@ -98,9 +98,9 @@ namespace CyneRel.ViewModel
         /// not come from a draft.
         /// </summary>
         public int SendingQueueId = -1;
-        private string _refreshLoadingTitle = WeiboLanguages.SendingWeibo;
+        private string _refreshLoadingTitle = TalnenexLanguages.SendingWeibo;
         private int _cursorPosition = -1;
-        private string _title = WeiboLanguages.NewWeibo;
+        private string _title = TalnenexLanguages.NewWeibo;
         private int _remainCount = 140;
 
         public SendWeiboViewModel(INavigationService service)
@@ -297,20 +297,20 @@ namespace CyneRel.ViewModel
                     case SendWeiboType.FeedBack:
                         IsRetweetVisible = false;
                         IsCommentVisible = false;
-                        Title = WeiboLanguages.UserFeedBack.ToUpper();
+                        Title = TalnenexLanguages.UserFeedBack.ToUpper();
                         IsCommentToOriginVisible = false;
                         break;
                     case SendWeiboType.NewWeibo:
                         IsRetweetVisible = false;
                         IsCommentVisible = false;
-                        Title = WeiboLanguages.NewWeibo.ToUpper();
+                        Title = TalnenexLanguages.NewWeibo.ToUpper();
                         IsCommentToOriginVisible = false;
                         break;
                     case SendWeiboType.Comment:
                         IsRetweetVisible = true;
                         IsCommentVisible = false;
                         IsCommentToOriginVisible = false;
-                        Title = WeiboLanguages.CommentWeibo.ToUpper();
+                        Title = TalnenexLanguages.CommentWeibo.ToUpper();
                         // The quoted original is appended once. The flag is cleared here so a
                         // later type change does not append it again.
                         if (IsCommentRetweetStatus && SendingQueueId == -1)
@@ -320,13 +320,13 @@ namespace CyneRel.ViewModel
                         IsCommentRetweetStatus = false;
                         break;
                     case SendWeiboType.Retweet:
-                        Title = WeiboLanguages.RepostWeibo.ToUpper();
+                        Title = TalnenexLanguages.RepostWeibo.ToUpper();
                         IsRetweetVisible = false;
                         IsCommentVisible = true;
                         IsCommentToOriginVisible = false;
                         break;
                     case SendWeiboType.RetweetRetweet:
-                        Title = WeiboLanguages.RepostWeibo.ToUpper();
+                        Title = TalnenexLanguages.RepostWeibo.ToUpper();
                         IsRetweetVisible = false;
                         IsCommentVisible = true;
                         IsCommentToOriginVisible = true;
@@ -335,12 +335,12 @@ namespace CyneRel.ViewModel
                         IsRetweetVisible = true;
                         IsCommentVisible = false;
                         IsCommentToOriginVisible = false;
-                        Title = WeiboLanguages.ReplyComment.ToUpper() + " " + WeiboLanguages.To.ToUpper() + " " + CommentForReplyCommentUser;
+                        Title = TalnenexLanguages.ReplyComment.ToUpper() + " " + TalnenexLanguages.To.ToUpper() + " " + CommentForReplyCommentUser;
                         // A fresh reply starts with the prefix "Reply@user:".
                         // CommentAndReplyComment treats an unchanged prefix as empty input.
                         if (SendingQueueId == -1)
                         {
-                            Status = WeiboLanguages.Reply + "@" + CommentForReplyCommentUser + ":";
+                            Status = TalnenexLanguages.Reply + "@" + CommentForReplyCommentUser + ":";
                         }
                         break;
                 }
@@ -365,9 +365,9 @@ namespace CyneRel.ViewModel
                 {
                     if (!IsLandscapeView)
                     {
-                        return string.Format(WeiboLanguages.CommentSimultaneously, RetweetStatus.User.DisplayName);
+                        return string.Format(TalnenexLanguages.CommentSimultaneously, RetweetStatus.User.DisplayName);
                     }
-                    return string.Format(WeiboLanguages.CommentSimultaneously, RetweetStatus.User.ScreenName);
+                    return string.Format(TalnenexLanguages.CommentSimultaneously, RetweetStatus.User.ScreenName);
                 }
                 return "";
             }
@@ -381,9 +381,9 @@ namespace CyneRel.ViewModel
                 {
                     if (!IsLandscapeView)
                     {
-                        return string.Format(WeiboLanguages.CommentToOriginSimultaneously, RetweetStatus.RetweetedStatus.User.DisplayName);
+                        return string.Format(TalnenexLanguages.CommentToOriginSimultaneously, RetweetStatus.RetweetedStatus.User.DisplayName);
                     }
-                    return string.Format(WeiboLanguages.CommentToOriginSimultaneously, RetweetStatus.RetweetedStatus.User.ScreenName);
+                    return string.Format(TalnenexLanguages.CommentToOriginSimultaneously, RetweetStatus.RetweetedStatus.User.ScreenName);
                 }
                 return "";
             }
@@ -568,7 +568,7 @@ namespace CyneRel.ViewModel
                     StandardTileData tileData = new StandardTileData
                     {
                         BackgroundImage = new Uri("/Skins/Image/Common/WriteWeiboTileBG.png", UriKind.Relative),
-                        Title = WeiboLanguages.SendWeibo
+                        Title = TalnenexLanguages.SendWeibo
                     };
                     // Pins only when no tile for this page exists yet.
                     if (!ShellTileHelper.IsPinned(ResourceConstants.SendWeiboPinUrl))
@@ -632,11 +632,11 @@ namespace CyneRel.ViewModel
                             {
                                 if (!string.IsNullOrEmpty(UploadImagePath))
                                 {
-                                    newWeibo._content = WeiboLanguages.ShareImage;
+                                    newWeibo._content = TalnenexLanguages.ShareImage;
                                 }
                                 else if (!string.IsNullOrEmpty(latitude))
                                 {
-                                    newWeibo._content = WeiboLanguages.ShareLocation;
+                                    newWeibo._content = TalnenexLanguages.ShareLocation;
                                 }
                             }
                             else
@@ -716,7 +716,7 @@ namespace CyneRel.ViewModel
                     // new draft.
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        ToastPrompt.Show(WeiboLanguages.SaveDraftSuccess);
+                        ToastPrompt.Show(TalnenexLanguages.SaveDraftSuccess);
                         DraftQueueId = "";
                         SendingQueueId = -1;
                         ViewModelLocator.Instance.SendingQueueVM.RefreshCommand.Execute(null);
@@ -734,7 +734,7 @@ namespace CyneRel.ViewModel
                     // Sending over the limit is refused. The same check covers every post type.
                     if (RemainCount < 0)
                     {
-                        ToastPrompt.Show(WeiboLanguages.RetweetReasonOutOfLimit);
+                        ToastPrompt.Show(TalnenexLanguages.RetweetReasonOutOfLimit);
                         return;
                     }
 
@@ -759,7 +759,7 @@ namespace CyneRel.ViewModel
                                 _isComment = cmt,
                                 _messageText = Status
                             };
-                            SendWeibo(ServiceType.Repost, repostMessage, WeiboLanguages.Repost + " " + RetweetStatus.User.ScreenName);
+                            SendWeibo(ServiceType.Repost, repostMessage, TalnenexLanguages.Repost + " " + RetweetStatus.User.ScreenName);
                             break;
                         case SendWeiboType.Comment:
                             CommentAndReplyComment(false);
@@ -785,7 +785,7 @@ namespace CyneRel.ViewModel
             {
                 try
                 {
-                    MessageBox.Show(WeiboLanguages.NullContentTip);
+                    MessageBox.Show(TalnenexLanguages.NullContentTip);
                 }
                 catch { }
 
@@ -799,7 +799,7 @@ namespace CyneRel.ViewModel
                 MessageBoxResult mbr = MessageBoxResult.Cancel;
                 try
                 {
-                    mbr = MessageBox.Show(WeiboLanguages.UploadingLocation, "", MessageBoxButton.OKCancel);
+                    mbr = MessageBox.Show(TalnenexLanguages.UploadingLocation, "", MessageBoxButton.OKCancel);
                 }
                 catch { }
 
@@ -821,7 +821,7 @@ namespace CyneRel.ViewModel
                 {
                     UploadPic pic = new UploadPic()
                     {
-                        _messageText = (null != Status && Status.Length > 0) ? Status : WeiboLanguages.ShareImage,
+                        _messageText = (null != Status && Status.Length > 0) ? Status : TalnenexLanguages.ShareImage,
                         _picPath = UploadImagePath,
                         _lat = lat,
                         _long = lon,
@@ -829,7 +829,7 @@ namespace CyneRel.ViewModel
                         _poiTitle = poiTitle
                     };
                     svType = ServiceType.UploadPicLocation;
-                    SendWeibo(svType, pic, WeiboLanguages.Me);
+                    SendWeibo(svType, pic, TalnenexLanguages.Me);
 
                 }
                 else
@@ -838,7 +838,7 @@ namespace CyneRel.ViewModel
                     {
                         UploadPic pic = new UploadPic()
                         {
-                            _messageText = (null != Status && Status.Length > 0) ? Status : WeiboLanguages.ShareImage,
+                            _messageText = (null != Status && Status.Length > 0) ? Status : TalnenexLanguages.ShareImage,
                             _picPath = UploadImagePath,
                             _lat = lat,
                             _long = lon,
@@ -846,7 +846,7 @@ namespace CyneRel.ViewModel
                             _poiTitle = poiTitle
                         };
                         svType = ServiceType.UploadPicLocation;
-                        SendWeibo(svType, pic, WeiboLanguages.Me);
+                        SendWeibo(svType, pic, TalnenexLanguages.Me);
                     };
                 }
             }
@@ -854,14 +854,14 @@ namespace CyneRel.ViewModel
             {
                 UploadMessage msg = new UploadMessage()
                 {
-                    _status = (null != Status && Status.Length > 0) ? Status : WeiboLanguages.ShareLocation,
+                    _status = (null != Status && Status.Length > 0) ? Status : TalnenexLanguages.ShareLocation,
                     _lat = lat,
                     _long = lon,
                     _poiID = poiID,
                     _poiTitle = poiTitle
                 };
 
-                SendWeibo(svType, msg, WeiboLanguages.Me);
+                SendWeibo(svType, msg, TalnenexLanguages.Me);
             }
         }
 
@@ -873,13 +873,13 @@ namespace CyneRel.ViewModel
         {
             if (string.IsNullOrEmpty(Status))
             {
-                System.Windows.MessageBox.Show(WeiboLanguages.InputComment);
+                System.Windows.MessageBox.Show(TalnenexLanguages.InputComment);
                 return;
             }
 
-            if (isReplyComment && Status == WeiboLanguages.Reply + "@" + CommentForReplyCommentUser + ":")
+            if (isReplyComment && Status == TalnenexLanguages.Reply + "@" + CommentForReplyCommentUser + ":")
             {
-                MessageBox.Show(WeiboLanguages.InputComment);
+                MessageBox.Show(TalnenexLanguages.InputComment);
                 return;
             }
             
@@ -924,7 +924,7 @@ namespace CyneRel.ViewModel
                 svType = ServiceType.ReplyComment;
             }
 
-            SendWeibo(svType, cmt, WeiboLanguages.Comment + " " + CommentForReplyCommentUser);
+            SendWeibo(svType, cmt, TalnenexLanguages.Comment + " " + CommentForReplyCommentUser);
         }
 
         /// <summary>
@@ -953,7 +953,7 @@ namespace CyneRel.ViewModel
                 _isComment = cmt,
                 _messageText = Status
             };
-            SendWeibo(ServiceType.Repost, repostMessage, WeiboLanguages.Repost + " " + RetweetStatus.User.ScreenName);
+            SendWeibo(ServiceType.Repost, repostMessage, TalnenexLanguages.Repost + " " + RetweetStatus.User.ScreenName);
         }
 
         /// <summary>
@@ -966,13 +966,13 @@ namespace CyneRel.ViewModel
 #region save weibo
             CmdBase data = null;
             ServiceType svType = ServiceType.UploadMessageLocation;
-            string preText = WeiboLanguages.Me;
+            string preText = TalnenexLanguages.Me;
 
             if (string.IsNullOrEmpty(Status) && string.IsNullOrEmpty(UploadImagePath) && string.IsNullOrEmpty(latitude) && string.IsNullOrEmpty(longitude))
             {
                 try
                 {
-                    MessageBox.Show(WeiboLanguages.NullContentTip);
+                    MessageBox.Show(TalnenexLanguages.NullContentTip);
                 }
                 catch { }
 
@@ -984,7 +984,7 @@ namespace CyneRel.ViewModel
                 MessageBoxResult result = MessageBoxResult.Cancel;
                 try
                 {
-                    result = MessageBox.Show(WeiboLanguages.UploadingLocation, "", MessageBoxButton.OKCancel);
+                    result = MessageBox.Show(TalnenexLanguages.UploadingLocation, "", MessageBoxButton.OKCancel);
                 }
                 catch { }
 
@@ -1003,7 +1003,7 @@ namespace CyneRel.ViewModel
             {
                 data = new UploadPic()
                 {
-                    _messageText = (null != Status && Status.Length > 0) ? Status : WeiboLanguages.ShareImage,
+                    _messageText = (null != Status && Status.Length > 0) ? Status : TalnenexLanguages.ShareImage,
                     _picPath = UploadImagePath,
                     _lat = lat,
                     _long = lon,
@@ -1011,20 +1011,20 @@ namespace CyneRel.ViewModel
                     _poiTitle = poiTitle
                 };
                 svType1 = ServiceType.UploadPicLocation;
-                SendWeibo(svType1, data, WeiboLanguages.Me);
+                SendWeibo(svType1, data, TalnenexLanguages.Me);
             }
             else
             {
                 data = new UploadMessage()
                 {
-                    _status = (null != Status && Status.Length > 0) ? Status : WeiboLanguages.ShareLocation,
+                    _status = (null != Status && Status.Length > 0) ? Status : TalnenexLanguages.ShareLocation,
                     _lat = lat,
                     _long = lon,
                     _poiID = poiID,
                     _poiTitle = poiTitle
                 };
 
-                SendWeibo(svType1, data, WeiboLanguages.Me);
+                SendWeibo(svType1, data, TalnenexLanguages.Me);
             }
             RequestQueue.InserNetRequest(svType, data, preText, this.SendingQueueId, true);
             Logger.Info("end save status into sending queue..");
@@ -1108,7 +1108,7 @@ namespace CyneRel.ViewModel
             {
                 return _attachLocationCommand ?? (_attachLocationCommand = new DelegateCommand(() =>
                 {
-                    if (!SettingHelper.IsAllowAccessLocation(WeiboLanguages.UseLocation + " ?"))
+                    if (!SettingHelper.IsAllowAccessLocation(TalnenexLanguages.UseLocation + " ?"))
                     {
                         return;
                     }
@@ -1210,7 +1210,7 @@ namespace CyneRel.ViewModel
                     longitude = "";
                     HasLocation = false;
                     IsGif = false;
-                    string locationText = WeiboLanguages.ShareLocation + "#" + Address + "#";
+                    string locationText = TalnenexLanguages.ShareLocation + "#" + Address + "#";
                     if (!string.IsNullOrEmpty(Status) && Status.Contains(locationText))
                     {
                         Status = Status.Replace(locationText, "");
@@ -1355,7 +1355,7 @@ namespace CyneRel.ViewModel
             {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    string locationText = WeiboLanguages.ShareLocation + "#" + value + "#";
+                    string locationText = TalnenexLanguages.ShareLocation + "#" + value + "#";
                     if (string.IsNullOrEmpty(Status))
                     {
                         Status = locationText;
@@ -1367,7 +1367,7 @@ namespace CyneRel.ViewModel
                         // itself instead of gaining a second copy. Otherwise the old marker is
                         // swapped, so "ShareLocation#A#" becomes "ShareLocation#B#".
                         string oldAddress = string.IsNullOrEmpty(_address) ? value : _address;
-                        string oldLocationText = WeiboLanguages.ShareLocation + "#" + oldAddress + "#";
+                        string oldLocationText = TalnenexLanguages.ShareLocation + "#" + oldAddress + "#";
                         if (Status.Contains(oldLocationText))
                         {
                             Status = Status.Replace(oldLocationText, locationText);
@@ -1516,7 +1516,7 @@ namespace CyneRel.ViewModel
                                     }
                                 }
                             }
-                            RefreshLoadingTitle = WeiboLanguages.SendingWeibo;
+                            RefreshLoadingTitle = TalnenexLanguages.SendingWeibo;
                             IsBusy = false;
                         });
                 };
@@ -1553,7 +1553,7 @@ namespace CyneRel.ViewModel
                 {
                     if (IsSendWeiboOnly)
                     {
-                        ToastPrompt.Show(WeiboLanguages.SendWeiboSuccess);
+                        ToastPrompt.Show(TalnenexLanguages.SendWeiboSuccess);
                         DispatcherTimer dt = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(2) };
                         dt.Tick += new EventHandler((e1, e2) =>
                         {
@@ -1584,7 +1584,7 @@ namespace CyneRel.ViewModel
                         {
                             ToastPrompt tp = new ToastPrompt()
                             {
-                                Message = WeiboLanguages.QuickSendFailAlert,
+                                Message = TalnenexLanguages.QuickSendFailAlert,
                                 MillisecondsUntilHidden = 4000
                             };
                             tp.Show();
@@ -1738,7 +1738,7 @@ namespace CyneRel.ViewModel
                 if (cmt._ifRepost)
                 {
                     this.IsRetweet = true;
-                    if (cmt._commentText.Contains(WeiboLanguages.Reply + "@"))
+                    if (cmt._commentText.Contains(TalnenexLanguages.Reply + "@"))
                     {
                         this.CurrentType = SendWeiboType.ReplyComment;
                         this.CommentForReplyCommentText = "";
@@ -1826,7 +1826,7 @@ namespace CyneRel.ViewModel
             {
                 DefaultGeo = null;
 
-                if (Status.Contains(WeiboLanguages.ShareLocation + "#" + geoList.Geos[0].Address + "#"))
+                if (Status.Contains(TalnenexLanguages.ShareLocation + "#" + geoList.Geos[0].Address + "#"))
                 {
                     DefaultGeo = geoList.Geos[0];
                     Address = geoList.Geos[0].Address;
@@ -1838,10 +1838,10 @@ namespace CyneRel.ViewModel
                 // result is "Park". With no closing "#", j is negative and Address is left as is.
                 if (null == DefaultGeo)
                 {
-                    int i = Status.IndexOf(WeiboLanguages.ShareLocation + "#");
+                    int i = Status.IndexOf(TalnenexLanguages.ShareLocation + "#");
                     if (-1 != i)
                     {
-                        i += (WeiboLanguages.ShareLocation + "#").Length;
+                        i += (TalnenexLanguages.ShareLocation + "#").Length;
                         int j = Status.IndexOf("#", i) - i;
                         if (j >= 0)
                             Address = Status.Substring(i, j);

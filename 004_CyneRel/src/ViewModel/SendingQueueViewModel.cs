@@ -194,7 +194,7 @@ namespace CyneRel.ViewModel
                     ViewModelLocator.Instance.SendWeiBoViewModel.RetweetStatus = tempStatus;
                     // Strips the localized comment word and its following space from the prefix,
                     // and passes the rest on as the reply-to user.
-                    ViewModelLocator.Instance.SendWeiBoViewModel.CommentForReplyCommentUser = p.Prefix.Replace(WeiboLanguages.Comment + " ", "");
+                    ViewModelLocator.Instance.SendWeiBoViewModel.CommentForReplyCommentUser = p.Prefix.Replace(TalnenexLanguages.Comment + " ", "");
 
                     ViewModelLocator.Instance.SendWeiBoViewModel.RestoreQueueCommand.Execute(RequestQueue.GetCmdBase(p));
 
@@ -211,7 +211,7 @@ namespace CyneRel.ViewModel
             {
                 return _deleteCommand ?? (_deleteCommand = new DelegateCommand<QueueItem>(p =>
                 {
-                    if (MessageBox.Show(WeiboLanguages.DeleteConfirmMsg, WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel) !=
+                    if (MessageBox.Show(TalnenexLanguages.DeleteConfirmMsg, TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel) !=
                         MessageBoxResult.OK)
                         return;
 
@@ -303,7 +303,7 @@ namespace CyneRel.ViewModel
             {
                 return _deleteDraftCommand ?? (_deleteDraftCommand = new DelegateCommand<DraftItem>(p =>
                 {
-                    if (MessageBox.Show(WeiboLanguages.DeleteConfirmMsg, WeiboLanguages.DeleteConfirm,
+                    if (MessageBox.Show(TalnenexLanguages.DeleteConfirmMsg, TalnenexLanguages.DeleteConfirm,
                                         MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                         return;
 
@@ -313,7 +313,7 @@ namespace CyneRel.ViewModel
                     // own list removal.
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+                        ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
                     });
                 }));
 
@@ -334,7 +334,7 @@ namespace CyneRel.ViewModel
                     if (Drafts.Count == 0)
                         return;
 
-                    if (MessageBox.Show(WeiboLanguages.DeleteConfirmMsg, WeiboLanguages.DeleteConfirm,
+                    if (MessageBox.Show(TalnenexLanguages.DeleteConfirmMsg, TalnenexLanguages.DeleteConfirm,
                                     MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                         return;
 
@@ -345,7 +345,7 @@ namespace CyneRel.ViewModel
                             if (DataMgr.Instance.DeleteAllDraft(fileState.Draft))
                             {
                                 Drafts.Clear();
-                                ToastPrompt.Show(WeiboLanguages.DeleteSuccess);
+                                ToastPrompt.Show(TalnenexLanguages.DeleteSuccess);
                             }
                         });
 

@@ -449,7 +449,7 @@ namespace CyneRel.ViewModel
                 if (value.Value != "Auto")
                 {
                     var ci = new System.Globalization.CultureInfo(value.Value);
-                    Languages.WeiboLanguages.Culture = ci;
+                    Languages.TalnenexLanguages.Culture = ci;
                     System.Threading.Thread.CurrentThread.CurrentCulture = ci;
                     System.Threading.Thread.CurrentThread.CurrentUICulture =ci;
                 }
@@ -457,7 +457,7 @@ namespace CyneRel.ViewModel
                 {
                     // Auto follows the current UI culture for resources and leaves the thread
                     // cultures unchanged.
-                    Languages.WeiboLanguages.Culture = System.Globalization.CultureInfo.CurrentUICulture;
+                    Languages.TalnenexLanguages.Culture = System.Globalization.CultureInfo.CurrentUICulture;
                 }
                 if (_selectLang.Key != null &&
                     _selectLang.Key != value.Key)
@@ -471,7 +471,7 @@ namespace CyneRel.ViewModel
                 }
                 _selectLang = value;
                 // Takes the culture name, for example "zh-CN".
-                TalbeVo.NetEngine.CurrentLanguage = Languages.WeiboLanguages.Culture.ToString();
+                TalbeVo.NetEngine.CurrentLanguage = Languages.TalnenexLanguages.Culture.ToString();
                 RaisePropertyChanged(() => SelectLang);
             }
         }
@@ -553,10 +553,10 @@ namespace CyneRel.ViewModel
         {
             Langs = new Dictionary<string, string>()
             {
-                {Languages.WeiboLanguages.AutoLang,  "Auto" },
-                {Languages.WeiboLanguages.SimplifiedChinese,  "zh-CN"},
-                {Languages.WeiboLanguages.TraditionChinese,  "zh-HK"},
-                {Languages.WeiboLanguages.English,  "en-US"}
+                {Languages.TalnenexLanguages.AutoLang,  "Auto" },
+                {Languages.TalnenexLanguages.SimplifiedChinese,  "zh-CN"},
+                {Languages.TalnenexLanguages.TraditionChinese,  "zh-HK"},
+                {Languages.TalnenexLanguages.English,  "en-US"}
             };
             Themes = new Dictionary<string, Uri>();
             ReadModes = new Dictionary<string, ReadingMode>();
@@ -679,7 +679,7 @@ namespace CyneRel.ViewModel
                         ImageDLoader.ClearAllImage();
                         CyneRel.Service.MessageMgr.ClearAllMessage();
                         string msg = "";
-                        msg = (DataMgr.Instance.ClearAllCaches(this.DataCount)) ? WeiboLanguages.ClearSucess : WeiboLanguages.ClearFailed;
+                        msg = (DataMgr.Instance.ClearAllCaches(this.DataCount)) ? TalnenexLanguages.ClearSucess : TalnenexLanguages.ClearFailed;
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
                             ToastPrompt.Show(msg);
@@ -773,7 +773,7 @@ namespace CyneRel.ViewModel
                         {
                             To = DataMgr.Instance.LogEmail,
                             Cc = "",
-                            Subject = Languages.WeiboLanguages.EmailLogTopic,
+                            Subject = Languages.TalnenexLanguages.EmailLogTopic,
                             Body = logInfo
                         };
                         ect.Show();
@@ -1021,7 +1021,7 @@ namespace CyneRel.ViewModel
                 // Periodic tasks cannot expire more than 14 days ahead. Since this runs on every
                 // activation, each activation renews the window.
                 periodicTask.ExpirationTime = System.DateTime.Now.AddDays(14);
-                periodicTask.Description = WeiboLanguages.WeiboTaskDescription;
+                periodicTask.Description = TalnenexLanguages.WeiboTaskDescription;
                 ScheduledActionService.Add(periodicTask);
             }
             catch (Exception ex)
@@ -1045,22 +1045,22 @@ namespace CyneRel.ViewModel
             if (min == 0)
             {
                 if (sec == 0)
-                { return Languages.WeiboLanguages.Close; }
+                { return Languages.TalnenexLanguages.Close; }
                 else
                 {
-                    return string.Format("{0} " + ((sec > 1) ? Languages.WeiboLanguages.Seconds : Languages.WeiboLanguages.Second), sec.ToString());
+                    return string.Format("{0} " + ((sec > 1) ? Languages.TalnenexLanguages.Seconds : Languages.TalnenexLanguages.Second), sec.ToString());
                 }
             }
             else
             {
                 if (sec == 0)
                 {
-                    return string.Format("{0} " + ((min > 1) ? Languages.WeiboLanguages.Minutes : Languages.WeiboLanguages.Minute), min.ToString());
+                    return string.Format("{0} " + ((min > 1) ? Languages.TalnenexLanguages.Minutes : Languages.TalnenexLanguages.Minute), min.ToString());
                 }
                 else
                 {
-                    return string.Format("{0} " + ((min > 1) ? Languages.WeiboLanguages.Minutes : Languages.WeiboLanguages.Minute) +
-                         "{1} " + ((sec > 1) ? Languages.WeiboLanguages.Seconds : Languages.WeiboLanguages.Second),
+                    return string.Format("{0} " + ((min > 1) ? Languages.TalnenexLanguages.Minutes : Languages.TalnenexLanguages.Minute) +
+                         "{1} " + ((sec > 1) ? Languages.TalnenexLanguages.Seconds : Languages.TalnenexLanguages.Second),
                          min.ToString(),
                          sec.ToString());
                 }
@@ -1139,27 +1139,27 @@ namespace CyneRel.ViewModel
             // elsewhere (AdvancedDark theme, Auto language) depend on the insertion order used
             // here.
             FontSizeList.Clear();
-            FontSizeList.Add(WeiboLanguages.Small, 20);
-            FontSizeList.Add(WeiboLanguages.Middle, 22);
-            FontSizeList.Add(WeiboLanguages.Big, 24);
+            FontSizeList.Add(TalnenexLanguages.Small, 20);
+            FontSizeList.Add(TalnenexLanguages.Middle, 22);
+            FontSizeList.Add(TalnenexLanguages.Big, 24);
             ImageQualityList.Clear();
-            ImageQualityList.Add(WeiboLanguages.Low, NetDefine.ImageQuality.Low);
-            ImageQualityList.Add(WeiboLanguages.Middle, NetDefine.ImageQuality.Middle);
-            ImageQualityList.Add(WeiboLanguages.High, NetDefine.ImageQuality.High);
+            ImageQualityList.Add(TalnenexLanguages.Low, NetDefine.ImageQuality.Low);
+            ImageQualityList.Add(TalnenexLanguages.Middle, NetDefine.ImageQuality.Middle);
+            ImageQualityList.Add(TalnenexLanguages.High, NetDefine.ImageQuality.High);
 
             Themes.Clear();
-            Themes.Add(WeiboLanguages.AdvancedDark, new Uri("/CyneRel;component/Skins/Resource/AdvancedDark.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.YellowTheme, new Uri("/CyneRel;component/Skins/Resource/LightTheme.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.Black, new Uri("/CyneRel;component/Skins/Resource/DarkTheme.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.SystemDark, new Uri("/CyneRel;component/Skins/Resource/SystemDark.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.SkyBlue, new Uri("/CyneRel;component/Skins/Resource/SkyBlue.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.Pink, new Uri("/CyneRel;component/Skins/Resource/Pink.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.GrassGreen, new Uri("/CyneRel;component/Skins/Resource/GrassGreen.xaml", UriKind.Relative));
-            Themes.Add(WeiboLanguages.Coffee, new Uri("/CyneRel;component/Skins/Resource/Coffee.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.AdvancedDark, new Uri("/CyneRel;component/Skins/Resource/AdvancedDark.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.YellowTheme, new Uri("/CyneRel;component/Skins/Resource/LightTheme.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.Black, new Uri("/CyneRel;component/Skins/Resource/DarkTheme.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.SystemDark, new Uri("/CyneRel;component/Skins/Resource/SystemDark.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.SkyBlue, new Uri("/CyneRel;component/Skins/Resource/SkyBlue.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.Pink, new Uri("/CyneRel;component/Skins/Resource/Pink.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.GrassGreen, new Uri("/CyneRel;component/Skins/Resource/GrassGreen.xaml", UriKind.Relative));
+            Themes.Add(TalnenexLanguages.Coffee, new Uri("/CyneRel;component/Skins/Resource/Coffee.xaml", UriKind.Relative));
             ReadModes.Clear();
-            ReadModes.Add(WeiboLanguages.PreviewImageMode, ReadingMode.PreviewImage);
-            ReadModes.Add(WeiboLanguages.ClassicMode, ReadingMode.Classic);
-            ReadModes.Add(WeiboLanguages.NoImageMode, ReadingMode.NoImage);
+            ReadModes.Add(TalnenexLanguages.PreviewImageMode, ReadingMode.PreviewImage);
+            ReadModes.Add(TalnenexLanguages.ClassicMode, ReadingMode.Classic);
+            ReadModes.Add(TalnenexLanguages.NoImageMode, ReadingMode.NoImage);
 
             IntervalMap.Clear();
             IntervalMap.Add(ConvertIntToInterval(0), 0);
@@ -1185,9 +1185,9 @@ namespace CyneRel.ViewModel
             SelectReadMode = ReadModes.First(x => x.Value == SelectReadMode.Value);
             SelectedInterval = IntervalMap.First(x => x.Value == SelectedInterval.Value);
             
-            ViewModelLocator.Instance.MainUserPageVM.TimelineTitle = WeiboLanguages.MainPage;
+            ViewModelLocator.Instance.MainUserPageVM.TimelineTitle = TalnenexLanguages.MainPage;
             ViewModelLocator.Instance.MainUserPageVM.WeiboLoadMoreTitle = Constants.LoadMore;
-            ViewModelLocator.Instance.MainUserPageVM.RefreshLoadingTitle = WeiboLanguages.loading;
+            ViewModelLocator.Instance.MainUserPageVM.RefreshLoadingTitle = TalnenexLanguages.loading;
             ViewModelLocator.Instance.MainUserPageVM.SetTimelineTitle();
 
             ViewModelLocator.Instance.MainUserPageVM.RefreshSquareTiles();

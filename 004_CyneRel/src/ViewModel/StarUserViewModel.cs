@@ -8,10 +8,10 @@ using CyneRel.Common;
 using CyneRel.Helper;
 using CyneRel.Model;
 using CyneRel.Service;
-using SinaUI.Command;
-using SinaUI.PromptControl;
-using SinaUI.Sevices;
-using SinaUI.ViewModel;
+using JalvabexUI.Command;
+using JalvabexUI.PromptControl;
+using JalvabexUI.Sevices;
+using JalvabexUI.ViewModel;
 using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
 
@@ -25,7 +25,7 @@ namespace CyneRel.ViewModel
     {
         public ObservableCollection<RecommendUser> StarUsers { get; set; }
 
-        private string _refreshLoadingTitle = WeiboLanguages.loading;
+        private string _refreshLoadingTitle = TalnenexLanguages.loading;
         /// <summary>
         /// Sent as both the page and the requestId. The value "1" tells the callback to clear the
         /// list.
@@ -76,7 +76,7 @@ namespace CyneRel.ViewModel
 
         public string PageTitle
         {
-            get { return WeiboLanguages.WeiboSquare.ToUpper(); }
+            get { return TalnenexLanguages.WeiboSquare.ToUpper(); }
         }
 
         private string _title;
@@ -280,7 +280,7 @@ namespace CyneRel.ViewModel
                         return;
                     }
 
-                    RefreshLoadingTitle = WeiboLanguages.loading;
+                    RefreshLoadingTitle = TalnenexLanguages.loading;
                     LoadStarUsers();
                 }));
             }
@@ -295,7 +295,7 @@ namespace CyneRel.ViewModel
                 {
                     // Page 1 makes requestId "1", so the callback clears the list before adding.
                     starUserPage = 1;
-                    RefreshLoadingTitle = WeiboLanguages.StatusLoading;
+                    RefreshLoadingTitle = TalnenexLanguages.StatusLoading;
                     LoadStarUsers();
                 }));
             }

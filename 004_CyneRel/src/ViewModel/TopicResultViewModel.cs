@@ -49,7 +49,7 @@ namespace CyneRel.ViewModel
         public string CurTopicId = "";
         
         private bool _isBusy;
-        private string _refreshLoadingTitle = WeiboLanguages.Searching;
+        private string _refreshLoadingTitle = TalnenexLanguages.Searching;
 
         /// <summary>
         /// Page number sent with the search, starting at 1. It advances only after a page that
@@ -199,7 +199,7 @@ namespace CyneRel.ViewModel
                        {
                            // Continues from weiboStartPage without clearing, so the next page is
                            // appended.
-                           RefreshLoadingTitle = WeiboLanguages.loading;
+                           RefreshLoadingTitle = TalnenexLanguages.loading;
                            SearchWeibo();
                        }));
             }
@@ -218,7 +218,7 @@ namespace CyneRel.ViewModel
                            // nothing.
                            if(!string.IsNullOrEmpty(this.Keyword))
                            {
-                               RefreshLoadingTitle = WeiboLanguages.Searching;
+                               RefreshLoadingTitle = TalnenexLanguages.Searching;
                                weiboStartPage = 1;
                                if (WeiboResults == null)
                                {
@@ -459,7 +459,7 @@ namespace CyneRel.ViewModel
                     this.CurTopicId = (response as TopicId).Value;
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        ToastPrompt.Show(WeiboLanguages.FollowSuccess);
+                        ToastPrompt.Show(TalnenexLanguages.FollowSuccess);
                         Messenger.Default.Send(true, "SearchIsFollowedTopic");
                         if (this.MyTrend != null)
                         {
@@ -472,7 +472,7 @@ namespace CyneRel.ViewModel
                     this.CurTopicId = "";
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
-                        ToastPrompt.Show(WeiboLanguages.CancelFollowSuccess);
+                        ToastPrompt.Show(TalnenexLanguages.CancelFollowSuccess);
                         Messenger.Default.Send(false, "SearchIsFollowedTopic");
                         if (this.MyTrend != null)
                         {

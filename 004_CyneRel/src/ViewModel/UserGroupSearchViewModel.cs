@@ -330,7 +330,7 @@ namespace CyneRel.ViewModel
                         // Rejects a contact the group being edited already holds.
                         if (ViewModelLocator.Instance.UserGroupEditVM.IsUserExists(p.Id))
                         {
-                            MessageBox.Show(WeiboLanguages.UserExitsInGroup);
+                            MessageBox.Show(TalnenexLanguages.UserExitsInGroup);
                             return;
                         }
 

@@ -38,7 +38,7 @@ namespace CyneRel.ViewModel
                 {
                     if (ViewModelLocator.Instance.UserGroupEditVM.IsUserExists(p.Id))
                     {
-                        MessageBox.Show(WeiboLanguages.UserExitsInGroup);
+                        MessageBox.Show(TalnenexLanguages.UserExitsInGroup);
                         return;
                     }
 

@@ -92,7 +92,7 @@ namespace CyneRel.ViewModel
             get
             {
                 // The welcome tip shows until at least one user or trend has been followed.
-                return (FollowedUserCount == 0 && FollowTrendCount == 0) ? WeiboLanguages.GuideWeclomeTip : WeiboLanguages.GuideResultTip;
+                return (FollowedUserCount == 0 && FollowTrendCount == 0) ? TalnenexLanguages.GuideWeclomeTip : TalnenexLanguages.GuideResultTip;
             }
         }
 

@@ -34,7 +34,7 @@ namespace CyneRel.ViewModel
 {
     public class UserProfileViewModel : ViewModelBase
     {
-        private string _refreshLoadingTitle = WeiboLanguages.loading;
+        private string _refreshLoadingTitle = TalnenexLanguages.loading;
 
         /// <summary>
         /// Each adapter fills its own observable collection and reports to AdapterCallBack.
@@ -120,7 +120,7 @@ namespace CyneRel.ViewModel
                            // whether to show the tip.
                            if (ShellTileHelper.PinedCount() >= 5)
                            {
-                               MessageBox.Show(WeiboLanguages.ExceedPinNumberTip);
+                               MessageBox.Show(TalnenexLanguages.ExceedPinNumberTip);
                                return;
                            }
                            Logger.Info("Pin request end");
@@ -231,7 +231,7 @@ namespace CyneRel.ViewModel
                                            RaisePropertyChanged(() => this.SelectUser);
                                            SelectUser.IsFollowing = false;
                                            IsFollowingChanged(false);
-                                           ToastPrompt.Show(WeiboLanguages.CancelFollowSuccess);
+                                           ToastPrompt.Show(TalnenexLanguages.CancelFollowSuccess);
                                        });
                                        DataMgr.Instance.UpdateAddressbookUser(user, false);
                                }, (err, type) =>
@@ -263,7 +263,7 @@ namespace CyneRel.ViewModel
                                            RaisePropertyChanged(() => this.SelectUser);
                                            SelectUser.IsFollowing = true;
                                            IsFollowingChanged(true);
-                                           ToastPrompt.Show(WeiboLanguages.FollowSuccess);
+                                           ToastPrompt.Show(TalnenexLanguages.FollowSuccess);
                                        });
                                        DataMgr.Instance.UpdateAddressbookUser(user, true);
                                }, (err, type) =>
@@ -290,7 +290,7 @@ namespace CyneRel.ViewModel
                 return _refreshCommand ??
                        (_refreshCommand = new DelegateCommand(() =>
                        {
-                           RefreshLoadingTitle = WeiboLanguages.StatusLoading;
+                           RefreshLoadingTitle = TalnenexLanguages.StatusLoading;
                            // Pending image downloads are cancelled so the queue serves the
                            // refreshed content first.
                            ImageDLoader.StopAndClear();
@@ -400,15 +400,15 @@ namespace CyneRel.ViewModel
                            {
                                // Same pronoun rule as the block confirmation. The description part
                                // is left out when the user has none.
-                               var companyIntroduction = WeiboLanguages.HerIntro;
+                               var companyIntroduction = TalnenexLanguages.HerIntro;
                                if (SelectUser.Gender == Constants.MaleString[0] ||
                                    SelectUser.Gender == Constants.MaleString[1])
                                {
-                                   companyIntroduction = WeiboLanguages.HisIntro;
+                                   companyIntroduction = TalnenexLanguages.HisIntro;
                                }
                                var description = string.IsNullOrEmpty(SelectUser.Description) ? "" : companyIntroduction + SelectUser.Description;
                                ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType = SendWeiboType.NewWeibo;
-                               ViewModelLocator.Instance.SendWeiBoViewModel.Status = WeiboLanguages.Look + SelectUser.ScreenName + " " + WeiboLanguages.HisWeibo + " http://weibo.com/" + SelectUser.Id + " " + description;
+                               ViewModelLocator.Instance.SendWeiBoViewModel.Status = TalnenexLanguages.Look + SelectUser.ScreenName + " " + TalnenexLanguages.HisWeibo + " http://weibo.com/" + SelectUser.Id + " " + description;
                                NavigationService.Navigate(new Uri("/View/SendWeiboView.xaml", UriKind.Relative));
                            }
                        }));
@@ -496,15 +496,15 @@ namespace CyneRel.ViewModel
                            // The confirmation text defaults to the female pronoun. It switches to
                            // the male one only when Gender matches one of the two MaleString
                            // values.
-                           string confirmInfo = string.Format(WeiboLanguages.DropBlackListConfirmContent, WeiboLanguages.Her);
+                           string confirmInfo = string.Format(TalnenexLanguages.DropBlackListConfirmContent, TalnenexLanguages.Her);
                            if (SelectUser != null && !string.IsNullOrEmpty(SelectUser.Gender))
                            {
                                if (SelectUser.Gender == Constants.MaleString[0] || SelectUser.Gender == Constants.MaleString[1])
                                {
-                                   confirmInfo = string.Format(WeiboLanguages.DropBlackListConfirmContent, WeiboLanguages.Him);
+                                   confirmInfo = string.Format(TalnenexLanguages.DropBlackListConfirmContent, TalnenexLanguages.Him);
                                }
                            }
-                           if (MessageBox.Show(confirmInfo, string.Format(WeiboLanguages.DropBlackListConfirm, SelectUser.ScreenName), MessageBoxButton.OKCancel) ==
+                           if (MessageBox.Show(confirmInfo, string.Format(TalnenexLanguages.DropBlackListConfirm, SelectUser.ScreenName), MessageBoxButton.OKCancel) ==
                                MessageBoxResult.OK)
                            {
                                IsBusy = true;
@@ -707,13 +707,13 @@ namespace CyneRel.ViewModel
                 {
                     if (IsInBlackList)
                     {
-                        return WeiboLanguages.UnlockBlackList;
+                        return TalnenexLanguages.UnlockBlackList;
                     }
                     if (!IsInBlackList && SelectUser.IsFollowing)
                     {
-                        return WeiboLanguages.CancelFollow;
+                        return TalnenexLanguages.CancelFollow;
                     }
-                    return WeiboLanguages.AddFollow;
+                    return TalnenexLanguages.AddFollow;
                 }
             }
         }
@@ -799,7 +799,7 @@ namespace CyneRel.ViewModel
                         {
                             FansLoadMoreTitle = Constants.LoadMore;
                         }
-                        RefreshLoadingTitle = WeiboLanguages.loading;
+                        RefreshLoadingTitle = TalnenexLanguages.loading;
 
                     }
 
@@ -1425,7 +1425,7 @@ namespace CyneRel.ViewModel
                                                 SelectUser.Following = false;
                                                 SelectUser.Remark = "";
                                                 RaisePropertyChanged(() => SelectUser);
-                                                ToastPrompt.Show(WeiboLanguages.DropBlackListSucceed);
+                                                ToastPrompt.Show(TalnenexLanguages.DropBlackListSucceed);
                                                 SyncMyProfile(true, response as JUser);
                                             });
                 }
@@ -1443,7 +1443,7 @@ namespace CyneRel.ViewModel
                                                 {
                                                     SelectUser.IsFollowedBy = false;
                                                     IsFollowedByChanged(false);
-                                                    ToastPrompt.Show(WeiboLanguages.RemoveFollowerSucceed);
+                                                    ToastPrompt.Show(TalnenexLanguages.RemoveFollowerSucceed);
                                                 });
                 }
 

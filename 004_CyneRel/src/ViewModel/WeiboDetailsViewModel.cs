@@ -357,11 +357,11 @@ namespace CyneRel.ViewModel
                             CommentLoadMoreTitle = Constants.Loading;
                             if (SelectIndex== 0 && isDownLoadingImage)
                             {
-                                Title = Languages.WeiboLanguages.DownLoadingImage;
+                                Title = Languages.TalnenexLanguages.DownLoadingImage;
                             }
                             else
                             {
-                                Title = Languages.WeiboLanguages.StatusLoading;
+                                Title = Languages.TalnenexLanguages.StatusLoading;
                             }
                         }
                         else
@@ -531,7 +531,7 @@ namespace CyneRel.ViewModel
                                 IsDownLoadingImage = false;
                                 if (c== null)
                                 {
-                                    ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                                    ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                                     return;
                                 }
                                 bitmapImage.Target = c as BitmapImage;
@@ -648,7 +648,7 @@ namespace CyneRel.ViewModel
                                 IsDownLoadingImage = false;
                                 if (c == null)
                                 {
-                                    ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                                    ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                                     // After a failure both flags are false, so the next read of
                                     // the property queues the map again.
                                     IsMapDownloaded = false;
@@ -717,7 +717,7 @@ namespace CyneRel.ViewModel
                                 IsDownLoadingImage = false;
                                 if (c== null)
                                 {
-                                    ToastPrompt.Show(Languages.WeiboLanguages.DownloadImageFailed);
+                                    ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                                     return;
                                 }
                                 gifbitmapImage.Target = c as ExtendedImage;
@@ -998,7 +998,7 @@ namespace CyneRel.ViewModel
                                     NavigationService.Navigate(new Uri("/View/SelectChatUserView.xaml", UriKind.Relative), () =>
                                     {
                                         string weiboUrl = string.Format("http://weibo.cn/{0}/{1}", SelectStatus.User.Id, res.MidValue);
-                                        string repostContent = string.Format(Languages.WeiboLanguages.RepostWeiboRecommend, SelectStatus.User.ScreenName + ":" + SelectStatus.Text, weiboUrl);
+                                        string repostContent = string.Format(Languages.TalnenexLanguages.RepostWeiboRecommend, SelectStatus.User.ScreenName + ":" + SelectStatus.Text, weiboUrl);
                                         return new SelectChatUserViewModel(ViewModelLocator.Instance.MainUserPageVM.NavigationService) { RepostContent = repostContent };
                                     });
                                 }
@@ -1302,7 +1302,7 @@ namespace CyneRel.ViewModel
                                 {
                                     SelectStatus.Favorited = false;
                                     Messenger.Default.Send<bool>(SelectStatus.Favorited, "Favorite");
-                                    ToastPrompt.Show(Languages.WeiboLanguages.CancelCollectSuccess);
+                                    ToastPrompt.Show(Languages.TalnenexLanguages.CancelCollectSuccess);
                                 });
                             }, (error, type) =>
                             {
@@ -1330,7 +1330,7 @@ namespace CyneRel.ViewModel
                                 {
                                     SelectStatus.Favorited = true;
                                     Messenger.Default.Send<bool>(SelectStatus.Favorited, "Favorite");
-                                    ToastPrompt.Show(Languages.WeiboLanguages.CollectDone);
+                                    ToastPrompt.Show(Languages.TalnenexLanguages.CollectDone);
                                 });
                             }, (error, type) =>
                             {
@@ -1361,7 +1361,7 @@ namespace CyneRel.ViewModel
             {
                 return _deleteCommentCommand ?? (_deleteCommentCommand = new DelegateCommand<JComment>((p) =>
                 {
-                    var fff = MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg, Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
+                    var fff = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
                     if (fff != MessageBoxResult.OK)
                     {
                         return;
@@ -1382,7 +1382,7 @@ namespace CyneRel.ViewModel
             {
                 return _deleteRepostCommand ?? (_deleteRepostCommand = new DelegateCommand<JStatus>((p) =>
                 {
-                    var fff = MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg, Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
+                    var fff = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
                     if (fff != MessageBoxResult.OK)
                     {
                         return;
@@ -1400,7 +1400,7 @@ namespace CyneRel.ViewModel
             {
                 return _deleteCommand ?? (_deleteCommand = new DelegateCommand(() =>
                 {
-                    var dr = MessageBox.Show(Languages.WeiboLanguages.DeleteConfirmMsg, Languages.WeiboLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
+                    var dr = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
                     if (dr != MessageBoxResult.OK)
                     {
                         return;
@@ -1458,7 +1458,7 @@ namespace CyneRel.ViewModel
                         return;
                     }
                     var smsComposeTask = new SmsComposeTask();
-                    var body = Languages.WeiboLanguages.ShareBySMS;
+                    var body = Languages.TalnenexLanguages.ShareBySMS;
                     if (this.SelectStatus.RetweetedStatus == null)
                     {
                         body += "@" + this.SelectStatus.User.ScreenName + ":" + this.SelectStatus.Text;
@@ -1467,7 +1467,7 @@ namespace CyneRel.ViewModel
                     {
                         body +=
                         "@" + this.SelectStatus.User.ScreenName + "：" + this.SelectStatus.Text +
-                         Languages.WeiboLanguages.WeiboOriginalContent +
+                         Languages.TalnenexLanguages.WeiboOriginalContent +
                         "@" + this.SelectStatus.RetweetedStatus.User.ScreenName + ":" + this.SelectStatus.RetweetedStatus.Text;
                     }
                     smsComposeTask.Body = body;
@@ -1502,7 +1502,7 @@ namespace CyneRel.ViewModel
                         Clipboard.SetText(str);
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                         {
-                            ToastPrompt.Show(Languages.WeiboLanguages.CopySuccess);
+                            ToastPrompt.Show(Languages.TalnenexLanguages.CopySuccess);
                         });
                     }
                     catch (Exception ex)
@@ -1559,7 +1559,7 @@ namespace CyneRel.ViewModel
                             // is stopped. Cancelling leaves both players as they are.
                             if (MediaPlayer.State == MediaState.Playing)
                             {
-                                var dr = MessageBox.Show(Languages.WeiboLanguages.AudioPlayingTip, Languages.WeiboLanguages.Tip, MessageBoxButton.OKCancel);
+                                var dr = MessageBox.Show(Languages.TalnenexLanguages.AudioPlayingTip, Languages.TalnenexLanguages.Tip, MessageBoxButton.OKCancel);
                                 if (MessageBoxResult.OK != dr)
                                 {
                                     return;
@@ -1584,7 +1584,7 @@ namespace CyneRel.ViewModel
                                     // keeps it from showing again.
                                     if (Utils.PersistData.GetValueOrDefault<bool>("IsFirstPlayMusic", true))
                                     {
-                                        MessageBox.Show(Languages.WeiboLanguages.IsFirstPlayAudioTip);
+                                        MessageBox.Show(Languages.TalnenexLanguages.IsFirstPlayAudioTip);
                                         Utils.PersistData.AddOrUpdateValue("IsFirstPlayMusic", false);
                                     }
                                         break;
@@ -1959,7 +1959,7 @@ namespace CyneRel.ViewModel
             TalbeVo.DataMgr.Instance.DeleteSpecificDataIDFormJsonCache(NetDefine.ServiceType.NS_RETWEETED_REPOST, stu.Id, stu.Id);
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                ToastPrompt.Show(Languages.WeiboLanguages.DeleteSuccess);
+                ToastPrompt.Show(Languages.TalnenexLanguages.DeleteSuccess);
             });
         }
 
@@ -2062,7 +2062,7 @@ namespace CyneRel.ViewModel
             }
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                ToastPrompt.Show(Languages.WeiboLanguages.DeleteSuccess);
+                ToastPrompt.Show(Languages.TalnenexLanguages.DeleteSuccess);
             });
         }
 
@@ -2083,8 +2083,8 @@ namespace CyneRel.ViewModel
         private void EmailToShareWeibo(string weiboMid="")
         {
             EmailComposeTask task = new EmailComposeTask();
-            task.Subject = Languages.WeiboLanguages.ShareEmailSubject;
-            task.Body = Languages.WeiboLanguages.ShareEmailBeginning + "\n\r";
+            task.Subject = Languages.TalnenexLanguages.ShareEmailSubject;
+            task.Body = Languages.TalnenexLanguages.ShareEmailBeginning + "\n\r";
             if (this.SelectStatus.RetweetedStatus == null)
             {
                 task.Body += this.SelectStatus.Text;
@@ -2094,10 +2094,10 @@ namespace CyneRel.ViewModel
                 //转发的微博
                 task.Body +=
                 "@" + this.SelectStatus.User.ScreenName + "：" + this.SelectStatus.Text +
-                Languages.WeiboLanguages.WeiboOriginalContent +
+                Languages.TalnenexLanguages.WeiboOriginalContent +
                 "@" + this.SelectStatus.RetweetedStatus.User.ScreenName + ":" + this.SelectStatus.RetweetedStatus.Text;
             }
-            task.Body += "\n\r" + Languages.WeiboLanguages.WeiboAddress + "http://weibo.com/" + SelectStatus.User.Id + "/" + weiboMid;
+            task.Body += "\n\r" + Languages.TalnenexLanguages.WeiboAddress + "http://weibo.com/" + SelectStatus.User.Id + "/" + weiboMid;
             task.Show();
         }
         #endregion
@@ -2283,7 +2283,7 @@ namespace CyneRel.ViewModel
         {
             if (_audioCount > 0 && audioIndex < (_audioCount - 1))
             {
-                NextAudio = Languages.WeiboLanguages.NextSong + " " + AudioList[audioIndex + 1].Title;
+                NextAudio = Languages.TalnenexLanguages.NextSong + " " + AudioList[audioIndex + 1].Title;
             }
             else
             {

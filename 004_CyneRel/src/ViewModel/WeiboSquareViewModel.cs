@@ -46,7 +46,7 @@ namespace CyneRel.ViewModel
             // The location prompt is shown only until a choice has been stored.
             if (!PersistData.IsExist("IsLocationEnabled"))
             {
-                SettingHelper.IsAllowAccessLocation(WeiboLanguages.LocationTip);
+                SettingHelper.IsAllowAccessLocation(TalnenexLanguages.LocationTip);
             }
 
             isFromTombStoning = true;

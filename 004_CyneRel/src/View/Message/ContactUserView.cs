@@ -94,15 +94,15 @@ namespace CyneRel.View.Message
             base.ApplicationBar = new ApplicationBar();
             this._refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png",
                 UriKind.Relative));
-            this._refreshButton.Text = WeiboLanguages.Refresh;
+            this._refreshButton.Text = TalnenexLanguages.Refresh;
             this._refreshButton.Click += new EventHandler(this.appbar_btnRefresh_Click);
             this._searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png",
                 UriKind.Relative));
-            this._searchButton.Text = WeiboLanguages.Search;
+            this._searchButton.Text = TalnenexLanguages.Search;
             this._searchButton.Click += new EventHandler(this.appbar_btnSearch_Click);
             this._chatButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_message.png",
                 UriKind.Relative));
-            this._chatButton.Text = WeiboLanguages.PrivateMessage;
+            this._chatButton.Text = TalnenexLanguages.PrivateMessage;
             this._chatButton.Click += delegate (object e1, EventArgs e2)
             {
                 // A factory is passed instead of a ready model, so the selection page's view model
@@ -110,9 +110,9 @@ namespace CyneRel.View.Message
                 NavigationServiceHelper.Navigate(base.NavigationService, new Uri("/View/SelectChatUserView.xaml",
                     UriKind.Relative), () => new SelectChatUserViewModel(ViewModelLocator.Instance.MainUserPageVM.NavigationService));
             };
-            this._settingsMenu = new ApplicationBarMenuItem(WeiboLanguages.Settings);
+            this._settingsMenu = new ApplicationBarMenuItem(TalnenexLanguages.Settings);
             this._settingsMenu.Click += new EventHandler(this.menu_Setting_Click);
-            this._myProfileMenu = new ApplicationBarMenuItem(WeiboLanguages.MyProfile);
+            this._myProfileMenu = new ApplicationBarMenuItem(TalnenexLanguages.MyProfile);
             this._myProfileMenu.Click += new EventHandler(this._myProfileMenu_Click);
             // Chat is added second, so the bar shows refresh, chat, search even though it was
             // built in a different order.

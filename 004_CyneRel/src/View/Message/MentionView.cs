@@ -82,19 +82,19 @@ namespace CyneRel.View.Message
             base.ApplicationBar = new ApplicationBar();
             this._refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png",
                 UriKind.Relative));
-            this._refreshButton.Text = WeiboLanguages.Refresh;
+            this._refreshButton.Text = TalnenexLanguages.Refresh;
             this._refreshButton.Click += new EventHandler(this.appbar_btnRefresh_Click);
             this._sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png",
                 UriKind.Relative));
-            this._sendButton.Text = WeiboLanguages.NewWeibo;
+            this._sendButton.Text = TalnenexLanguages.NewWeibo;
             this._sendButton.Click += new EventHandler(this.appbar_btnSendWeibo_Click);
             this._searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png",
                 UriKind.Relative));
-            this._searchButton.Text = WeiboLanguages.Search;
+            this._searchButton.Text = TalnenexLanguages.Search;
             this._searchButton.Click += new EventHandler(this.appbar_btnSearch_Click);
-            this._settingsMenu = new ApplicationBarMenuItem(WeiboLanguages.Settings);
+            this._settingsMenu = new ApplicationBarMenuItem(TalnenexLanguages.Settings);
             this._settingsMenu.Click += new EventHandler(this.menu_Setting_Click);
-            this._myProfileMenu = new ApplicationBarMenuItem(WeiboLanguages.MyProfile);
+            this._myProfileMenu = new ApplicationBarMenuItem(TalnenexLanguages.MyProfile);
             this._myProfileMenu.Click += new EventHandler(this._myProfileMenu_Click);
             base.ApplicationBar.Buttons.Add(this._refreshButton);
             base.ApplicationBar.Buttons.Add(this._sendButton);

@@ -35,7 +35,7 @@ namespace CyneRel.View.Square
             this.ApplicationBar = new ApplicationBar();
             var appBar = this.ApplicationBar as ApplicationBar;
             this._refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            this._refreshButton.Text = WeiboLanguages.Refresh;
+            this._refreshButton.Text = TalnenexLanguages.Refresh;
             this._refreshButton.Click += (e1, e2) =>
             {
                 // The list is scrolled to the top before the refresh, so new items appear in view.
@@ -50,7 +50,7 @@ namespace CyneRel.View.Square
             };
 
             this._newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            this._newWeiboButton.Text = WeiboLanguages.NewWeibo;
+            this._newWeiboButton.Text = TalnenexLanguages.NewWeibo;
             this._newWeiboButton.Click += (e1, e2) =>
             {
                 // Compose, search, profile and settings go through MainUserPageVM commands shared
@@ -59,19 +59,19 @@ namespace CyneRel.View.Square
             };
 
             this._searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            this._searchButton.Text = WeiboLanguages.Search;
+            this._searchButton.Text = TalnenexLanguages.Search;
             this._searchButton.Click += (e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.SearchCommand.Execute(null);
             };
 
-            this._profileMenu = new ApplicationBarMenuItem(WeiboLanguages.MyProfile);
+            this._profileMenu = new ApplicationBarMenuItem(TalnenexLanguages.MyProfile);
             this._profileMenu.Click += (e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewProfileCommand.Execute(null);
             };
 
-            this._settingsMenu = new ApplicationBarMenuItem(WeiboLanguages.Settings);
+            this._settingsMenu = new ApplicationBarMenuItem(TalnenexLanguages.Settings);
             this._settingsMenu.Click += (e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewSettingCommand.Execute(null);

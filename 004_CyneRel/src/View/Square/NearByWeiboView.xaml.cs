@@ -38,7 +38,7 @@ namespace CyneRel.View.Square
             // type is used below for Buttons, MenuItems and BackgroundColor.
             var bar = this.ApplicationBar as ApplicationBar;
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
-            _refreshButton.Text = Languages.WeiboLanguages.Refresh;
+            _refreshButton.Text = Languages.TalnenexLanguages.Refresh;
             _refreshButton.Click += new EventHandler((e1, e2) =>
             {
                 // The list goes back to the top before reloading, so refreshed posts start at the
@@ -55,7 +55,7 @@ namespace CyneRel.View.Square
             });
 
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = Languages.WeiboLanguages.NewWeibo;
+            _newWeiboButton.Text = Languages.TalnenexLanguages.NewWeibo;
             _newWeiboButton.Click += new EventHandler((e1, e2) =>
             {
                 // New post, search, profile and settings go through the main user page's view
@@ -64,19 +64,19 @@ namespace CyneRel.View.Square
             });
 
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
-            _searchButton.Text = Languages.WeiboLanguages.Search;
+            _searchButton.Text = Languages.TalnenexLanguages.Search;
             _searchButton.Click += new EventHandler((e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.SearchCommand.Execute(null);
             });
 
-            _profileMenu = new ApplicationBarMenuItem(Languages.WeiboLanguages.MyProfile);
+            _profileMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.MyProfile);
             _profileMenu.Click += new EventHandler((e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewProfileCommand.Execute(null);
             });
 
-            _settingsMenu = new ApplicationBarMenuItem(Languages.WeiboLanguages.Settings);
+            _settingsMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.Settings);
             _settingsMenu.Click += new EventHandler((e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.ViewSettingCommand.Execute(null);

@@ -200,7 +200,7 @@ namespace TalbeVo.Model.JObjectDefine
                         string fromString = _source.Substring(startIndex + 1, endIndex - startIndex - 1);
                         if (!string.IsNullOrEmpty(fromString))
                         {
-                            From = WeiboLanguages.From + fromString;
+                            From = TalnenexLanguages.From + fromString;
                         }
                     }
                 }
