@@ -194,7 +194,7 @@ namespace StubServer
             foreach (var g in counts) list.Add(new JsonObject { ["name"] = g.Key, ["query"] = g.Key });
             return Out.Json(new JsonObject
             {
-                ["trends"] = new JsonObject { [since.ToString(keyFormat, CultureInfo.InvariantCulture)] = list },
+                ["trends"] = new JsonObject { [now.ToString(keyFormat, CultureInfo.InvariantCulture)] = list },
                 ["as_of"] = now.ToUnixTimeSeconds()
             });
         }
