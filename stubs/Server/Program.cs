@@ -87,11 +87,14 @@ namespace StubServer
             string path = r.Path.TrimEnd('/');
             if (path.EndsWith(".json", StringComparison.OrdinalIgnoreCase)) path = path.Substring(0, path.Length - 5);
             else if (path.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)) path = path.Substring(0, path.Length - 4);
-            Reply media = Media.Serve(r, path);
+            // The emoticon, push and file hosts answer only their own paths; the API (and its plain-HTTP
+            // fallback host) answers everything else.
+            bool fixedHost = r.Host == PubHost || r.Host == PushHost || r.Host == WeipanHost;
+            Reply media = fixedHost ? null : Media.Serve(r, path);
             if (media != null) return media;
             foreach (Route route in routes)
             {
-                if (route.Host != null && route.Host != r.Host) continue;
+                if (route.Host != null ? route.Host != r.Host : fixedHost) continue;
                 if (!(path.EndsWith(route.Path, StringComparison.Ordinal) && (path.Length == route.Path.Length || route.Path[0] == '/'))) continue;
                 switch (route.Access)
                 {
