@@ -1,0 +1,195 @@
+// Stands in for the phone SDK's XAML build step (the markup compiler that wrote the page's .g.cs):
+// for each .xaml with x:Class, emits the partial class with one internal field per x:Name and
+// InitializeComponent(), which loads the .xaml through Application.LoadComponent and fills the fields.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.Text;
+
+namespace XamlBuild
+{
+    [Generator(LanguageNames.CSharp)]
+    public sealed class XamlGenerator : IIncrementalGenerator
+    {
+        internal const string PresentationNs = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        internal const string XamlNs = "http://schemas.microsoft.com/winfx/2006/xaml";
+
+        // The CLR namespaces the phone SDK maps to the presentation xmlns.
+        internal static readonly string[] PresentationClrNamespaces =
+        {
+            "System.Windows", "System.Windows.Controls", "System.Windows.Controls.Primitives", "System.Windows.Shapes",
+            "System.Windows.Documents", "System.Windows.Media", "System.Windows.Media.Animation",
+            "System.Windows.Media.Imaging", "System.Windows.Media.Effects", "System.Windows.Media.Media3D",
+            "System.Windows.Navigation", "System.Windows.Input", "System.Windows.Data", "System.Windows.Ink",
+            "System.Windows.Automation",
+        };
+
+        private static readonly DiagnosticDescriptor BadXaml = new DiagnosticDescriptor(
+            "XAML001", "XAML file cannot be read", "{0}: {1}", "XamlBuild", DiagnosticSeverity.Error, true);
+
+        private static readonly DiagnosticDescriptor NoCodeBehind = new DiagnosticDescriptor(
+            "XAML002", "x:Class not in the build", "{0}: x:Class {1} is not in the build (its code-behind is left out?); no InitializeComponent made",
+            "XamlBuild", DiagnosticSeverity.Warning, true);
+
+        public void Initialize(IncrementalGeneratorInitializationContext context)
+        {
+            var files = context.AdditionalTextsProvider
+                .Where(t => t.Path.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
+                .Combine(context.AnalyzerConfigOptionsProvider)
+                .Select((pair, ct) =>
+                {
+                    var options = pair.Right.GetOptions(pair.Left);
+                    options.TryGetValue("build_metadata.AdditionalFiles.XamlPath", out string xamlPath);
+                    if (string.IsNullOrEmpty(xamlPath))
+                        xamlPath = System.IO.Path.GetFileName(pair.Left.Path);
+                    return new XamlFile(pair.Left.Path, xamlPath.Replace('\\', '/').TrimStart('/'),
+                        pair.Left.GetText(ct)?.ToString() ?? "");
+                });
+
+            context.RegisterSourceOutput(files.Combine(context.CompilationProvider),
+                (spc, pair) => Emit(spc, pair.Left, pair.Right));
+        }
+
+        private sealed class XamlFile
+        {
+            public readonly string FullPath, XamlPath, Text;
+            public XamlFile(string fullPath, string xamlPath, string text) { FullPath = fullPath; XamlPath = xamlPath; Text = text; }
+        }
+
+        private sealed class NamedField
+        {
+            public string Name, TypeName, Modifier;
+        }
+
+        private static void Emit(SourceProductionContext spc, XamlFile file, Compilation compilation)
+        {
+            XDocument doc;
+            try
+            {
+                doc = XDocument.Parse(file.Text, LoadOptions.SetLineInfo);
+            }
+            catch (XmlException e)
+            {
+                spc.ReportDiagnostic(Diagnostic.Create(BadXaml, Location.None, file.FullPath, e.Message));
+                return;
+            }
+            var root = doc.Root;
+            string className = (string)root.Attribute(XName.Get("Class", XamlNs));
+            if (string.IsNullOrEmpty(className))
+                return;
+            // The generated part alone has no base type: with the code-behind out of the build, make nothing.
+            if (compilation.GetTypeByMetadataName(className) == null)
+            {
+                spc.ReportDiagnostic(Diagnostic.Create(NoCodeBehind, Location.None, file.XamlPath, className));
+                return;
+            }
+
+            var fields = new List<NamedField>();
+            var seen = new HashSet<string>();
+            CollectNames(root, compilation, fields, seen);
+
+            string ns = null, name = className;
+            int dot = className.LastIndexOf('.');
+            if (dot >= 0)
+            {
+                ns = className.Substring(0, dot);
+                name = className.Substring(dot + 1);
+            }
+            string uri = "/" + compilation.AssemblyName + ";component/" + file.XamlPath;
+
+            var sb = new StringBuilder();
+            sb.AppendLine("// <auto-generated>Made by XamlBuild (stand-in for the phone SDK's XAML build step) from " + file.XamlPath + "</auto-generated>");
+            sb.AppendLine("#pragma warning disable");
+            string indent = "";
+            if (ns != null)
+            {
+                sb.AppendLine("namespace " + ns);
+                sb.AppendLine("{");
+                indent = "    ";
+            }
+            sb.AppendLine(indent + "partial class " + name);
+            sb.AppendLine(indent + "{");
+            foreach (var f in fields)
+                sb.AppendLine(indent + "    " + f.Modifier + " " + f.TypeName + " " + f.Name + ";");
+            sb.AppendLine();
+            sb.AppendLine(indent + "    private bool _contentLoaded;");
+            sb.AppendLine();
+            sb.AppendLine(indent + "    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]");
+            sb.AppendLine(indent + "    public void InitializeComponent()");
+            sb.AppendLine(indent + "    {");
+            sb.AppendLine(indent + "        if (this._contentLoaded)");
+            sb.AppendLine(indent + "            return;");
+            sb.AppendLine(indent + "        this._contentLoaded = true;");
+            sb.AppendLine(indent + "        global::System.Windows.Application.LoadComponent(this, new global::System.Uri(\"" + Escape(uri) + "\", global::System.UriKind.Relative));");
+            foreach (var f in fields)
+                sb.AppendLine(indent + "        this." + f.Name + " = (" + f.TypeName + ")this.FindName(\"" + Escape(f.Name) + "\");");
+            sb.AppendLine(indent + "    }");
+            sb.AppendLine(indent + "}");
+            if (ns != null)
+                sb.AppendLine("}");
+
+            spc.AddSource(file.XamlPath.Replace('/', '_').Replace('\\', '_') + ".g.cs", SourceText.From(sb.ToString(), Encoding.UTF8));
+        }
+
+        private static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\"", "\\\"");
+
+        // Walks the elements; a property element (Tag.Prop) is not an object; a template's content is not
+        // in the page's namescope, so its names get no field.
+        private static void CollectNames(XElement e, Compilation compilation, List<NamedField> fields, HashSet<string> seen)
+        {
+            bool propertyElement = e.Name.LocalName.IndexOf('.') >= 0;
+            if (!propertyElement)
+            {
+                string xName = (string)e.Attribute(XName.Get("Name", XamlNs));
+                if (!string.IsNullOrEmpty(xName) && seen.Add(xName))
+                {
+                    string modifier = (string)e.Attribute(XName.Get("FieldModifier", XamlNs));
+                    fields.Add(new NamedField
+                    {
+                        Name = xName,
+                        TypeName = ResolveType(e.Name, compilation),
+                        Modifier = string.IsNullOrEmpty(modifier) ? "internal" : modifier.ToLowerInvariant(),
+                    });
+                }
+                if (IsTemplate(e.Name.LocalName))
+                    return;
+            }
+            foreach (var child in e.Elements())
+                CollectNames(child, compilation, fields, seen);
+        }
+
+        private static bool IsTemplate(string localName) =>
+            localName == "DataTemplate" || localName == "ControlTemplate" || localName == "ItemsPanelTemplate"
+            || localName == "HierarchicalDataTemplate";
+
+        private static string ResolveType(XName tag, Compilation compilation)
+        {
+            string xmlns = tag.NamespaceName;
+            string local = tag.LocalName;
+            if (xmlns == PresentationNs || xmlns.Length == 0)
+            {
+                foreach (var clrNs in PresentationClrNamespaces)
+                {
+                    if (compilation.GetTypeByMetadataName(clrNs + "." + local) != null)
+                        return "global::" + clrNs + "." + local;
+                }
+                return "global::System.Windows.Controls." + local;
+            }
+            if (xmlns.StartsWith("clr-namespace:", StringComparison.Ordinal))
+            {
+                string clrNs = xmlns.Substring("clr-namespace:".Length);
+                int semi = clrNs.IndexOf(';');
+                if (semi >= 0)
+                    clrNs = clrNs.Substring(0, semi);
+                return "global::" + clrNs.Trim() + "." + local;
+            }
+            if (xmlns == XamlNs)
+                return "global::System." + local;
+            return "object";
+        }
+    }
+}
