@@ -1,0 +1,11 @@
+// Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.Data.IValueConverter.
+using System.Globalization;
+
+namespace System.Windows.Data
+{
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+}
