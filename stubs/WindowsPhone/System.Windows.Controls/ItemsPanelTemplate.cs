@@ -1,0 +1,7 @@
+// Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.Controls.ItemsPanelTemplate.
+namespace System.Windows.Controls
+{
+    public sealed partial class ItemsPanelTemplate : FrameworkTemplate
+    {
+    }
+}

@@ -1,0 +1,5 @@
+// Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.Media.Stretch.
+namespace System.Windows.Media
+{
+    public enum Stretch { None = 0, Fill = 1, Uniform = 2, UniformToFill = 3 }
+}

@@ -1,0 +1,13 @@
+// Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.CornerRadius.
+namespace System.Windows
+{
+    public struct CornerRadius
+    {
+        public CornerRadius(double uniformRadius) : this(uniformRadius, uniformRadius, uniformRadius, uniformRadius) { }
+        public CornerRadius(double topLeft, double topRight, double bottomRight, double bottomLeft) { TopLeft = topLeft; TopRight = topRight; BottomRight = bottomRight; BottomLeft = bottomLeft; }
+        public double TopLeft { get; set; }
+        public double TopRight { get; set; }
+        public double BottomRight { get; set; }
+        public double BottomLeft { get; set; }
+    }
+}
