@@ -43,7 +43,7 @@ namespace System.Windows.Data
             if (fe != null)
             {
                 fe.DataContextChangedInternal += OnContextChanged;
-                if (ParentBinding.ElementName != null) fe.Loaded += OnTargetLoaded;
+                if (ParentBinding.ElementName != null || ReadsParentContext) fe.Loaded += OnTargetLoaded;
             }
             Refresh();
         }
@@ -63,7 +63,17 @@ namespace System.Windows.Data
 
         void OnContextChanged(object sender, EventArgs e) { Refresh(); }
 
-        void OnTargetLoaded(object sender, RoutedEventArgs e) { if (!resolved) Refresh(); }
+        void OnTargetLoaded(object sender, RoutedEventArgs e) { if (!resolved || ReadsParentContext) Refresh(); }
+
+        /// <summary>A binding on DataContext itself with no source of its own reads the parent's DataContext.</summary>
+        bool ReadsParentContext
+        {
+            get
+            {
+                var b = ParentBinding;
+                return TargetProperty == FrameworkElement.DataContextProperty && b.Source == null && b.ElementName == null && b.RelativeSource == null;
+            }
+        }
 
         void Unwatch()
         {
@@ -90,11 +100,14 @@ namespace System.Windows.Data
             }
             var el = Target as FrameworkElement;
             if (el == null) { found = false; return null; }
-            if (TargetProperty == FrameworkElement.DataContextProperty)
+            if (ReadsParentContext)
             {
-                // a binding on DataContext itself reads the parent's DataContext
                 var parent = el.Parent as FrameworkElement;
-                return parent != null ? parent.DataContext : null;
+                if (parent == null) { found = false; return null; }
+                EventHandler h = (s, e) => Refresh();
+                parent.DataContextChangedInternal += h;
+                unwatch.Add(() => parent.DataContextChangedInternal -= h);
+                return parent.DataContext;
             }
             return el.DataContext;
         }
@@ -123,6 +136,14 @@ namespace System.Windows.Data
                     current = next;
                     if (current == null && i < path.Steps.Count - 1) { resolved = false; break; }
                 }
+            }
+            if (!resolved && ReadsParentContext && ParentBinding.FallbackValue == null)
+            {
+                // no value yet: leave DataContext inherited, so a later parent change re-runs the binding
+                updatingTarget = true;
+                try { Target.ClearValue(TargetProperty); }
+                finally { updatingTarget = false; }
+                return;
             }
             object value = resolved ? ConvertToTarget(current) : Fallback();
             SetTarget(value);

@@ -137,7 +137,7 @@ namespace WindowsPhone.Xaml
             {
                 if (typeof(FrameworkTemplate).IsAssignableFrom(type)) return BuildTemplate(el, type);
                 if (type == typeof(Setter)) return BuildSetter(el);
-                if (type.IsPrimitive || type == typeof(string) || type.IsEnum || type.GetConstructor(Type.EmptyTypes) == null && !type.IsValueType)
+                if (type.IsPrimitive || type == typeof(string) || type.IsEnum || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null && !type.IsValueType)
                     return XamlValues.ConvertString(el.Value, type, el);
                 instance = Activator.CreateInstance(type, true);
             }

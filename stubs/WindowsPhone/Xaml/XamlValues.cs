@@ -150,7 +150,7 @@ namespace WindowsPhone.Xaml
             if (under.IsInstanceOfType(value)) return value;
             if (under == typeof(string)) return Convert.ToString(value, CultureInfo.CurrentCulture);
             if (value is string s) return ConvertString(s, type, null);
-            if (under.IsEnum) return Enum.ToObject(under, value);
+            if (under.IsEnum && value is IConvertible && !(value is bool)) return Enum.ToObject(under, value);
             if (value is Uri uri && under.FullName != null && under.FullName.StartsWith("System.Windows.Media", StringComparison.Ordinal))
                 return ConvertString(uri.OriginalString, under, null);
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(under))
