@@ -13,6 +13,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
+using System.Windows.Media.Animation;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -38,6 +39,7 @@ namespace WindowsPhone.Xaml
         readonly HashSet<string> ignorable = new HashSet<string> { BlendNs, CompatibilityNs };
         readonly List<KeyValuePair<object, string>> storyboardTargets = new List<KeyValuePair<object, string>>();
         readonly List<BindingExpression> bindings = new List<BindingExpression>();
+        readonly List<Storyboard> storyboards = new List<Storyboard>();
 
         XamlLoader(object component, Assembly localAssembly, List<object> outerScopes)
         {
@@ -92,14 +94,12 @@ namespace WindowsPhone.Xaml
             var fe = root as FrameworkElement;
             if (fe != null)
                 foreach (var n in names) fe.RegisterName(n.Key, n.Value);
+            foreach (var sb in storyboards) sb.Owner = fe;
             foreach (var st in storyboardTargets)
             {
                 object target;
-                if (!names.TryGetValue(st.Value, out target)) continue;
-                var setTarget = typeof(FrameworkElement).Assembly.GetType("System.Windows.Media.Animation.Storyboard")
-                    ?.GetMethod("SetTarget", BindingFlags.Public | BindingFlags.Static);
-                if (setTarget != null && setTarget.GetParameters()[1].ParameterType.IsInstanceOfType(target))
-                    setTarget.Invoke(null, new[] { st.Key, target });
+                if (names.TryGetValue(st.Value, out target) && st.Key is Timeline timeline && target is DependencyObject d)
+                    Storyboard.SetTarget(timeline, d);
             }
             foreach (var b in bindings)
                 if (b.ParentBinding.ElementName != null) b.Refresh();
@@ -147,6 +147,7 @@ namespace WindowsPhone.Xaml
                 if (source != null) LoadDictionary(rd, source.Value);
             }
             RegisterName(el, instance);
+            if (instance is Storyboard storyboard) storyboards.Add(storyboard);
             building.Add(instance);
             try
             {

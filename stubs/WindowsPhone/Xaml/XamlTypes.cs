@@ -73,7 +73,7 @@ namespace WindowsPhone.Xaml
                     if (p.StartsWith("assembly=", StringComparison.Ordinal)) asmName = p.Substring("assembly=".Length).Trim();
                     else if (clrNs == null) clrNs = p;
                 }
-                string full = clrNs + "." + localName;
+                string full = string.IsNullOrEmpty(clrNs) ? localName : clrNs + "." + localName;
                 if (string.IsNullOrEmpty(asmName) && localAssembly != null)
                 {
                     var t = localAssembly.GetType(full, false);
