@@ -99,17 +99,23 @@ namespace WindowsPhone.Xaml
         {
             int colon = name.IndexOf(':');
             if (colon >= 0) name = name.Substring(colon + 1);
-            var t = Resolve(PresentationNs, name, null);
-            if (t != null) return t;
-            foreach (var asm in Assemblies(null))
+            lock (cache)
             {
-                Type[] types;
-                try { types = asm.GetExportedTypes(); }
-                catch (Exception) { continue; }
-                foreach (var c in types)
-                    if (c.Name == name) return c;
+                Type cached;
+                if (cache.TryGetValue("short|" + name, out cached)) return cached;
             }
-            return null;
+            var t = Resolve(PresentationNs, name, null);
+            if (t == null)
+                foreach (var asm in Assemblies(null))
+                {
+                    Type[] types;
+                    try { types = asm.GetExportedTypes(); }
+                    catch (Exception) { continue; }
+                    t = types.FirstOrDefault(c => c.Name == name);
+                    if (t != null) break;
+                }
+            lock (cache) cache["short|" + name] = t;
+            return t;
         }
 
         internal static Assembly LoadAssembly(string name)
