@@ -166,7 +166,13 @@ namespace WindowsPhone.Xaml
                         }
                     }
                     else if (node is XText text && text.Value.Trim().Length > 0)
-                        AddContentText(instance, type, text.Value.Trim(), el);
+                    {
+                        // XAML whitespace: runs collapse to one space, trimmed at the element's start and end
+                        string value = System.Text.RegularExpressions.Regex.Replace(text.Value, @"\s+", " ");
+                        if (node.PreviousNode == null) value = value.TrimStart();
+                        if (node.NextNode == null) value = value.TrimEnd();
+                        AddContentText(instance, type, value, el);
+                    }
                 }
             }
             finally
