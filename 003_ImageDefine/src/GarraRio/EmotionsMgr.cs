@@ -9,6 +9,8 @@ using System.IO;
 using System.Windows.Resources;
 using ImageTools;
 using ImageTools.IO.Gif;
+using Utils;
+using App = System.Windows.Application;
 
 namespace GarraRio
 {
