@@ -900,7 +900,8 @@ namespace GarraRio
 
                     if (files != null && files.Length > 0)
                     {
-                        path = dir + files[0];
+                        // Where '\' is no path separator (the framework's store off Windows) the name comes back with its folder.
+                        path = dir + files[0].Substring(files[0].LastIndexOf('\\') + 1);
 
                     }
                     // Returns "" when nothing matches and null on an error. Callers test both with
