@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Text;
+
+namespace Utils
+{
+    /// <summary>
+    /// Appends timestamped lines to a log file in isolated storage while the log switch is on. The
+    /// switch is the setting under isWriteLog; a stored null, or a missing key with the default
+    /// null, counts as on.
+    /// </summary>
+    public static class Logger
+    {
+        public const string isWriteLog = "isWriteLog";
+        private const string LogFile = "Log/log.txt";
+        private static readonly object sync = new object();
+
+        public static bool? getDefaultIsWriteLog()
+        {
+            return null;
+        }
+
+        private static bool IsEnabled
+        {
+            get
+            {
+                bool? isWrite = PersistData.GetValueOrDefault<bool?>(isWriteLog, getDefaultIsWriteLog());
+                return isWrite == null || isWrite.Value;
+            }
+        }
+
+        public static void Info(string message)
+        {
+            Write("INFO", message);
+        }
+
+        public static void Info(Func<string> message)
+        {
+            if (IsEnabled)
+            {
+                Write("INFO", message());
+            }
+        }
+
+        public static void Warn(string message)
+        {
+            Write("WARN", message);
+        }
+
+        public static void Fatal(string message)
+        {
+            Write("FATAL", message);
+        }
+
+        public static void LogException(Exception ex)
+        {
+            Write("FATAL", ex.ToString());
+        }
+
+        /// <summary>
+        /// The last maxChars characters of the log, or "" when nothing was written.
+        /// </summary>
+        public static string ReadLog(int maxChars)
+        {
+            lock (sync)
+            {
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                {
+                    if (!store.FileExists(LogFile))
+                    {
+                        return string.Empty;
+                    }
+                    using (StreamReader reader = new StreamReader(store.OpenFile(LogFile, FileMode.Open, FileAccess.Read)))
+                    {
+                        string text = reader.ReadToEnd();
+                        return text.Length > maxChars ? text.Substring(text.Length - maxChars) : text;
+                    }
+                }
+            }
+        }
+
+        private static void Write(string level, string message)
+        {
+            if (!IsEnabled)
+            {
+                return;
+            }
+            lock (sync)
+            {
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                {
+                    if (!store.DirectoryExists("Log"))
+                    {
+                        store.CreateDirectory("Log");
+                    }
+                    using (StreamWriter writer = new StreamWriter(store.OpenFile(LogFile, FileMode.Append, FileAccess.Write), Encoding.UTF8))
+                    {
+                        writer.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + message);
+                    }
+                }
+            }
+        }
+    }
+}
