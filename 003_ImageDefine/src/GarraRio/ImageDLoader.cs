@@ -858,8 +858,8 @@ namespace GarraRio
                                     {
                                         TaskCompleted(task, resImage);
                                     };
-                                    Deployment.Current.Dispatcher.BeginInvoke(imageAction);
                                     resImage = gifImage;
+                                    Deployment.Current.Dispatcher.BeginInvoke(imageAction);
                                 }
                                 catch (Exception e)
                                 {
