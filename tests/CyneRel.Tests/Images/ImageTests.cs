@@ -110,6 +110,8 @@ namespace CyneRel.Tests.Images
                 Assert.Equal(cached, second.path);
                 Assert.Equal(2, ((ExtendedImage)second.image).Frames.Count);
                 Assert.Equal(1, hits);
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                    store.DeleteFile(cached);
             }
         }
 
