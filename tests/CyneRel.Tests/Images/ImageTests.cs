@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
 using GarraRio;
 using ImageDefine;
 using ImageTools;
@@ -58,8 +59,12 @@ namespace CyneRel.Tests.Images
         {
             ImportBundledList();
             var found = new Dictionary<string, ExtendedImage>();
-            foreach (Match code in Regex.Matches("so [smile] then [cry] and [unknown]", @"\[[^\[\]]+\]"))
-                EmotionsMgr.GetEmotionByPhraseInDB(code.Value, (ok, phrase, image) => found[phrase] = ok ? image : null);
+            // as the status text view does, on the UI thread
+            Deployment.Current.Dispatcher.Invoke(() =>
+            {
+                foreach (Match code in Regex.Matches("so [smile] then [cry] and [unknown]", @"\[[^\[\]]+\]"))
+                    EmotionsMgr.GetEmotionByPhraseInDB(code.Value, (ok, phrase, image) => found[phrase] = ok ? image : null);
+            });
 
             Assert.Equal(1, found["[smile]"].PixelWidth);
             Assert.Single(found["[cry]"].Frames);
