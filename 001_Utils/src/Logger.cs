@@ -94,7 +94,7 @@ namespace Utils
                     {
                         store.CreateDirectory("Log");
                     }
-                    using (StreamWriter writer = new StreamWriter(store.OpenFile(LogFile, FileMode.Append, FileAccess.Write), Encoding.UTF8))
+                    using (StreamWriter writer = new StreamWriter(store.OpenFile(LogFile, FileMode.Append, FileAccess.Write), new UTF8Encoding(false)))
                     {
                         writer.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + message);
                     }

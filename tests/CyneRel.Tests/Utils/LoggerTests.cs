@@ -1,0 +1,33 @@
+using System;
+using Utils;
+using Xunit;
+
+namespace CyneRel.Tests
+{
+    [Collection("IsolatedStorageSettings")]
+    public class LoggerTests
+    {
+        [Fact]
+        public void WritesOnlyWhileTheSwitchIsOnAndReadLogReturnsTheTail()
+        {
+            string off = "off-" + Guid.NewGuid().ToString("N");
+            string first = "first-" + Guid.NewGuid().ToString("N");
+            string on = "on-" + Guid.NewGuid().ToString("N");
+
+            PersistData.AddOrUpdateValueNeedMenuSave(Logger.isWriteLog, false);
+            Logger.Info(off);
+            Logger.Info(() => off);
+            PersistData.AddOrUpdateValueNeedMenuSave(Logger.isWriteLog, true);
+            Logger.Info(first);
+            Logger.Warn(on);
+            string tail = Logger.ReadLog(on.Length + 2);
+            PersistData.RemoveKey(Logger.isWriteLog);
+
+            Assert.Contains(on, tail);
+            Assert.DoesNotContain(first, tail);
+            string all = Logger.ReadLog(int.MaxValue);
+            Assert.Contains(first, all);
+            Assert.DoesNotContain(off, all);
+        }
+    }
+}
