@@ -18,6 +18,7 @@ using Xunit;
 namespace CyneRel.Tests.Images
 {
     // One class: EmotionsMgr and ImageDLoader keep static state and share the isolated store.
+    [Collection("IsolatedStorageSettings")]
     public class ImageTests
     {
         // 2x3 animated GIF: a red frame shown 100 ms, then a blue one shown 250 ms.
