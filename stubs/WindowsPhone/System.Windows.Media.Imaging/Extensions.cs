@@ -16,7 +16,7 @@ namespace System.Windows.Media.Imaging
             if (quality < 0 || quality > 100) throw new ArgumentOutOfRangeException("quality");
             int sw = bitmap.PixelWidth, sh = bitmap.PixelHeight;
             int[] pixels = bitmap.Pixels ?? new int[sw * sh];
-            var rgba = new byte[targetWidth * targetHeight * 4];
+            var rgb = new byte[targetWidth * targetHeight * 3];
             for (int y = 0; y < targetHeight; y++)
             {
                 int sy = sh == 0 ? -1 : (int)((long)y * sh / targetHeight);
@@ -24,14 +24,13 @@ namespace System.Windows.Media.Imaging
                 {
                     int sx = sw == 0 ? -1 : (int)((long)x * sw / targetWidth);
                     int p = sx < 0 || sy < 0 ? 0 : pixels[sy * sw + sx];
-                    int o = (y * targetWidth + x) * 4;
-                    rgba[o] = (byte)(p >> 16);
-                    rgba[o + 1] = (byte)(p >> 8);
-                    rgba[o + 2] = (byte)p;
-                    rgba[o + 3] = 255;
+                    int o = (y * targetWidth + x) * 3;
+                    rgb[o] = (byte)(p >> 16);
+                    rgb[o + 1] = (byte)(p >> 8);
+                    rgb[o + 2] = (byte)p;
                 }
             }
-            byte[] jpeg = JpegEncoder.Encode(rgba, targetWidth, targetHeight, targetWidth * 4, new JpegEncodeOptions { Quality = Math.Max(1, quality) });
+            byte[] jpeg = JpegEncoder.Encode(rgb, targetWidth, targetHeight, 3, new JpegEncodeOptions { Quality = Math.Max(1, quality) });
             targetStream.Write(jpeg, 0, jpeg.Length);
         }
 
