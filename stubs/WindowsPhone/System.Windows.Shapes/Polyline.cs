@@ -1,0 +1,12 @@
+// Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.Shapes.Polyline.
+using System.Windows.Media;
+
+namespace System.Windows.Shapes
+{
+    public sealed partial class Polyline : Shape
+    {
+        public static readonly DependencyProperty PointsProperty = DependencyProperty.Register("Points", typeof(PointCollection), typeof(Polyline), new PropertyMetadata(null));
+        public Polyline() { Points = new PointCollection(); }
+        public PointCollection Points { get { return (PointCollection)GetValue(PointsProperty); } set { SetValue(PointsProperty, value); } }
+    }
+}
