@@ -15,6 +15,7 @@ namespace Microsoft.Phone.Controls
         public static readonly DependencyProperty HeaderTemplateProperty = DependencyProperty.Register("HeaderTemplate", typeof(DataTemplate), typeof(Pivot), new PropertyMetadata(null));
 
         private bool syncing;
+        private int pendingIndex = -1;
         private bool loaded;
         private PivotItem loadedItem;
 
@@ -52,6 +53,11 @@ namespace Microsoft.Phone.Controls
             base.OnItemsChanged(e);
             if (Items.Count == 0) { Select(-1); return; }
             int index = SelectedItem != null ? Items.IndexOf(SelectedItem) : -1;
+            if (pendingIndex >= 0 && pendingIndex < Items.Count)
+            {
+                index = pendingIndex;
+                pendingIndex = -1;
+            }
             if (index < 0) index = Math.Min(Math.Max(SelectedIndex, 0), Items.Count - 1);
             Select(index);
         }
@@ -63,7 +69,12 @@ namespace Microsoft.Phone.Controls
             int index = (int)e.NewValue;
             if (index < -1 || index >= p.Items.Count)
             {
-                if (p.Items.Count == 0 && index >= -1) return; // set before the items arrive (XAML)
+                if (index >= 0)
+                {
+                    // set before the items arrive (XAML, a restored tab): taken once there are enough items
+                    p.pendingIndex = index;
+                    return;
+                }
                 p.syncing = true;
                 p.SelectedIndex = (int)e.OldValue;
                 p.syncing = false;
@@ -83,6 +94,12 @@ namespace Microsoft.Phone.Controls
         private void Select(int index) { Select(index, -2); }
 
         private void Select(int index, int oldIndexHint)
+        {
+            if (index >= 0 && oldIndexHint != -2) pendingIndex = -1;
+            SelectCore(index);
+        }
+
+        private void SelectCore(int index)
         {
             object oldItem = SelectedItem;
             object newItem = index >= 0 && index < Items.Count ? Items[index] : null;
