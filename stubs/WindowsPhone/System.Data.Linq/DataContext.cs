@@ -103,6 +103,7 @@ namespace System.Data.Linq
         {
             lock (fileLock)
             {
+                foreach (IEntityTable t in tables) t.CheckPending();
                 foreach (IEntityTable t in tables) t.ApplyPending();
                 Save();
             }

@@ -7,6 +7,7 @@ namespace System.Data.Linq
     {
         string Name { get; }
         void Clear();
+        void CheckPending();
         void ApplyPending();
         JsonObject Save();
         void Load(JsonObject node);

@@ -92,6 +92,28 @@ namespace System.Data.Linq
             }
         }
 
+        /// <summary>A new row whose (not generated) primary key is already in use fails the whole submit.</summary>
+        void IEntityTable.CheckPending()
+        {
+            lock (rows)
+            {
+                List<EntityColumn> keys = EntityColumns.Of(typeof(TEntity)).FindAll(c => c.Attribute.IsPrimaryKey && !c.Attribute.IsDbGenerated);
+                if (keys.Count == 0) return;
+                var used = new HashSet<string>();
+                foreach (TEntity e in rows)
+                    if (!toDelete.Contains(e)) used.Add(KeyOf(e, keys));
+                foreach (TEntity e in toInsert)
+                    if (!used.Add(KeyOf(e, keys))) throw new DuplicateKeyException(e);
+            }
+        }
+
+        private static string KeyOf(TEntity e, List<EntityColumn> keys)
+        {
+            var parts = new List<string>();
+            foreach (EntityColumn c in keys) parts.Add(EntityColumns.ToText(c.Get(e)) ?? "\0");
+            return string.Join("\u0001", parts);
+        }
+
         void IEntityTable.ApplyPending()
         {
             lock (rows)
