@@ -4,6 +4,12 @@ using Xunit;
 
 namespace CyneRel.Tests
 {
+    /// <summary>Settings and log tests run alone, so no other test writes the log or the store meanwhile.</summary>
+    [CollectionDefinition("IsolatedStorageSettings", DisableParallelization = true)]
+    public class IsolatedStorageSettingsCollection
+    {
+    }
+
     [Collection("IsolatedStorageSettings")]
     public class LoggerTests
     {
