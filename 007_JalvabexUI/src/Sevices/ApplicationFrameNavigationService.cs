@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -48,15 +49,15 @@ namespace JalvabexUI.Sevices
 
         public void Navigate(Uri uri)
         {
-            _frame.Navigate(uri);
+            Navigate(uri, null);
         }
 
         public void Navigate(Uri uri, Func<ViewModelBase> viewModelFactory)
         {
-            _tracker.SetPending(uri, viewModelFactory);
+            var pending = _tracker.AddPending(uri, viewModelFactory);
             if (!_frame.Navigate(uri))
             {
-                _tracker.SetPending(null, null);
+                _tracker.RemovePending(pending);
             }
         }
 
@@ -65,11 +66,21 @@ namespace JalvabexUI.Sevices
             _frame.GoBack();
         }
 
+        /// <summary>
+        /// Also clears again once each navigation started here and not yet done has completed,
+        /// since that navigation puts the page it leaves on the back stack.
+        /// </summary>
         public void ClearBackStack()
         {
-            while (_frame.BackStack.Any())
+            _tracker.ClearBackStackAfterPending();
+            ClearBackStack(_frame);
+        }
+
+        private static void ClearBackStack(PhoneApplicationFrame frame)
+        {
+            while (frame.BackStack.Any())
             {
-                _frame.RemoveBackEntry();
+                frame.RemoveBackEntry();
             }
         }
 
@@ -81,42 +92,92 @@ namespace JalvabexUI.Sevices
             }
         }
 
+        /// <summary>A navigation started here that has not completed yet.</summary>
+        private sealed class PendingNavigation
+        {
+            public Uri Uri;
+            public Func<ViewModelBase> Factory;
+            public bool ClearBackStack;
+        }
+
         private sealed class FrameTracker
         {
             private readonly object _sync = new object();
-            private Uri _pendingUri;
-            private Func<ViewModelBase> _pendingFactory;
+            private readonly List<PendingNavigation> _pending = new List<PendingNavigation>();
+            private readonly PhoneApplicationFrame _frame;
             private FrameworkElement _currentPage;
 
             public FrameTracker(PhoneApplicationFrame frame)
             {
+                _frame = frame;
                 _currentPage = frame.Content as FrameworkElement;
                 frame.Navigated += Frame_Navigated;
+                frame.NavigationStopped += Frame_NavigationStopped;
+                frame.NavigationFailed += Frame_NavigationFailed;
             }
 
-            public void SetPending(Uri uri, Func<ViewModelBase> factory)
+            public PendingNavigation AddPending(Uri uri, Func<ViewModelBase> factory)
+            {
+                var pending = new PendingNavigation { Uri = uri, Factory = factory };
+                lock (_sync)
+                {
+                    _pending.Add(pending);
+                }
+                return pending;
+            }
+
+            public void RemovePending(PendingNavigation pending)
             {
                 lock (_sync)
                 {
-                    _pendingUri = uri;
-                    _pendingFactory = factory;
+                    _pending.Remove(pending);
                 }
+            }
+
+            public void ClearBackStackAfterPending()
+            {
+                lock (_sync)
+                {
+                    foreach (var pending in _pending)
+                    {
+                        pending.ClearBackStack = true;
+                    }
+                }
+            }
+
+            /// <summary>
+            /// The oldest pending navigation to this URI, taken off the list, or null.
+            /// </summary>
+            private PendingNavigation TakePending(Uri uri)
+            {
+                if (uri == null)
+                {
+                    return null;
+                }
+                lock (_sync)
+                {
+                    var pending = _pending.FirstOrDefault(p => string.Equals(p.Uri.OriginalString, uri.OriginalString, StringComparison.OrdinalIgnoreCase));
+                    if (pending != null)
+                    {
+                        _pending.Remove(pending);
+                    }
+                    return pending;
+                }
+            }
+
+            private void Frame_NavigationStopped(object sender, NavigationEventArgs e)
+            {
+                TakePending(e.Uri);
+            }
+
+            private void Frame_NavigationFailed(object sender, NavigationFailedEventArgs e)
+            {
+                TakePending(e.Uri);
             }
 
             private void Frame_Navigated(object sender, NavigationEventArgs e)
             {
-                Func<ViewModelBase> factory = null;
-                lock (_sync)
-                {
-                    // A pending factory belongs to the navigation of its own URI only.
-                    if (_pendingFactory != null && e.Uri != null && _pendingUri != null
-                        && string.Equals(e.Uri.OriginalString, _pendingUri.OriginalString, StringComparison.OrdinalIgnoreCase))
-                    {
-                        factory = _pendingFactory;
-                    }
-                    _pendingUri = null;
-                    _pendingFactory = null;
-                }
+                var pending = e.NavigationMode == NavigationMode.New ? TakePending(e.Uri) : null;
 
                 var oldPage = _currentPage;
                 var newPage = e.Content as FrameworkElement;
@@ -135,15 +196,19 @@ namespace JalvabexUI.Sevices
                     }
                 }
 
+                if (pending != null && pending.ClearBackStack)
+                {
+                    ApplicationFrameNavigationService.ClearBackStack(_frame);
+                }
                 if (newPage == null)
                 {
                     return;
                 }
-                if (factory != null)
+                if (pending != null && pending.Factory != null)
                 {
                     // Set before the page's OnNavigatedTo runs, which makes its own view model
                     // only while DataContext is null.
-                    newPage.DataContext = factory();
+                    newPage.DataContext = pending.Factory();
                 }
                 else if (e.NavigationMode == NavigationMode.Back)
                 {

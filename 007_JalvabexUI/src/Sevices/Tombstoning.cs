@@ -4,17 +4,14 @@ using Microsoft.Phone.Shell;
 namespace JalvabexUI.Sevices
 {
     /// <summary>
-    /// Keeps view model and page state across deactivation, in PhoneApplicationService.State
-    /// (an in-process table when no PhoneApplicationService is running). The same key reads back
-    /// what was saved.
+    /// Keeps view model and page state across deactivation, in PhoneApplicationService.State.
+    /// The same key reads back what was saved.
     /// </summary>
     public static class Tombstoning
     {
-        private static readonly Dictionary<string, object> _localState = new Dictionary<string, object>();
-
         public static void Save(string key, object value)
         {
-            var state = State;
+            var state = PhoneApplicationService.Current.State;
             lock (state)
             {
                 state[key] = value;
@@ -26,7 +23,7 @@ namespace JalvabexUI.Sevices
         /// </summary>
         public static T Load<T>(string key, T defaultValue = default(T))
         {
-            var state = State;
+            var state = PhoneApplicationService.Current.State;
             lock (state)
             {
                 object value;
@@ -43,15 +40,6 @@ namespace JalvabexUI.Sevices
                 }
             }
             return defaultValue;
-        }
-
-        private static IDictionary<string, object> State
-        {
-            get
-            {
-                var service = PhoneApplicationService.Current;
-                return service != null ? service.State : _localState;
-            }
         }
     }
 }
