@@ -36,7 +36,8 @@ namespace JalvabexUI.UserControls
             {
                 return;
             }
-            var frame = Application.Current.RootVisual as PhoneApplicationFrame;
+            var application = Application.Current;
+            var frame = application != null ? application.RootVisual as PhoneApplicationFrame : null;
             _page = frame != null ? frame.Content as PhoneApplicationPage : null;
             if (_page != null)
             {
