@@ -20,7 +20,6 @@ using TalbeVo.Model.JObjectDefine;
 using System.Xml.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using JalvabexBase;
 namespace TalbeVo
 {
     public class NetEngine
@@ -102,7 +101,7 @@ namespace TalbeVo
         }
         public void SaveServerList(List<string> list)
         {
-            WeiboTool.SaveJson<List<string>>(list, DataMgr.Instance.GetAppDataDir() + SERVER_LIST_URI);
+            WeiboTool.SaveJson(list, DataMgr.Instance.GetAppDataDir() + SERVER_LIST_URI);
         }
         /// <summary>
         /// 客户端使用的服务器地址
@@ -452,7 +451,8 @@ namespace TalbeVo
                 fsuccess = true;
                 try
                 {
-                    if (state.dataType == NetDefine.DataType.JSON)
+                    // 按XML方式请求、服务器却返回JSON时，也按JSON解析，以免丢掉返回数据
+                    if (state.dataType == NetDefine.DataType.JSON || !response.Content.TrimStart().StartsWith("<"))
                     {
                         crs = JsonToObject(type, response, state);
                     }
@@ -3086,16 +3086,5 @@ namespace TalbeVo
             }
             return string.Empty;
         }
-    }
-    public class ResState
-    {
-        /// <summary>
-        /// 命令回来的id
-        /// </summary>
-        public string requestID;
-        /// <summary>
-        /// 队列Id
-        /// </summary>
-        public string queueID;
     }
 }

@@ -619,7 +619,7 @@ namespace CyneRel.ViewModel
                     {
                         case SendWeiboType.NewWeibo:
                         case SendWeiboType.FeedBack:
-                            cmdSendWeibo newWeibo = new cmdSendWeibo()
+                            cmdSendTalnenex newWeibo = new cmdSendTalnenex()
                             {
                                 _filePath = UploadImagePath,
                                 _lat = latitude,
@@ -1646,10 +1646,10 @@ namespace CyneRel.ViewModel
                     RequestPOI();
                 }
             }
-            else if (p is cmdSendWeibo)
+            else if (p is cmdSendTalnenex)
             {
                 this.CurrentType = SendWeiboType.NewWeibo;
-                cmdSendWeibo pic = p as cmdSendWeibo;
+                cmdSendTalnenex pic = p as cmdSendTalnenex;
                 this.Status = pic._content;
                 this.latitude = pic._lat;
                 this.longitude = pic._long;

@@ -920,7 +920,9 @@ namespace NetDefine
         public enum InstallType
         {
             FirstInstall,
-            OverrideInstall
+            OverrideInstall,
+            AppInstall = FirstInstall,
+            VersionInstall = OverrideInstall
         };
 
         /// <summary>

@@ -274,6 +274,159 @@ namespace NetDefine
 		//新图轮上传
 		GET_ATTACHMENT_URL = 1048,
 
+		////////////////////////////////////////////////////////
+		// 应用(004)中使用的名称，对应上面的服务类型 ///////////////////
+		SERVICE_EMOTION = GET_EMOTIONS,
+		eInnerLogSrv = INN_LOGIN,
+		PushCreate = PUSH_REGISTER,
+		PushSwitchUser = PUSH_SWITCHUSER,
+		PushModifySetting = PUSH_MODIFY,
+		PushCheck = PUSH_ISWORKING,
+		IsMobileBinded = ISMOBILEBINDED,
+		Spam = SPAM,
+		AccountActivate = ACCOUNT_ACTIVATE,
+		UpdateRemark = UPDATE_REMARK,
+		REMARK_GET_BATCH = GET_REMARKBATCH,
+		GeoToAddress = GEOTOADDRESS,
+		UploadMessageLocation = UPLOAD_MESSAGE,
+		UploadPicLocation = UPLOAD_MESSAGE_PIC,
+		Repost = REPOST_MESSAGE,
+		CommentOnBlog = COMMENT_MESSAGE,
+		ReplyComment = REPLY_COMMENT,
+		NS_REPOST = REPOST_TIMELINE,
+		RepostTimeLine = REPOST_TIMELINE,
+		NS_RETWEETED_REPOST = REPOST_ORG_TIMELINE,
+		Http_SNS_Timeline_Array_Count = COMMENT_FOWARD_COUNT,
+		SERVICE_SHOW_USER = GET_USER_INFO,
+		USERSHOW = GET_USER_INFO,
+		FriendShip = GET_USER_INFO,
+		NS_SHOW_USER_CARD = GET_USER_INFO,
+		SERVICE_USER_PROFILE = GET_USER_INFO,
+		Favorite = ADD_FAVORITE,
+		NS_FAVORITE_A_BLOG = ADD_FAVORITE,
+		CancelFavorite = CANCLE_FAVORITE,
+		SERVICE_STATUS_FAVORITE_DELETE = CANCLE_FAVORITE,
+		NS_CANCEL_FAVORITE = CANCLE_FAVORITE,
+		SERVICE_STATUS_FAVORITE_SHOW = GET_FAVORITES,
+		FAVORITES = GET_FAVORITES,
+		API_S_GET_FAVO = GET_FAVORITES,
+		REFAVORITE_ACTION = GET_FAVORITES,
+		UrlShorten = URL_L_TO_S,
+		FriendshipFollow = FRIENDSHIP_CREATE,
+		eAddFriendShipSrv = FRIENDSHIP_CREATE,
+		FriendshipUnfollow = FRIENDSHIP_DESDROY,
+		FOLLOERESDESTORY = DESTORY_FANS,
+		FRIENDSHIPS_BLOCKING_CREATE = ADD_TO_BLACKLIST,
+		FRIENDSHIPS_BLOCKING_DESTROY = REMOVE_FROM_BLACKLIST,
+		Unblock = REMOVE_FROM_BLACKLIST,
+		BlacklistList = GET_BLACKLIST,
+		FRENDSHIP_SHOW_BATCH = FRIENDSHIP_SHOWBATCH,
+		eCheckFriendShipSrv = FRIENDSHIP_SHOWBATCH,
+		SearchUser = SEARCH_USER,
+		SEARCH_ATUSER = AT_USERS,
+		Topic = SEARCH__MESSAGE_STATUSES,
+		JALVABEX_SEARCH_MESS = SEARCH__MESSAGE_STATUSES,
+		TopicTimeLine = SEARCH__MESSAGE_STATUSES,
+		SERVICE_STATUS_DEL = DELETE_BLOG,
+		DELETE_STATUS = DELETE_BLOG,
+		DEL_CMT = DELETE_COMMENT,
+		FriendList = MESSAGE_CONTACT_USERS,
+		RANDOM_CONETNT = FREE_LOOK_OPEN,
+		GetFreeSeeWeibo = FREE_LOOK_OPEN,
+		PUBLIC_TIMELINE = FREE_LOOK_OPEN,
+		HOT_WEIBO = DAILYHOT_REPOST_OPEN,
+		GetHotReposts = DAILYHOT_REPOST_OPEN,
+		HotStatusTimeLine = DAILYHOT_REPOST_OPEN,
+		HOT_TIMELINE = DAILYHOT_REPOST_OPEN,
+		GetStarUsers = FAMOUS_POPULACE_LIST,
+		HotUserSub = FAMOUS_POPULACE_LIST,
+		HotUsers = FAMOUS_POPULACE_LIST,
+		NearByUser = NEARBYTIMELINE,
+		NEARBYUSER = NEARYBYUSER,
+		LocationTrends = HOURLYHOT_TRENDS_OPEN,
+		HotTrends = HOURLYHOT_TRENDS_OPEN,
+		REQUEST_HOT_TRENDS = HOURLYHOT_TRENDS_OPEN,
+		NS_DOWNLOAD_IMAGE = GET_MAP_IMAGE,
+		GetTrends = GET_TRENDS,
+		FollowTopic = FOLLOW_TREND,
+		JALVABEX_ATTENDTRENDS_CREATE = FOLLOW_TREND,
+		FollowTrend = FOLLOW_TREND,
+		DestoryTopic = DESTORY_TRENDS,
+		DestoryTrend = DESTORY_TRENDS,
+		JALVABEX_ATTENDTRENDS_DESTORY = DESTORY_TRENDS,
+		Query_Mid = QUERY_MID,
+		NS_SHORTURLMUSICINFO = WIDGET_INFO,
+		NS_SHORTURLINFO = GET_SHORTURLINFO,
+		API_S_GLOBAL = FRIENDS_TIMELINE,
+		HOME_TIMELINE = FRIENDS_TIMELINE,
+		API_S_USERTIMELINE = GROUP_TIMElINE,
+		GroupTimeLine = GROUP_TIMElINE,
+		MENTION_STATUS = MENTIONS,
+		MentionTimeLine = MENTIONS,
+		COMMENT_LIST = COMMENTS_TIMELINE,
+		GETCOMMSENTTO = COMMENTS_BYME,
+		CommentsByMeTimeLine = COMMENTS_BYME,
+		GETCOMMENTLIST = COMMENTS_TOME,
+		CommentsToMeTimeLine = COMMENTS_TOME,
+		TOMETIMELINE = COMMENTS_TOME,
+		NS_COMMENT_UITOP = COMMENTS_BYID,
+		READ_COMMENTS_TIMELINE = COMMENTS_BYID,
+		NS_RETWEETED_COMMENT_UITOP = COMMENTS_BYID_ORG,
+		MENTION_COMMENT = COMMENTS_MENTION,
+		MentionCommentsTimeLine = COMMENTS_MENTION,
+		API_S_USER = USER_TIMELINE,
+		SERVICE_MY_WEIBO = USER_TIMELINE,
+		USERTIMELINE = USER_TIMELINE,
+		HUSERTIMELINE = USER_TIMELINE,
+		SERVICE_FOLLOWERS_MYNEW_FROLLOWS = GET_FRIENDS,
+		FRIENDS = GET_FRIENDS,
+		GETUSERFRIEND = GET_FRIENDS,
+		SERVICE_FOLLOWERS_MYNEW_FANS = GET_FANS,
+		FOLLOERES = GET_FANS,
+		FollowUser = GET_FANS,
+		GETUSERFOLLOWER = GET_FANS,
+		REQUEST_UPDATE_USERPROFILE = MODIFY_USERINFO,
+		SERVICE_USER_PROFILE_IMAGE = UPLOADPROFILEIMAGE,
+		GroupList = GROUP_LIST,
+		GROUP_LST = GET_USER_GROUP,
+		Friendship_Group = GET_USER_GROUP,
+		GROUP_MEMBERS_ADD = ADD_USER_GROUP,
+		GroupAct_Create = ADD_USER_GROUP,
+		GROUP_QUIT = REMOVE_USER_GROUP,
+		JALVABEX_GROUPEDIT = EDIT_GROUP,
+		GROUP_SET = CREATE_GROUP,
+		GET_MEMBERS_OF_GROUP = GET_ALL_FRIENDSOFGROUP,
+		GET_ADDRESS = GET_GROUPANDFRIENDS,
+		HTTP_REQUEST_GET_SQUARETILES = GET_SEARCH_ICON,
+		StatisticInstall = DEAL_LOG,
+		messages = MSG_BY_SINCEID,
+		FriendshipsDestroy = DElETE_CONTACT_MESSAGE,
+		DirectMessagesGet = DELETE_SINGLE_MESSAGE,
+		ShareToWeibo = SERVER_SHARE,
+		SendMsg = SEND_MESSAGE,
+		GetCaptcha = GET_CAPTCHA,
+		notification = GET_NOTIFICATIONS,
+		API_A_NOTICE_APP = GET_NOTIFICATIONS_APPLIST,
+		API_A_NOTICE_GROUP = GET_NOTIFICATIONS_BYAPP,
+		GetAppNotice = GET_NOTIFICATIONS_BYAPP,
+		MobileInfoUpload = UPLOAD_INFO,
+		ChunkInit = UPLOAD_INIT,
+		UploadChunk = UPLOAD_CHUNK,
+		CnkFinsh = UPLOAD_MERGE,
+		DirEnroll = UPLOAD_WHOLE,
+		GET_WEIPAN_URL = GET_ATTACHMENT_URL,
+		None = NULL_TYPE,
+		NullRequest = NULL_TYPE,
+		SHPOISETUS = SHARE_POSITION,
+
+		// 应用的列表适配器使用、引擎没有对应请求的列表类型（只用于比较，不发请求）
+		SearchTimeLine = 2000,
+		BilateralTimeLine = 2001,
+		RealBilateralTimeLine = 2002,
+		UserFavorites = 2003,
+		READ_REPOST_TIMELINE = 2004,
+		GETMENTION = 2005,
+
     }
     
     public enum DataType
@@ -282,7 +435,28 @@ namespace NetDefine
         /// XML is 0 and JSON is 1.
         /// </summary>
         XML,
-        JSON
+        JSON,
+
+        // 应用(004)中使用的名称
+        DataTypeXml = XML,
+        DATA_TYPE_JSON = JSON,
+        DataTypeJson = JSON,
+        isJson = JSON,
+        Json = JSON,
+        JSon = JSON,
+        JsonDataType = JSON,
+        JsonObject = JSON,
+        RT_Object = JSON,
+        DJSON_OBJECT = JSON,
+        UnityRes = JSON,
+        DJSON_PACK = JSON,
+        IMMEDIATELY = JSON,
+        BASIC = JSON,
+        InnerLogDataType = JSON,
+        LocalOnly = JSON,
+        None = JSON,
+        DATA_STRING = JSON,
+        TextDataType = JSON,
     }
 
     public enum ExitCase
@@ -297,6 +471,8 @@ namespace NetDefine
         /// Values follow declaration order from 0, so new members belong at the end.
         /// </summary>
         Ex_Happend,
+        Background = Deactivated,
+        ExceptionClosed = Ex_Happend,
     }
 
     public enum fileState
@@ -304,7 +480,9 @@ namespace NetDefine
         /// <summary>
         /// Values are 0, 1 and 2, in the order written.
         /// </summary>
-        sending,faild,draft
+        sending,faild,draft,
+        Draft = draft,
+        FILE_STATE_ARRIVED = draft
     }
 
     public enum EUserCategory
@@ -349,6 +527,9 @@ namespace NetDefine
         HIGH = 0,
         MID,//中分辨率图片
         LOW,//低分辨率图片
+        High = HIGH,
+        Middle = MID,
+        Low = LOW,
     }
 
 	public enum UploadState
@@ -360,7 +541,19 @@ namespace NetDefine
 		NotSend = 0,
 	    Sending,
 	    UpOK,
-	    Failed
+	    Failed,
+	    isReady = NotSend,
+	    Waiting = NotSend,
+	    Uploading = Sending,
+	    UpLoading = Sending,
+	    isSuccess = UpOK,
+	    SUCCESS = UpOK,
+	    Successful = UpOK,
+	    STATE_SUCCESS = UpOK,
+	    isFailed = Failed,
+	    FAILED = Failed,
+	    Error = Failed,
+	    STATE_HALTED = Failed
 	}
 
 	public enum SendState
@@ -375,26 +568,12 @@ namespace NetDefine
 		Cancled,
 		Sucess,
 		Deleted,//删除了
-		NextTime//等下次
+		NextTime,//等下次
+		Draft,//存为草稿
+		Waitting = Idle,
+		Stop = Cancled,
+		Faild = Failed,
+		Finished = Sucess
 
 	}
-}
-
-namespace TalbeVo
-{
-    //后缀魔术字
-    public enum FileExtension
-    {
-         /// <summary>
-         /// Values are fixed numbers, not a sequence. VALIDFILE sits apart from the rest.
-         /// </summary>
-         JPG = 255216,
-         GIF = 7173,
-         PNG = 13780,
-         SWF = 6787,
-         RAR = 8297,
-         ZIP = 8075,
-         _7Z = 55122,
-         VALIDFILE = 9999999
-    }
 }

@@ -12,7 +12,13 @@ namespace TalbeVo.Model.JObjectDefine
          Fans,
          Following,
         FollowingByEachOther,
-        InBlacklist
+        InBlacklist,
+        SourceFollowTarget = Fans,
+        TargetFollowSource = Following,
+        eFollowedOnly = Following,
+        SourceTargerMutual = FollowingByEachOther,
+        eFriendRelation = FollowingByEachOther,
+        Block = InBlacklist
     }
 
 
