@@ -1,7 +1,5 @@
 using System;
 
-using TalbeVo.Model.TalnenexResult;
-using TalbeVo.Utilitis;
 
 namespace TalbeVo
 {

@@ -3,14 +3,11 @@ using Microsoft.Phone.Shell;
 using Microsoft.Phone.Info;
 using System.Net.NetworkInformation;
 using Hammock;
-using Hammock.Proxies;
 using Hammock.Web;
 using Hammock.Authentication.OAuth;
 using Hammock.Authentication.Basic;
 using Hammock.Authentication;
-using Hammock.Attributes;
 using Hammock.Model;
-using Hammock.Utilities;
 
 using System.IO.IsolatedStorage;
 using System.IO;
@@ -23,25 +20,19 @@ using System.Xml.Serialization;
 using System.Windows;
 using Microsoft.Phone.Tasks;
 
-using Wp.Utility;
-using TalbeVo.Utilitis;
 using TalbeVo.Model;
-using TalbeVo.Model.TalnenexResult;
 using TalbeVo.Model.JObjectDefine;
 using TalbeVo;
-using TalbeVo.WebRequestClient;
 
 using System.Windows.Resources;
 using System.Windows.Media.Animation;
 
 
-using JalvabexBase;
 
 using System.Windows.Threading;
 
 
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 
 using Microsoft.Xna.Framework.Media;
 
