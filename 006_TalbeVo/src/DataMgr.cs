@@ -643,10 +643,7 @@ namespace TalbeVo
         /// </summary>
         public string ReadUploadLog(int maxChars)
         {
-            string log = Logger.ReadLog();
-            if (string.IsNullOrEmpty(log) || log.Length <= maxChars)
-                return log ?? "";
-            return log.Substring(log.Length - maxChars);
+            return Logger.ReadLog(maxChars);
         }
 
         #endregion

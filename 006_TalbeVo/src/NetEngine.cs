@@ -14,6 +14,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Web;
 using System.Threading;
 using Utils;
 using TalbeVo.Model.JObjectDefine;

@@ -49,9 +49,9 @@ namespace CyneRel.Tests.Engine
 
                     string device = NetEngine.DeviceMd5UniqueId;
                     string last6 = device.Substring(device.Length - 6);
-                    string check = MD5.GetMd5String(last6 + last6.Substring(0, 4));
+                    string check = Utils.MD5.GetMd5String(last6 + last6.Substring(0, 4));
                     Assert.Equal(last6 + check.Substring(check.Length - 1), query["i"]);
-                    string md5 = MD5.GetMd5String(user.Uid + "YOUR_MD5_KEY");
+                    string md5 = Utils.MD5.GetMd5String(user.Uid + "YOUR_MD5_KEY");
                     Assert.Equal(new string(new[] { md5[1], md5[5], md5[2], md5[10], md5[17], md5[9], md5[25], md5[27] }).ToLower(), query["s"]);
                     Assert.Equal(user.Gsid, query["gsid"]);
                 }
