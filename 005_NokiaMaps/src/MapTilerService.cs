@@ -17,7 +17,7 @@ namespace Nokia.Maps
             MinZoomLevel = information.Response.ZoomLevels.Min;
             MaxZoomLevel = information.Response.ZoomLevels.Max;
             SupportedModes = information.Response.Schemes.Schemes.Select(x => x.Id).ToList();
-            this.copyrights = copyrights ?? new Dictionary<string, MapTilerCopyrightResponseInformation[]>();
+            this.copyrights = copyrights;
         }
 
         public int MinZoomLevel { get; private set; }
@@ -34,14 +34,14 @@ namespace Nokia.Maps
         public string GetCopyrightString(string mode, GeoBoundingBox box, int zoomLevel)
         {
             MapTilerCopyrightResponseInformation[] notices;
-            if (mode == null || !copyrights.TryGetValue(mode, out notices) || notices == null)
+            if (!copyrights.TryGetValue(mode, out notices))
             {
                 return string.Empty;
             }
 
             var labels = notices
                 .Where(x => x.MinLevel <= zoomLevel && zoomLevel <= x.MaxLevel)
-                .Where(x => x.Boxes == null || box == null || x.Boxes.Any(b => b.Intersects(box)))
+                .Where(x => x.Boxes == null || x.Boxes.Any(b => b.Intersects(box)))
                 .Select(x => x.Label)
                 .Distinct();
             return string.Join(", ", labels);
