@@ -189,7 +189,6 @@ namespace TalbeVo
             {
                 if (GetJsonUserInfo(lid) == null)
                     return;
-                StopMsgAuto();
                 PersistData.AddOrUpdateValue(CURRENT_USER_KEY, lid);
             }
         }
@@ -675,6 +674,18 @@ namespace TalbeVo
         }
 
         private void GetUnreadCount()
+        {
+            try
+            {
+                RequestUnreadCount();
+            }
+            catch (Exception e)
+            {
+                Logger.Warn("GetUnreadCount failed:" + e.Message);
+            }
+        }
+
+        private void RequestUnreadCount()
         {
             var account = GetJsonUserInfo(CurrentUsername);
             if (account == null || string.IsNullOrEmpty(account.InnerUser.Uid))
