@@ -218,7 +218,7 @@ namespace CyneRel
                         _mangoIndicator.IsIndeterminate = true;
                         if (IsNewWeibo)
                         {
-                            Text = Languages.TalnenexLanguages.QueueNewWeiboTip + Languages.TalnenexLanguages.QueueSendingNow;
+                            Text = Languages.TalnenexLanguages.QueueNewTalnenexTip + Languages.TalnenexLanguages.QueueSendingNow;
                             // Cleared on a later dispatcher pass, so the new-post tip goes with
                             // only this update.
                             Deployment.Current.Dispatcher.BeginInvoke(() => IsNewWeibo = false);

@@ -10,7 +10,6 @@ using TalbeVo.Model.JObjectDefine;
 using NetDefine;
 using CyneRel.Common;
 using Utils;
-using TalbeVo.Data;
 using System.Windows;
 
 namespace CyneRel

@@ -3,7 +3,6 @@ using CyneRel.UIAdapter;
 using TalbeVo.Model.JObjectDefine;
 using CyneRel.ViewModel;
 using CyneRel.Model;
-using CyneRel.Model.Entity;
 
 namespace CyneRel
 {
