@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Data.Linq;
 using TalbeVo.Model.JObjectDefine;

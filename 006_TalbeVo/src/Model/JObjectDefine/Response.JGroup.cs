@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json;
 using System.Data.Linq.Mapping;

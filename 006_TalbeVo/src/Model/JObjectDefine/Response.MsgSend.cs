@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NetDefine;
 namespace TalbeVo.Model.JObjectDefine
