@@ -30,7 +30,7 @@ namespace CyneRel.Tests.Engine
         public StubServerFixture()
         {
             Port = FreePort();
-            var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Server.dll"), "--urls", BaseUrl, "--user", UserName + ":" + Password })
                 start.ArgumentList.Add(arg);
             _server = Process.Start(start);
