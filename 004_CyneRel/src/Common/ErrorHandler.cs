@@ -14,11 +14,14 @@ namespace CyneRel.Common
         /// Tells the user why a request failed. The text is the client's own for the code
         /// (resource "Errcode" + code), else the server's message without its "code:" prefix,
         /// else the unknown-error text. It shows as a toast; an error with an address asks
-        /// whether to open it in the browser. Callable from any thread.
+        /// whether to open it in the browser. A request the client stopped itself ("009") is not
+        /// shown. Callable from any thread.
         /// </summary>
         public static void DisplayError(object response, ServiceType type = ServiceType.NULL_TYPE)
         {
             ErrorRes error = response as ErrorRes;
+            if (error != null && error.ErrCode == "009")
+                return;
             string message = GetMessage(error);
             Logger.Info(string.Format("DisplayError type:{0} code:{1} message:{2}", type, error != null ? error.ErrCode : "", message));
             Deployment.Current.Dispatcher.BeginInvoke(() =>

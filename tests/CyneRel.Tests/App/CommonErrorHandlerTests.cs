@@ -24,10 +24,12 @@ namespace CyneRel.Tests.App
             ErrorHandler.DisplayError(new ErrorRes { ErrCode = "007", ErrInfo = "连接超时" }, ServiceType.NULL_TYPE);
             ErrorHandler.DisplayError(new ErrorRes { ErrCode = "20003", ErrInfo = "20003:user does not exist" });
             ErrorHandler.DisplayError("not an error reply");
+            ErrorHandler.DisplayError(new ErrorRes { ErrCode = "009" });
             string[] toasts = Toasts();
             Assert.Contains(TalnenexLanguages.Errcode007, toasts);
             Assert.Contains("user does not exist", toasts);
             Assert.Contains(TalnenexLanguages.UnKnowError, toasts);
+            Assert.DoesNotContain(TalnenexLanguages.Errcode009, toasts);
 
             // an error with an address asks first and opens it on OK
             ErrorHandler.DisplayError(new ErrorRes { ErrCode = "20019", ErrInfo = "20019:verify your account", ErrUrl = "http://m.example/verify" });
