@@ -11,8 +11,6 @@ using Utils;
 using TalbeVo.Model;
 using TalbeVo.Model.JObjectDefine;
 using TalbeVo;
-using ImageDefine = GarraRio.ImageDefine;
-using NetDefine = TalbeVo.NetDefine;
 using CyneRel.Helper;
 
 namespace CyneRel.UIAdapter
