@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using TalbeVo.Model.JObjectDefine;
-using CyneRel.NetDefine;
 using TalbeVo;
 using CyneRel.Model;
 using CyneRel.Common;

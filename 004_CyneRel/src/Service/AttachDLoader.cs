@@ -79,7 +79,7 @@ namespace CyneRel.Service
             var existPath = IfExist(task.Fid);
             if (!String.IsNullOrEmpty(existPath))
             {
-                if (task.type==DAttachType.Image)
+                if (task.type==DAttachType.IMAGE)
                 {
                     var imgTask = new GarraRio.ImageDLoader.ImageTask() { type = ImageDefine.DImageType.ThumbNail, fileName = task.Fid, Dir = task.Dir };
                     imgTask.DloadProgressNotify = (url, name, receivedSize, totalSize) =>
@@ -133,7 +133,7 @@ namespace CyneRel.Service
                                 // the file name is built.
                                 task.url = json.S3Url;
 
-                                if (task.type == DAttachType.Image)
+                                if (task.type == DAttachType.IMAGE)
                                 {
                                     var imgTask = new GarraRio.ImageDLoader.ImageTask() { type = ImageDefine.DImageType.ThumbNail, url = task.url, fileName = task.Fid, Dir = task.Dir };
                                     imgTask.DloadProgressNotify = (url, name, receivedSize, totalSize) =>
@@ -499,7 +499,7 @@ namespace CyneRel.Service
             {
                 ThreadPool.QueueUserWorkItem((e) =>
                 {
-                    if (this.type == DAttachType.Image)
+                    if (this.type == DAttachType.IMAGE)
                     {
                         if (imageTask != null)
                         {

@@ -2,7 +2,6 @@ using Languages;
 using Microsoft.Phone.Tasks;
 using CyneRel.Common;
 using CyneRel.Utility;
-using CyneRel.Utility.Utils;
 using System;
 using System.Windows;
 using Utils;
@@ -17,7 +16,6 @@ using CyneRel.Model;
 using WeiId2 = System.Int64;
 using CyneRel.ViewModel;
 using WeiId3 = System.String;
-using CyneRel.Model.Audio;
 using TalbeVo.Model.XmlProfileObjectDefine;
 
 
@@ -209,21 +207,21 @@ namespace CyneRel.Service
         #endregion
 
         #region 推送注册
-        public static void PushRegister(PushRegisterArg arg, Action<object> succeed, Action<ErrorRes, ServiceType> failed, Action completed)
+        public static void PushRegister(PushRegisterArg arg, Action<object> succeed, Action<ErrorRes, ServiceType> failed = null, Action completed = null)
         {
             Request(ServiceType.PushCreate, arg, succeed, failed, completed);
         }
         #endregion
 
         #region 推送注销
-        public static void PushSwitchUser(PushSwitchUserArg arg, Action<object> succeed, Action<ErrorRes, ServiceType> failed, Action completed)
+        public static void PushSwitchUser(PushSwitchUserArg arg, Action<object> succeed, Action<ErrorRes, ServiceType> failed = null, Action completed = null)
         {
             Request(ServiceType.PushSwitchUser, arg, succeed, failed, completed);
         }
         #endregion
 
         #region 推送设置
-        public static void PushModifySetting(PushSettingArg arg, Action<object> succeed, Action<ErrorRes, ServiceType> failed, Action completed)
+        public static void PushModifySetting(PushSettingArg arg, Action<object> succeed, Action<ErrorRes, ServiceType> failed = null, Action completed = null)
         {
             Request(ServiceType.PushModifySetting, arg, succeed, failed, completed);
         }

@@ -3,9 +3,6 @@ using CyneRel.ViewModel;
 using WeiId = System.String;
 using CyneRel.Common;
 using System;
-using CyneRel.Utility.Extensions;
-using CyneRel.Model.Audio;
-using CyneRel.Model.Location;
 using TalbeVo.Model.JObjectDefine;
 
 

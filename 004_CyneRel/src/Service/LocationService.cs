@@ -7,7 +7,6 @@ using System.Device.Location;
 using System.Threading;
 using Utils;
 using CyneRel;
-using CyneRel.IO;
 using System.Device;
 using JalvabexUI.PromptControl;
 

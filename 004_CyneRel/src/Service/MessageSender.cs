@@ -7,7 +7,6 @@ using TalbeVo.Model.JObjectDefine;
 using TalbeVo;
 using CyneRel;
 using System.Windows.Threading;
-using CyneRel.Utils;
 using CyneRel.DataBase;
 
 namespace CyneRel.Service

@@ -11,8 +11,6 @@ using TalbeVo;
 using System.Windows;
 using TalbeVo.Model.JObjectDefine;
 using System.Windows.Threading;
-using CyneRel.Adapter;
-using CyneRel.AttachmentProtocol;
 
 namespace CyneRel.Service
 {
