@@ -10,13 +10,11 @@ using TalbeVo.Model.JObjectDefine;
 using NetDefine;
 
 using WeiId = System.String;
-using TalbeVo.Model.XmlObjectDefine;
 using System.Collections.Generic;
 using CyneRel.Model;
 using WeiId2 = System.Int64;
 using CyneRel.ViewModel;
 using WeiId3 = System.String;
-using TalbeVo.Model.XmlProfileObjectDefine;
 
 
 namespace CyneRel.Service

@@ -7,6 +7,7 @@ using TalbeVo.Model.JObjectDefine;
 using TalbeVo;
 using CyneRel;
 using System.Windows.Threading;
+using Utils;
 using CyneRel.DataBase;
 
 namespace CyneRel.Service

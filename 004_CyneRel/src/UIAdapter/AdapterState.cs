@@ -12,7 +12,6 @@ using ImageTools;
 using ImageTools.Controls;
 using System.Windows.Resources;
 
-using Utils.HtmlHelper;
 using System.Xml.Serialization;
 
 

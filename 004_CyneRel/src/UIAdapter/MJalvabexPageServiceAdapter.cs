@@ -3,9 +3,7 @@ using Newtonsoft.Json;
 using System.Windows;
 using CyneRel.Service;
 using CyneRel.ViewModel;
-using TalbeVo.Utils;
 using System.Windows.Controls;
-using CustomMessageBox;
 
 
 namespace CyneRel.UIAdapter
