@@ -19,7 +19,7 @@ using CyneRel.Model;
 #endregion
 
 namespace CyneRel.View {
-    public partial class SendWeiboView {
+    public partial class SendWeiboView : PhoneApplicationPage {
         private bool isLoad;
         private bool isAttachedLocation;
 

@@ -99,7 +99,7 @@ namespace CyneRel.View
             _sendButton.Click += (e1, e2) =>
             {
                 // New post reuses the main page's send command rather than a queue command.
-                ViewModelLocator.Instance.MainUserPageVM.SendTalnenexCommand.Execute(null);
+                ViewModelLocator.Instance.MainUserPageVM.SendWeiboCommand.Execute(null);
             };
 
             // Only send-all is added here, matching tab 0. RebuildAppBar swaps in the send button
