@@ -7,13 +7,10 @@ using System.Windows.Media;
 using GarraRio;
 using TalbeVo;
 using TalbeVo.Model;
-using TalbeVo.Model.DataBase;
 using TalbeVo.Model.JObjectDefine;
 using CyneRel.Common;
 using Microsoft.Phone.Controls;
 using CyneRel.Filter;
-using TalbeVo.Parser;
-using TalbeVo.Requester;
 using Languages;
 using System.Windows.Media.Imaging;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using JalvabexUI.Helpers;
 using CyneRel.Common;
-using CyneRel.Models;
 using CyneRel.ViewModel;
 using System.Windows.Media.Imaging;
 

@@ -14,7 +14,6 @@ using CyneRel.Model;
 using CyneRel.ViewModel;
 using TalbeVo.Model.JObjectDefine;
 using Microsoft.Phone.Controls;
-using CyneRel.Utils;
 using System.Windows.Controls.Primitives;
 
 namespace CyneRel.UserControls {

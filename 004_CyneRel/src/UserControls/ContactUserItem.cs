@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
-using GarraRio.loader;
 using CyneRel.Common;
 using TalbeVo.Model.JObjectDefine;
 using CyneRel.ViewModel;

@@ -16,13 +16,9 @@ using CyneRel.Common;
 using CyneRel.Helper;
 using CyneRel.Model;
 using CyneRel.ViewModel;
-using TalbeVo.HttpRequest;
-using TalbeVo.JsonPaser;
-using TalbeVo.Handler;
 using TalbeVo.Model;
 using TalbeVo.Model.JObjectDefine;
 using JalvabexUI.Command;
-using CyneRel.Common.Character;
 using Languages;
 using JalvabexUI;
 

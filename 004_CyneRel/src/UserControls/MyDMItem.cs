@@ -7,12 +7,9 @@ using MetroInMotionUtils;
 using Languages;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Shell;
-using CyneRel.Debug;
 using ImageTools.Utils;
 using System.Windows.Resources;
 using System.Windows.Media;
-using CyneRel.SystemUtil;
-using WPCommon;
 using ImageTools;
 using GarraRio;
 

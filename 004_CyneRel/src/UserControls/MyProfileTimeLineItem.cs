@@ -5,12 +5,9 @@ using CyneRel.Model;
 using CyneRel.Common;
 using MetroInMotionUtils;
 using Microsoft.Phone.Shell;
-using CyneRel.Debug;
 using ImageTools.Utils;
 using System.Windows.Resources;
 using Languages;
-using CyneRel.SystemUtil;
-using WPCommon;
 using ImageTools;
 
 namespace CyneRel.UserControls

@@ -17,8 +17,6 @@ using CyneRel.ViewModel;
 using CyneRel.Helper;
 using CyneRel.Model;
 using CyneRel.Audio;
-using JalvabexUI.Resources;
-using CyneRel.ViewModel.CommandArg;
 using WBimage = System.Windows.Controls.Image;
 using System.Windows.Media.Animation;
 using System.IO;

@@ -4,8 +4,6 @@ using GarraRio;
 using JalvabexUI.Command;
 using CyneRel.Common;
 
-using CyneRel.BackgroungTask;
-using CyneRel.UserControls.Interface;
 using CyneRel.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -24,7 +22,6 @@ using System.Windows.Shapes;
 using TalbeVo.Model;
 using TalbeVo.Model.JObjectDefine;
 using ImageDefine;
-using Utility.Imaging;
 using Microsoft.Phone.Info;
 using System.Net.NetworkInformation;
 using TalbeVo;
@@ -32,6 +29,7 @@ using CyneRel.Model;
 using CyneRel.Helper;
 
 using IMAGE_DOWN_data = System.String;
+using GestureEventArgs = System.Windows.Input.GestureEventArgs;
 
 namespace CyneRel.UserControls
 {

@@ -15,7 +15,6 @@ using TalbeVo.Model.JObjectDefine;
 using GarraRio;
 using System.Windows.Media.Imaging;
 using JalvabexUI.Command;
-using CyneRel.Views;
 using Microsoft.Phone.Controls;
 
 namespace CyneRel.UserControls

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using TalbeVo.Model.JObjectDefine;
-using CyneRel.Views;
 using System.Windows.Media.Animation;
 using System.Windows.Data;
 namespace CyneRel.UserControls

@@ -6,11 +6,9 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using TalbeVo.Model.JObjectDefine;
-using TalbeVo.Utils;
 using TalbeVo.Model;
 using ImageDefine;
 using CyneRel.Common;
-using TalbeVo.Logging;
 using System.Windows.Media.Imaging;
 
 namespace CyneRel.UserControls

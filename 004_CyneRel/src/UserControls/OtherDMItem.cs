@@ -8,12 +8,9 @@ using System.Windows.Data;
 using Languages;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Shell;
-using CyneRel.Debug;
 using ImageTools.Utils;
 using System.Windows.Resources;
 using System.Windows.Media;
-using CyneRel.SystemUtil;
-using WPCommon;
 using ImageTools;
 using GarraRio;
 

@@ -1,7 +1,6 @@
 using Microsoft.Phone.Controls;
 using JalvabexUI.Command;
 using CyneRel.Common;
-using CyneRel.Publish;
 using CyneRel.ViewModel;
 using System;
 using System.Windows;

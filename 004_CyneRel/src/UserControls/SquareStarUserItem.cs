@@ -6,7 +6,6 @@ using JalvabexUI.Command;
 using CyneRel.Model;
 using CyneRel.ViewModel;
 using System.Windows.Data;
-using CyneRel.HttpClient;
 using GarraRio;
 using TalbeVo.Model.JObjectDefine;
 

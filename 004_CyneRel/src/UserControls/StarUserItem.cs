@@ -5,7 +5,6 @@ using JalvabexUI.Command;
 using CyneRel.Model;
 using CyneRel.ViewModel;
 using System.Windows.Data;
-using CyneRel.HttpClient;
 using GarraRio;
 
 namespace CyneRel.UserControls

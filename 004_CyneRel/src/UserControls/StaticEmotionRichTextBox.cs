@@ -8,7 +8,6 @@ using System.Windows.Media;
 using JalvabexUI.Command;
 using CyneRel.DataBase;
 using CyneRel.Helper;
-using TalbeVo.Model.Interface;
 using TalbeVo.Model.JObjectDefine;
 
 namespace CyneRel.UserControls

@@ -19,7 +19,6 @@ using CyneRel.ViewModel;
 using CyneRel.Common;
 using CyneRel.Helper;
 using System.Windows.Data;
-using CyneRel.UserControls.CustomControl;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using GestureEventArgs = System.Windows.Input.GestureEventArgs;

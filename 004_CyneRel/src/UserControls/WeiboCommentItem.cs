@@ -8,18 +8,14 @@ using System.Windows.Media;
 using System.Windows.Data;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using JalvabexUI.Extensions;
 using CyneRel.Model;
 using ImageTools.IO.Bmp;
 using ImageTools.IO.Png;
-using CyneRel.ExtendCommon;
 using System.Collections.Generic;
 using Utils;
-using CyneRel.Resources;
 using JalvabexUI.Command;
 using System.Windows.Media.Effects;
 using Microsoft.Phone.Controls;
-using Utils.Helpers;
 using CyneRel.UserControls;
 using Languages;
 

@@ -14,23 +14,17 @@ using Microsoft.Phone;
 using Microsoft.Xna.Framework.Media;
 using Newtonsoft.Json;
 using JalvabexUI.Command;
-using JalvabexUI.Controls;
 using JalvabexUI.Messaging;
 using JalvabexUI.PromptControl;
 using JalvabexUI.Sevices;
-using JalvabexUI.Sevices.Impl.Navigation;
-using JalvabexUI.Utils;
 using JalvabexUI.ViewModel;
 using CyneRel.Helper;
 using CyneRel.Model;
 using CyneRel.Recorder;
 using CyneRel.DataBase;
 using CyneRel.Service;
-using CyneRel.Service.WeiboRequest;
 using CyneRel.UIAdapter;
 using Utils;
-using Utils.NetRequest;
-using Utils.Storage;
 using TalbeVo.Model.JObjectDefine;
 
 namespace CyneRel.ViewModel

@@ -25,7 +25,6 @@ namespace CyneRel.ViewModel
     using System.Windows.Threading;
     using TalbeVo.Model.JObjectDefine;
     using NetDefine;
-    using TalbeVo.Tools;
     using Utils;
     using JalvabexUI.PromptControl;
     using Utility;

@@ -6,7 +6,6 @@ using TalbeVo.Model.JObjectDefine;
 using CyneRel.Common;
 using NetDefine;
 using TalbeVo;
-using CyneRel.Data;
 using System.Windows;
 using CyneRel.Service;
 using Utils;

@@ -27,7 +27,6 @@ using System.Windows.Controls.Primitives;
 using Utils;
 using Microsoft.Phone.Tasks;
 using System.Device.Location;
-using CyneRel.Service.WeiboPublish;
 using GB2312;
 using CyneRel.Converter;
 using System.Net.NetworkInformation;

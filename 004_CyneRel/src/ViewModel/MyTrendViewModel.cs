@@ -3,7 +3,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Utility;
 using TalbeVo.Model.JObjectDefine;
 using NetDefine;
 using JalvabexUI.Command;

@@ -1,6 +1,5 @@
 using System;
 using CyneRel.Common;
-using CyneRel.Sevices;
 using JalvabexUI.Command;
 using JalvabexUI.Sevices;
 using JalvabexUI.ViewModel;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 using Utils;
 using TalbeVo;
-using NetDefine = TalbeVo.NetDefine;
 
 namespace CyneRel.ViewModel
 {

@@ -11,13 +11,9 @@ using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using CyneRel.Helper;
 using CyneRel.Model;
-using CyneRel.Net;
 using TalbeVo;
-using TalbeVo.Helper;
 using TalbeVo.Model.JObjectDefine;
 using TalbeVo.Model;
-using TalbeVo.Model.CommentRequest;
-using Weibo.Net.OAuth;
 
 namespace CyneRel.ViewModel
 {

@@ -13,7 +13,6 @@ using JalvabexUI.Sevices;
 using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using CyneRel.Service;
-using CyneRel.Service.Common;
 using Utils;
 using TalbeVo.Model.JObjectDefine;
 using TalbeVo;

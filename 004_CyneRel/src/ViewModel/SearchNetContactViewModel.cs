@@ -9,7 +9,6 @@ using System.Windows;
 using Utils;
 using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
-using TalbeVo.ResHandle;
 using CyneRel.Common;
 using System.Windows.Controls;
 using CyneRel.UIAdapter;

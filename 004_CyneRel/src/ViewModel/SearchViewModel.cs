@@ -12,7 +12,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Net.NetworkInformation;
 using JalvabexUI.Command;
 using JalvabexUI.Messaging;
-using JalvabexUI.MapTool;
 using JalvabexUI.PromptControl;
 using CyneRel.Common;
 using CyneRel.Helper;
@@ -22,9 +21,6 @@ using ImageTools;
 using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
 using TalbeVo.Model.JObjectDefine;
-using TalbeVo.Model.AddMessageRequest;
-using TalbeVo.Model.JObjectDefine.V2Jobject;
-using CyneRel.Model.SinaResources;
 
 namespace CyneRel.ViewModel
 {

@@ -14,7 +14,6 @@ using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
-using NetDefine = TalbeVo.NetDefine;
 
 namespace CyneRel.ViewModel
 {

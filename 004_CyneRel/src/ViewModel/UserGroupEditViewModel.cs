@@ -9,7 +9,6 @@ using JalvabexUI.ViewModel;
 using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
 using CyneRel.Service;
-using NetDefine = TalbeVo.NetDefine;
 using System.Windows;
 
 namespace CyneRel.ViewModel

@@ -8,7 +8,6 @@ using JalvabexUI.Sevices;
 using JalvabexUI.ViewModel;
 using JalvabexUI.Command;
 using TalbeVo.Model.JObjectDefine;
-using JalvabexUI.Validation;
 using Languages;
 using TalbeVo;
 using NetDefine;

@@ -9,7 +9,6 @@ using JalvabexUI.Sevices;
 using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using CyneRel.Service;
-using CyneRel.View;
 using TalbeVo.Model.JObjectDefine;
 using Languages;
 using JalvabexUI.Command;

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using NetDefine = TalbeVo.Model.NetDefine;
 using CyneRel.Common;
 using CyneRel.Model;
 using Languages;

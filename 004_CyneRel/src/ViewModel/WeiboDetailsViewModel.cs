@@ -13,7 +13,6 @@ using JalvabexUI.ViewModel;
 using CyneRel.Common;
 using CyneRel.Service;
 using CyneRel.UIAdapter;
-using CyneRel.Widget;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
