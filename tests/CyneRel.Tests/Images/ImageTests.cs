@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
 using GarraRio;
 using ImageDefine;
 using ImageTools;
@@ -17,6 +18,7 @@ using Xunit;
 namespace CyneRel.Tests.Images
 {
     // One class: EmotionsMgr and ImageDLoader keep static state and share the isolated store.
+    [Collection("IsolatedStorageSettings")]
     public class ImageTests
     {
         // 2x3 animated GIF: a red frame shown 100 ms, then a blue one shown 250 ms.
@@ -58,8 +60,12 @@ namespace CyneRel.Tests.Images
         {
             ImportBundledList();
             var found = new Dictionary<string, ExtendedImage>();
-            foreach (Match code in Regex.Matches("so [smile] then [cry] and [unknown]", @"\[[^\[\]]+\]"))
-                EmotionsMgr.GetEmotionByPhraseInDB(code.Value, (ok, phrase, image) => found[phrase] = ok ? image : null);
+            // as the status text view does, on the UI thread
+            Deployment.Current.Dispatcher.Invoke(() =>
+            {
+                foreach (Match code in Regex.Matches("so [smile] then [cry] and [unknown]", @"\[[^\[\]]+\]"))
+                    EmotionsMgr.GetEmotionByPhraseInDB(code.Value, (ok, phrase, image) => found[phrase] = ok ? image : null);
+            });
 
             Assert.Equal(1, found["[smile]"].PixelWidth);
             Assert.Single(found["[cry]"].Frames);
@@ -110,6 +116,8 @@ namespace CyneRel.Tests.Images
                 Assert.Equal(cached, second.path);
                 Assert.Equal(2, ((ExtendedImage)second.image).Frames.Count);
                 Assert.Equal(1, hits);
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                    store.DeleteFile(cached);
             }
         }
 
