@@ -7,6 +7,7 @@ using System.Threading;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using GarraRio;
 using NetDefine;
 using TalbeVo.Model.JObjectDefine;
 using Utils;
@@ -33,7 +34,6 @@ namespace TalbeVo
         const string ACCOUNTS_FILE = APP_DATA_DIR + "accounts.json";
         const string RECENT_TOPICS_FILE = APP_DATA_DIR + "recent_topics.json";
         const string RECENT_AT_USERS_FILE = APP_DATA_DIR + "recent_at_users.json";
-        const string EMOTION_FILE = APP_DATA_DIR + "emotions.xml";
         const string CURRENT_USER_KEY = "current_lid";
         const string EXIT_CASE_KEY = "exit_case";
         const string IMAGE_QUALITY_KEY = "image_quality";
@@ -586,15 +586,18 @@ namespace TalbeVo
             }
         }
 
+        /// <summary>
+        /// 保存下载的表情列表，EmotionsMgr从这里读取
+        /// </summary>
         public void SaveEmotionXml(string xml)
         {
             if (string.IsNullOrEmpty(xml))
                 return;
-            EnsureDir(APP_DATA_DIR);
+            EnsureDir(EmotionsMgr.EmotionDir);
             lock (WeiboTool.syncIsolate)
             {
                 using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-                using (var writer = new StreamWriter(store.CreateFile(EMOTION_FILE)))
+                using (var writer = new StreamWriter(store.CreateFile(EmotionsMgr.EmotionXMLFilePath)))
                 {
                     writer.Write(xml);
                 }
