@@ -14,6 +14,7 @@ using CyneRel.Model;
 using CyneRel.ViewModel;
 using TalbeVo.Model.JObjectDefine;
 using Microsoft.Phone.Controls;
+using Utils;
 using System.Windows.Controls.Primitives;
 
 namespace CyneRel.UserControls {
@@ -212,7 +213,7 @@ namespace CyneRel.UserControls {
             Grid.SetColumn(tbkWeibo, 1);
             root.Children.Add(tbkWeibo);
             // 设置字体大小.
-            tbkWeibo.FontSize = CyneRel.ViewModel.ViewModelLocator.Instance.SettingVM.FontSize;
+            tbkWeibo.FontSize = CyneRel.ViewModelLocator.Instance.SettingVM.FontSize;
             
             Grid.SetRow(tbkWeibo, 1);
 

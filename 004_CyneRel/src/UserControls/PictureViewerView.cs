@@ -164,9 +164,9 @@ namespace CyneRel.UserControls
                 index = 0;
             if (index > Items.Count - 1)
             {
-                // Past the last image in ImageOnly mode, the viewer leaves through the command
+                // Past the last image in guide mode, the viewer leaves through the command
                 // instead of scrolling; otherwise it clamps to the last page.
-                if (Parent.ViewerMode == PictureViewerModes.ImageOnly && Parent.NavigateCommand != null)
+                if (Parent.ViewerMode == ViewMode.UserGuide && Parent.NavigateCommand != null)
                 {
                     Parent.NavigateCommand.Execute(null);
                     return;

@@ -4,6 +4,7 @@ using CyneRel.Common;
 using CyneRel.Converter;
 using CyneRel.Model;
 using CyneRel.ViewModel;
+using Utils;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1292,7 +1292,7 @@ namespace CyneRel.UserControls
             miCommentOrigin = new MenuItem
                     {
                         Style = menuItemStyle,
-                        Header = TalnenexLanguages.CommentOriginWeibo,
+                        Header = TalnenexLanguages.CommentOriginTalnenex,
                     };
 
             menu.Items.Add(miRepost);

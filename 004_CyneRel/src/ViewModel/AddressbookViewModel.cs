@@ -61,8 +61,8 @@ namespace CyneRel.ViewModel
             {
                 return _followCommand ?? (_followCommand = new DelegateCommand<PhoneUser>((contact) =>
                 {
-                    FriendShip data = new FriendShip { _userId = contact.User.Uid };
-                    data.requestId = contact.User.Uid;
+                    FriendShip data = new FriendShip { _userId = contact.User.Id };
+                    data.requestId = contact.User.Id;
                     CommonRequest.Follow(data, (user) =>
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() => { contact.IsFollowing = true; });

@@ -138,10 +138,10 @@ namespace CyneRel.ViewModel
             // Feature values "0" to "4" are passed to the main page as _feature.
             // ReloadGroupsAndCategory maps the same values back to names, so keep the two in step.
             categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.All, Feature = "0", Icon = Application.Current.Resources["S_Class_All"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Orign, Feature = "1", Icon = Application.Current.Resources["S_Class_Orign"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Pic, Feature = "2", Icon = Application.Current.Resources["S_Class_Pic"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Video, Feature = "3", Icon = Application.Current.Resources["S_Class_Video"] as BitmapImage });
-            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Weibo_Music, Feature = "4", Icon = Application.Current.Resources["S_Class_Music"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Talnenex_Orign, Feature = "1", Icon = Application.Current.Resources["S_Class_Orign"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Talnenex_Pic, Feature = "2", Icon = Application.Current.Resources["S_Class_Pic"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Talnenex_Video, Feature = "3", Icon = Application.Current.Resources["S_Class_Video"] as BitmapImage });
+            categoryList.Add(new WeiboCategory() { Name = TalnenexLanguages.Talnenex_Music, Feature = "4", Icon = Application.Current.Resources["S_Class_Music"] as BitmapImage });
 
 
             // The comparer orders by Name. The first item, "All", starts selected.
@@ -154,7 +154,7 @@ namespace CyneRel.ViewModel
             // The fixed entries "-1000" and "-2" come first. ReloadGroupsAndCategory renames items
             // by these ids.
             groupList.Add(new JGroup { Name = TalnenexLanguages.AllGroup, Id = "-1000" });
-            groupList.Add(new TalbeVo.Model.JObjectDefine.JGroup { Name = TalnenexLanguages.MyWeibo, Id = "-2" });
+            groupList.Add(new TalbeVo.Model.JObjectDefine.JGroup { Name = TalnenexLanguages.MyTalnenex, Id = "-2" });
             IsBusy = true;
             // The collection is built from groupList, not from the callback argument.
             GroupService.GetAllGroup(groupList,(p)=>
@@ -303,7 +303,7 @@ namespace CyneRel.ViewModel
                 }
                 else if (item.Id == "-2")
                 {
-                    item.Name = TalnenexLanguages.MyWeibo;
+                    item.Name = TalnenexLanguages.MyTalnenex;
                 }
             }
             // Renamed separately, since the selected item may not be an instance from Items.
@@ -314,7 +314,7 @@ namespace CyneRel.ViewModel
             }
             else if (currenGroup.Id == "-2")
             {
-                currenGroup.Name = TalnenexLanguages.MyWeibo;
+                currenGroup.Name = TalnenexLanguages.MyTalnenex;
             }
 
             // preCategory can be a separate instance from the list items, so its name is refreshed
@@ -327,19 +327,19 @@ namespace CyneRel.ViewModel
                 }
                 else if (preCategory.Feature == "1")
                 {
-                    preCategory.Name = TalnenexLanguages.Weibo_Orign;
+                    preCategory.Name = TalnenexLanguages.Talnenex_Orign;
                 }
                 else if (preCategory.Feature == "2")
                 {
-                    preCategory.Name = TalnenexLanguages.Weibo_Pic;
+                    preCategory.Name = TalnenexLanguages.Talnenex_Pic;
                 }
                 else if (preCategory.Feature == "3")
                 {
-                    preCategory.Name = TalnenexLanguages.Weibo_Video;
+                    preCategory.Name = TalnenexLanguages.Talnenex_Video;
                 }
                 else if (preCategory.Feature == "4")
                 {
-                    preCategory.Name = TalnenexLanguages.Weibo_Music;
+                    preCategory.Name = TalnenexLanguages.Talnenex_Music;
                 }
             }
         }

@@ -56,7 +56,7 @@ namespace CyneRel.ViewModel
 			get
 			{
 				if (IsHotWeibo) 
-					return Languages.TalnenexLanguages.HotWeibo;
+					return Languages.TalnenexLanguages.HotTalnenex;
 				else
 					return Languages.TalnenexLanguages.RandomContent;
 			}
@@ -64,7 +64,7 @@ namespace CyneRel.ViewModel
         public string PageTitle {
             get
             {
-                return Languages.TalnenexLanguages.WeiboSquare.ToUpper();
+                return Languages.TalnenexLanguages.TalnenexSquare.ToUpper();
             }
         }
         public string RefreshLoadingTitle {

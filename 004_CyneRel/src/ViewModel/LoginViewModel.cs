@@ -283,7 +283,7 @@ namespace CyneRel.ViewModel
         private void Register(string url)
         {
             // The URL is encoded because it travels as a query value inside another URI.
-            NavigationService.Navigate(new Uri("/View/WeiBoBrowserView.xaml?url=" + System.Net.HttpUtility.UrlEncode(url) + "&action=register", UriKind.Relative), () => new WeiBoBrowserViewModel(NavigationService) { LoginVM = this, IsRegister = true });
+            NavigationService.Navigate(new Uri("/View/WeiBoBrowserView.xaml?url=" + System.Net.WebUtility.UrlEncode(url) + "&action=register", UriKind.Relative), () => new WeiBoBrowserViewModel(NavigationService) { LoginVM = this, IsRegister = true });
         }
 
         /// <summary>

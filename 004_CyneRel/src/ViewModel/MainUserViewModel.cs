@@ -39,7 +39,7 @@ namespace CyneRel.ViewModel
     public class MainUserViewModel : ViewModelBase
     {
         private const int refreshRequestID = 1;
-        private readonly string newWeibo = TalnenexLanguages.NewWeibo;
+        private readonly string newWeibo = TalnenexLanguages.NewTalnenex;
         private string _sendTxt = null;
 
         private readonly string newMessage = TalnenexLanguages.NewMessage;
@@ -803,7 +803,7 @@ namespace CyneRel.ViewModel
                     // user is told and nothing is sent.
                     if (p.RetweetedStatus != null && p.RetweetedStatus.User == null)
                     {
-                        MessageBox.Show(TalnenexLanguages.WeiboCanNotRepostAlert);
+                        MessageBox.Show(TalnenexLanguages.TalnenexCanNotRepostAlert);
                         return;
                     }
                     ViewModelLocator.Instance.SendWeiBoViewModel.RetweetStatus = p;
@@ -1176,13 +1176,13 @@ namespace CyneRel.ViewModel
             if (_feature == "0")
                 TimelineTitle = TalnenexLanguages.MainPage;
             else if (_feature == "1")
-                TimelineTitle = TalnenexLanguages.Weibo_Orign;
+                TimelineTitle = TalnenexLanguages.Talnenex_Orign;
             else if (_feature == "2")
-                TimelineTitle = TalnenexLanguages.Weibo_Pic;
+                TimelineTitle = TalnenexLanguages.Talnenex_Pic;
             else if (_feature == "3")
-                TimelineTitle = TalnenexLanguages.Weibo_Video;
+                TimelineTitle = TalnenexLanguages.Talnenex_Video;
             else if (_feature == "4")
-                TimelineTitle = TalnenexLanguages.Weibo_Music;
+                TimelineTitle = TalnenexLanguages.Talnenex_Music;
             if (SelectGroup != null && SelectGroup.Name != TalnenexLanguages.AllGroup)
             {
                 Title = SelectGroup.Name;
@@ -1195,7 +1195,7 @@ namespace CyneRel.ViewModel
             // and the screen name set above.
             if (SelectGroup != null && SelectGroup.Id == "-2")
             {
-                Title = TalnenexLanguages.MyWeibo;
+                Title = TalnenexLanguages.MyTalnenex;
             }
         }
 
@@ -1793,11 +1793,11 @@ namespace CyneRel.ViewModel
                                 string content;
                                 if (state.newCount > 0)
                                 {
-                                    content = string.Format(TalnenexLanguages.WeiboRefreshCount, state.newCount);
+                                    content = string.Format(TalnenexLanguages.TalnenexRefreshCount, state.newCount);
                                 }
                                 else
                                 {
-                                    content = TalnenexLanguages.NoNewWeibo;
+                                    content = TalnenexLanguages.NoNewTalnenex;
                                 }
                                 ToastPrompt.Show(content);
                             }

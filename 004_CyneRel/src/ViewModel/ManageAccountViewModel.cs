@@ -113,7 +113,7 @@ namespace CyneRel.ViewModel
                                 Count = count,
                                 BackBackgroundImage =
                                     new Uri(p.BigHeadImage),
-                                BackTitle = TalnenexLanguages.Weibo
+                                BackTitle = TalnenexLanguages.Talnenex
                             };
                             // A tile is identified by its navigation URI with the account's LID.
                             // Pinning an account that already has a tile does nothing.

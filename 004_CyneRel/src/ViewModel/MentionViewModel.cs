@@ -72,7 +72,7 @@ namespace CyneRel.ViewModel
             AdapterState state, Object errObject)
         {
             // Only a refresh scrolls back to the top; paging down keeps the current position.
-            bool doScrollToTop = ((AdapterState.REFRESH == state.act) ? true : false);
+            bool doScrollToTop = ((ListAct.LIST_UP == state.act) ? true : false);
 
             // The request flag is cleared here on success and failure alike. LoadMention and
             // LoadComment refuse to start while it is set, so a callback path that skipped this

@@ -232,7 +232,7 @@ namespace CyneRel.ViewModel
                             // the recommendation ends at the profile URL.
                             string recommandInfo = string.IsNullOrEmpty(SelectUser.Description) ? "" : Languages.TalnenexLanguages.HisIntro + SelectUser.Description;
                             ViewModelLocator.Instance.SendWeiBoViewModel.Status = Languages.TalnenexLanguages.Look + SelectUser.ScreenName
-                                    + Languages.TalnenexLanguages.HisWeibo + SelectUser.Url + recommandInfo;
+                                    + Languages.TalnenexLanguages.HisTalnenex + SelectUser.Url + recommandInfo;
                             NavigationService.Navigate(new Uri("/View/SendWeiboView.xaml", UriKind.Relative));
                         }));
             }

@@ -62,7 +62,7 @@ namespace CyneRel.ViewModel
         {
             get
             {
-                return Languages.TalnenexLanguages.WeiboSquare.ToUpper();
+                return Languages.TalnenexLanguages.TalnenexSquare.ToUpper();
             }
         }
 

@@ -55,7 +55,7 @@ namespace CyneRel.ViewModel
 
         public string PageTitle
         {
-            get { return TalnenexLanguages.WeiboSquare.ToUpper(); }
+            get { return TalnenexLanguages.TalnenexSquare.ToUpper(); }
         }
 
         public string RefreshLoadingTitle

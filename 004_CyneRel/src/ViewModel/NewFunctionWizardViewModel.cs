@@ -75,7 +75,7 @@ namespace CyneRel.ViewModel
         private void ShareWeibo()
         {
             var net = new NetEngine();
-            net.NetRequest(TalbeVo.NetDefine.ServiceType.ShareToWeibo, null, TalbeVo.NetDefine.DataType.JsonObject, null);
+            net.NetRequest(NetDefine.ServiceType.ShareToWeibo, null, NetDefine.DataType.JsonObject, null);
         }
 
         private DelegateCommand _startWeiboCommand;

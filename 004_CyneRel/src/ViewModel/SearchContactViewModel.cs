@@ -313,7 +313,7 @@ namespace CyneRel.ViewModel {
                                                                                                        string txt = "@" + p;
 
                                                                                                        switch(FromViewTp) {
-                                                                                                           case FromViewType.SendWeiBoView:
+                                                                                                           case FromViewType.SendWeiboView:
                                                                                                                ViewModelLocator.Instance.SendWeiBoViewModel.SelectAtUser = txt;
                                                                                                                break;
                                                                                                            case FromViewType.DirectMessageView:
@@ -371,7 +371,7 @@ namespace CyneRel.ViewModel {
 
                                                                                      switch(FromViewTp)
                                                                                      {
-                                                                                         case FromViewType.SendWeiBoView:
+                                                                                         case FromViewType.SendWeiboView:
                                                                                              ViewModelLocator.Instance.SendWeiBoViewModel.SelectAtUser=txt;
                                                                                              break;
                                                                                          case FromViewType.DirectMessageView:

@@ -154,7 +154,7 @@ namespace CyneRel.ViewModel
                     string format = "@{0} ";
 
                     //判断来自那个视图
-                    if (SearchContactVM.FromViewTp == FromViewType.PostView)
+                    if (SearchContactVM.FromViewTp == FromViewType.SendWeiboView)
                     {
                         ViewModelLocator.Instance.SendWeiBoViewModel.SelectAtUser = string.Format(format, p.ScreenName);
                     }

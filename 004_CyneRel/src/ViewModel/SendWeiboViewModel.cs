@@ -98,9 +98,9 @@ namespace CyneRel.ViewModel
         /// not come from a draft.
         /// </summary>
         public int SendingQueueId = -1;
-        private string _refreshLoadingTitle = TalnenexLanguages.SendingWeibo;
+        private string _refreshLoadingTitle = TalnenexLanguages.SendingTalnenex;
         private int _cursorPosition = -1;
-        private string _title = TalnenexLanguages.NewWeibo;
+        private string _title = TalnenexLanguages.NewTalnenex;
         private int _remainCount = 140;
 
         public SendWeiboViewModel(INavigationService service)
@@ -303,14 +303,14 @@ namespace CyneRel.ViewModel
                     case SendWeiboType.NewWeibo:
                         IsRetweetVisible = false;
                         IsCommentVisible = false;
-                        Title = TalnenexLanguages.NewWeibo.ToUpper();
+                        Title = TalnenexLanguages.NewTalnenex.ToUpper();
                         IsCommentToOriginVisible = false;
                         break;
                     case SendWeiboType.Comment:
                         IsRetweetVisible = true;
                         IsCommentVisible = false;
                         IsCommentToOriginVisible = false;
-                        Title = TalnenexLanguages.CommentWeibo.ToUpper();
+                        Title = TalnenexLanguages.CommentTalnenex.ToUpper();
                         // The quoted original is appended once. The flag is cleared here so a
                         // later type change does not append it again.
                         if (IsCommentRetweetStatus && SendingQueueId == -1)
@@ -320,13 +320,13 @@ namespace CyneRel.ViewModel
                         IsCommentRetweetStatus = false;
                         break;
                     case SendWeiboType.Retweet:
-                        Title = TalnenexLanguages.RepostWeibo.ToUpper();
+                        Title = TalnenexLanguages.RepostTalnenex.ToUpper();
                         IsRetweetVisible = false;
                         IsCommentVisible = true;
                         IsCommentToOriginVisible = false;
                         break;
                     case SendWeiboType.RetweetRetweet:
-                        Title = TalnenexLanguages.RepostWeibo.ToUpper();
+                        Title = TalnenexLanguages.RepostTalnenex.ToUpper();
                         IsRetweetVisible = false;
                         IsCommentVisible = true;
                         IsCommentToOriginVisible = true;
@@ -568,7 +568,7 @@ namespace CyneRel.ViewModel
                     StandardTileData tileData = new StandardTileData
                     {
                         BackgroundImage = new Uri("/Skins/Image/Common/WriteWeiboTileBG.png", UriKind.Relative),
-                        Title = TalnenexLanguages.SendWeibo
+                        Title = TalnenexLanguages.SendTalnenex
                     };
                     // Pins only when no tile for this page exists yet.
                     if (!ShellTileHelper.IsPinned(ResourceConstants.SendWeiboPinUrl))
@@ -1516,7 +1516,7 @@ namespace CyneRel.ViewModel
                                     }
                                 }
                             }
-                            RefreshLoadingTitle = TalnenexLanguages.SendingWeibo;
+                            RefreshLoadingTitle = TalnenexLanguages.SendingTalnenex;
                             IsBusy = false;
                         });
                 };
@@ -1553,7 +1553,7 @@ namespace CyneRel.ViewModel
                 {
                     if (IsSendWeiboOnly)
                     {
-                        ToastPrompt.Show(TalnenexLanguages.SendWeiboSuccess);
+                        ToastPrompt.Show(TalnenexLanguages.SendTalnenexSuccess);
                         DispatcherTimer dt = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(2) };
                         dt.Tick += new EventHandler((e1, e2) =>
                         {

@@ -1018,7 +1018,7 @@ namespace CyneRel.ViewModel
                 // Periodic tasks cannot expire more than 14 days ahead. Since this runs on every
                 // activation, each activation renews the window.
                 periodicTask.ExpirationTime = System.DateTime.Now.AddDays(14);
-                periodicTask.Description = TalnenexLanguages.WeiboTaskDescription;
+                periodicTask.Description = TalnenexLanguages.TalnenexTaskDescription;
                 ScheduledActionService.Add(periodicTask);
             }
             catch (Exception ex)

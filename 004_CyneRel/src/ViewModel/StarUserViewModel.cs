@@ -76,7 +76,7 @@ namespace CyneRel.ViewModel
 
         public string PageTitle
         {
-            get { return TalnenexLanguages.WeiboSquare.ToUpper(); }
+            get { return TalnenexLanguages.TalnenexSquare.ToUpper(); }
         }
 
         private string _title;

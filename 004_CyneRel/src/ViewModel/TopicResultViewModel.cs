@@ -277,7 +277,7 @@ namespace CyneRel.ViewModel
                 // becomes "abc".
                 NetDefine.CmdBase command = new NetDefine.FollowTrend() { _trendName = this.GetHotword(this._keyword) };
                 netEngine.insideCallBack += new NetEngine.NetCallback(this.netCallback);
-                netEngine.NetRequest(TalbeVo.NetDefine.ServiceType.JALVABEX_ATTENDTRENDS_CREATE, command, NetDefine.DataType.UnityRes, null);
+                netEngine.NetRequest(NetDefine.ServiceType.JALVABEX_ATTENDTRENDS_CREATE, command, NetDefine.DataType.UnityRes, null);
             }
             }
             else
@@ -292,7 +292,7 @@ namespace CyneRel.ViewModel
                       // response, not by the keyword.
                       NetDefine.CmdBase command = new NetDefine.DestoryTrend() { _trendId = this.CurTopicId };
                       netEngine.insideCallBack += new NetEngine.NetCallback(this.netCallback);
-                      netEngine.NetRequest(TalbeVo.NetDefine.ServiceType.JALVABEX_ATTENDTRENDS_DESTORY, command, NetDefine.DataType.UnityRes, null);
+                      netEngine.NetRequest(NetDefine.ServiceType.JALVABEX_ATTENDTRENDS_DESTORY, command, NetDefine.DataType.UnityRes, null);
                   }
                
             }
@@ -385,7 +385,7 @@ namespace CyneRel.ViewModel
                                                 _count = ViewModelLocator.Instance.SettingVM.DataCount.ToString()
                                             };
             netEngine.insideCallBack += new NetEngine.NetCallback(this.netCallback);
-            netEngine.NetRequest(TalbeVo.NetDefine.ServiceType.JALVABEX_SEARCH_MESS, command, NetDefine.DataType.UnityRes, null);
+            netEngine.NetRequest(NetDefine.ServiceType.JALVABEX_SEARCH_MESS, command, NetDefine.DataType.UnityRes, null);
             }
         }
 

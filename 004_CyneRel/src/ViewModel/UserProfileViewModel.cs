@@ -408,7 +408,7 @@ namespace CyneRel.ViewModel
                                }
                                var description = string.IsNullOrEmpty(SelectUser.Description) ? "" : companyIntroduction + SelectUser.Description;
                                ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType = SendWeiboType.NewWeibo;
-                               ViewModelLocator.Instance.SendWeiBoViewModel.Status = TalnenexLanguages.Look + SelectUser.ScreenName + " " + TalnenexLanguages.HisWeibo + " http://weibo.com/" + SelectUser.Id + " " + description;
+                               ViewModelLocator.Instance.SendWeiBoViewModel.Status = TalnenexLanguages.Look + SelectUser.ScreenName + " " + TalnenexLanguages.HisTalnenex + " http://weibo.com/" + SelectUser.Id + " " + description;
                                NavigationService.Navigate(new Uri("/View/SendWeiboView.xaml", UriKind.Relative));
                            }
                        }));

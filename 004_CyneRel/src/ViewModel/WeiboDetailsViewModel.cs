@@ -997,7 +997,7 @@ namespace CyneRel.ViewModel
                                     NavigationService.Navigate(new Uri("/View/SelectChatUserView.xaml", UriKind.Relative), () =>
                                     {
                                         string weiboUrl = string.Format("http://weibo.cn/{0}/{1}", SelectStatus.User.Id, res.MidValue);
-                                        string repostContent = string.Format(Languages.TalnenexLanguages.RepostWeiboRecommend, SelectStatus.User.ScreenName + ":" + SelectStatus.Text, weiboUrl);
+                                        string repostContent = string.Format(Languages.TalnenexLanguages.RepostTalnenexRecommend, SelectStatus.User.ScreenName + ":" + SelectStatus.Text, weiboUrl);
                                         return new SelectChatUserViewModel(ViewModelLocator.Instance.MainUserPageVM.NavigationService) { RepostContent = repostContent };
                                     });
                                 }
@@ -1466,7 +1466,7 @@ namespace CyneRel.ViewModel
                     {
                         body +=
                         "@" + this.SelectStatus.User.ScreenName + "：" + this.SelectStatus.Text +
-                         Languages.TalnenexLanguages.WeiboOriginalContent +
+                         Languages.TalnenexLanguages.TalnenexOriginalContent +
                         "@" + this.SelectStatus.RetweetedStatus.User.ScreenName + ":" + this.SelectStatus.RetweetedStatus.Text;
                     }
                     smsComposeTask.Body = body;
@@ -2093,10 +2093,10 @@ namespace CyneRel.ViewModel
                 //转发的微博
                 task.Body +=
                 "@" + this.SelectStatus.User.ScreenName + "：" + this.SelectStatus.Text +
-                Languages.TalnenexLanguages.WeiboOriginalContent +
+                Languages.TalnenexLanguages.TalnenexOriginalContent +
                 "@" + this.SelectStatus.RetweetedStatus.User.ScreenName + ":" + this.SelectStatus.RetweetedStatus.Text;
             }
-            task.Body += "\n\r" + Languages.TalnenexLanguages.WeiboAddress + "http://weibo.com/" + SelectStatus.User.Id + "/" + weiboMid;
+            task.Body += "\n\r" + Languages.TalnenexLanguages.TalnenexAddress + "http://weibo.com/" + SelectStatus.User.Id + "/" + weiboMid;
             task.Show();
         }
         #endregion

@@ -26,11 +26,11 @@ namespace CyneRel.ViewModel
             // The first entry has no Id; the other filters use negative Ids from -2 to -6.
             Groups = new ObservableCollection<JGroup>();
             Groups.Add(new JGroup() { Name = TalnenexLanguages.AllGroup });
-            Groups.Add(new JGroup() { Name = TalnenexLanguages.MyWeibo, Id = "-2" });
-            Groups.Add(new JGroup() { Name = TalnenexLanguages.Weibo_Orign, Id = "-3" });
-            Groups.Add(new JGroup() { Name = TalnenexLanguages.Weibo_Pic, Id = "-4" });
-            Groups.Add(new JGroup() { Name = TalnenexLanguages.Weibo_Video, Id = "-5" });
-            Groups.Add(new JGroup() { Name = TalnenexLanguages.Weibo_Music, Id = "-6" });
+            Groups.Add(new JGroup() { Name = TalnenexLanguages.MyTalnenex, Id = "-2" });
+            Groups.Add(new JGroup() { Name = TalnenexLanguages.Talnenex_Orign, Id = "-3" });
+            Groups.Add(new JGroup() { Name = TalnenexLanguages.Talnenex_Pic, Id = "-4" });
+            Groups.Add(new JGroup() { Name = TalnenexLanguages.Talnenex_Video, Id = "-5" });
+            Groups.Add(new JGroup() { Name = TalnenexLanguages.Talnenex_Music, Id = "-6" });
 
 
             _selectGroup = Groups[0];
