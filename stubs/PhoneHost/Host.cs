@@ -1,0 +1,451 @@
+// Stands in for the phone's part in starting and using the app (not phone API): runs the UI thread
+// (the stand-in's dispatcher), creates CyneRel.App, raises Startup and Launching, navigates the frame
+// to the start page named in the app manifest, and then does what a user does (tap, type, app bar,
+// menu, back) and reads the screen back as text. PhoneHost's Program and the tests both use it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using JalvabexUI.PromptControl;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using Microsoft.Phone.Tasks;
+using Utils;
+
+namespace PhoneHost
+{
+    public sealed class Host
+    {
+        const string AppType = "CyneRel.App, CyneRel";
+        const string ManifestPath = "/CyneRel;component/Properties/WMAppManifest.xml";
+
+        UIElement focused;
+
+        Host() { }
+
+        public Application App { get; private set; }
+        public PhoneApplicationFrame Frame { get; private set; }
+
+        /// <summary>True once the app has closed (back from the first page, or quit).</summary>
+        public bool Closed { get; private set; }
+
+        public static Dispatcher UI { get { return Deployment.Current.Dispatcher; } }
+
+        /// <summary>The page on the screen.</summary>
+        public PhoneApplicationPage Page { get { return OnUI(() => Frame.Content as PhoneApplicationPage); } }
+
+        /// <summary>Points the app at a server (the server_uri setting, and the fixed hosts through the
+        /// proxy at the server's root), as PhoneHost's --server does. Call before Start.</summary>
+        public static void UseServer(string serverUri)
+        {
+            PersistData.AddOrUpdateValue("server_uri", serverUri);
+            var uri = new Uri(serverUri);
+            string root = uri.Scheme + "://" + uri.Authority;
+            Environment.SetEnvironmentVariable("http_proxy", root);
+            HttpClient.DefaultProxy = new WebProxy(root) { BypassProxyOnLocal = true };
+        }
+
+        /// <summary>Starts the app as the phone does on a tap of its tile, and waits for the first page.</summary>
+        public static Host Start(string serverUri = null)
+        {
+            if (serverUri != null) UseServer(serverUri);
+            var host = new Host();
+            lock (MessageBox.Shown) MessageBox.Shown.Clear();
+            lock (ToastPrompt.Shown) ToastPrompt.Shown.Clear();
+            TaskHost.ClearShown();
+            UI.Invoke(() =>
+            {
+                var type = System.Type.GetType(AppType, true);
+                host.App = (Application)Activator.CreateInstance(type);
+                host.App.RaiseStartup();
+                PhoneApplicationService.Current.RaiseLaunching();
+                host.Frame = (PhoneApplicationFrame)type.GetProperty("RootFrame").GetValue(host.App, null);
+                host.Frame.Navigate(new Uri(StartPage(), UriKind.Relative));
+            });
+            host.Settle();
+            return host;
+        }
+
+        /// <summary>The DefaultTask's NavigationPage of the app manifest, as a rooted relative URI.</summary>
+        public static string StartPage()
+        {
+            var info = Application.GetResourceStream(new Uri(ManifestPath, UriKind.Relative));
+            if (info == null) throw new InvalidOperationException("app manifest not found: " + ManifestPath);
+            XDocument doc;
+            using (info.Stream) doc = XDocument.Load(info.Stream);
+            var task = doc.Descendants().First(e => e.Name.LocalName == "DefaultTask");
+            string page = (string)task.Attribute("NavigationPage");
+            return page.StartsWith("/") ? page : "/" + page;
+        }
+
+        public static T OnUI<T>(Func<T> f)
+        {
+            T result = default(T);
+            UI.Invoke(() => { result = f(); });
+            return result;
+        }
+
+        /// <summary>Waits until the condition (read on the UI thread) holds; false on time-out.</summary>
+        public bool WaitUntil(Func<bool> condition, int milliseconds = 15000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (true)
+            {
+                UI.WaitForIdle(1000);
+                if (OnUI(condition)) return true;
+                if (DateTime.UtcNow > end) return false;
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Waits until the screen stops changing (the UI thread idle and the same text over a
+        /// short while), at most a few seconds: network replies arrive on other threads.</summary>
+        public void Settle(int milliseconds = 5000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            string last = null;
+            while (DateTime.UtcNow < end)
+            {
+                UI.WaitForIdle(1000);
+                string now = OnUI(() => Render(false));
+                if (now == last) return;
+                last = now;
+                Thread.Sleep(250);
+            }
+        }
+
+        /// <summary>Runs one command line; returns what it prints (the screen for show, else an error or "").</summary>
+        public string Execute(string line)
+        {
+            line = (line ?? "").Trim();
+            if (line.Length == 0) return "";
+            int sp = line.IndexOf(' ');
+            string cmd = sp < 0 ? line : line.Substring(0, sp);
+            string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+            try
+            {
+                switch (cmd)
+                {
+                    case "tap": Tap(rest); break;
+                    case "type":
+                        {
+                            int s = rest.IndexOf(' ');
+                            Type(s < 0 ? rest : rest.Substring(0, s), s < 0 ? "" : rest.Substring(s + 1));
+                            break;
+                        }
+                    case "appbar": AppBar(int.Parse(rest), false); break;
+                    case "menu": AppBar(int.Parse(rest), true); break;
+                    case "back":
+                        if (!OnUI(() => Frame.RaiseBackKeyPress()))
+                        {
+                            Quit();
+                            return "(the app closed)\n";
+                        }
+                        break;
+                    case "show":
+                        Settle();
+                        return OnUI(() => Render(true));
+                    case "quit":
+                        Quit();
+                        return "";
+                    default:
+                        return "unknown command: " + cmd + " (tap NAME, type NAME TEXT, appbar N, menu N, back, show, quit)\n";
+                }
+                Settle();
+                return "";
+            }
+            catch (Exception e)
+            {
+                if (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
+                return "error: " + e.Message + "\n";
+            }
+        }
+
+        /// <summary>tap NAME | tap NAME[i] | tap NAME[i] WORD: a named element, item i of a named list
+        /// (a pivot or picker: selects it), or an element inside that item named WORD or showing WORD.</summary>
+        public void Tap(string target)
+        {
+            string word = null;
+            int sp = target.IndexOf(' ');
+            if (sp > 0) { word = target.Substring(sp + 1).Trim(); target = target.Substring(0, sp); }
+            int index = -1;
+            int br = target.IndexOf('[');
+            if (br > 0 && target.EndsWith("]")) { index = int.Parse(target.Substring(br + 1, target.Length - br - 2)); target = target.Substring(0, br); }
+            UI.Invoke(() =>
+            {
+                var el = Find(target);
+                if (index < 0)
+                {
+                    Focus(el);
+                    el.RaiseTap();
+                    return;
+                }
+                if (el is Pivot) { ((Pivot)el).SelectedIndex = index; return; }
+                if (el is Selector && !(el is ListBox)) { ((Selector)el).SelectedIndex = index; return; }
+                var items = Items(el);
+                if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
+                UIElement item = items[index];
+                var view = Visuals(item).Skip(1).FirstOrDefault() ?? item;
+                if (word != null)
+                {
+                    view = Visuals(item).OfType<FrameworkElement>().FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || Describe(f) == word))
+                        ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
+                }
+                Focus(view);
+                view.RaiseTap();
+            });
+        }
+
+        /// <summary>type NAME TEXT: the user focuses the box and types TEXT in place of what it held.</summary>
+        public void Type(string name, string text)
+        {
+            UI.Invoke(() =>
+            {
+                var el = Find(name);
+                Focus(el);
+                var box = el as TextBox;
+                if (box != null)
+                {
+                    box.SelectAll();
+                    box.TypeText(text);
+                    return;
+                }
+                var pw = el as PasswordBox;
+                if (pw != null) { pw.Password = text; return; }
+                throw new InvalidOperationException(name + " takes no text");
+            });
+        }
+
+        /// <summary>appbar N / menu N: the user taps app bar button N or menu item N (from 0).</summary>
+        public void AppBar(int index, bool menu)
+        {
+            UI.Invoke(() =>
+            {
+                var bar = Page == null ? null : Page.ApplicationBar;
+                if (bar == null || !bar.IsVisible) throw new InvalidOperationException("no app bar");
+                var list = menu ? bar.MenuItems : bar.Buttons;
+                if (index < 0 || index >= list.Count) throw new InvalidOperationException("the app bar has " + list.Count + (menu ? " menu items" : " buttons"));
+                var button = list[index] as ApplicationBarIconButton;
+                if (button != null) button.RaiseClick();
+                else ((ApplicationBarMenuItem)list[index]).RaiseClick();
+            });
+        }
+
+        /// <summary>The app closes (as after the back key on its first page).</summary>
+        public void Quit()
+        {
+            if (Closed) return;
+            Closed = true;
+            UI.Invoke(() =>
+            {
+                PhoneApplicationService.Current.RaiseClosing();
+                App.RaiseExit();
+            });
+            UI.WaitForIdle(5000);
+        }
+
+        void Focus(UIElement el)
+        {
+            if (ReferenceEquals(el, focused)) return;
+            var old = focused;
+            focused = el;
+            if (old != null) old.RaiseLostFocus();
+            if (el is Control) el.RaiseGotFocus();
+        }
+
+        /// <summary>A named element on the screen: the page's or an open popup's, visible ones first.</summary>
+        public FrameworkElement Find(string name)
+        {
+            var all = Roots().SelectMany(r => Visuals(r)).OfType<FrameworkElement>().Where(f => f.Name == name).ToList();
+            var el = all.FirstOrDefault(f => Roots().Any(r => IsVisible(f, r))) ?? all.FirstOrDefault();
+            if (el == null) throw new InvalidOperationException("no element named " + name);
+            return el;
+        }
+
+        IEnumerable<UIElement> Roots()
+        {
+            foreach (var p in Popup.OpenPopups) if (p.Child != null) yield return p.Child;
+            var page = Frame.Content as UIElement;
+            if (page != null) yield return page;
+        }
+
+        static IEnumerable<UIElement> Visuals(UIElement root)
+        {
+            yield return root;
+            int n = System.Windows.Media.VisualTreeHelper.GetChildrenCount(root);
+            for (int i = 0; i < n; i++)
+            {
+                var c = System.Windows.Media.VisualTreeHelper.GetChild(root, i) as UIElement;
+                if (c == null) continue;
+                foreach (var d in Visuals(c)) yield return d;
+            }
+        }
+
+        static bool IsVisible(UIElement el, UIElement root)
+        {
+            for (var e = el; e != null; e = System.Windows.Media.VisualTreeHelper.GetParent(e) as UIElement)
+            {
+                if (e.Visibility == Visibility.Collapsed) return false;
+                var item = e as PivotItem;
+                var pivot = item == null ? null : ItemsControl.ItemsControlFromItemContainer(item) as Pivot;
+                if (pivot != null && !ReferenceEquals(pivot.SelectedItem, item)) return false;
+                if (ReferenceEquals(e, root)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>The item views of a list (ItemsControl containers, or a long list's rows).</summary>
+        static List<UIElement> Items(UIElement list)
+        {
+            var ic = list as ItemsControl;
+            if (ic != null)
+                return Enumerable.Range(0, ic.Items.Count).Select(i => ic.ItemContainerGenerator.ContainerFromIndex(i) as UIElement).Where(c => c != null).ToList();
+            var panel = Visuals(list).Skip(1).OfType<Panel>().FirstOrDefault();
+            return panel == null ? new List<UIElement>() : panel.Children.ToList();
+        }
+
+        static bool IsList(UIElement el)
+        {
+            return (el is ItemsControl && !(el is Pivot) && !(el is Selector && !(el is ListBox))) || el is LongListSelector;
+        }
+
+        // ---- the screen as text ----
+
+        /// <summary>The page, its visible named elements, lists, app bar, and (consume: and then forgets)
+        /// the message boxes, toasts and launchers shown since the last show.</summary>
+        public string Render(bool consume)
+        {
+            var sb = new StringBuilder();
+            var page = Frame.Content as PhoneApplicationPage;
+            sb.Append("page ").Append(Frame.CurrentSource).AppendLine();
+            foreach (var p in Popup.OpenPopups)
+                if (p.Child != null) { sb.AppendLine("dialog " + p.Child.GetType().Name); Walk(p.Child, p.Child, sb); }
+            if (page != null) Walk(page, page, sb);
+            var bar = page == null ? null : page.ApplicationBar;
+            if (bar != null && bar.IsVisible)
+            {
+                for (int i = 0; i < bar.Buttons.Count; i++)
+                {
+                    var b = (IApplicationBarIconButton)bar.Buttons[i];
+                    sb.AppendFormat("appbar {0}: {1}{2}", i, b.Text, b.IsEnabled ? "" : " (disabled)").AppendLine();
+                }
+                for (int i = 0; i < bar.MenuItems.Count; i++)
+                {
+                    var m = (IApplicationBarMenuItem)bar.MenuItems[i];
+                    sb.AppendFormat("menu {0}: {1}{2}", i, m.Text, m.IsEnabled ? "" : " (disabled)").AppendLine();
+                }
+            }
+            List<string> boxes, toasts;
+            lock (MessageBox.Shown) { boxes = MessageBox.Shown.ToList(); if (consume) MessageBox.Shown.Clear(); }
+            lock (ToastPrompt.Shown) { toasts = ToastPrompt.Shown.ToList(); if (consume) ToastPrompt.Shown.Clear(); }
+            var tasks = TaskHost.Shown;
+            if (consume) TaskHost.ClearShown();
+            foreach (var m in boxes) sb.AppendLine("message: " + m);
+            foreach (var t in toasts) sb.AppendLine("toast: " + t);
+            foreach (var t in tasks) sb.AppendLine("task: " + t.GetType().Name);
+            return sb.ToString();
+        }
+
+        static void Walk(UIElement el, UIElement root, StringBuilder sb)
+        {
+            if (el.Visibility == Visibility.Collapsed) return;
+            var fe = el as FrameworkElement;
+            if (fe != null && !string.IsNullOrEmpty(fe.Name) && !ReferenceEquals(el, root))
+            {
+                string d = Describe(fe);
+                if (d != null) sb.Append(fe.Name).Append(": ").AppendLine(d);
+            }
+            if (IsList(el))
+            {
+                var items = Items(el);
+                for (int i = 0; i < items.Count; i++)
+                    sb.AppendFormat("  {0}[{1}] {2}", fe != null ? fe.Name : "", i, ItemText(items[i])).AppendLine();
+                return;
+            }
+            var pivot = el as Pivot;
+            if (pivot != null)
+            {
+                var selected = pivot.SelectedItem as UIElement;
+                if (selected != null) Walk(selected, root, sb);
+                return;
+            }
+            int n = System.Windows.Media.VisualTreeHelper.GetChildrenCount(el);
+            for (int i = 0; i < n; i++)
+            {
+                var c = System.Windows.Media.VisualTreeHelper.GetChild(el, i) as UIElement;
+                if (c != null) Walk(c, root, sb);
+            }
+        }
+
+        static string ItemText(UIElement item)
+        {
+            var parts = new List<string>();
+            foreach (var f in Visuals(item).OfType<FrameworkElement>())
+            {
+                if (!IsVisible(f, item) || IsList(f) && !ReferenceEquals(f, item)) continue;
+                if (f is TextBlock || f is TextBox || f is ButtonBase)
+                {
+                    string d = Describe(f);
+                    if (!string.IsNullOrEmpty(d) && (parts.Count == 0 || parts[parts.Count - 1] != d)) parts.Add(d);
+                }
+            }
+            if (parts.Count == 0)
+            {
+                var cc = item as ContentControl;
+                var cp = item as ContentPresenter;
+                object content = cc != null ? cc.Content : cp != null ? cp.Content : null;
+                if (content != null && !(content is UIElement)) parts.Add(content.ToString());
+            }
+            return string.Join(" | ", parts);
+        }
+
+        /// <summary>What an element shows: text, content, state; null for elements that show nothing of their own.</summary>
+        static string Describe(FrameworkElement el)
+        {
+            var tb = el as TextBlock;
+            if (tb != null)
+            {
+                if (!string.IsNullOrEmpty(tb.Text)) return tb.Text;
+                var runs = string.Concat(tb.Inlines.OfType<Run>().Select(r => r.Text));
+                return runs.Length > 0 ? runs : null;
+            }
+            var box = el as TextBox;
+            if (box != null) return "[" + box.Text + "]";
+            var pw = el as PasswordBox;
+            if (pw != null) return "[" + new string('*', pw.Password.Length) + "]";
+            var toggle = el as ToggleButton;
+            if (toggle != null) return (toggle.IsChecked == true ? "[x] " : "[ ] ") + ContentText(toggle.Content);
+            var button = el as ButtonBase;
+            if (button != null) return "(" + ContentText(button.Content) + ")" + (button.IsEnabled ? "" : " disabled");
+            var picker = el as Selector;
+            if (picker != null && !(picker is ListBox)) return "< " + ContentText(picker.SelectedItem) + " >";
+            var pivot = el as Pivot;
+            if (pivot != null)
+            {
+                var item = pivot.SelectedItem as PivotItem;
+                return "pivot " + pivot.SelectedIndex + " of " + pivot.Items.Count + (item != null && item.Header != null ? ": " + ContentText(item.Header) : "");
+            }
+            var cc = el as ContentControl;
+            if (cc != null && cc.Content != null && !(cc.Content is UIElement)) return ContentText(cc.Content);
+            return null;
+        }
+
+        static string ContentText(object content)
+        {
+            if (content == null) return "";
+            var el = content as UIElement;
+            if (el == null) return content.ToString();
+            return string.Join(" ", Visuals(el).OfType<FrameworkElement>().Where(f => f is TextBlock).Select(Describe).Where(s => !string.IsNullOrEmpty(s)));
+        }
+    }
+}

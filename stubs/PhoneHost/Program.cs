@@ -1,0 +1,31 @@
+// Stands in for the phone's start of the app (not phone API): the PhoneHost program.
+//   dotnet PhoneHost.dll [--server http://127.0.0.1:PORT/2/]
+// starts CyneRel and reads commands on standard input, one a line:
+//   tap NAME | tap NAME[i] [WORD] | type NAME TEXT | appbar N | menu N | back | show | quit
+using System;
+
+namespace PhoneHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string server = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else
+                {
+                    Console.Error.WriteLine("usage: PhoneHost [--server URL]");
+                    return 2;
+                }
+            }
+            var host = Host.Start(server);
+            string line;
+            while (!host.Closed && (line = Console.ReadLine()) != null)
+                Console.Write(host.Execute(line));
+            host.Quit();
+            return 0;
+        }
+    }
+}
