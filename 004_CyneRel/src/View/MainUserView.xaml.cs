@@ -17,7 +17,6 @@ using TalbeVo;
 using Utils;
 using JalvabexUI.Sevices;
 using CyneRel.UserControls;
-using Utils.Checker;
 using CyneRel.Helper;
 using CyneRel.Common;
 using CyneRel.ViewModel;
