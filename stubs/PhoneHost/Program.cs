@@ -2,6 +2,7 @@
 //   dotnet PhoneHost.dll [--server http://127.0.0.1:PORT/2/]
 // starts CyneRel and reads commands on standard input, one a line:
 //   tap NAME | tap NAME[i] [WORD] | type NAME TEXT | appbar N | menu N | back | show | quit
+// and prints "> " whenever it waits for the next one (the screen has settled).
 using System;
 
 namespace PhoneHost
@@ -22,8 +23,12 @@ namespace PhoneHost
             }
             var host = Host.Start(server);
             string line;
+            Console.Write("> ");
             while (!host.Closed && (line = Console.ReadLine()) != null)
+            {
                 Console.Write(host.Execute(line));
+                if (!host.Closed) Console.Write("> ");
+            }
             host.Quit();
             return 0;
         }

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using CyneRel.Tests.Engine;
+using NetDefine;
+using TalbeVo.Model.JObjectDefine;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>
+    /// The first job through the whole chain (job 2, sign in; jobs.md §1): a phone with no saved
+    /// account opens the square page, the user signs in with a seeded account and lands on the
+    /// home timeline; a wrong password shows the server's error.
+    /// </summary>
+    [Collection("StubServer")]
+    public class StartTests
+    {
+        private readonly StubServerFixture _server;
+
+        public StartTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void SignInFromTheSquareLandsOnTheHomeTimeline()
+        {
+            string own = "own post " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
+            PostAs(StubServerFixture.UserName, StubServerFixture.Password, own);
+            using (var phone = new PhoneSession(_server.ServerUri))
+            {
+                phone.ShowUntil("page /View/WeiboSquareView.xaml");
+                phone.Run("tap SquareAppbarBack");
+                phone.ShowUntil("page /View/LoginPageView.xaml");
+                phone.Run("type username " + StubServerFixture.UserName);
+                phone.Run("type password " + StubServerFixture.Password);
+                phone.Run("appbar 0");
+                // the account's own post and that of the account it follows (the official one, on the follow prompt)
+                phone.ShowUntil("page /View/MainUserView.xaml", own, "#CyneRel# welcome");
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsTheServersError()
+        {
+            using (var phone = new PhoneSession(_server.ServerUri))
+            {
+                phone.ShowUntil("page /View/WeiboSquareView.xaml");
+                phone.Run("tap SquareAppbarBack");
+                phone.Run("type username " + StubServerFixture.UserName);
+                phone.Run("type password not-" + StubServerFixture.Password);
+                phone.Run("appbar 0");
+                string screen = phone.ShowUntil("user name or password is wrong");
+                Assert.Contains("page /View/LoginPageView.xaml", screen);
+            }
+        }
+
+        private void PostAs(string name, string password, string text)
+        {
+            var reply = StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = name, _passWord = password }, DataType.InnerLogDataType);
+            var user = Assert.IsType<JInnerUser>(reply.Response);
+            using (var http = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "gsid", user.Gsid }, { "status", text } });
+                Assert.True(http.PostAsync(_server.ServerUri + "statuses/update", form).Result.IsSuccessStatusCode);
+            }
+        }
+    }
+}
