@@ -644,32 +644,32 @@ namespace CyneRel.View
             base.ApplicationBar.IsVisible = false;
             this._refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative))
             {
-                Text = CyneRel.Languages.TalnenexLanguages.Refresh,
+                Text = Languages.TalnenexLanguages.Refresh,
             };
             this._refreshButton.Click += appbar_btnRefresh_Click;
 
             this._sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative))
             {
-                Text = CyneRel.Languages.TalnenexLanguages.NewWeibo,
+                Text = Languages.TalnenexLanguages.NewTalnenex,
             };
             this._sendButton.Click += appbar_btnSendWeibo_Click;
 
 
             this._groupButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Group.png", UriKind.Relative))
             {
-                Text = CyneRel.Languages.TalnenexLanguages.OpenGroup,
+                Text = Languages.TalnenexLanguages.OpenGroup,
             };
             this._groupButton.Click += _profileButton_Click;
 
             this._searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative))
             {
-                Text = CyneRel.Languages.TalnenexLanguages.Search,
+                Text = Languages.TalnenexLanguages.Search,
             };
             this._searchButton.Click += appbar_btnSearch_Click;
 
             this._chatButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_message.png", UriKind.Relative))
             {
-                Text = CyneRel.Languages.TalnenexLanguages.PrivateMessage,
+                Text = Languages.TalnenexLanguages.PrivateMessage,
             };
             this._chatButton.Click += (e1, e2) =>
             {
@@ -679,7 +679,7 @@ namespace CyneRel.View
 
             this._addressBookButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_AddressBook.png", UriKind.Relative))
             {
-                Text = CyneRel.Languages.TalnenexLanguages.Addressbook,
+                Text = Languages.TalnenexLanguages.Addressbook,
             };
             this._addressBookButton.Click += (e1, e2) =>
             {
@@ -687,19 +687,19 @@ namespace CyneRel.View
             };
 
 
-            this._settingsMenu = new ApplicationBarMenuItem(CyneRel.Languages.TalnenexLanguages.Settings);
+            this._settingsMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.Settings);
             this._settingsMenu.Click += menu_Setting_Click;
 
-            this._sendingQueueMenu = new ApplicationBarMenuItem(CyneRel.Languages.TalnenexLanguages.SendingQueue);
+            this._sendingQueueMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.SendingQueue);
             this._sendingQueueMenu.Click += _sendingQueueMenu_Click;
 
-            this._draftMenu = new ApplicationBarMenuItem(CyneRel.Languages.TalnenexLanguages.Drafts);
+            this._draftMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.Drafts);
             this._draftMenu.Click += _draftMenu_Click;
 
-            this._myProfileMenu = new ApplicationBarMenuItem(CyneRel.Languages.TalnenexLanguages.MyProfile);
+            this._myProfileMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.MyProfile);
             this._myProfileMenu.Click += _myProfileMenu_Click;
 
-            this._changeModeMenu = new ApplicationBarMenuItem(CyneRel.Languages.TalnenexLanguages.NightMode);
+            this._changeModeMenu = new ApplicationBarMenuItem(Languages.TalnenexLanguages.NightMode);
             this._changeModeMenu.Click += _changeModeMenu_Click;
 
             ApplicationBar.Buttons.Add(_refreshButton);
@@ -722,11 +722,11 @@ namespace CyneRel.View
         {
             if (ViewModelLocator.Instance.SettingVM.IsNightMode())
             {
-                _changeModeMenu.Text = CyneRel.Languages.TalnenexLanguages.DaytimeMode;
+                _changeModeMenu.Text = Languages.TalnenexLanguages.DaytimeMode;
             }
             else
             {
-                _changeModeMenu.Text = CyneRel.Languages.TalnenexLanguages.NightMode;
+                _changeModeMenu.Text = Languages.TalnenexLanguages.NightMode;
             }
         }
 
@@ -734,12 +734,12 @@ namespace CyneRel.View
         {
             if (ViewModelLocator.Instance.SettingVM.IsNightMode())
             {
-                _changeModeMenu.Text = CyneRel.Languages.TalnenexLanguages.DaytimeMode;
+                _changeModeMenu.Text = Languages.TalnenexLanguages.DaytimeMode;
                 ThemeHelper.ChangeToDaytimeMode();
             }
             else
             {
-                _changeModeMenu.Text = CyneRel.Languages.TalnenexLanguages.NightMode;
+                _changeModeMenu.Text = Languages.TalnenexLanguages.NightMode;
                 ThemeHelper.ChangeToNightMode();
             }
             // The flag and scroll offset let mainPivot_LoadedPivotItem and lbxStatus_Loaded
@@ -881,9 +881,9 @@ namespace CyneRel.View
             // "update contacts". The send and search click handlers branch on index 2 to match.
             if (index == 2)
             {
-                this._sendButton.Text = CyneRel.Languages.TalnenexLanguages.AddGroup;
+                this._sendButton.Text = Languages.TalnenexLanguages.AddGroup;
                 this._sendButton.IconUri = new Uri("/Skins/Image/Common/appbar_add_group.png", UriKind.Relative);
-                this._refreshButton.Text = CyneRel.Languages.TalnenexLanguages.UpdateContacts;
+                this._refreshButton.Text = Languages.TalnenexLanguages.UpdateContacts;
                 if (!ApplicationBar.Buttons.Contains(_addressBookButton))
                 {
                     ApplicationBar.Buttons.Insert(1, this._addressBookButton);
@@ -891,9 +891,9 @@ namespace CyneRel.View
             }
             else
             {
-                this._sendButton.Text = CyneRel.Languages.TalnenexLanguages.NewWeibo;
+                this._sendButton.Text = Languages.TalnenexLanguages.NewTalnenex;
                 this._sendButton.IconUri = new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative);
-                this._refreshButton.Text = CyneRel.Languages.TalnenexLanguages.Refresh;
+                this._refreshButton.Text = Languages.TalnenexLanguages.Refresh;
                 if (ApplicationBar.Buttons.Contains(_addressBookButton))
                 {
                     ApplicationBar.Buttons.Remove(_addressBookButton);
@@ -963,7 +963,7 @@ namespace CyneRel.View
                     {
                         // If Show throws, mbr stays Cancel and the back press is cancelled, so the
                         // app is not left without the user agreeing.
-                        mbr = MessageBox.Show(CyneRel.Languages.TalnenexLanguages.SureToExitWeibo, "", MessageBoxButton.OKCancel);
+                        mbr = MessageBox.Show(Languages.TalnenexLanguages.SureToExitTalnenex, "", MessageBoxButton.OKCancel);
                     }
                     catch
                     {

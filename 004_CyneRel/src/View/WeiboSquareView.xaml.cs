@@ -78,7 +78,7 @@ namespace CyneRel.View
                 {
                     this.ApplicationBar.IsVisible = true; //广场页面 显示appBar
                     SquareAppbarBack.Visibility = Visibility.Collapsed;
-                    weiboSquareTitle.Text = TalnenexLanguages.WeiboSquare.ToUpper();
+                    weiboSquareTitle.Text = TalnenexLanguages.TalnenexSquare.ToUpper();
                 }
                 else
                 {
@@ -168,7 +168,7 @@ namespace CyneRel.View
                     // cancelled.
                     try
                     {
-                        result = MessageBox.Show(TalnenexLanguages.SureToExitWeibo, "", MessageBoxButton.OKCancel);
+                        result = MessageBox.Show(TalnenexLanguages.SureToExitTalnenex, "", MessageBoxButton.OKCancel);
                     }
                     catch (Exception ex)
                     {
@@ -246,7 +246,7 @@ namespace CyneRel.View
 
             //發微博
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = TalnenexLanguages.NewWeibo;
+            _newWeiboButton.Text = TalnenexLanguages.NewTalnenex;
             _newWeiboButton.Click += new EventHandler(_newWeiboButton_Click);
 
             //搜索－
