@@ -60,6 +60,7 @@ namespace PhoneHost
         {
             if (serverUri != null) UseServer(serverUri);
             var host = new Host();
+            Microsoft.Xna.Framework.Game.Exiting += (s, e) => host.Closed = true;
             lock (MessageBox.Shown) MessageBox.Shown.Clear();
             lock (ToastPrompt.Shown) ToastPrompt.Shown.Clear();
             TaskHost.ClearShown();
