@@ -42,7 +42,7 @@ namespace CyneRel.View
             _refreshButton.Click += appbar_btnRefresh_Click;
 
             _sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _sendButton.Text = TalnenexLanguages.NewWeibo;
+            _sendButton.Text = TalnenexLanguages.NewTalnenex;
             _sendButton.Click += appbar_btnSendWeibo_Click;
 
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));

@@ -22,7 +22,6 @@ using CyneRel.Model;
 using CyneRel.Common;
 using JalvabexUI.Sevices;
 using Microsoft.Phone.Controls.Primitives;
-using JalvabexUI.Common.Converter;
 
 namespace CyneRel.View
 {

@@ -120,7 +120,7 @@ namespace CyneRel.View
             });
             // Once a user has been picked, returning to this page sends the user straight back to
             // the caller. FromViewTp decides which view model holds the pick.
-            if(VM.FromViewTp==SearchContactFromViewTp.FromSendWeiBoView)
+            if(VM.FromViewTp==FromViewType.SendWeiboView)
             {
                if (!string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.SelectAtUser))
                     if (NavigationService.CanGoBack)

@@ -39,7 +39,7 @@ namespace CyneRel.View
                         }
                         catch (Exception ex)
                         {
-                            CyneRel.Utils.Logger.LogException(ex);
+                            Utils.Logger.LogException(ex);
                         }
                     });
             }

@@ -237,12 +237,12 @@ namespace CyneRel.View {
             // The topic item must stay first so that the location item sits at index 1, where the
             // SendWeibo_Location handler looks for it.
             ApplicationBar.MenuItems.Add(_insertTopicMenu);
-            if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
+            if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo) {
                 _attachLocationMenu = new ApplicationBarMenuItem(TalnenexLanguages.AttachLocation);
                 _attachLocationMenu.Click += _attachLocationMenu_Click;
                 ApplicationBar.MenuItems.Add(_attachLocationMenu);
             }
-            if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
+            if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo) {
                 _clearImageMenu = new ApplicationBarMenuItem(TalnenexLanguages.ClearImage);
                 _clearImageMenu.Click += _clearImageMenu_Click;
                 ApplicationBar.MenuItems.Add(_clearImageMenu);
@@ -250,7 +250,7 @@ namespace CyneRel.View {
             
             // The pin item is offered only for the Default type, and only while that page is not
             // already pinned.
-            if (!ViewModelLocator.Instance.SendWeiBoViewModel.IsSendWeiboPined && ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
+            if (!ViewModelLocator.Instance.SendWeiBoViewModel.IsSendWeiboPined && ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo) {
                 _pinToStart = new ApplicationBarMenuItem(TalnenexLanguages.PinToStart);
                 _pinToStart.Click += _pinToStart_Click;
                 ApplicationBar.MenuItems.Add(_pinToStart);
@@ -351,7 +351,7 @@ namespace CyneRel.View {
             // without asking.
             if (tbxStatus.Text.Length > 0 || ViewModelLocator.Instance.SendWeiBoViewModel.ChoseImg != null) {
                 try {
-                    if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default
+                    if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo
                         || ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.FeedBack) {
                         // For Default and FeedBack, OK saves a draft and Cancel drops the draft
                         // id. Either way the page still leaves.
@@ -412,11 +412,11 @@ namespace CyneRel.View {
             }
             // The photo button is shown only for the Default type. It is added or removed on every
             // arrival because the type can differ from the one seen at construction.
-            if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType != SendWeiboType.Default &&
+            if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType != SendWeiboType.NewWeibo &&
                 ApplicationBar.Buttons.Contains(_insertPhotoButton)) {
                     ApplicationBar.Buttons.Remove(_insertPhotoButton);
             }
-            else if (!ApplicationBar.Buttons.Contains(_insertPhotoButton) && ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.Default) {
+            else if (!ApplicationBar.Buttons.Contains(_insertPhotoButton) && ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo) {
                 ApplicationBar.Buttons.Add(_insertPhotoButton);
             }
 

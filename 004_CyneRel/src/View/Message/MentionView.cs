@@ -86,7 +86,7 @@ namespace CyneRel.View.Message
             this._refreshButton.Click += new EventHandler(this.appbar_btnRefresh_Click);
             this._sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png",
                 UriKind.Relative));
-            this._sendButton.Text = TalnenexLanguages.NewWeibo;
+            this._sendButton.Text = TalnenexLanguages.NewTalnenex;
             this._sendButton.Click += new EventHandler(this.appbar_btnSendWeibo_Click);
             this._searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png",
                 UriKind.Relative));
