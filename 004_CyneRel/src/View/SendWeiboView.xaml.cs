@@ -59,7 +59,7 @@ namespace CyneRel.View {
 
         private void RegisterMsg() {
             Messenger.Default.Register<bool>(this, "SendWeibo_Location", p => {
-                // The location item exists only for the Default type, and that type always adds at
+                // The location item exists only for the NewWeibo type, and that type always adds at
                 // least three menu items. A count above 2 therefore means index 1 is the
                 // attach-location item, as InitAppBar orders it (topic, location, clear image,
                 // pin).
@@ -248,7 +248,7 @@ namespace CyneRel.View {
                 ApplicationBar.MenuItems.Add(_clearImageMenu);
             }
             
-            // The pin item is offered only for the Default type, and only while that page is not
+            // The pin item is offered only for the NewWeibo type, and only while that page is not
             // already pinned.
             if (!ViewModelLocator.Instance.SendWeiBoViewModel.IsSendWeiboPined && ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo) {
                 _pinToStart = new ApplicationBarMenuItem(TalnenexLanguages.PinToStart);
@@ -353,7 +353,7 @@ namespace CyneRel.View {
                 try {
                     if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.NewWeibo
                         || ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType == SendWeiboType.FeedBack) {
-                        // For Default and FeedBack, OK saves a draft and Cancel drops the draft
+                        // For NewWeibo and FeedBack, OK saves a draft and Cancel drops the draft
                         // id. Either way the page still leaves.
                         if (MessageBox.Show(TalnenexLanguages.SaveDraft, "", MessageBoxButton.OKCancel) == MessageBoxResult.OK) {
                             ViewModelLocator.Instance.SendWeiBoViewModel.SaveInDraftCommand.Execute(null);
@@ -410,7 +410,7 @@ namespace CyneRel.View {
             if (NavigationContext.QueryString.Keys.Contains("IsSendWeiboOnly")) {
                 ViewModelLocator.Instance.SendWeiBoViewModel.IsSendWeiboOnly = true;
             }
-            // The photo button is shown only for the Default type. It is added or removed on every
+            // The photo button is shown only for the NewWeibo type. It is added or removed on every
             // arrival because the type can differ from the one seen at construction.
             if (ViewModelLocator.Instance.SendWeiBoViewModel.CurrentType != SendWeiboType.NewWeibo &&
                 ApplicationBar.Buttons.Contains(_insertPhotoButton)) {

@@ -1,0 +1,129 @@
+using System;
+using CyneRel.Tests.Engine;
+using Languages;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>
+    /// Jobs of the status and compose pages (jobs.md §1: 9, 12, 14, 16, 21, 22), done as a user does them
+    /// through PhoneHost against the stub server: each test signs in on a fresh phone first.
+    /// </summary>
+    [Collection("StubServer")]
+    public class ComposeAndDetailTests
+    {
+        private readonly StubServerFixture _server;
+
+        public ComposeAndDetailTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private PhoneSession SignedIn()
+        {
+            var phone = new PhoneSession(_server.ServerUri);
+            phone.ShowUntil("page /View/WeiboSquareView.xaml");
+            phone.Run("tap SquareAppbarBack");
+            phone.ShowUntil("page /View/LoginPageView.xaml");
+            phone.Run("type username " + StubServerFixture.UserName);
+            phone.Run("type password " + StubServerFixture.Password);
+            phone.Run("appbar 0");
+            phone.ShowUntil("page /View/MainUserView.xaml", "lbxStatus[0]");
+            return phone;
+        }
+
+        private static string Unique(string what)
+        {
+            return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
+        /// <summary>Job 12: new post from the home app bar; it shows on the refreshed timeline.</summary>
+        private static void Post(PhoneSession phone, string text)
+        {
+            phone.Run("appbar 2");
+            phone.ShowUntil("page /View/SendWeiboView.xaml");
+            phone.Run("type tbxStatus " + text);
+            phone.Run("appbar 0");
+            phone.ShowUntil("page /View/MainUserView.xaml");
+            phone.Run("appbar 0");
+            phone.ShowUntil(text);
+        }
+
+        [Fact]
+        public void PostAStatusAndOpenItsDetails()
+        {
+            string text = Unique("pages-b post");
+            using (var phone = SignedIn())
+            {
+                Post(phone, text);
+                // job 9: the newest status opens in the details page with its author
+                phone.Run("tap lbxStatus[0]");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: " + StubServerFixture.UserName);
+            }
+        }
+
+        [Fact]
+        public void CommentOnAStatusFromItsDetails()
+        {
+            string text = Unique("pages-b commented");
+            string comment = Unique("pages-b comment");
+            using (var phone = SignedIn())
+            {
+                Post(phone, text);
+                phone.Run("tap lbxStatus[0]");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+                phone.Run("appbar 1");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Run("type tbxStatus " + comment);
+                phone.Run("appbar 0");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+                phone.Run("tap pivotParent[1]");
+                phone.ShowUntil(comment);
+            }
+        }
+
+        [Fact]
+        public void FavouriteAStatusFromItsDetails()
+        {
+            using (var phone = SignedIn())
+            {
+                Post(phone, Unique("pages-b favourite"));
+                phone.Run("tap lbxStatus[0]");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "appbar 3: " + TalnenexLanguages.Favorite);
+                phone.Run("appbar 3");
+                phone.ShowUntil("appbar 3: " + TalnenexLanguages.CancelFavorite);
+            }
+        }
+
+        [Fact]
+        public void InsertATypedTopicIntoAPost()
+        {
+            using (var phone = SignedIn())
+            {
+                phone.Run("appbar 2");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Run("menu 0");
+                phone.ShowUntil("page /View/InsertTopicView.xaml");
+                phone.Run("type wtbTopic pagesb");
+                phone.Run("tap btnInsertTyped");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "#pagesb#");
+            }
+        }
+
+        [Fact]
+        public void LeavingAPostSavesItAsADraft()
+        {
+            string text = Unique("pages-b draft");
+            using (var phone = SignedIn())
+            {
+                phone.Run("appbar 2");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Run("type tbxStatus " + text);
+                phone.Run("back");
+                phone.ShowUntil("page /View/MainUserView.xaml");
+                phone.Run("menu 3");
+                phone.ShowUntil("page /View/SendingQueueView.xaml", text);
+            }
+        }
+    }
+}
