@@ -10,6 +10,7 @@ using CyneRel.Model;
 using System.IO.IsolatedStorage;
 using System.Windows.Threading;
 using System.Windows.Resources;
+using ExifLib;
 using Microsoft.Xna.Framework.Media;
 
 namespace CyneRel.UserControls

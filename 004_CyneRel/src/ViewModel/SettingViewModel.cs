@@ -20,6 +20,7 @@ using JalvabexUI.ViewModel;
 using JalvabexUI.Command;
 using System.Threading;
 using Microsoft.Xna.Framework.Media;
+using ExifLib;
 using GarraRio;
 using System.Windows.Navigation;
 using CyneRel.Helper;
