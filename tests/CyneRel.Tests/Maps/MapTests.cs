@@ -24,16 +24,16 @@ namespace CyneRel.Tests.Maps
         }
 
         [Fact]
-        public void ReverseGeocodingFillsLocationsWithTheirAddress()
+        public async Task ReverseGeocodingFillsLocationsWithTheirAddress()
         {
             var done = new TaskCompletionSource<QueryCompletedEventArgs<IEnumerable<Location>>>(TaskCreationOptions.RunContinuationsAsynchronously);
             var query = new ReverseGeocodeQuery { Coordinate = new GeoCoordinate(39.915, 116.404) };
             query.QueryCompleted += (s, e) => done.TrySetResult(e);
             query.StartAsync();
 
-            Assert.True(done.Task.Wait(TimeSpan.FromSeconds(20)), "the query did not complete");
-            Assert.Null(done.Task.Result.Error);
-            List<Location> locations = done.Task.Result.UserState.ToList();
+            QueryCompletedEventArgs<IEnumerable<Location>> result = await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
+            Assert.Null(result.Error);
+            List<Location> locations = result.UserState.ToList();
             Assert.Equal(new[] { "pl-1", "pl-2" }, locations.Select(l => l.Id));
             Location nearest = locations[0];
             Assert.Equal(39.9139, nearest.Coordinate.Latitude, 6);
@@ -45,7 +45,7 @@ namespace CyneRel.Tests.Maps
         }
 
         [Fact]
-        public void MapTakesItsLimitsAndModesFromTheTileService()
+        public async Task MapTakesItsLimitsAndModesFromTheTileService()
         {
             Dispatcher ui = Deployment.Current.Dispatcher;
             var initialized = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -68,7 +68,7 @@ namespace CyneRel.Tests.Maps
             });
             try
             {
-                Assert.True(initialized.Task.Wait(TimeSpan.FromSeconds(20)), "the map was not initialized");
+                await initialized.Task.WaitAsync(TimeSpan.FromSeconds(20));
                 Assert.True(ui.WaitForIdle(5000));
                 ui.Invoke(() =>
                 {
