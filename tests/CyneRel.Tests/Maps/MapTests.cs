@@ -21,6 +21,8 @@ namespace CyneRel.Tests.Maps
         {
             Configuration.ApplicationId = "YOUR_NOKIA_APP_ID";
             Configuration.AuthenticationToken = "YOUR_NOKIA_AUTH_TOKEN";
+            // The global server set (Chinese selects the other one).
+            Configuration.PrimaryLanguage = "en";
         }
 
         [Fact]
