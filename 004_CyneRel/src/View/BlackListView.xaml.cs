@@ -7,7 +7,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Utils;
 using CyneRel.Common;
-using Weibo.AjaxEntity;
 using CyneRel.ViewModel;
 using Languages;
 namespace CyneRel.View
@@ -51,7 +50,7 @@ namespace CyneRel.View
                 };
 
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = TalnenexLanguages.NewWeibo;
+            _newWeiboButton.Text = TalnenexLanguages.NewTalnenex;
             _newWeiboButton.Click += (e1, e2) =>
             {
                 // New post, search and settings run commands on the shared main-page view model,

@@ -149,7 +149,7 @@ namespace CyneRel.View
             _settingsMenu.Click += _settingsMenu_Click;
 
             _sendButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _sendButton.Text = TalnenexLanguages.NewWeibo;
+            _sendButton.Text = TalnenexLanguages.NewTalnenex;
             _sendButton.Click += _sendButton_Click;
 
             _searchButton = new Microsoft.Phone.Shell.ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));

@@ -8,7 +8,6 @@ using CyneRel.Common;
 using Microsoft.Phone.Shell;
 using JalvabexUI.Messaging;
 using Languages;
-using JalvabexUI.Control;
 using CyneRel.ViewModel;
 
 namespace CyneRel.View
@@ -53,7 +52,7 @@ namespace CyneRel.View
             };
 
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = TalnenexLanguages.NewWeibo;
+            _newWeiboButton.Text = TalnenexLanguages.NewTalnenex;
             _newWeiboButton.Click += (e1, e2) =>
             {
                 ViewModelLocator.Instance.MainUserPageVM.SendWeiboCommand.Execute(null);

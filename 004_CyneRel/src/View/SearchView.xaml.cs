@@ -153,11 +153,11 @@ namespace CyneRel.View
             switch (VM.SearchSelectIndex)
             {
                 case 0:
-                    ScrollViewer sc = lbxSearchTalnenex.FindChildOfType<ScrollViewer>();
+                    ScrollViewer sc = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchTalnenex);
                     sc.ScrollToVerticalOffset(0);
                     break;
                 case 1:
-                    ScrollViewer sc1 = lbxSearchUser.FindChildOfType<ScrollViewer>();
+                    ScrollViewer sc1 = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchUser);
                     sc1.ScrollToVerticalOffset(0);
                     break;
             }

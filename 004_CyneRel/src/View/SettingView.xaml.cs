@@ -1,8 +1,7 @@
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using CyneRel.Common;
-using CyneRel.Resource;
-using CyneRel.Skins;
+using CyneRel.Model;
 using CyneRel.Utility;
 using System;
 using System.Collections.Generic;

@@ -96,13 +96,13 @@ namespace CyneRel.View
             _refreshButton.Text = Languages.TalnenexLanguages.Refresh;
             _refreshButton.Click += new EventHandler((e1, e2) =>
             {
-                ScrollViewer scrollViewer = lbxSearchWeibo.FindChildOfType<ScrollViewer>();
+                ScrollViewer scrollViewer = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchWeibo);
                 scrollViewer.ScrollToVerticalOffset(0.0);
                 VM.RefreshCommand.Execute(null);
             });
 
             _sendButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _sendButton.Text = Languages.TalnenexLanguages.NewWeibo;
+            _sendButton.Text = Languages.TalnenexLanguages.NewTalnenex;
             _sendButton.Click += new EventHandler((e1, e2) =>
             {
                 VM.AttendTopic();

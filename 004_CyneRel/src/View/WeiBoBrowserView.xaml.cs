@@ -16,6 +16,7 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Phone.Tasks;
 using System.Windows.Threading;
 using System.Globalization;
+using System.Web;
 using Utils;
 using TalbeVo;
 namespace CyneRel.View

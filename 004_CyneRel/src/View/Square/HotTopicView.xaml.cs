@@ -1,7 +1,6 @@
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using CyneRel.Common;
-using CyneRel.Resource;
 using CyneRel.ViewModel;
 using System;
 using System.Windows;
@@ -50,7 +49,7 @@ namespace CyneRel.View.Square
             };
 
             this._newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            this._newWeiboButton.Text = TalnenexLanguages.NewWeibo;
+            this._newWeiboButton.Text = TalnenexLanguages.NewTalnenex;
             this._newWeiboButton.Click += (e1, e2) =>
             {
                 // Compose, search, profile and settings go through MainUserPageVM commands shared

@@ -3,7 +3,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Languages;
 using CyneRel.Common;
-using CyneRel.Resource;
 using CyneRel.ViewModel;
 using ScrollViewer = System.Windows.Controls.ScrollViewer;
 
@@ -47,7 +46,7 @@ namespace CyneRel.View.Square
             };
 
             this._newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            this._newWeiboButton.Text = TalnenexLanguages.NewWeibo;
+            this._newWeiboButton.Text = TalnenexLanguages.NewTalnenex;
             this._newWeiboButton.Click += (e1, e2) =>
             {
                 // Compose, search, profile and settings go through MainUserPageVM commands shared

@@ -44,7 +44,7 @@ namespace CyneRel.View.Square
                 // The list goes back to the top before reloading, so refreshed posts start at the
                 // first entry. There is no null check here, so the list's template must already
                 // contain a ScrollViewer.
-                ScrollViewer scrollViewer = lbxNearByWeibo.FindChildOfType<ScrollViewer>();
+                ScrollViewer scrollViewer = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxNearByWeibo);
                 scrollViewer.ScrollToVerticalOffset(0.0);
                 NearByWeiboViewModel VM = this.DataContext as NearByWeiboViewModel;
                 // If DataContext is not a NearByWeiboViewModel, refresh only scrolls the list.
@@ -55,7 +55,7 @@ namespace CyneRel.View.Square
             });
 
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = Languages.TalnenexLanguages.NewWeibo;
+            _newWeiboButton.Text = Languages.TalnenexLanguages.NewTalnenex;
             _newWeiboButton.Click += new EventHandler((e1, e2) =>
             {
                 // New post, search, profile and settings go through the main user page's view

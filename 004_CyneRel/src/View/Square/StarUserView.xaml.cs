@@ -41,7 +41,7 @@ namespace CyneRel.View.Square
             {
                 // The list is scrolled to the top before the reload. This needs a ScrollViewer
                 // inside the list's template, because the result is used without a null check.
-                ScrollViewer scrollViewer = lbxStarUsers.FindChildOfType<ScrollViewer>();
+                ScrollViewer scrollViewer = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxStarUsers);
                 scrollViewer.ScrollToVerticalOffset(0.0);
                 StarUserViewModel VM = this.DataContext as StarUserViewModel;
                 // If the page is not bound to a StarUserViewModel, refresh only scrolls the list.
@@ -52,7 +52,7 @@ namespace CyneRel.View.Square
             });
 
             _newWeiboButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_NewWeibo.png", UriKind.Relative));
-            _newWeiboButton.Text = Languages.TalnenexLanguages.NewWeibo;
+            _newWeiboButton.Text = Languages.TalnenexLanguages.NewTalnenex;
             _newWeiboButton.Click += new EventHandler((e1, e2) =>
             {
                 // These actions go through the main user page's view model, the same as on the
