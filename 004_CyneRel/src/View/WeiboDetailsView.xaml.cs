@@ -486,7 +486,7 @@ namespace CyneRel.View
             this._favoriteButton.Click += new System.EventHandler(this._favoriteButton_Click);
             this._EmailShareMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.EmailShare);
             this._EmailShareMenu.Click += new System.EventHandler(this._EmailShareMenu_Click);
-            this._deleteStatusMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.DelWeibo);
+            this._deleteStatusMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.DelTalnenex);
             this._deleteStatusMenu.Click += new System.EventHandler(this._deleteStatusMenu_Click);
             this._SMSShareMenu = new Microsoft.Phone.Shell.ApplicationBarMenuItem(TalnenexLanguages.SMSShare);
             this._SMSShareMenu.Click += new System.EventHandler(this._SMSShareMenu_Click);
