@@ -223,7 +223,7 @@ namespace CyneRel.ViewModel
                         {
                             // Picking a notice opens the group notice list with that notice
                             // selected.
-                            NavigationService.Navigate(new Uri("/View/Message/NotificationView.xaml", UriKind.Relative), () =>
+                            NavigationService.Navigate(new Uri("/View/NotificationView.xaml", UriKind.Relative), () =>
                             {
                                 return new GenericViewModel<AppNotice, AppNoticeList>(NetDefine.ServiceType.API_A_NOTICE_GROUP, NavigationService, null) { SelectItem = p };
                             });
