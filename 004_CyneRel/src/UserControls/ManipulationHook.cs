@@ -6,17 +6,12 @@ namespace CyneRel.UserControls
 {
     /// <summary>
     /// Listens to the manipulation deltas of one element (the panel under the finger) and hands
-    /// each on to a handler and to the tracker of the drag in progress.
+    /// each on to the tracker of the drag in progress and to a handler.
     /// </summary>
     public class ManipulationHook
     {
         private UIElement element;
         private Action<ManipulationDeltaEventArgs> deltaHandler;
-
-        /// <summary>
-        /// Raised for every delta of a hooked element; a tracking ManipulationTracker follows it.
-        /// </summary>
-        internal static event EventHandler<ManipulationDeltaEventArgs> DeltaReported;
 
         public ManipulationHook()
         {
@@ -49,10 +44,10 @@ namespace CyneRel.UserControls
 
         private void OnElementManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
-            var reported = DeltaReported;
-            if (reported != null)
+            ManipulationTracker tracker = ManipulationTracker.Active;
+            if (tracker != null)
             {
-                reported(this, e);
+                tracker.Track(e);
             }
             if (deltaHandler != null)
             {

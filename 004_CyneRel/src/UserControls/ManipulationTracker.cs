@@ -7,9 +7,9 @@ namespace CyneRel.UserControls
 {
     /// <summary>
     /// Follows one drag along an axis from a start position, through the deltas of the hooked
-    /// element (ManipulationHook). The drag is canceled when its first move beyond the threshold
-    /// goes more across the axis than along it, and completed once the finger has left (the
-    /// deltas turn inertial).
+    /// element (ManipulationHook); the tracker started last is the one that follows. The drag is
+    /// canceled when its first move beyond the threshold goes more across the axis than along it,
+    /// and completed once the finger has left (the deltas turn inertial).
     /// </summary>
     public class ManipulationTracker
     {
@@ -17,6 +17,8 @@ namespace CyneRel.UserControls
         private readonly double threshold;
         private Point start;
         private bool decided;
+
+        internal static ManipulationTracker Active { get; private set; }
 
         public ManipulationTracker(Orientation orientation, double threshold)
         {
@@ -40,11 +42,10 @@ namespace CyneRel.UserControls
             Canceled = false;
             Completed = false;
             decided = false;
-            ManipulationHook.DeltaReported -= OnDeltaReported;
-            ManipulationHook.DeltaReported += OnDeltaReported;
+            Active = this;
         }
 
-        private void OnDeltaReported(object sender, ManipulationDeltaEventArgs e)
+        internal void Track(ManipulationDeltaEventArgs e)
         {
             Point total = e.CumulativeManipulation.Translation;
             double along = orientation == Orientation.Horizontal ? total.X : total.Y;
@@ -56,14 +57,12 @@ namespace CyneRel.UserControls
             }
             if (Canceled)
             {
-                ManipulationHook.DeltaReported -= OnDeltaReported;
                 return;
             }
             Position = orientation == Orientation.Horizontal ? new Point(start.X + along, start.Y) : new Point(start.X, start.Y + along);
             if (e.IsInertial)
             {
                 Completed = true;
-                ManipulationHook.DeltaReported -= OnDeltaReported;
             }
         }
     }

@@ -2,8 +2,11 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using CyneRel.Common;
 using CyneRel.Tests.Engine;
+using CyneRel.UserControls;
 using CyneRel.ViewModel;
 using JalvabexUI.Messaging;
 using JalvabexUI.Sevices;
@@ -120,6 +123,33 @@ namespace CyneRel.Tests.App
             Assert.Equal("1", ((JGroup)wheel.GetNext(groups[0])).Id);
             Assert.Equal("3", ((JGroup)wheel.GetPrevious(groups[1])).Id);
             Assert.Equal("3", ((JGroup)wheel.GetNext(new JGroup { Id = "2" })).Id);
+        }
+
+        [Fact]
+        public void ASwipeIsTrackedAlongItsAxisAndACrossDragCancelsIt()
+        {
+            Deployment.Current.Dispatcher.Invoke(() =>
+            {
+                var panel = new Grid();
+                new ManipulationHook().Hook(panel);
+                Func<double, double, bool, ManipulationTracker> drag = (x, y, inertial) =>
+                {
+                    var tracker = new ManipulationTracker(Orientation.Horizontal, 0);
+                    tracker.StartTracking(new Point(100, 0));
+                    var e = new ManipulationDeltaEventArgs { IsInertial = inertial };
+                    e.CumulativeManipulation.Translation = new Point(x, y);
+                    panel.RaiseManipulationDelta(e);
+                    return tracker;
+                };
+
+                var swipe = drag(-60, 10, true);
+                Assert.False(swipe.Canceled);
+                Assert.True(swipe.Completed);
+                Assert.Equal(40, swipe.Position.X);
+                var across = drag(5, 30, false);
+                Assert.True(across.Canceled);
+                Assert.Equal(100, across.Position.X);
+            });
         }
 
         [Fact]
