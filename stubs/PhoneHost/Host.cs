@@ -217,8 +217,8 @@ namespace PhoneHost
                 var box = el as TextBox;
                 if (box != null)
                 {
-                    box.SelectAll();
-                    box.TypeText(text);
+                    box.Text = text;
+                    box.Select(text.Length, 0);
                     return;
                 }
                 var pw = el as PasswordBox;
@@ -423,7 +423,7 @@ namespace PhoneHost
             var box = el as TextBox;
             if (box != null) return "[" + box.Text + "]";
             var pw = el as PasswordBox;
-            if (pw != null) return "[" + new string('*', pw.Password.Length) + "]";
+            if (pw != null) return "[" + new string('*', (pw.Password ?? "").Length) + "]";
             var toggle = el as ToggleButton;
             if (toggle != null) return (toggle.IsChecked == true ? "[x] " : "[ ] ") + ContentText(toggle.Content);
             var button = el as ButtonBase;
