@@ -185,6 +185,7 @@ namespace PhoneHost
             UI.Invoke(() =>
             {
                 var el = Find(target);
+                if (!Shown(el)) throw new InvalidOperationException(target + " is not shown");
                 if (index < 0)
                 {
                     Focus(el);
@@ -213,6 +214,7 @@ namespace PhoneHost
             UI.Invoke(() =>
             {
                 var el = Find(name);
+                if (!Shown(el)) throw new InvalidOperationException(name + " is not shown");
                 Focus(el);
                 var box = el as TextBox;
                 if (box != null)
@@ -271,6 +273,11 @@ namespace PhoneHost
             var el = all.FirstOrDefault(f => Roots().Any(r => IsVisible(f, r))) ?? all.FirstOrDefault();
             if (el == null) throw new InvalidOperationException("no element named " + name);
             return el;
+        }
+
+        bool Shown(UIElement el)
+        {
+            return Roots().Any(r => IsVisible(el, r));
         }
 
         IEnumerable<UIElement> Roots()
@@ -434,7 +441,8 @@ namespace PhoneHost
             if (pivot != null)
             {
                 var item = pivot.SelectedItem as PivotItem;
-                return "pivot " + pivot.SelectedIndex + " of " + pivot.Items.Count + (item != null && item.Header != null ? ": " + ContentText(item.Header) : "");
+                string header = item != null ? ContentText(item.Header) : "";
+                return "pivot " + pivot.SelectedIndex + " of " + pivot.Items.Count + (header.Length > 0 ? ": " + header : "");
             }
             var cc = el as ContentControl;
             if (cc != null && cc.Content != null && !(cc.Content is UIElement)) return ContentText(cc.Content);

@@ -35,6 +35,11 @@ namespace CyneRel.Tests.Pages
                 phone.Run("type username " + StubServerFixture.UserName);
                 phone.Run("type password " + StubServerFixture.Password);
                 phone.Run("appbar 0");
+                // the first start of this build shows the new-function wizard (job 6) on the way
+                phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
+                phone.Run("tap btnNext");
+                phone.Run("tap btnNext");
+                phone.Run("tap btnStart");
                 // the account's own post and that of the account it follows (the official one, on the follow prompt)
                 phone.ShowUntil("page /View/MainUserView.xaml", own, "#CyneRel# welcome");
             }
