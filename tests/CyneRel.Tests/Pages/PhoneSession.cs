@@ -38,10 +38,13 @@ namespace CyneRel.Tests.Pages
         /// <summary>What the last command printed.</summary>
         public string Output { get; private set; }
 
+        /// <summary>Runs a command; a command PhoneHost could not do (it printed "error: ...") fails the test.</summary>
         public string Run(string command)
         {
             _host.StandardInput.WriteLine(command);
-            return Output = Prompt();
+            Output = Prompt();
+            if (Output.StartsWith("error:")) throw new Xunit.Sdk.XunitException(command + ": " + Output);
+            return Output;
         }
 
         /// <summary>Shows the screen until it holds every text given (network replies take a moment), at most 30 s.</summary>

@@ -23,6 +23,17 @@ namespace CyneRel.Tests.Pages
         }
 
         [Fact]
+        public void SignedOutTheSquareShowsTheHotPosts()
+        {
+            using (var phone = new PhoneSession(_server.ServerUri))
+            {
+                // job 1: the first pivot item lists the server's hot posts; the app bar stays hidden
+                string screen = phone.ShowUntil("page /View/WeiboSquareView.xaml", "lbxHotRepost[0]", "#CyneRel# welcome");
+                Assert.DoesNotContain("appbar 0", screen);
+            }
+        }
+
+        [Fact]
         public void SignInFromTheSquareLandsOnTheHomeTimeline()
         {
             string own = "own post " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
