@@ -8,9 +8,9 @@ using Xunit;
 namespace CyneRel.Tests.Pages
 {
     /// <summary>
-    /// The first job through the whole chain (job 2, sign in; jobs.md §1): a phone with no saved
-    /// account opens the square page, the user signs in with a seeded account and lands on the
-    /// home timeline; a wrong password shows the server's error.
+    /// The first jobs through the whole chain (jobs.md §1): signed out, the square page (1); sign in
+    /// with a seeded account from a phone with no saved account, landing on the home timeline (2), or
+    /// a wrong password and the server's error; the home timeline's refresh (7).
     /// </summary>
     [Collection("StubServer")]
     public class StartTests
@@ -36,24 +36,50 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void SignInFromTheSquareLandsOnTheHomeTimeline()
         {
-            string own = "own post " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
+            string own = Unique("own post");
             PostAs(StubServerFixture.UserName, StubServerFixture.Password, own);
-            using (var phone = new PhoneSession(_server.ServerUri))
+            using (var phone = SignedIn())
             {
-                phone.ShowUntil("page /View/WeiboSquareView.xaml");
-                phone.Run("tap SquareAppbarBack");
-                phone.ShowUntil("page /View/LoginPageView.xaml");
-                phone.Run("type username " + StubServerFixture.UserName);
-                phone.Run("type password " + StubServerFixture.Password);
-                phone.Run("appbar 0");
-                // the first start of this build shows the new-function wizard (job 6) on the way
-                phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
-                phone.Run("tap btnNext");
-                phone.Run("tap btnNext");
-                phone.Run("tap btnStart");
                 // the account's own post and that of the account it follows (the official one, on the follow prompt)
-                phone.ShowUntil("page /View/MainUserView.xaml", own, "#CyneRel# welcome");
+                phone.ShowUntil(own, "#CyneRel# welcome");
             }
+        }
+
+        [Fact]
+        public void RefreshShowsANewPostOnTheHomeTimeline()
+        {
+            using (var phone = SignedIn())
+            {
+                // job 7: a post made elsewhere shows after the app bar's refresh
+                string text = Unique("later post");
+                PostAs(StubServerFixture.UserName, StubServerFixture.Password, text);
+                phone.Run("appbar 0");
+                phone.ShowUntil("page /View/MainUserView.xaml", text);
+            }
+        }
+
+        /// <summary>Job 2 from a fresh phone: square, sign-in page, the seeded account, the home timeline.</summary>
+        private PhoneSession SignedIn()
+        {
+            var phone = new PhoneSession(_server.ServerUri);
+            phone.ShowUntil("page /View/WeiboSquareView.xaml");
+            phone.Run("tap SquareAppbarBack");
+            phone.ShowUntil("page /View/LoginPageView.xaml");
+            phone.Run("type username " + StubServerFixture.UserName);
+            phone.Run("type password " + StubServerFixture.Password);
+            phone.Run("appbar 0");
+            // the first start of this build shows the new-function wizard (job 6) on the way
+            phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
+            phone.Run("tap btnNext");
+            phone.Run("tap btnNext");
+            phone.Run("tap btnStart");
+            phone.ShowUntil("page /View/MainUserView.xaml", "lbxStatus[0]");
+            return phone;
+        }
+
+        private static string Unique(string what)
+        {
+            return what + " " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
         }
 
         [Fact]
