@@ -15,6 +15,7 @@ namespace System.Windows.Controls
         public MultiScaleTileSource Source { get { return (MultiScaleTileSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public Point ViewportOrigin { get { return (Point)GetValue(ViewportOriginProperty); } set { SetValue(ViewportOriginProperty, value); } }
         public double ViewportWidth { get { return (double)GetValue(ViewportWidthProperty); } set { SetValue(ViewportWidthProperty, value); } }
+        public double BlurFactor { get; set; }
         public bool UseSprings { get { return (bool)GetValue(UseSpringsProperty); } set { SetValue(UseSpringsProperty, value); } }
         public double AspectRatio { get { var s = Source; return s != null && s.ImageHeight != 0 ? (double)s.ImageWidth / s.ImageHeight : 1; } }
 

@@ -17,6 +17,8 @@ namespace System.Windows.Shapes
         public PenLineJoin StrokeLineJoin { get; set; }
         public PenLineCap StrokeStartLineCap { get; set; }
         public PenLineCap StrokeEndLineCap { get; set; }
+        public PenLineCap StrokeDashCap { get; set; }
+        public double StrokeDashOffset { get; set; }
         public DoubleCollection StrokeDashArray { get; set; }
         public double StrokeMiterLimit { get; set; }
     }

@@ -21,6 +21,7 @@ namespace System.Windows
         public static readonly DependencyProperty ClipProperty = DependencyProperty.Register("Clip", typeof(Geometry), typeof(UIElement), new PropertyMetadata(null));
         public static readonly DependencyProperty OpacityMaskProperty = DependencyProperty.Register("OpacityMask", typeof(Brush), typeof(UIElement), new PropertyMetadata(null));
         public static readonly DependencyProperty CacheModeProperty = DependencyProperty.Register("CacheMode", typeof(CacheMode), typeof(UIElement), new PropertyMetadata(null));
+        public static readonly DependencyProperty AllowDropProperty = DependencyProperty.Register("AllowDrop", typeof(bool), typeof(UIElement), new PropertyMetadata(false));
         public static readonly DependencyProperty UseLayoutRoundingProperty = DependencyProperty.Register("UseLayoutRounding", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
@@ -32,6 +33,7 @@ namespace System.Windows
         public Geometry Clip { get { return (Geometry)GetValue(ClipProperty); } set { SetValue(ClipProperty, value); } }
         public Brush OpacityMask { get { return (Brush)GetValue(OpacityMaskProperty); } set { SetValue(OpacityMaskProperty, value); } }
         public CacheMode CacheMode { get { return (CacheMode)GetValue(CacheModeProperty); } set { SetValue(CacheModeProperty, value); } }
+        public bool AllowDrop { get { return (bool)GetValue(AllowDropProperty); } set { SetValue(AllowDropProperty, value); } }
         public bool UseLayoutRounding { get { return (bool)GetValue(UseLayoutRoundingProperty); } set { SetValue(UseLayoutRoundingProperty, value); } }
 
         public Size DesiredSize { get; private set; }
@@ -163,18 +165,23 @@ namespace System.Windows
             if (button != null && button.IsEnabled) button.RaiseClick();
             foreach (var el in Route())
             {
+                el.OnTap(e);
                 var h = el.Tap;
                 if (h != null) h(el, e);
                 if (e.Handled) break;
             }
         }
 
+        protected virtual void OnTap(GestureEventArgs e) { }
+        protected virtual void OnDoubleTap(GestureEventArgs e) { }
+        protected virtual void OnHold(GestureEventArgs e) { }
+
         /// <summary>Host hook: raises DoubleTap, bubbling.</summary>
         public void RaiseDoubleTap(GestureEventArgs e = null)
         {
             e = e ?? new GestureEventArgs();
             if (e.OriginalSource == null) e.OriginalSource = this;
-            foreach (var el in Route()) { var h = el.DoubleTap; if (h != null) h(el, e); if (e.Handled) break; }
+            foreach (var el in Route()) { el.OnDoubleTap(e); var h = el.DoubleTap; if (h != null) h(el, e); if (e.Handled) break; }
         }
 
         /// <summary>Host hook: raises Hold, bubbling.</summary>
@@ -182,7 +189,7 @@ namespace System.Windows
         {
             e = e ?? new GestureEventArgs();
             if (e.OriginalSource == null) e.OriginalSource = this;
-            foreach (var el in Route()) { var h = el.Hold; if (h != null) h(el, e); if (e.Handled) break; }
+            foreach (var el in Route()) { el.OnHold(e); var h = el.Hold; if (h != null) h(el, e); if (e.Handled) break; }
         }
 
         /// <summary>Host hook: raises MouseLeftButtonDown, bubbling.</summary>
