@@ -1,12 +1,10 @@
 // Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.Controls.Control.
-// Added by the app-vm branch: the tap override that list items declare, and the delta handler the
+// Added by the app-vm branch: the delta handler the
 // picture viewer hands to its ManipulationHook.
 namespace System.Windows.Controls
 {
     public partial class Control
     {
-        protected virtual void OnTap(System.Windows.Input.GestureEventArgs e) { }
-
         protected virtual void OnManipulationDelta(System.Windows.Input.ManipulationDeltaEventArgs e) { }
     }
 }
