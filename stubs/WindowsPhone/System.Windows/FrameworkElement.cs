@@ -77,8 +77,8 @@ namespace System.Windows
         ResourceDictionary resources;
         public ResourceDictionary Resources
         {
-            get { return resources ?? (resources = new ResourceDictionary()); }
-            set { resources = value; }
+            get { return resources ?? (resources = new ResourceDictionary { Owner = this }); }
+            set { resources = value; if (value != null) value.Owner = this; }
         }
 
         /// <summary>The parent in the tree (the template's parent for a template root).</summary>

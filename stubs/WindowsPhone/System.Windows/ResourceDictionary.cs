@@ -19,7 +19,22 @@ namespace System.Windows
         public object this[object key]
         {
             get { object v; return TryGetValue(key, out v) ? v : null; }
-            set { entries[key] = value; }
+            set { entries[key] = value; Adopt(value); }
+        }
+
+        FrameworkElement owner;
+
+        /// <summary>The element whose Resources this is: storyboards kept here find their TargetName from it.</summary>
+        internal FrameworkElement Owner
+        {
+            get { return owner; }
+            set { owner = value; foreach (var v in entries.Values) Adopt(v); }
+        }
+
+        void Adopt(object value)
+        {
+            var sb = value as System.Windows.Media.Animation.Storyboard;
+            if (sb != null && owner != null && sb.Owner == null) sb.Owner = owner;
         }
 
         public bool TryGetValue(object key, out object value)
@@ -34,7 +49,7 @@ namespace System.Windows
 
         public bool Contains(object key) { object v; return TryGetValue(key, out v); }
         public bool ContainsKey(object key) { return Contains(key); }
-        public void Add(object key, object value) { entries.Add(key, value); }
+        public void Add(object key, object value) { entries.Add(key, value); Adopt(value); }
         public bool Remove(object key) { return entries.Remove(key); }
         public void Clear() { entries.Clear(); }
         public int Count { get { return entries.Count; } }
@@ -50,7 +65,7 @@ namespace System.Windows
         void IDictionary.Remove(object key) { entries.Remove(key); }
         IDictionaryEnumerator IDictionary.GetEnumerator() { return ((IDictionary)entries).GetEnumerator(); }
         void ICollection.CopyTo(Array array, int index) { ((ICollection)entries).CopyTo(array, index); }
-        void ICollection<KeyValuePair<object, object>>.Add(KeyValuePair<object, object> item) { entries.Add(item.Key, item.Value); }
+        void ICollection<KeyValuePair<object, object>>.Add(KeyValuePair<object, object> item) { Add(item.Key, item.Value); }
         bool ICollection<KeyValuePair<object, object>>.Contains(KeyValuePair<object, object> item) { return entries.Contains(item); }
         void ICollection<KeyValuePair<object, object>>.CopyTo(KeyValuePair<object, object>[] array, int index) { ((ICollection<KeyValuePair<object, object>>)entries).CopyTo(array, index); }
         bool ICollection<KeyValuePair<object, object>>.Remove(KeyValuePair<object, object> item) { return entries.Remove(item.Key); }
