@@ -21,7 +21,9 @@ namespace System.Windows
         public static bool GoToState(Control control, string stateName, bool useTransitions)
         {
             var root = control.TemplateRoot as FrameworkElement;
-            foreach (var fe in new[] { root, control }.Where(x => x != null))
+            var uc = control as UserControl;
+            var content = uc != null ? uc.Content as FrameworkElement : null;
+            foreach (var fe in new[] { root, content, control }.Where(x => x != null))
                 foreach (var g in GetVisualStateGroups(fe).OfType<VisualStateGroup>())
                 {
                     var state = g.States.OfType<VisualState>().FirstOrDefault(s => s.Name == stateName);
