@@ -114,7 +114,40 @@ namespace System.Windows.Controls
         internal override void OnGoingLive()
         {
             base.OnGoingLive();
+            ApplyDefaultStyle();
             ApplyTemplate();
+        }
+
+        static readonly Dictionary<System.Reflection.Assembly, ResourceDictionary> genericDictionaries = new Dictionary<System.Reflection.Assembly, ResourceDictionary>();
+
+        /// <summary>A control with a DefaultStyleKey type and no Style of its own takes the style for that
+        /// type from Themes/generic.xaml of the type's assembly (when the assembly ships one).</summary>
+        void ApplyDefaultStyle()
+        {
+            var key = DefaultStyleKey as Type;
+            if (key == null || Style != null || Template != null) return;
+            var style = GenericDictionary(key.Assembly).Values.OfType<Style>().FirstOrDefault(st => st.TargetType == key);
+            if (style != null) style.ApplyTo(this);
+        }
+
+        static ResourceDictionary GenericDictionary(System.Reflection.Assembly asm)
+        {
+            lock (genericDictionaries)
+            {
+                ResourceDictionary dict;
+                if (genericDictionaries.TryGetValue(asm, out dict)) return dict;
+                dict = new ResourceDictionary();
+                try
+                {
+                    var info = Application.GetResourceStream(new Uri("/" + asm.GetName().Name + ";component/Themes/generic.xaml", UriKind.Relative));
+                    if (info != null)
+                        using (var reader = new System.IO.StreamReader(info.Stream))
+                            dict = System.Windows.Markup.XamlReader.Load(reader.ReadToEnd()) as ResourceDictionary ?? dict;
+                }
+                catch (Exception ex) { Console.Error.WriteLine("Themes/generic.xaml of " + asm.GetName().Name + ": " + ex.Message); }
+                genericDictionaries[asm] = dict;
+                return dict;
+            }
         }
 
         internal override IEnumerable<UIElement> VisualChildren
