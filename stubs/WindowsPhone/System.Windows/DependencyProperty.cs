@@ -31,6 +31,7 @@ namespace System.Windows
         static DependencyProperty Make(string name, Type propertyType, Type ownerType, PropertyMetadata metadata, bool attached)
         {
             var dp = new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType, Metadata = metadata ?? new PropertyMetadata(null), IsAttached = attached };
+            dp.Metadata.DefaultValue = dp.Coerce(dp.Metadata.DefaultValue);
             lock (registry)
             {
                 Dictionary<string, DependencyProperty> byName;
