@@ -7,6 +7,8 @@ namespace System.ComponentModel
 {
     public static partial class DesignerProperties
     {
+        public static bool IsInDesignTool { get { return false; } }
+
         public static bool GetIsInDesignMode(DependencyObject element) { return false; }
     }
 }
