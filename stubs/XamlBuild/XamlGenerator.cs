@@ -81,7 +81,7 @@ namespace XamlBuild
             string className = (string)root.Attribute(XName.Get("Class", XamlNs));
             if (string.IsNullOrEmpty(className))
                 return;
-            // The generated part alone has no base type: with the code-behind out of the build, make nothing.
+            // With the code-behind out of the build, make nothing.
             if (compilation.GetTypeByMetadataName(className) == null)
             {
                 spc.ReportDiagnostic(Diagnostic.Create(NoCodeBehind, Location.None, file.XamlPath, className));
@@ -111,7 +111,8 @@ namespace XamlBuild
                 sb.AppendLine("{");
                 indent = "    ";
             }
-            sb.AppendLine(indent + "partial class " + name);
+            // As the SDK did, the generated part names the root element's type as the base class.
+            sb.AppendLine(indent + "partial class " + name + " : " + ResolveType(root.Name, compilation));
             sb.AppendLine(indent + "{");
             foreach (var f in fields)
                 sb.AppendLine(indent + "    " + f.Modifier + " " + f.TypeName + " " + f.Name + ";");

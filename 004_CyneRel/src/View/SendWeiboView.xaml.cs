@@ -19,7 +19,7 @@ using CyneRel.Model;
 #endregion
 
 namespace CyneRel.View {
-    public partial class SendWeiboView : PhoneApplicationPage {
+    public partial class SendWeiboView {
         private bool isLoad;
         private bool isAttachedLocation;
 

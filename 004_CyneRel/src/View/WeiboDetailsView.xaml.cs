@@ -20,7 +20,7 @@ using Languages;
 
 namespace CyneRel.View
 {
-    public partial class WeiboDetailsView : PhoneApplicationPage
+    public partial class WeiboDetailsView
     {
 
         #region fields
