@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using PhoneHost;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 34-50 of jobs.md §1: own and other profiles, relations, groups, search and topics.</summary>
+    [Collection("StubServer")]
+    public class ProfilePagesTests
+    {
+        private readonly StubServerFixture _server;
+
+        public ProfilePagesTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        [Fact] // 34
+        public void OwnProfileShowsTheAccountAndItsPosts()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = "mine " + Guid.NewGuid().ToString("N").Substring(0, 6);
+                phone.Post(text);
+                phone.Do("menu 1");
+                phone.ShowUntil("page /View/MyProfileView.xaml", "usernameTextBlock: alice");
+                phone.Do("tap weiboCountButton");
+                phone.Until(() => VM<MyProfileViewModel>(phone).Timelines.Count > 0 && VM<MyProfileViewModel>(phone).Timelines[0].Text == text, "my post in the list");
+                Assert.Contains("pivotProfile: pivot 1 of 5", phone.Do("show"));
+            }
+        }
+
+        [Fact] // 35
+        public void EditProfileSavesTheDescriptionOnTheServer()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string desc = "about me " + Guid.NewGuid().ToString("N").Substring(0, 6);
+                phone.Do("menu 1", "appbar 1");
+                phone.ShowUntil("page /View/EditProfileView.xaml");
+                phone.Do("type wtbDesc " + desc, "appbar 0");
+                phone.Until(() => phone.Get("users/show?uid=" + phone.User.Uid).Contains(desc), "the server holds the new description");
+            }
+        }
+
+        [Fact] // 47
+        public void InviteFriendsOpensTheSmsComposer()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 1");
+                phone.ShowUntil("page /View/MyProfileView.xaml");
+                phone.Do("menu 1");
+                phone.ShowUntil("task: SmsComposeTask");
+            }
+        }
+
+        [Fact] // 48
+        public void SearchFindsStatusesAndUsers()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("appbar 3");
+                phone.ShowUntil("page /View/SearchView.xaml");
+                phone.Do("type wtbSearchTxt welcome", "tap searchButton");
+                phone.Until(() => VM<SearchViewModel>(phone).WeiboResults.Count > 0, "statuses found");
+                Assert.Contains("welcome", Host.OnUI(() => VM<SearchViewModel>(phone).WeiboResults[0].Text));
+                phone.Do("tap pivot[1]", "type wtbSearchTxt CyneRel", "tap searchButton");
+                phone.Until(() => VM<SearchViewModel>(phone).UserResults.Count > 0, "users found");
+            }
+        }
+
+        [Fact] // 50
+        public void FollowedTopicsListAndUnfollow()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string topic = "t" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                phone.PostForm("trends/follow", "trend_name", topic);
+                phone.Do("menu 1", "tap myTrendButton");
+                phone.ShowUntil("page /View/MyTrendView.xaml", "#" + topic + "#");
+                int i = Host.OnUI(() => VM<MyTrendViewModel>(phone).MyTrends.IndexOf(VM<MyTrendViewModel>(phone).MyTrends.First(t => t.HotWord == topic)));
+                phone.Do("tap lbxMyTopic[" + i + "] btnCancelFollow");
+                phone.Until(() => !phone.Get("trends?uid=" + phone.User.Uid).Contains(topic), "the server no longer holds the topic");
+            }
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using CyneRel.Tests.Engine;
+using PhoneHost;
+using TalbeVo.Model.JObjectDefine;
+using Utils;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>
+    /// The app in this process as PhoneHost runs it, started with the seeded account already signed in
+    /// (past the first-start wizard), so a test goes straight to the page of its job. Tests using it
+    /// join the "StubServer" collection, which runs them one at a time.
+    /// </summary>
+    internal sealed class SignedInPhone : IDisposable
+    {
+        public readonly Host Host;
+        public readonly JInnerUser User;
+        private readonly StubServerFixture _server;
+
+        public SignedInPhone(StubServerFixture server)
+        {
+            _server = server;
+            User = server.SignIn();
+            PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
+            // a fresh phone per test: the locator caches the first app's view models in a static
+            typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Host = Host.Start(server.ServerUri);
+            Host.App.UnhandledException += (s, e) => { lock (_errors) _errors.Add(e.ExceptionObject.ToString()); };
+        }
+
+        private readonly System.Collections.Generic.List<string> _errors = new System.Collections.Generic.List<string>();
+
+        /// <summary>The exceptions the app did not handle so far (its crash handler goes to the home page).</summary>
+        public string Errors { get { lock (_errors) return string.Join("\n", _errors); } }
+
+        /// <summary>Runs PhoneHost commands; returns what they printed (errors included).</summary>
+        public string Do(params string[] commands)
+        {
+            return string.Concat(commands.Select(c => Host.Execute(c)));
+        }
+
+        /// <summary>Shows the screen until it holds every text (network replies take a moment), at most 20 s.</summary>
+        public string ShowUntil(params string[] texts)
+        {
+            var end = DateTime.UtcNow.AddSeconds(20);
+            string seen = "";
+            while (true)
+            {
+                string screen = Host.Execute("show");
+                seen += screen;
+                if (texts.All(t => seen.Contains(t))) return screen;
+                if (DateTime.UtcNow > end) throw new Xunit.Sdk.XunitException("the screen never showed all of [" + string.Join(", ", texts) + "]:\n" + seen + Errors);
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>Waits until the condition (read on the UI thread) holds.</summary>
+        public void Until(Func<bool> condition, string what)
+        {
+            if (!Host.WaitUntil(condition, 20000)) throw new Xunit.Sdk.XunitException("never: " + what + "\n" + Host.Execute("show") + Errors);
+        }
+
+        /// <summary>What the server answers the signed-in account for a GET (path under /2/).</summary>
+        public string Get(string pathAndQuery)
+        {
+            using (var http = new HttpClient())
+                return http.GetStringAsync(_server.ServerUri + pathAndQuery + (pathAndQuery.Contains("?") ? "&" : "?") + "gsid=" + User.Gsid).Result;
+        }
+
+        /// <summary>A form POST to the server as the signed-in account (path under /2/); returns the answer.</summary>
+        public string PostForm(string path, params string[] nameValues)
+        {
+            var form = new System.Collections.Generic.Dictionary<string, string> { { "gsid", User.Gsid } };
+            for (int i = 0; i + 1 < nameValues.Length; i += 2) form[nameValues[i]] = nameValues[i + 1];
+            using (var http = new HttpClient())
+            {
+                var reply = http.PostAsync(_server.ServerUri + path, new FormUrlEncodedContent(form)).Result;
+                string body = reply.Content.ReadAsStringAsync().Result;
+                if (!reply.IsSuccessStatusCode) throw new InvalidOperationException(path + ": " + body);
+                return body;
+            }
+        }
+
+        public void Post(string text)
+        {
+            PostForm("statuses/update", "status", text);
+        }
+
+        public void Dispose()
+        {
+            Host.Quit();
+        }
+    }
+}
