@@ -25,6 +25,7 @@ namespace CyneRel.Tests.Pages
             _server = server;
             User = server.SignIn();
             PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
+            PersistData.AddOrUpdateValue("MaxLoginCount", -1); // the rate prompt: "never"
             // a fresh phone per test: the locator caches the first app's view models in a static
             typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Host = Host.Start(server.ServerUri);
@@ -89,8 +90,17 @@ namespace CyneRel.Tests.Pages
             PostForm("statuses/update", "status", text);
         }
 
+        /// <summary>Taps the app bar menu item showing the text (items come and go with the page's state).</summary>
+        public void Menu(string text)
+        {
+            var line = Host.Execute("show").Split('\n').First(l => l.StartsWith("menu ") && l.EndsWith(": " + text));
+            Do(line.Substring(0, line.IndexOf(':')));
+        }
+
         public void Dispose()
         {
+            // dialogs live in the phone's popup layer, which outlives the app in this process
+            PhoneHost.Host.UI.Invoke(() => { foreach (var p in System.Windows.Controls.Primitives.Popup.OpenPopups.ToList()) p.IsOpen = false; });
             Host.Quit();
         }
     }

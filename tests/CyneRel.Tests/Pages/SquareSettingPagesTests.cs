@@ -1,0 +1,195 @@
+using System;
+using System.Linq;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using PhoneHost;
+using Utils;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 37-43 and 49-67 of jobs.md §1: another user's profile, the square pages, settings and tools.</summary>
+    [Collection("StubServer")]
+    public class SquareSettingPagesTests
+    {
+        private const string Official = "2004287405";
+        private readonly StubServerFixture _server;
+
+        public SquareSettingPagesTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        /// <summary>Settings, About, the official account's button: its profile page.</summary>
+        private static void OpenOfficialProfile(SignedInPhone phone)
+        {
+            phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
+            phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel");
+        }
+
+        /// <summary>What a tap on the home page's square tile with the link does (the tiles tab, job 51, is not ours).</summary>
+        private static void OpenTile(SignedInPhone phone, string link)
+        {
+            Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.WeiboSqureTileCommand.Execute(new TalbeVo.Model.JObjectDefine.AppItem { Link = link }); return 0; });
+            phone.Host.Settle();
+        }
+
+        [Fact] // 37, 38
+        public void OtherProfileShowsTheUserAndFollowsAndUnfollows()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenOfficialProfile(phone);
+                bool following = phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official);
+                phone.Do("tap btnFollowUnFollow");
+                phone.Until(() => phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official) != following, "the relation changed on the server");
+                phone.Do("tap btnFollowUnFollow");
+                phone.Until(() => phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official) == following, "the relation changed back");
+            }
+        }
+
+        [Fact] // 40
+        public void BlockAndUnblockFromTheProfile()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                try
+                {
+                    OpenOfficialProfile(phone);
+                    phone.Menu("Drop black list");
+                    phone.Until(() => phone.Get("blocks/blocking").Contains(Official), "blocked on the server");
+                    phone.Do("tap btnFollowUnFollow");
+                    phone.Until(() => !phone.Get("blocks/blocking").Contains(Official), "unblocked on the server");
+                }
+                finally
+                {
+                    phone.PostForm("blocks/destroy", "uid", Official);
+                }
+            }
+        }
+
+        [Fact] // 41
+        public void RemarkIsSavedOnTheServer()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string remark = "r" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                OpenOfficialProfile(phone);
+                phone.Do("tap btnRemark");
+                phone.ShowUntil("dialog EditRemarkNameView");
+                phone.Do("type wtbSearchTxt " + remark, "tap btnSave");
+                phone.Until(() => phone.Get("friendships/remark_batch?uids=" + Official).Contains(remark), "the remark on the server");
+            }
+        }
+
+        [Fact] // 49, 54
+        public void HotTopicOpensItsStatusesAndFollowsIt()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenTile(phone, "hottopic://");
+                phone.ShowUntil("page /View/Square/HotTopicView.xaml", "#CyneRel#");
+                phone.Do("tap lbxHotTopic[0]");
+                phone.ShowUntil("page /View/TopicResultView.xaml");
+                phone.Until(() => VM<TopicResultViewModel>(phone).WeiboResults.Count > 0, "the topic's statuses");
+                phone.Do("appbar 1");
+                phone.Until(() => phone.Get("trends?uid=" + phone.User.Uid).Contains("CyneRel"), "the followed topic on the server");
+                phone.PostForm("trends/destroy", "trend_id", Host.OnUI(() => VM<TopicResultViewModel>(phone).CurTopicId));
+            }
+        }
+
+        [Fact] // 52
+        public void HotStatusesList()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenTile(phone, "hotweibo://");
+                phone.ShowUntil("page /View/Square/HotWeiboView.xaml");
+                phone.Until(() => VM<HotWeiboViewModel>(phone).Timeline.Count > 0, "hot statuses");
+            }
+        }
+
+        [Fact] // 53
+        public void StarUsersList()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenTile(phone, "starusers://");
+                phone.ShowUntil("page /View/Square/StarUserView.xaml");
+                phone.Until(() => VM<StarUserViewModel>(phone).StarUsers.Count > 0, "star users");
+            }
+        }
+
+        [Fact] // 55, 56
+        public void NearbyStatusesAndPeopleAndHidingMyPosition()
+        {
+            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9, 116.4));
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenTile(phone, "nearbyweibo://");
+                phone.ShowUntil("page /View/Square/NearByWeiboView.xaml");
+                phone.Until(() => VM<NearByWeiboViewModel>(phone).NearByWeibo.Count > 0, "nearby statuses");
+                phone.Do("back");
+                OpenTile(phone, "nearbyuser://");
+                phone.ShowUntil("page /View/Square/NearByPersonView.xaml");
+                phone.Do("appbar 1");
+                phone.Until(() => phone.Host.Frame.CurrentSource.OriginalString.Contains("MainUserView"), "back home after hiding the position");
+            }
+        }
+
+        [Fact] // 57
+        public void SettingsPickerStoresTheFontSize()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0");
+                phone.ShowUntil("page /View/SettingView.xaml");
+                phone.Do("tap lp_font[0]");
+                double size = Host.OnUI(() => ViewModelLocator.Instance.SettingVM.FontSizeList.First().Value);
+                Assert.Equal(size, PersistData.GetValueOrDefault("GlobalFontSize", -1.0));
+            }
+        }
+
+        [Fact] // 58
+        public void DetailSettingTogglesExitConfirm()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                bool before = PersistData.GetValueOrDefault("IsExitConfirmEnabled", true);
+                phone.Do("menu 0", "tap pivotSetting[1]", "tap btnExitConfirmSetting");
+                phone.ShowUntil("page /View/DetailSettingView.xaml", "chkExitConfirm");
+                phone.Do("tap chkExitConfirm", "back");
+                Assert.Equal(!before, PersistData.GetValueOrDefault("IsExitConfirmEnabled", true));
+            }
+        }
+
+        [Fact] // 63
+        public void ClearCacheTellsItIsDone()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0", "tap pivotSetting[1]", "tap btnClearCache");
+                phone.ShowUntil("toast: " + Languages.TalnenexLanguages.ClearSucess);
+            }
+        }
+
+        [Fact] // 67
+        public void TenTapsOpenDiagnosticsWhichAddsAServer()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0", "tap pivotSetting[3]");
+                for (int i = 0; i < 10; i++) phone.Do("tap imgLogo");
+                phone.ShowUntil("page /View/DiagnosticsView.xaml");
+                phone.Do("type tbIp " + _server.ServerUri, "tap btnAdd");
+                Assert.Contains(_server.ServerUri, new TalbeVo.NetEngine().GetServerList());
+                Assert.Contains("tbCurrent: " + _server.ServerUri, phone.Do("show"));
+            }
+        }
+    }
+}
