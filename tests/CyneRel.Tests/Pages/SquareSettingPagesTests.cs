@@ -131,6 +131,7 @@ namespace CyneRel.Tests.Pages
             System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9, 116.4));
             using (var phone = new SignedInPhone(_server))
             {
+                phone.PostForm("statuses/update", "status", "near here", "lat", "39.9", "long", "116.4");
                 OpenTile(phone, "nearbyweibo://");
                 phone.ShowUntil("page /View/Square/NearByWeiboView.xaml");
                 phone.Until(() => VM<NearByWeiboViewModel>(phone).NearByWeibo.Count > 0, "nearby statuses");
