@@ -192,5 +192,15 @@ namespace CyneRel.Tests.Pages
                 Assert.Contains("tbCurrent: " + _server.ServerUri, phone.Do("show"));
             }
         }
+
+        [Fact] // 64
+        public void EmailTheLog()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0", "tap pivotSetting[3]", "tap btnEmailLog");
+                phone.ShowUntil("task: EmailComposeTask");
+            }
+        }
     }
 }
