@@ -16,12 +16,12 @@ namespace JalvabexUI.Command
         private static readonly DependencyProperty CommandParameterProperty = DependencyProperty.RegisterAttached(
             "CommandParameter", typeof(object), typeof(ButtonBaseExtensions), new PropertyMetadata(null));
 
-        public static void SetCommand(ButtonBase target, ICommand command)
+        public static void SetCommand(this ButtonBase target, ICommand command)
         {
             target.SetValue(CommandProperty, command);
         }
 
-        public static void SetCommandParameter(ButtonBase target, object parameter)
+        public static void SetCommandParameter(this ButtonBase target, object parameter)
         {
             target.SetValue(CommandParameterProperty, parameter);
         }
