@@ -59,6 +59,7 @@ namespace System.Windows.Controls
         public bool ApplyTemplate()
         {
             if (TemplateRoot != null) return false;
+            if (Template == null) ApplyDefaultStyle();
             var template = Template;
             if (template == null || template.ContentFactory == null) return false;
             UIElement root;
@@ -76,6 +77,27 @@ namespace System.Windows.Controls
             foreach (var fe in TemplateParts(root)) fe.OnTemplatedParentAssigned();
             OnApplyTemplate();
             return true;
+        }
+
+        static readonly Dictionary<Reflection.Assembly, ResourceDictionary> themes = new Dictionary<Reflection.Assembly, ResourceDictionary>();
+
+        /// <summary>The default style, as the phone finds it: the Style keyed by DefaultStyleKey (a type) in
+        /// Themes/generic.xaml of that type's assembly.</summary>
+        void ApplyDefaultStyle()
+        {
+            var key = DefaultStyleKey as Type;
+            if (key == null) return;
+            ResourceDictionary theme;
+            lock (themes)
+            {
+                if (!themes.TryGetValue(key.Assembly, out theme))
+                {
+                    string xaml = WindowsPhone.Xaml.XamlLoader.ReadResource(new Uri("/" + key.Assembly.GetName().Name + ";component/Themes/generic.xaml", UriKind.Relative));
+                    themes[key.Assembly] = theme = xaml == null ? null : WindowsPhone.Xaml.XamlLoader.Load(xaml, null, key.Assembly) as ResourceDictionary;
+                }
+            }
+            var style = theme == null ? null : theme[key] as Style;
+            if (style != null) style.ApplyTo(this);
         }
 
         void MarkTemplated(UIElement root)
