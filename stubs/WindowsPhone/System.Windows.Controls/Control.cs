@@ -59,6 +59,7 @@ namespace System.Windows.Controls
         public bool ApplyTemplate()
         {
             if (TemplateRoot != null) return false;
+            if (Template == null) ApplyDefaultStyle();
             var template = Template;
             if (template == null || template.ContentFactory == null) return false;
             UIElement root;
@@ -76,6 +77,27 @@ namespace System.Windows.Controls
             foreach (var fe in TemplateParts(root)) fe.OnTemplatedParentAssigned();
             OnApplyTemplate();
             return true;
+        }
+
+        static readonly Dictionary<Reflection.Assembly, ResourceDictionary> themes = new Dictionary<Reflection.Assembly, ResourceDictionary>();
+
+        /// <summary>The default style, as the phone finds it: the Style keyed by DefaultStyleKey (a type) in
+        /// Themes/generic.xaml of that type's assembly.</summary>
+        void ApplyDefaultStyle()
+        {
+            var key = DefaultStyleKey as Type;
+            if (key == null) return;
+            ResourceDictionary theme;
+            lock (themes)
+            {
+                if (!themes.TryGetValue(key.Assembly, out theme))
+                {
+                    string xaml = WindowsPhone.Xaml.XamlLoader.ReadResource(new Uri("/" + key.Assembly.GetName().Name + ";component/Themes/generic.xaml", UriKind.Relative));
+                    themes[key.Assembly] = theme = xaml == null ? null : WindowsPhone.Xaml.XamlLoader.Load(xaml, null, key.Assembly) as ResourceDictionary;
+                }
+            }
+            var style = theme == null ? null : theme[key] as Style;
+            if (style != null) style.ApplyTo(this);
         }
 
         void MarkTemplated(UIElement root)
@@ -114,40 +136,7 @@ namespace System.Windows.Controls
         internal override void OnGoingLive()
         {
             base.OnGoingLive();
-            ApplyDefaultStyle();
             ApplyTemplate();
-        }
-
-        static readonly Dictionary<System.Reflection.Assembly, ResourceDictionary> genericDictionaries = new Dictionary<System.Reflection.Assembly, ResourceDictionary>();
-
-        /// <summary>A control with a DefaultStyleKey type and no Style of its own takes the style for that
-        /// type from Themes/generic.xaml of the type's assembly (when the assembly ships one).</summary>
-        void ApplyDefaultStyle()
-        {
-            var key = DefaultStyleKey as Type;
-            if (key == null || Style != null || Template != null) return;
-            var style = GenericDictionary(key.Assembly).Values.OfType<Style>().FirstOrDefault(st => st.TargetType == key);
-            if (style != null) style.ApplyTo(this);
-        }
-
-        static ResourceDictionary GenericDictionary(System.Reflection.Assembly asm)
-        {
-            lock (genericDictionaries)
-            {
-                ResourceDictionary dict;
-                if (genericDictionaries.TryGetValue(asm, out dict)) return dict;
-                dict = new ResourceDictionary();
-                try
-                {
-                    var info = Application.GetResourceStream(new Uri("/" + asm.GetName().Name + ";component/Themes/generic.xaml", UriKind.Relative));
-                    if (info != null)
-                        using (var reader = new System.IO.StreamReader(info.Stream))
-                            dict = System.Windows.Markup.XamlReader.Load(reader.ReadToEnd()) as ResourceDictionary ?? dict;
-                }
-                catch (Exception ex) { Console.Error.WriteLine("Themes/generic.xaml of " + asm.GetName().Name + ": " + ex.Message); }
-                genericDictionaries[asm] = dict;
-                return dict;
-            }
         }
 
         internal override IEnumerable<UIElement> VisualChildren
