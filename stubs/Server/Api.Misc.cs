@@ -121,8 +121,9 @@ namespace StubServer
         {
             var apps = new[]
             {
-                new[] { "1", "Hot", r.Base + "/e/smile.gif", "cynerel://hot", "1", "Square" },
-                new[] { "2", "Nearby", r.Base + "/e/laugh.gif", "cynerel://nearby", "1", "Square" },
+                new[] { "1", "Hot", r.Base + "/e/smile.gif", "hotweibo://", "1", "Square" },
+                new[] { "2", "Nearby", r.Base + "/e/laugh.gif", "nearbyweibo://", "1", "Square" },
+                new[] { "4", "Help", r.Base + "/e/smile.gif", r.Base + "/help", "1", "Square" },
                 new[] { "3", "Topics", r.Base + "/e/heart.gif", "topics", "2", "Settings" },
             };
             var list = new JsonArray();

@@ -168,8 +168,8 @@ namespace CyneRel.Service
         #region 检测手机绑定
         public static void IsMobileBinded(Action<object> succeed, Action<ErrorRes, ServiceType> failed, Action completed)
         {
-            // Takes no argument and asks for JSON. The other requests default to XML.
-            Request(ServiceType.IsMobileBinded, null, succeed, failed, completed, DataType.JSON);
+            // Takes no argument. The answer is XML, which the engine reads as PhoneStatus.
+            Request(ServiceType.IsMobileBinded, null, succeed, failed, completed, DataType.XML);
         }
         #endregion
 

@@ -128,7 +128,8 @@ namespace WindowsPhone.Xaml
                     value = ip.GetValue(obj, IndexValues(ip, step.IndexArgs));
                     return true;
                 }
-                var p = FindClrProperty(obj.GetType(), step.Name, 0);
+                // a path step reads a static property through an instance too (the resource class's strings)
+                var p = FindClrProperty(obj.GetType(), step.Name, 0) ?? obj.GetType().GetProperty(step.Name, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
                 if (p != null && p.CanRead)
                 {
                     value = p.GetValue(obj, null);
