@@ -286,6 +286,8 @@ namespace CyneRel.UIAdapter
                 case NetDefine.ServiceType.CommentsByMeTimeLine:
                 case NetDefine.ServiceType.CommentsToMeTimeLine:
                 case NetDefine.ServiceType.RepostTimeLine:
+                case NetDefine.ServiceType.NS_RETWEETED_REPOST:
+                case NetDefine.ServiceType.NS_RETWEETED_COMMENT_UITOP:
                 case NetDefine.ServiceType.HotStatusTimeLine:
                 case NetDefine.ServiceType.GroupTimeLine:
                 case NetDefine.ServiceType.UserFavorites:
@@ -297,7 +299,9 @@ namespace CyneRel.UIAdapter
                 case NetDefine.ServiceType.FAVORITES://收藏
                 case NetDefine.ServiceType.READ_REPOST_TIMELINE:
                 case NetDefine.ServiceType.READ_COMMENTS_TIMELINE:
-                    cmdParam = new NetDefine.NormalMessages { _page = page.ToString(), _count = "20" };
+                case NetDefine.ServiceType.API_A_NOTICE_APP:
+                case NetDefine.ServiceType.BlacklistList:
+                    cmdParam = new NetDefine.NormalMessages { _id = m_UserId, _page = page.ToString(), _count = "20" };
                     break;
                 case NetDefine.ServiceType.GETUSERFOLLOWER://关注
                 case NetDefine.ServiceType.GETUSERFRIEND://粉丝
@@ -408,6 +412,8 @@ namespace CyneRel.UIAdapter
                 case NetDefine.ServiceType.READ_REPOST_TIMELINE:
                 case NetDefine.ServiceType.READ_COMMENTS_TIMELINE:
                 case NetDefine.ServiceType.GetAppNotice:
+                case NetDefine.ServiceType.API_A_NOTICE_APP:
+                case NetDefine.ServiceType.BlacklistList:
                     return RefleshType.BY_PAGE;
                 case NetDefine.ServiceType.HOME_TIMELINE:
                 case NetDefine.ServiceType.USER_TIMELINE:

@@ -1026,7 +1026,7 @@ namespace CyneRel.ViewModel
 
                 SendWeibo(svType1, data, TalnenexLanguages.Me);
             }
-            RequestQueue.InserNetRequest(svType, data, preText, this.SendingQueueId, true);
+            RequestQueue.InserNetRequest(svType1, data, preText, this.SendingQueueId, true);
             Logger.Info("end save status into sending queue..");
             #endregion
         }

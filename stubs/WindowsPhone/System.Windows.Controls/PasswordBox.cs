@@ -20,6 +20,11 @@ namespace System.Windows.Controls
 
         public void SelectAll() { }
 
+        internal override object CoerceValue(DependencyProperty dp, object value)
+        {
+            return dp == PasswordProperty && value == null ? "" : base.CoerceValue(dp, value);
+        }
+
         static void OnPasswordPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var pb = (PasswordBox)d;

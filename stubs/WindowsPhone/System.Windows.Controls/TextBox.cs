@@ -86,6 +86,11 @@ namespace System.Windows.Controls
 
         public Rect GetRectFromCharacterIndex(int charIndex) { return new Rect(); }
 
+        internal override object CoerceValue(DependencyProperty dp, object value)
+        {
+            return dp == TextProperty && value == null ? "" : base.CoerceValue(dp, value);
+        }
+
         static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var tb = (TextBox)d;

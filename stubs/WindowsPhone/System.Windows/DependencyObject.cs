@@ -36,7 +36,7 @@ namespace System.Windows
         {
             if (dp == null) throw new ArgumentNullException("dp");
             if (value == DependencyProperty.UnsetValue) { ClearValue(dp); return; }
-            value = dp.Coerce(value);
+            value = CoerceValue(dp, dp.Coerce(value));
             var old = GetValue(dp);
             lock (values) values[dp] = value;
             NotifyIfChanged(dp, old, value);
@@ -78,6 +78,9 @@ namespace System.Windows
             var h = ValueChanged;
             if (h != null) h(dp, oldValue, newValue);
         }
+
+        /// <summary>Lets a type take a set value as the phone does (a text box's null text reads as empty).</summary>
+        internal virtual object CoerceValue(DependencyProperty dp, object value) { return value; }
 
         /// <summary>Called before the property's own callback; elements use it to pass inherited values down.</summary>
         internal virtual void OnPropertyChangedInternal(DependencyPropertyChangedEventArgs e) { }

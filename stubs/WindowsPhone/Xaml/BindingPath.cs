@@ -80,7 +80,7 @@ namespace WindowsPhone.Xaml
         {
             for (var t = type; t != null; t = t.BaseType)
             {
-                foreach (var p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                foreach (var p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
                     if (p.Name == name && p.GetIndexParameters().Length == indexCount) return p;
             }
             if (type.IsInterface || indexCount > 0)

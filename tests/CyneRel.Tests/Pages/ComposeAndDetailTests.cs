@@ -19,19 +19,6 @@ namespace CyneRel.Tests.Pages
             _server = server;
         }
 
-        private PhoneSession SignedIn()
-        {
-            var phone = new PhoneSession(_server.ServerUri);
-            phone.ShowUntil("page /View/WeiboSquareView.xaml");
-            phone.Run("tap SquareAppbarBack");
-            phone.ShowUntil("page /View/LoginPageView.xaml");
-            phone.Run("type username " + StubServerFixture.UserName);
-            phone.Run("type password " + StubServerFixture.Password);
-            phone.Run("appbar 0");
-            phone.ShowUntil("page /View/MainUserView.xaml", "lbxStatus[0]");
-            return phone;
-        }
-
         private static string Unique(string what)
         {
             return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -53,7 +40,7 @@ namespace CyneRel.Tests.Pages
         public void PostAStatusAndOpenItsDetails()
         {
             string text = Unique("pages-b post");
-            using (var phone = SignedIn())
+            using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, text);
                 // job 9: the newest status opens in the details page with its author
@@ -67,7 +54,7 @@ namespace CyneRel.Tests.Pages
         {
             string text = Unique("pages-b commented");
             string comment = Unique("pages-b comment");
-            using (var phone = SignedIn())
+            using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, text);
                 phone.Run("tap lbxStatus[0]");
@@ -85,7 +72,7 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void FavouriteAStatusFromItsDetails()
         {
-            using (var phone = SignedIn())
+            using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, Unique("pages-b favourite"));
                 phone.Run("tap lbxStatus[0]");
@@ -98,7 +85,7 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void InsertATypedTopicIntoAPost()
         {
-            using (var phone = SignedIn())
+            using (var phone = StartTests.SignedIn(_server))
             {
                 phone.Run("appbar 2");
                 phone.ShowUntil("page /View/SendWeiboView.xaml");
@@ -114,7 +101,7 @@ namespace CyneRel.Tests.Pages
         public void LeavingAPostSavesItAsADraft()
         {
             string text = Unique("pages-b draft");
-            using (var phone = SignedIn())
+            using (var phone = StartTests.SignedIn(_server))
             {
                 phone.Run("appbar 2");
                 phone.ShowUntil("page /View/SendWeiboView.xaml");

@@ -23,6 +23,9 @@ namespace CyneRel.Tests.Pages
         public SignedInPhone(StubServerFixture server)
         {
             _server = server;
+            // only the seeded account on the phone: other tests of this process leave accounts made by hand
+            var saved = TalbeVo.DataMgr.Instance.GetJsonAccounts();
+            if (saved != null) foreach (var u in saved.Users.ToList()) TalbeVo.DataMgr.Instance.DeleteJsonUser(u.InnerUser.LID);
             User = server.SignIn();
             PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
             PersistData.AddOrUpdateValue("MaxLoginCount", -1); // the rate prompt: "never"

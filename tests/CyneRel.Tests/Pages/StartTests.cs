@@ -38,7 +38,7 @@ namespace CyneRel.Tests.Pages
         {
             string own = Unique("own post");
             PostAs(StubServerFixture.UserName, StubServerFixture.Password, own);
-            using (var phone = SignedIn())
+            using (var phone = SignedIn(_server))
             {
                 // the account's own post and that of the account it follows (the official one, on the follow prompt)
                 phone.ShowUntil(own, "#CyneRel# welcome");
@@ -48,7 +48,7 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void RefreshShowsANewPostOnTheHomeTimeline()
         {
-            using (var phone = SignedIn())
+            using (var phone = SignedIn(_server))
             {
                 // job 7: a post made elsewhere shows after the app bar's refresh
                 string text = Unique("later post");
@@ -59,9 +59,9 @@ namespace CyneRel.Tests.Pages
         }
 
         /// <summary>Job 2 from a fresh phone: square, sign-in page, the seeded account, the home timeline.</summary>
-        private PhoneSession SignedIn()
+        internal static PhoneSession SignedIn(StubServerFixture server)
         {
-            var phone = new PhoneSession(_server.ServerUri);
+            var phone = new PhoneSession(server.ServerUri);
             phone.ShowUntil("page /View/WeiboSquareView.xaml");
             phone.Run("tap SquareAppbarBack");
             phone.ShowUntil("page /View/LoginPageView.xaml");
