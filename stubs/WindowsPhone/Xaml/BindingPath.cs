@@ -128,8 +128,7 @@ namespace WindowsPhone.Xaml
                     value = ip.GetValue(obj, IndexValues(ip, step.IndexArgs));
                     return true;
                 }
-                // a path step reads a static property through an instance too (the resource class's strings)
-                var p = FindClrProperty(obj.GetType(), step.Name, 0) ?? obj.GetType().GetProperty(step.Name, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+                var p = FindClrProperty(obj.GetType(), step.Name, 0);
                 if (p != null && p.CanRead)
                 {
                     value = p.GetValue(obj, null);

@@ -24,6 +24,9 @@ namespace CyneRel.Tests.Pages
         public JobsDTests(StubServerFixture server)
         {
             _server = server;
+            // pages of the apps started before in this process still listen on the static messenger
+            // (a phone runs one app a process): their view models would take the square's replies
+            ((System.Collections.IList)typeof(JalvabexUI.Messaging.Messenger).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(JalvabexUI.Messaging.Messenger.Default)).Clear();
         }
 
         private static MainUserViewModel Main
@@ -172,7 +175,8 @@ namespace CyneRel.Tests.Pages
                     // the app polls every 30 s at the least; the test shortens the period
                     DataMgr.Instance.StartMsgAuto(TimeSpan.FromMilliseconds(300), true);
                     phone.Do("tap mainPivot[1]");
-                    phone.ShowUntil(string.Format(Languages.TalnenexLanguages.NewMentionTitle, 1).Split('{')[0]);
+                    int mentions = (int)Newtonsoft.Json.Linq.JObject.Parse(phone.Get("remind/unread_count"))["mention_status"];
+                    phone.Until(() => Main.MentionSubTitle == string.Format(Languages.TalnenexLanguages.NewMentionTitle, mentions), "the new mentions on the message hub");
                     phone.Until(() => ShellTile.ActiveTiles.First(t => t.NavigationUri.OriginalString.Contains("LID=" + StubServerFixture.UserName)).Data is StandardTileData d && d.Count > 0, "the tile's count");
                 }
                 finally
