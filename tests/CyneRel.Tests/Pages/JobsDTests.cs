@@ -49,7 +49,12 @@ namespace CyneRel.Tests.Pages
         /// <summary>The index of the first row of a list on the screen that shows the text.</summary>
         private static int Row(SignedInPhone phone, string list, string text)
         {
-            var line = phone.ShowUntil(list + "[").Split('\n').First(l => l.StartsWith("  " + list + "[") && l.Contains(text));
+            return Row(phone.ShowUntil(list + "["), list, text);
+        }
+
+        private static int Row(string screen, string list, string text)
+        {
+            var line = screen.Split('\n').First(l => l.StartsWith("  " + list + "[") && l.Contains(text));
             return int.Parse(line.Substring(list.Length + 3, line.IndexOf(']') - list.Length - 3));
         }
 
@@ -66,20 +71,28 @@ namespace CyneRel.Tests.Pages
                 string group = "g" + Guid.NewGuid().ToString("N").Substring(0, 6);
                 Try(() => phone.PostForm("friendships/create", "screen_name", Bob));
                 string id = (string)Newtonsoft.Json.Linq.JObject.Parse(phone.PostForm("groups/create", "name", group))["idstr"];
-                phone.PostForm("groups/members_add", "list_id", id, "screen_name", Bob);
-                phone.Do("tap mainPivot[2]", "appbar 0");
-                phone.Until(() => Main.ContactGroups.Any(g => g.Name == group) && Main.GroupUsers.Any(g => g.Key == "b" && g.Any(u => u.ScreenName == Bob)), "bob under b and the new group");
-                phone.Do("tap lls_contacts[0] (" + group + ")");
-                phone.ShowUntil("page /View/UserGroupView.xaml", Bob);
-                phone.Do("back");
-                int row = Row(phone, "lls_contacts", Bob);
-                Host.OnUI(() =>
+                try
                 {
-                    var item = Descendants(phone.Host.Find("lls_contacts")).OfType<System.Windows.Controls.StackPanel>().First().Children[row];
-                    Descendants(item).OfType<System.Windows.Controls.Image>().Last().RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs());
-                    return 0;
-                });
-                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                    phone.PostForm("groups/members_add", "list_id", id, "screen_name", Bob);
+                    phone.Do("tap mainPivot[2]", "appbar 0");
+                    phone.Until(() => Main.ContactGroups.Any(g => g.Name == group) && Main.GroupUsers.Any(g => g.Key == "b" && g.Any(u => u.ScreenName == Bob)), "bob under b and the new group");
+                    phone.Do("tap lls_contacts[0] (" + group + ")");
+                    phone.ShowUntil("page /View/UserGroupView.xaml", Bob);
+                    phone.Do("back");
+                    int row = Row(phone, "lls_contacts", Bob);
+                    Host.OnUI(() =>
+                    {
+                        var item = Descendants(phone.Host.Find("lls_contacts")).OfType<System.Windows.Controls.StackPanel>().First().Children[row];
+                        Descendants(item).OfType<System.Windows.Controls.Image>().Last().RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs());
+                        return 0;
+                    });
+                    phone.ShowUntil("page /View/DirectMessageView.xaml");
+                }
+                finally
+                {
+                    phone.PostForm("groups/destory", "list_id", id);
+                    phone.PostForm("friendships/destroy", "screen_name", Bob);
+                }
             }
         }
 
@@ -117,24 +130,28 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 59
+        [Fact] // 59 (in a phone process of its own: sign-in's request queue lives as long as the first app)
         public void AddSwitchAndDeleteAnAccount()
         {
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = StartTests.SignedIn(_server))
             {
-                phone.Do("menu 0", "tap pivotSetting[2]", "tap btnAddAccount");
-                phone.ShowUntil("page /View/LoginPageView.xaml");
-                phone.Do("type username " + Bob, "type password " + StubServerFixture.OtherPassword, "appbar 0");
+                Action<string> accounts = text => { phone.Run("menu 0"); phone.Run("tap pivotSetting[2]"); phone.ShowUntil(text); };
+                Action<string> current = name => { phone.Run("menu 1"); phone.ShowUntil("usernameTextBlock: " + name); phone.Run("back"); };
+                accounts("btnAddAccount");
+                phone.Run("tap btnAddAccount");
+                phone.Run("type username " + Bob);
+                phone.Run("type password " + StubServerFixture.OtherPassword);
+                phone.Run("appbar 0");
                 phone.ShowUntil("page /View/MainUserView.xaml");
-                phone.Until(() => DataMgr.Instance.CurrentUsername == Bob, "bob is the current account");
-                phone.Do("menu 0", "tap pivotSetting[2]");
-                phone.Do("tap lbxAccounts[" + Row(phone, "lbxAccounts", StubServerFixture.UserName) + "] (" + StubServerFixture.UserName + ")");
+                current(Bob);
+                accounts("(" + Bob + ")");
+                phone.Run("tap lbxAccounts[" + Row(phone.Output, "lbxAccounts", "(" + StubServerFixture.UserName + ")") + "] (" + StubServerFixture.UserName + ")");
                 phone.ShowUntil("page /View/MainUserView.xaml");
-                Assert.Equal(StubServerFixture.UserName, DataMgr.Instance.CurrentUsername);
-                phone.Do("menu 0", "tap pivotSetting[2]");
-                phone.Do("tap lbxAccounts[" + Row(phone, "lbxAccounts", Bob) + "] (" + Languages.TalnenexLanguages.DeleteAccount + ")");
-                phone.Until(() => DataMgr.Instance.GetJsonUserInfo(Bob) == null, "bob's account deleted");
-                Assert.DoesNotContain(Bob, phone.Do("show"));
+                current(StubServerFixture.UserName);
+                accounts("(" + Bob + ")");
+                phone.Run("tap lbxAccounts[" + Row(phone.Output, "lbxAccounts", "(" + Bob + ")") + "] (" + Languages.TalnenexLanguages.DeleteAccount + ")");
+                phone.ShowUntil("toast: " + Languages.TalnenexLanguages.DeleteSuccess);
+                Assert.DoesNotContain("(" + Bob + ")", phone.Run("show"));
             }
         }
 
@@ -175,7 +192,8 @@ namespace CyneRel.Tests.Pages
                     // the app polls every 30 s at the least; the test shortens the period
                     DataMgr.Instance.StartMsgAuto(TimeSpan.FromMilliseconds(300), true);
                     phone.Do("tap mainPivot[1]");
-                    int mentions = (int)Newtonsoft.Json.Linq.JObject.Parse(phone.Get("remind/unread_count"))["mention_status"];
+                    var unread = Newtonsoft.Json.Linq.JObject.Parse(phone.Get("remind/unread_count"));
+                    int mentions = (int)unread["mention_status"] + (int)unread["mention_cmt"];
                     phone.Until(() => Main.MentionSubTitle == string.Format(Languages.TalnenexLanguages.NewMentionTitle, mentions), "the new mentions on the message hub");
                     phone.Until(() => ShellTile.ActiveTiles.First(t => t.NavigationUri.OriginalString.Contains("LID=" + StubServerFixture.UserName)).Data is StandardTileData d && d.Count > 0, "the tile's count");
                 }
