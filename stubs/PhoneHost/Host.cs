@@ -189,7 +189,7 @@ namespace PhoneHost
                 if (index < 0)
                 {
                     Focus(el);
-                    el.RaiseTap();
+                    el.RaiseTap(Finger());
                     return;
                 }
                 if (el is Pivot) { ((Pivot)el).SelectedIndex = index; return; }
@@ -204,8 +204,14 @@ namespace PhoneHost
                         ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
                 }
                 Focus(view);
-                view.RaiseTap();
+                view.RaiseTap(Finger());
             });
+        }
+
+        /// <summary>Nothing is laid out, so a tap lands where a finger aims: the middle of the 480x800 screen.</summary>
+        static System.Windows.Input.GestureEventArgs Finger()
+        {
+            return new System.Windows.Input.GestureEventArgs(new Point(240, 400));
         }
 
         /// <summary>type NAME TEXT: the user focuses the box and types TEXT in place of what it held.</summary>
@@ -401,7 +407,7 @@ namespace PhoneHost
             foreach (var f in Visuals(item).OfType<FrameworkElement>())
             {
                 if (!IsVisible(f, item) || IsList(f) && !ReferenceEquals(f, item)) continue;
-                if (f is TextBlock || f is TextBox || f is ButtonBase)
+                if (f is TextBlock || f is TextBox || f is ButtonBase || f is RichTextBox)
                 {
                     string d = Describe(f);
                     if (!string.IsNullOrEmpty(d) && (parts.Count == 0 || parts[parts.Count - 1] != d)) parts.Add(d);
@@ -427,6 +433,12 @@ namespace PhoneHost
                 var runs = string.Concat(tb.Inlines.OfType<Run>().Select(r => r.Text));
                 return runs.Length > 0 ? runs : null;
             }
+            var rich = el as RichTextBox;
+            if (rich != null)
+            {
+                string text = string.Concat(rich.Blocks.OfType<Paragraph>().Select(p => InlineText(p.Inlines)));
+                return text.Length > 0 ? text : null;
+            }
             var box = el as TextBox;
             if (box != null) return "[" + box.Text + "]";
             var pw = el as PasswordBox;
@@ -447,6 +459,11 @@ namespace PhoneHost
             var cc = el as ContentControl;
             if (cc != null && cc.Content != null && !(cc.Content is UIElement)) return ContentText(cc.Content);
             return null;
+        }
+
+        static string InlineText(IEnumerable<Inline> inlines)
+        {
+            return string.Concat(inlines.Select(i => i is Run ? ((Run)i).Text : i is Span ? InlineText(((Span)i).Inlines) : ""));
         }
 
         static string ContentText(object content)

@@ -187,7 +187,7 @@ namespace CyneRel.Tests.App
         [Fact]
         public void MailingTheLogIsPossibleOnlyWhileLoggingIsOn()
         {
-            bool wasOn = PersistData.GetValueOrDefault(Logger.isWriteLog, false);
+            bool wasOn = PersistData.GetValueOrDefault(Logger.isWriteLog, true); // no setting: the log is on
             var setting = new SettingViewModel(null);
             int changes = 0;
             setting.EmailLogCommand.CanExecuteChanged += (s, e) => changes++;

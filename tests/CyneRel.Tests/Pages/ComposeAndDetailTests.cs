@@ -44,7 +44,7 @@ namespace CyneRel.Tests.Pages
             {
                 Post(phone, text);
                 // job 9: the newest status opens in the details page with its author
-                phone.Run("tap lbxStatus[0]");
+                phone.Run("tap lbxStatus[0] " + text);
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: " + StubServerFixture.UserName);
             }
         }
@@ -57,7 +57,7 @@ namespace CyneRel.Tests.Pages
             using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, text);
-                phone.Run("tap lbxStatus[0]");
+                phone.Run("tap lbxStatus[0] " + text);
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml");
                 phone.Run("appbar 1");
                 phone.ShowUntil("page /View/SendWeiboView.xaml");
@@ -72,10 +72,11 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void FavouriteAStatusFromItsDetails()
         {
+            string text = Unique("pages-b favourite");
             using (var phone = StartTests.SignedIn(_server))
             {
-                Post(phone, Unique("pages-b favourite"));
-                phone.Run("tap lbxStatus[0]");
+                Post(phone, text);
+                phone.Run("tap lbxStatus[0] " + text);
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml", "appbar 3: " + TalnenexLanguages.Favorite);
                 phone.Run("appbar 3");
                 phone.ShowUntil("appbar 3: " + TalnenexLanguages.CancelFavorite);

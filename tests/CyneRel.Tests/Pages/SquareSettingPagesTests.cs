@@ -47,7 +47,9 @@ namespace CyneRel.Tests.Pages
                 OpenOfficialProfile(phone);
                 bool following = phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official);
                 phone.Do("tap btnFollowUnFollow");
-                phone.Until(() => phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official) != following, "the relation changed on the server");
+                // the user taps again once the page shows the new relation
+                phone.Until(() => phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official) != following
+                    && VM<UserProfileViewModel>(phone).SelectUser.IsFollowing != following, "the relation changed on the server and the page");
                 phone.Do("tap btnFollowUnFollow");
                 phone.Until(() => phone.Get("friendships/friends?uid=" + phone.User.Uid).Contains(Official) == following, "the relation changed back");
             }
