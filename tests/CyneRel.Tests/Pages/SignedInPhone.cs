@@ -29,7 +29,10 @@ namespace CyneRel.Tests.Pages
             User = server.SignIn();
             PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
             PersistData.AddOrUpdateValue("MaxLoginCount", -1); // the rate prompt: "never"
-            // a fresh phone per test: the locator caches the first app's view models in a static
+            // a fresh phone per test: the address book database is opened for the account (as after a sign-in),
+            // and the locator caches the first app's view models in a static
+            CyneRel.Model.UserAccount.CurrentUser = User;
+            CyneRel.Service.AddressBookService.Clear();
             typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Host = Host.Start(server.ServerUri);
             Host.App.UnhandledException += (s, e) => { lock (_errors) _errors.Add(e.ExceptionObject.ToString()); };
