@@ -204,7 +204,8 @@ namespace PhoneHost
                         ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
                 }
                 Focus(view);
-                view.RaiseTap();
+                // a finger on a list row lands in its middle, clear of the avatar strip at its left
+                view.RaiseTap(new System.Windows.Input.GestureEventArgs(new Point(240, 40)));
             });
         }
 

@@ -28,6 +28,8 @@ namespace CyneRel.Tests.Pages
             PersistData.AddOrUpdateValue("MaxLoginCount", -1); // the rate prompt: "never"
             // a fresh phone per test: the locator caches the first app's view models in a static
             typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // and a send queue that runs again (the last app's quit stopped it; a phone starts a new process)
+            typeof(CyneRel.Service.RequestQueue).GetField("isStopped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
             Host = Host.Start(server.ServerUri);
             Host.App.UnhandledException += (s, e) => { lock (_errors) _errors.Add(e.ExceptionObject.ToString()); };
         }

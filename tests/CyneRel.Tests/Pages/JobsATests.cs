@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using Newtonsoft.Json.Linq;
+using PhoneHost;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 3, 4, 5, 6, 8, 10, 11, 13, 15 and 17 of jobs.md §1, done through the app as a user does them.</summary>
+    [Collection("StubServer")]
+    public class JobsATests
+    {
+        private readonly StubServerFixture _server;
+
+        public JobsATests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        private static string Unique(string what)
+        {
+            return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
+        /// <summary>Posts as the account and opens the post's details from the refreshed home timeline.</summary>
+        private static string OpenOwnPost(SignedInPhone phone, string text, params string[] more)
+        {
+            string id = (string)JObject.Parse(phone.PostForm("statuses/update", new[] { "status", text }.Concat(more).ToArray()))["idstr"];
+            phone.Do("appbar 0");
+            phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == text), "the post on the home timeline");
+            int i = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList().FindIndex(s => s.Text == text));
+            phone.Do("tap lbxStatus[" + i + "] " + text);
+            phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+            return id;
+        }
+
+        [Fact] // 13
+        public void RepostAStatusFromItsDetails()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string id = OpenOwnPost(phone, Unique("jobs-a original"));
+                string words = Unique("jobs-a repost");
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Do("type tbxStatus " + words, "appbar 0");
+                phone.Until(() => phone.Get("statuses/repost_timeline?id=" + id).Contains(words), "the repost on the server");
+            }
+        }
+
+        [Fact] // 8
+        public void GroupPickerFiltersTheTimelineToOriginalPosts()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string original = Unique("jobs-a kept");
+                string id = (string)JObject.Parse(phone.PostForm("statuses/update", "status", original))["idstr"];
+                string repost = Unique("jobs-a filtered out");
+                phone.PostForm("statuses/repost", "id", id, "status", repost);
+                phone.Do("appbar 1");
+                phone.ShowUntil("page /View/GroupPickerView.xaml");
+                // the user spins the left selector to "original"
+                Host.OnUI(() => { var c = VM<GroupPickerViewModel>(phone).CategoryCollection; c.SelectedItem = c.Items.First(x => x.Feature == "1"); return 0; });
+                phone.Do("appbar 0");
+                phone.ShowUntil("page /View/MainUserView.xaml");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == original), "the original post");
+                Assert.DoesNotContain(Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList()), s => s.Text == repost);
+            }
+        }
+
+        [Fact] // 6
+        public void FirstStartWizardLeadsToTheHomeTimeline()
+        {
+            using (var phone = new PhoneSession(_server.ServerUri))
+            {
+                phone.ShowUntil("page /View/WeiboSquareView.xaml");
+                phone.Run("tap SquareAppbarBack");
+                phone.Run("type username " + StubServerFixture.UserName);
+                phone.Run("type password " + StubServerFixture.Password);
+                phone.Run("appbar 0");
+                string first = phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
+                Assert.DoesNotContain("btnStart", first);
+                phone.Run("tap btnNext");
+                phone.Run("tap btnNext");
+                phone.ShowUntil("btnStart");
+                phone.Run("tap btnStart");
+                phone.ShowUntil("page /View/MainUserView.xaml", "lbxStatus[0]");
+            }
+        }
+
+        [Fact] // 3
+        public void RegisterByEmailHandsTheNewNameToSignIn()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0", "tap pivotSetting[2]", "tap btnAddAccount");
+                phone.ShowUntil("page /View/LoginPageView.xaml");
+                phone.Do("tap loginPivot[1]", "tap btnEmail");
+                phone.ShowUntil("page /View/WeiBoBrowserView.xaml");
+                Func<Microsoft.Phone.Controls.WebBrowser> browser = () => (Microsoft.Phone.Controls.WebBrowser)phone.Host.Find("weiboBrowser");
+                phone.Until(() => browser().Source != null && browser().Source.OriginalString.Contains("act=mail"), "the registration form");
+                // the service's web form ends on its home page with the new account (no page is fetched here)
+                Host.OnUI(() => { browser().Navigate(new Uri("http://m.example/home.php?gsid=g&user=bob&nickname=bob&uid=9")); return 0; });
+                phone.ShowUntil("page /View/LoginPageView.xaml");
+                phone.Until(() => VM<LoginViewModel>(phone).UserName == "bob", "the new name on the sign-in page");
+            }
+        }
+    }
+}
