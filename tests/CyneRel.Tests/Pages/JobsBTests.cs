@@ -78,7 +78,7 @@ namespace CyneRel.Tests.Pages
                 // the official account's post, found by search
                 phone.Do("appbar 3", "type wtbSearchTxt welcome", "tap searchButton");
                 phone.ShowUntil("lbxSearchTalnenex[0]");
-                phone.Do("tap lbxSearchTalnenex[0] #CyneRel# welcome");
+                phone.Do("tap lbxSearchTalnenex[0]");
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml");
                 phone.Menu(TalnenexLanguages.ReportSpam);
                 phone.ShowUntil("page /View/ReportSpamView.xaml");
