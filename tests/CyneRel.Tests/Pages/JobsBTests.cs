@@ -38,7 +38,8 @@ namespace CyneRel.Tests.Pages
             phone.Do("appbar 0");
             phone.ShowUntil(text);
             phone.Do("tap lbxStatus[0] " + text);
-            phone.ShowUntil("page /View/WeiboDetailsView.xaml", text);
+            phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: " + StubServerFixture.UserName);
+            Assert.Equal(text, Host.OnUI(() => VM<WeiboDetailsViewModel>(phone).SelectStatus.Text));
         }
 
         [Fact] // 23
@@ -78,8 +79,8 @@ namespace CyneRel.Tests.Pages
                 // the official account's post, found by search
                 phone.Do("appbar 3", "type wtbSearchTxt welcome", "tap searchButton");
                 phone.ShowUntil("lbxSearchTalnenex[0]");
-                phone.Do("tap lbxSearchTalnenex[0]");
-                phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+                phone.Do("tap lbxSearchTalnenex[0] #CyneRel# welcome");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: CyneRel");
                 phone.Menu(TalnenexLanguages.ReportSpam);
                 phone.ShowUntil("page /View/ReportSpamView.xaml");
                 phone.Do("type tbxStatus " + Unique("spam"), "appbar 0");
@@ -127,6 +128,101 @@ namespace CyneRel.Tests.Pages
                 phone.Do("tap lbxNotification[0]");
                 phone.ShowUntil("page /View/NotificationView.xaml");
                 phone.Until(() => VM<GenericViewModel<AppNotice, AppNoticeList>>(phone).DataList.Any(n => n.Notice.Content == "welcome, " + StubServerFixture.UserName), "the app's notice");
+            }
+        }
+            private static byte[] Jpeg()
+        {
+            var jpeg = new System.IO.MemoryStream();
+            Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(16, 16), jpeg, 16, 16, 0, 90));
+            return jpeg.ToArray();
+        }
+
+        /// <summary>Waits until the server holds a post of the signed-in account with the text and a picture.</summary>
+        private static void UntilPostedWithPicture(SignedInPhone phone, string text)
+        {
+            phone.Until(() =>
+            {
+                string json = phone.Get("statuses/user_timeline?uid=" + phone.User.Uid);
+                int at = json.IndexOf(text);
+                return at >= 0 && json.IndexOf("original_pic", at) > 0;
+            }, "the post with its picture on the server");
+        }
+
+        [Fact] // 18
+        public void PhotoEffectAndRotateBeforePosting()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("with effect");
+                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = new System.IO.MemoryStream(Jpeg()), OriginalFileName = "a.jpg" });
+                phone.Do("appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto");
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml", "lbxFilters[1]");
+                phone.Do("tap lbxFilters[1]");
+                phone.Until(() => VM<PhotoEffectsViewModel>(phone).HandledImage != null, "the filtered picture");
+                phone.Do("appbar 2", "appbar 0");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Until(() => !string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.UploadImagePath), "the picture in the post");
+                phone.Do("appbar 0");
+                UntilPostedWithPicture(phone, text);
+            }
+        }
+
+        [Fact] // 19
+        public void PuzzleOfTwoSavedPhotos()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
+                {
+                    library.SavePicture("p1.jpg", Jpeg());
+                    library.SavePicture("p2.jpg", Jpeg());
+                }
+                phone.Do("appbar 2", "appbar 1", "tap btnPuzzle");
+                phone.ShowUntil("page /View/PuzzleChooserView.xaml");
+                phone.Do("tap pivot[2]");
+                phone.ShowUntil("lbxSavedImages[1]");
+                phone.Do("tap lbxSavedImages[0]", "tap lbxSavedImages[1]", "appbar 0");
+                phone.ShowUntil("page /View/PuzzleView.xaml");
+                phone.Do("appbar 0");
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+            }
+        }
+
+        [Fact] // 20
+        public void QuickPostASharedPicture()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("shared picture");
+                using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
+                    library.SavePicture("shared.jpg", Jpeg());
+                // the Photos hub's share opens the app on the composer with the picture's token
+                Host.UI.Invoke(() => phone.Host.Frame.Navigate(new Uri("/View/SendWeiboView.xaml?FileId=" + Uri.EscapeDataString("Saved Pictures/shared.jpg"), UriKind.Relative)));
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Do("type tbxStatus " + text, "appbar 0");
+                UntilPostedWithPicture(phone, text);
+            }
+        }
+
+        [Fact] // 68
+        public void RatePromptOnTheSeventhStartAndNever()
+        {
+            _server.SignIn();
+            Utils.PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
+            Utils.PersistData.AddOrUpdateValue("MaxLoginCount", 5);
+            Utils.PersistData.AddOrUpdateValue("CurrentLoginCount", 6);
+            typeof(ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var host = Host.Start(_server.ServerUri);
+            try
+            {
+                Assert.True(host.WaitUntil(() => System.Windows.Controls.Primitives.Popup.OpenPopups.Any(p => p.Child is CyneRel.UserControls.RemarkView)), host.Execute("show"));
+                host.Execute("tap btnRemarkNever");
+                Assert.Equal(-1, Utils.PersistData.GetValueOrDefault("MaxLoginCount", 5));
+            }
+            finally
+            {
+                Host.UI.Invoke(() => { foreach (var p in System.Windows.Controls.Primitives.Popup.OpenPopups.ToList()) p.IsOpen = false; });
+                host.Quit();
             }
         }
     }
