@@ -101,20 +101,37 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 27
-        public void CommentsSentListMyComment()
+        /// <summary>The user holds the item's view and taps the item of its context menu with the header.</summary>
+        private static void HoldAndPick(UIElement row, string header)
+        {
+            var views = new System.Collections.Generic.List<UIElement> { row };
+            for (int i = 0; i < views.Count; i++)
+                for (int c = 0; c < System.Windows.Media.VisualTreeHelper.GetChildrenCount(views[i]); c++)
+                    if (System.Windows.Media.VisualTreeHelper.GetChild(views[i], c) is UIElement child) views.Add(child);
+            var owner = views.First(v => Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(v) != null);
+            owner.RaiseHold();
+            Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(owner).Items.OfType<Microsoft.Phone.Controls.MenuItem>().First(m => (string)m.Header == header).RaiseClick();
+        }
+
+        [Fact] // 27, 23 (a comment)
+        public void CommentsSentListMyCommentWhichIDelete()
         {
             using (var phone = new SignedInPhone(_server))
             {
                 string comment = Unique("my comment");
-                phone.Post(Unique("commented"));
-                string id = phone.Get("statuses/user_timeline?uid=" + phone.User.Uid);
-                id = id.Substring(id.IndexOf("\"id\":") + 5).Split(',', '}')[0].Trim('"', ' ');
+                string id = (string)Newtonsoft.Json.Linq.JObject.Parse(phone.PostForm("statuses/update", "status", Unique("commented")))["idstr"];
                 phone.PostForm("comments/create", "id", id, "comment", comment);
                 phone.Do("tap mainPivot[1]", "tap btnComments");
                 phone.ShowUntil("page /View/Message/CommentView.xaml");
                 phone.Do("tap mainPivot[1]");
                 phone.Until(() => VM<CommentsViewModel>(phone).MyComments.Any(c => c.Text == comment), "my comment in the sent list");
+                Host.UI.Invoke(() =>
+                {
+                    var list = (System.Windows.Controls.ListBox)phone.Host.Find("lbxCommentsByMe");
+                    int i = VM<CommentsViewModel>(phone).MyComments.IndexOf(VM<CommentsViewModel>(phone).MyComments.First(c => c.Text == comment));
+                    HoldAndPick((UIElement)list.ItemContainerGenerator.ContainerFromIndex(i), TalnenexLanguages.Delete);
+                });
+                phone.Until(() => !phone.Get("comments/by_me").Contains(comment), "the comment gone from the server");
             }
         }
 
