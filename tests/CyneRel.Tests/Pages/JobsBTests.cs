@@ -202,6 +202,7 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/PuzzleView.xaml");
                 phone.Do("appbar 0");
                 phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+                Assert.True(Host.OnUI(() => VM<PhotoEffectsViewModel>(phone).SelectedImage.PixelWidth) > 16, "the collage is larger than one photo");
             }
         }
 
