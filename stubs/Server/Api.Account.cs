@@ -45,7 +45,7 @@ namespace StubServer
         {
             Reply bad = CheckCaptcha(r);
             if (bad != null) return bad;
-            User u = Store.ByName(r["u"] ?? "");
+            User u = Store.Users.Values.FirstOrDefault(x => string.Equals(x.Login, r["u"], StringComparison.OrdinalIgnoreCase));
             if (u == null) return Out.Error("20003", "user does not exist");
             string password = RsaKey.Decrypt(r["p"]);
             if (password == null || password != u.Password) return Out.Error("21302", "user name or password is wrong");

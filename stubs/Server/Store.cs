@@ -11,6 +11,8 @@ namespace StubServer
     {
         public long Id;
         public string Name;
+        /// <summary>The account name it signs in with; a new nickname (activation, profile edit) changes Name only.</summary>
+        public string Login;
         public string Password;
         public bool Activated = true;
         public string Description = "";
@@ -192,7 +194,7 @@ namespace StubServer
 
         public static User AddUser(string name, string password, bool activated, long id = 0)
         {
-            var u = new User { Id = id != 0 ? id : ++nextUid, Name = name, Password = password, Activated = activated };
+            var u = new User { Id = id != 0 ? id : ++nextUid, Name = name, Login = name, Password = password, Activated = activated };
             Users[u.Id] = u;
             return u;
         }

@@ -112,5 +112,48 @@ namespace CyneRel.Tests.Pages
                 phone.Until(() => VM<LoginViewModel>(phone).UserName == "bob", "the new name on the sign-in page");
             }
         }
+
+        [Fact] // 4, 5
+        public void NewAccountCompletesRegistrationAndFollowsFromTheGuide()
+        {
+            int port = StubServerFixture.FreePort();
+            var start = new System.Diagnostics.ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
+            foreach (string arg in new[] { System.IO.Path.Combine(AppContext.BaseDirectory, "Server.dll"), "--urls", "http://127.0.0.1:" + port, "--new-user", "bob:bob-pw" })
+                start.ArgumentList.Add(arg);
+            string api = "http://127.0.0.1:" + port + "/2/";
+            using (var server = System.Diagnostics.Process.Start(start))
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                try
+                {
+                    using (var phone = new PhoneSession(api))
+                    {
+                        phone.ShowUntil("page /View/WeiboSquareView.xaml");
+                        phone.Run("tap SquareAppbarBack");
+                        phone.Run("type username bob");
+                        phone.Run("type password bob-pw");
+                        phone.Run("appbar 0");
+                        // job 4: the account is not activated yet
+                        phone.ShowUntil("page /View/CompleteRegistrationView.xaml");
+                        phone.Run("type wtbkNickname bobby");
+                        phone.Run("tap rbFemale");
+                        phone.Run("appbar 0");
+                        // job 5: the guide after the first sign-in
+                        phone.ShowUntil("page /View/UserGuideView.xaml");
+                        phone.Run("tap guidePivot[1]");
+                        string row = phone.ShowUntil("| CyneRel |").Split('\n').First(l => l.Contains("| CyneRel |"));
+                        phone.Run("tap " + row.Trim().Split(' ')[0] + " (" + Languages.TalnenexLanguages.AddFollow + ")");
+                        JObject bob = JObject.Parse(http.GetStringAsync(api + "users/show?screen_name=bobby").Result);
+                        Assert.Equal("f", (string)bob["gender"]);
+                        for (int i = 0; i < 50 && !http.GetStringAsync(api + "friendships/friends?uid=" + bob["idstr"]).Result.Contains("idstr"); i++) System.Threading.Thread.Sleep(200);
+                        Assert.True(http.GetStringAsync(api + "friendships/friends?uid=" + bob["idstr"]).Result.Contains("idstr"), phone.Run("show"));
+                    }
+                }
+                finally
+                {
+                    server.Kill(true);
+                }
+            }
+        }
     }
 }
