@@ -155,5 +155,35 @@ namespace CyneRel.Tests.Pages
                 }
             }
         }
+
+        [Fact] // 11
+        public void MapOfAPostOpensTheMapPageOrTheMapsApp()
+        {
+            string[] here = { "lat", "39.9", "long", "116.4" };
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenOwnPost(phone, Unique("jobs-a here"), here);
+                phone.Do("tap btnStatusMap");
+                var task = Assert.IsType<Microsoft.Phone.Tasks.BingMapsTask>(Microsoft.Phone.Tasks.TaskHost.Shown.Last());
+                Assert.Equal(116.4, task.Center.Longitude, 3);
+            }
+            // the build for the maker whose map the app carries shows its own map page
+            Utils.PersistData.AddOrUpdateValue("ManufacturerConfig", new CyneRel.MobileAdapter.ConfigData { WM = "9985_0002", Manufacturer = "NOKIA" });
+            try
+            {
+                using (var phone = new SignedInPhone(_server))
+                {
+                    OpenOwnPost(phone, Unique("jobs-a here"), here);
+                    phone.Do("tap btnStatusMap");
+                    phone.ShowUntil("page /View/NokiaMapView.xaml");
+                    var map = Host.OnUI(() => ((Nokia.Maps.Map)phone.Host.Find("MapControl")).Center);
+                    Assert.Equal(39.9, map.Latitude, 3);
+                }
+            }
+            finally
+            {
+                Utils.PersistData.RemoveKey("ManufacturerConfig");
+            }
+        }
     }
 }
