@@ -33,12 +33,17 @@ namespace CyneRel.Tests.Pages
         private static string OpenOwnPost(SignedInPhone phone, string text, params string[] more)
         {
             string id = (string)JObject.Parse(phone.PostForm("statuses/update", new[] { "status", text }.Concat(more).ToArray()))["idstr"];
+            OpenPost(phone, text);
+            return id;
+        }
+
+        private static void OpenPost(SignedInPhone phone, string text)
+        {
             phone.Do("appbar 0");
             phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == text), "the post on the home timeline");
             int i = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList().FindIndex(s => s.Text == text));
             phone.Do("tap lbxStatus[" + i + "] " + text);
             phone.ShowUntil("page /View/WeiboDetailsView.xaml");
-            return id;
         }
 
         [Fact] // 13
@@ -183,6 +188,28 @@ namespace CyneRel.Tests.Pages
             finally
             {
                 Utils.PersistData.RemoveKey("ManufacturerConfig");
+            }
+        }
+
+        [Fact] // 10
+        public void PictureOfAPostOpensFullSizeAndIsSavedToThePhone()
+        {
+            string text = Unique("jobs-a picture");
+            using (var phone = new SignedInPhone(_server))
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                byte[] picture = http.GetByteArrayAsync(_server.BaseUrl + "/img/50/" + phone.User.Uid + "/0.jpg").Result;
+                var form = new System.Net.Http.MultipartFormDataContent();
+                form.Add(new System.Net.Http.StringContent(phone.User.Gsid), "gsid");
+                form.Add(new System.Net.Http.StringContent(text), "status");
+                form.Add(new System.Net.Http.ByteArrayContent(picture), "pic", "a.jpg");
+                Assert.True(http.PostAsync(_server.ServerUri + "statuses/upload", form).Result.IsSuccessStatusCode);
+                OpenPost(phone, text);
+                phone.Do("tap btnStatusImage");
+                phone.ShowUntil("page /View/BigImageView.xaml");
+                phone.Until(() => VM<BigImageViewModel>(phone).IsImageDownloaded, "the picture downloaded");
+                phone.Do("appbar 1");
+                phone.ShowUntil("toast: " + Languages.TalnenexLanguages.SavedSuccessfully);
             }
         }
     }
