@@ -212,5 +212,21 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("toast: " + Languages.TalnenexLanguages.SavedSuccessfully);
             }
         }
+
+        [Fact] // 15
+        public void MentionAUserFoundOnTheNetwork()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/SearchContactView.xaml");
+                phone.Do("type wtbKeword CyneRel", "tap searchContactButton");
+                phone.ShowUntil("page /View/SearchNetContactView.xaml", "lbxUserResults[0]");
+                phone.Do("tap lbxUserResults[0] CyneRel");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbxStatus: [@CyneRel ");
+            }
+        }
     }
 }
