@@ -24,6 +24,8 @@ namespace CyneRel.Tests.Engine
     {
         public const string UserName = "alice";
         public const string Password = "alice-pw";
+        public const string OtherName = "bob"; // a second account, e.g. a follower of the first
+        public const string OtherPassword = "bob-pw";
 
         private readonly Process _server;
 
@@ -31,7 +33,7 @@ namespace CyneRel.Tests.Engine
         {
             Port = FreePort();
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Server.dll"), "--urls", BaseUrl, "--user", UserName + ":" + Password })
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Server.dll"), "--urls", BaseUrl, "--user", UserName + ":" + Password, "--user", OtherName + ":" + OtherPassword })
                 start.ArgumentList.Add(arg);
             _server = Process.Start(start);
             _server.OutputDataReceived += (s, e) => { };
