@@ -4,7 +4,7 @@ using System.Windows.Media;
 
 namespace System.Windows.Controls
 {
-    /// <summary>Text with a caret/selection; TextChanged fires on every change of Text.</summary>
+    /// <summary>Text with a caret/selection; TextChanged fires (queued on the UI thread) on every change of Text.</summary>
     public partial class TextBox : Control
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), new PropertyMetadata("", OnTextPropertyChanged));
@@ -92,8 +92,12 @@ namespace System.Windows.Controls
             var len = ((string)e.NewValue ?? "").Length;
             if (tb.selectionStart > len) tb.selectionStart = len;
             if (tb.selectionStart + tb.selectionLength > len) tb.selectionLength = len - tb.selectionStart;
-            var h = tb.TextChanged;
-            if (h != null) h(tb, new TextChangedEventArgs { OriginalSource = tb });
+            // raised asynchronously, as on the phone: a handler never runs inside the change (e.g. a binding set while the page loads)
+            tb.Dispatcher.BeginInvoke(() =>
+            {
+                var h = tb.TextChanged;
+                if (h != null) h(tb, new TextChangedEventArgs { OriginalSource = tb });
+            });
         }
 
         void RaiseSelectionChanged()

@@ -75,7 +75,12 @@ namespace CyneRel.Tests.Pages
                 foreach (var d in Descendants((System.Windows.UIElement)System.Windows.Media.VisualTreeHelper.GetChild(root, k))) yield return d;
         }
 
-        [Fact] // 31, 42 (private message from a profile)
+        private static System.Collections.Generic.List<string> Messages(SignedInPhone phone)
+        {
+            return Host.OnUI(() => VM<DirectMessageViewModel>(phone).Messages.Select(m => m.Content).ToList());
+        }
+
+        [Fact] // 31, 42 (a private message from a profile)
         public void DirectMessageFromAProfileShowsTheConversationAndSends()
         {
             var bob = Bob();
@@ -84,7 +89,87 @@ namespace CyneRel.Tests.Pages
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", hi);
                 OpenBobFromFans(phone, bob);
-                phone.Menu("Private message");
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Until(() => Messages(phone).Contains(hi), "bob's message in the conversation");
+                phone.Do("type tbxMsg " + reply, "appbar 0");
+                phone.Until(() => phone.Get("direct_messages/sent").Contains(reply), "the reply on the server");
+                Assert.Contains(reply, Messages(phone));
+            }
+        }
+
+        [Fact] // 42
+        public void MentionAndRecommendAUserFromTheProfile()
+        {
+            var bob = Bob();
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenBobFromFans(phone, bob);
+                phone.Do("appbar 1");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbxStatus: [@bob ]");
+                phone.Do("back");
+                phone.ShowUntil("page /View/UserProfileView.xaml");
+                phone.Menu("Recommend user");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "bob", "/" + bob.Uid);
+            }
+        }
+
+        [Fact] // 33
+        public void RepostAStatusIntoADirectMessage()
+        {
+            var bob = Bob();
+            string text = "share " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                As(bob, "friendships/create", "uid", phone.User.Uid);
+                phone.Post(text);
+                phone.Do("appbar 0");
+                phone.ShowUntil(text);
+                phone.Do("tap lbxStatus[0] " + text);
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+                phone.Menu(Languages.TalnenexLanguages.RepostToMessage);
+                phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0] (bob)");
+                phone.Do("tap lbxFollowers[0] bob");
+                phone.ShowUntil("page /View/DirectMessageView.xaml", text);
+                phone.Do("appbar 0");
+                phone.Until(() => phone.Get("direct_messages/sent").Contains(text), "the shared status in a message on the server");
+            }
+        }
+
+        [Fact] // 36
+        public void ChangeTheAvatarWithAChosenPhoto()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string before = phone.Get("users/show?uid=" + phone.User.Uid);
+                var jpeg = new System.IO.MemoryStream();
+                PhoneHost.Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(16, 16), jpeg, 16, 16, 0, 90));
+                jpeg.Position = 0;
+                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = jpeg, OriginalFileName = "me.jpg" });
+                phone.Do("menu 1", "tap btnEditHead");
+                _out.WriteLine(phone.Do("show"));
+                phone.Until(() => phone.Get("users/show?uid=" + phone.User.Uid) != before, "a new avatar on the server");
+            }
+        }
+
+        [Fact] // 32
+        public void RecordAndSendAVoiceMessage()
+        {
+            var bob = Bob();
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenBobFromFans(phone, bob);
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Do("appbar 2");
+                _out.WriteLine(phone.Do("show"));
+                var recorder = Host.OnUI(() => phone.Host.Find("pan_Recorder"));
+                PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs()));
+                System.Threading.Thread.Sleep(1500);
+                PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs()));
+                _out.WriteLine(phone.Do("show"));
+                phone.Until(() => phone.Get("direct_messages/sent").Contains(Languages.TalnenexLanguages.ShareVoice), "the voice message on the server");
+                _out.WriteLine(phone.Get("direct_messages/sent"));
             }
         }
 
