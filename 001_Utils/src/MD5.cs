@@ -5,8 +5,8 @@ using System.Text;
 namespace Utils
 {
     /// <summary>
-    /// MD5 digests as lower-case hex (32 characters). A string is hashed as UTF-8; a stream is read
-    /// from its current position to its end and is not rewound.
+    /// MD5 digests as lower-case hex (32 characters). A string is hashed as UTF-8; a stream is hashed
+    /// whole, from its start, and left where it was (callers hash a stream just written, then upload it).
     /// </summary>
     public static class MD5
     {
@@ -22,7 +22,11 @@ namespace Utils
 
         public static string GetMd5String(Stream stream)
         {
-            return Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(stream));
+            long at = stream.Position;
+            stream.Position = 0;
+            string md5 = Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(stream));
+            stream.Position = at;
+            return md5;
         }
     }
 }
