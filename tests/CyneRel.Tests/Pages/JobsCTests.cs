@@ -68,6 +68,19 @@ namespace CyneRel.Tests.Pages
             phone.Host.Settle();
         }
 
+        /// <summary>A finger on the text shown in item i of a named list, away from the item's left edge (the avatar).</summary>
+        private static void TapText(SignedInPhone phone, string list, int i, string text)
+        {
+            PhoneHost.Host.UI.Invoke(() =>
+            {
+                var item = (System.Windows.UIElement)((System.Windows.Controls.ItemsControl)phone.Host.Find(list)).ItemContainerGenerator.ContainerFromIndex(i);
+                Descendants(item).OfType<System.Windows.Controls.TextBlock>()
+                    .First(t => t.Text == text || string.Concat(t.Inlines.OfType<System.Windows.Documents.Run>().Select(r => r.Text)) == text)
+                    .RaiseTap(new System.Windows.Input.GestureEventArgs(new System.Windows.Point(100, 10)));
+            });
+            phone.Host.Settle();
+        }
+
         private static System.Collections.Generic.IEnumerable<System.Windows.UIElement> Descendants(System.Windows.UIElement root)
         {
             yield return root;
@@ -125,7 +138,7 @@ namespace CyneRel.Tests.Pages
                 phone.Post(text);
                 phone.Do("appbar 0");
                 phone.ShowUntil(text);
-                phone.Do("tap lbxStatus[0] " + text);
+                TapText(phone, "lbxStatus", 0, text);
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml");
                 phone.Menu(Languages.TalnenexLanguages.RepostToMessage);
                 phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0] (bob)");
