@@ -168,21 +168,18 @@ namespace CyneRel.Tests.Pages
         [Fact] // 32
         public void RecordAndSendAVoiceMessage()
         {
-            var bob = Bob();
             using (var phone = new SignedInPhone(_server))
             {
-                OpenBobFromFans(phone, bob);
+                phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
+                phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
                 phone.Do("appbar 2");
                 phone.ShowUntil("page /View/DirectMessageView.xaml");
-                phone.Do("appbar 2");
-                _out.WriteLine(phone.Do("show"));
+                phone.Do("appbar 2"); // voice instead of text: the hold-to-talk panel
                 var recorder = Host.OnUI(() => phone.Host.Find("pan_Recorder"));
                 PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs()));
-                System.Threading.Thread.Sleep(1500);
+                System.Threading.Thread.Sleep(1200);
                 PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs()));
-                _out.WriteLine(phone.Do("show"));
-                phone.Until(() => phone.Get("direct_messages/sent").Contains(Languages.TalnenexLanguages.ShareVoice), "the voice message on the server");
-                _out.WriteLine(phone.Get("direct_messages/sent"));
+                phone.Until(() => phone.Get("direct_messages/conversation?uid=2004287405").Contains("\"attachinfo\""), "a message with the recording attached on the server");
             }
         }
 
