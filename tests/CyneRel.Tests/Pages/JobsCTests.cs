@@ -231,5 +231,44 @@ namespace CyneRel.Tests.Pages
                 _out.WriteLine(phone.Errors);
             }
         }
+
+        [Fact] // 43
+        public void CreateAGroupAndPutTheUserInIt()
+        {
+            var bob = Bob();
+            string group = "g" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.PostForm("friendships/create", "uid", bob.Uid);
+                OpenBobFromFans(phone, bob);
+                phone.ShowUntil("appbar 2: " + Languages.TalnenexLanguages.SelectGroup);
+                phone.Do("appbar 2");
+                _out.WriteLine(phone.ShowUntil("dialog EditGroupView"));
+                phone.Do("tap btnCreateGroup");
+                _out.WriteLine(phone.ShowUntil("dialog CreateGroupView"));
+                phone.Do("type username " + group, "tap btnSave");
+                phone.ShowUntil("dialog EditGroupView", "[x] " + group);
+                phone.Do("tap btnSave");
+                phone.Until(() => phone.Get("groups").Contains("\"name\":\"" + group + "\",\"mode\":\"private\",\"member_count\":\"1\""), "bob in the new group on the server");
+            }
+        }
+
+        [Fact] // 44
+        public void RenameAGroupFromTheContactsTab()
+        {
+            var bob = Bob();
+            string group = "h" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.PostForm("friendships/create", "uid", bob.Uid);
+                _out.WriteLine(phone.PostForm("groups/create", "name", group));
+                phone.Do("tap mainPivot[2]");
+                _out.WriteLine(phone.Do("show"));
+                phone.Do("tap btn_update");
+                System.Threading.Thread.Sleep(2000);
+                _out.WriteLine(phone.Do("show"));
+                _out.WriteLine(phone.Errors);
+            }
+        }
     }
 }
