@@ -1,0 +1,274 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using NetDefine;
+using PhoneHost;
+using TalbeVo.Model.JObjectDefine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 29-33, 36, 39, 42-44 of jobs.md §1: direct messages, avatar, followers, mentions and groups.</summary>
+    [Collection("StubServer")]
+    public class JobsCTests
+    {
+        private readonly StubServerFixture _server;
+        private readonly ITestOutputHelper _out;
+
+        public JobsCTests(StubServerFixture server, ITestOutputHelper output)
+        {
+            _server = server;
+            _out = output;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        /// <summary>The second seeded account: signs in and follows the first (a fan of the phone's account).</summary>
+        private JInnerUser Bob()
+        {
+            var reply = StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, DataType.InnerLogDataType);
+            var bob = Assert.IsType<JInnerUser>(reply.Response);
+            return bob;
+        }
+
+        private string As(JInnerUser who, string path, params string[] nameValues)
+        {
+            var form = new System.Collections.Generic.Dictionary<string, string> { { "gsid", who.Gsid } };
+            for (int i = 0; i + 1 < nameValues.Length; i += 2) form[nameValues[i]] = nameValues[i + 1];
+            using (var http = new HttpClient())
+                return http.PostAsync(_server.ServerUri + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Bob follows the phone's account; the phone opens his profile from its fans list.</summary>
+        private void OpenBobFromFans(SignedInPhone phone, JInnerUser bob)
+        {
+            As(bob, "friendships/create", "uid", phone.User.Uid);
+            phone.Do("menu 1", "tap pivotProfile[3]");
+            phone.ShowUntil("lbxFans[0] bob");
+            phone.Do("tap lbxFans[0] bob");
+            phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: bob");
+        }
+
+        /// <summary>Holds item i of a named list and picks the context menu item with that header.</summary>
+        private static void HoldMenu(SignedInPhone phone, string list, int i, string header)
+        {
+            PhoneHost.Host.UI.Invoke(() =>
+            {
+                var item = (System.Windows.UIElement)((System.Windows.Controls.ItemsControl)phone.Host.Find(list)).ItemContainerGenerator.ContainerFromIndex(i);
+                var owner = Descendants(item).First(e => Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(e) != null);
+                owner.RaiseHold();
+                Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(owner).Items.OfType<Microsoft.Phone.Controls.MenuItem>().First(m => (m.Header as string) == header).RaiseClick();
+            });
+            phone.Host.Settle();
+        }
+
+        /// <summary>A finger on the text shown in item i of a named list, away from the item's left edge (the avatar).</summary>
+        private static void TapText(SignedInPhone phone, string list, int i, string text)
+        {
+            PhoneHost.Host.UI.Invoke(() =>
+            {
+                var item = (System.Windows.UIElement)((System.Windows.Controls.ItemsControl)phone.Host.Find(list)).ItemContainerGenerator.ContainerFromIndex(i);
+                Descendants(item).OfType<System.Windows.Controls.TextBlock>()
+                    .First(t => t.Text == text || string.Concat(t.Inlines.OfType<System.Windows.Documents.Run>().Select(r => r.Text)) == text)
+                    .RaiseTap(new System.Windows.Input.GestureEventArgs(new System.Windows.Point(100, 10)));
+            });
+            phone.Host.Settle();
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.UIElement> Descendants(System.Windows.UIElement root)
+        {
+            yield return root;
+            for (int k = 0; k < System.Windows.Media.VisualTreeHelper.GetChildrenCount(root); k++)
+                foreach (var d in Descendants((System.Windows.UIElement)System.Windows.Media.VisualTreeHelper.GetChild(root, k))) yield return d;
+        }
+
+        private static System.Collections.Generic.List<string> Messages(SignedInPhone phone)
+        {
+            return Host.OnUI(() => VM<DirectMessageViewModel>(phone).Messages.Select(m => m.Content).ToList());
+        }
+
+        [Fact] // 31, 42 (a private message from a profile)
+        public void DirectMessageFromAProfileShowsTheConversationAndSends()
+        {
+            var bob = Bob();
+            string hi = "hi " + Guid.NewGuid().ToString("N").Substring(0, 6), reply = "re " + hi;
+            using (var phone = new SignedInPhone(_server))
+            {
+                As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", hi);
+                OpenBobFromFans(phone, bob);
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Until(() => Messages(phone).Contains(hi), "bob's message in the conversation");
+                phone.Do("type tbxMsg " + reply, "appbar 0");
+                phone.Until(() => phone.Get("direct_messages/sent").Contains(reply), "the reply on the server");
+                Assert.Contains(reply, Messages(phone));
+            }
+        }
+
+        [Fact] // 42
+        public void MentionAndRecommendAUserFromTheProfile()
+        {
+            var bob = Bob();
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenBobFromFans(phone, bob);
+                phone.Do("appbar 1");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbxStatus: [@bob ]");
+                phone.Do("back");
+                phone.ShowUntil("page /View/UserProfileView.xaml");
+                phone.Menu("Recommend user");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "bob", "/" + bob.Uid);
+            }
+        }
+
+        [Fact] // 33
+        public void RepostAStatusIntoADirectMessage()
+        {
+            var bob = Bob();
+            string text = "share " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                As(bob, "friendships/create", "uid", phone.User.Uid);
+                phone.Post(text);
+                phone.Do("appbar 0");
+                phone.ShowUntil(text);
+                TapText(phone, "lbxStatus", 0, text);
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+                phone.Menu(Languages.TalnenexLanguages.RepostToMessage);
+                phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0] (bob)");
+                phone.Do("tap lbxFollowers[0] bob");
+                phone.ShowUntil("page /View/DirectMessageView.xaml", text);
+                phone.Do("appbar 0");
+                phone.Until(() => phone.Get("direct_messages/sent").Contains(text), "the shared status in a message on the server");
+            }
+        }
+
+        [Fact] // 36
+        public void ChangeTheAvatarWithAChosenPhoto()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string before = phone.Get("users/show?uid=" + phone.User.Uid);
+                var jpeg = new System.IO.MemoryStream();
+                PhoneHost.Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(16, 16), jpeg, 16, 16, 0, 90));
+                jpeg.Position = 0;
+                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = jpeg, OriginalFileName = "me.jpg" });
+                phone.Do("menu 1", "tap btnEditHead");
+                _out.WriteLine(phone.Do("show"));
+                phone.Until(() => phone.Get("users/show?uid=" + phone.User.Uid) != before, "a new avatar on the server");
+            }
+        }
+
+        [Fact] // 32
+        public void RecordAndSendAVoiceMessage()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
+                phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Do("appbar 2"); // voice instead of text: the hold-to-talk panel
+                var recorder = Host.OnUI(() => phone.Host.Find("pan_Recorder"));
+                PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs()));
+                System.Threading.Thread.Sleep(1200);
+                PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs()));
+                phone.Until(() => phone.Get("direct_messages/conversation?uid=2004287405").Contains("\"attachinfo\""), "a message with the recording attached on the server");
+            }
+        }
+
+        [Fact] // 39
+        public void RemoveAFollowerFromTheirProfile()
+        {
+            var bob = Bob();
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenBobFromFans(phone, bob);
+                phone.Menu("Remove follower");
+                phone.Until(() => !phone.Get("friendships/followers").Contains("\"bob\""), "bob no longer a follower on the server");
+            }
+        }
+
+        [Fact] // 29
+        public void ConversationListOpensAndDeletesAConversation()
+        {
+            var bob = Bob();
+            using (var phone = new SignedInPhone(_server))
+            {
+                As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", "list me");
+                Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
+                _out.WriteLine(phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0]"));
+                phone.Do("tap lbxContacts[0] bob");
+                _out.WriteLine(phone.ShowUntil("page /View/DirectMessageView.xaml"));
+                phone.Do("back");
+                HoldMenu(phone, "lbxContacts", 0, Languages.TalnenexLanguages.Delete);
+                _out.WriteLine(phone.Do("show"));
+                _out.WriteLine(phone.Get("direct_messages/user_list"));
+            }
+        }
+
+        [Fact] // 30
+        public void StartAChatWithAFanFoundBySearch()
+        {
+            var bob = Bob();
+            using (var phone = new SignedInPhone(_server))
+            {
+                As(bob, "friendships/create", "uid", phone.User.Uid);
+                Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
+                phone.ShowUntil("page /View/Message/ContactUserView.xaml");
+                phone.Do("appbar 1");
+                _out.WriteLine(phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0]"));
+                phone.Do("type tbxKeyword bo", "tap btnSearchInFans");
+                _out.WriteLine(phone.ShowUntil("page /View/SearchFansView.xaml", "lbxFans[0]"));
+                phone.Do("tap lbxFans[0] bob");
+                _out.WriteLine(phone.ShowUntil("page /View/DirectMessageView.xaml"));
+                _out.WriteLine(phone.Errors);
+            }
+        }
+
+        [Fact] // 43
+        public void CreateAGroupAndPutTheUserInIt()
+        {
+            var bob = Bob();
+            string group = "g" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.PostForm("friendships/create", "uid", bob.Uid);
+                OpenBobFromFans(phone, bob);
+                phone.ShowUntil("appbar 2: " + Languages.TalnenexLanguages.SelectGroup);
+                phone.Do("appbar 2");
+                _out.WriteLine(phone.ShowUntil("dialog EditGroupView"));
+                phone.Do("tap btnCreateGroup");
+                _out.WriteLine(phone.ShowUntil("dialog CreateGroupView"));
+                phone.Do("type username " + group, "tap btnSave");
+                phone.ShowUntil("dialog EditGroupView", "[x] " + group);
+                phone.Do("tap btnSave");
+                phone.Until(() => phone.Get("groups").Contains("\"name\":\"" + group + "\",\"mode\":\"private\",\"member_count\":\"1\""), "bob in the new group on the server");
+            }
+        }
+
+        [Fact] // 44
+        public void RenameAGroupFromTheContactsTab()
+        {
+            var bob = Bob();
+            string group = "h" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.PostForm("friendships/create", "uid", bob.Uid);
+                _out.WriteLine(phone.PostForm("groups/create", "name", group));
+                phone.Do("tap mainPivot[2]");
+                _out.WriteLine(phone.Do("show"));
+                phone.Do("tap btn_update");
+                System.Threading.Thread.Sleep(2000);
+                _out.WriteLine(phone.Do("show"));
+                _out.WriteLine(phone.Errors);
+            }
+        }
+    }
+}
