@@ -24,7 +24,7 @@ namespace CyneRel.Tests.Engine
     {
         public const string UserName = "alice";
         public const string Password = "alice-pw";
-        public const string OtherName = "bob";
+        public const string OtherName = "bob"; // a second account, e.g. a follower of the first
         public const string OtherPassword = "bob-pw";
 
         private readonly Process _server;

@@ -1,0 +1,261 @@
+using System;
+using System.Linq;
+using System.Windows;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using Languages;
+using PhoneHost;
+using TalbeVo.Model.JObjectDefine;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 18-20, 23-28 and 68 of jobs.md §1: pictures, deleting, sharing, reporting, the message pages and the rate prompt.</summary>
+    [Collection("StubServer")]
+    public class JobsBTests
+    {
+        private readonly StubServerFixture _server;
+
+        public JobsBTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        private static string Unique(string what)
+        {
+            return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
+        /// <summary>Posts the text, refreshes the home timeline and opens the post's details.</summary>
+        private static void OpenOwnPost(SignedInPhone phone, string text)
+        {
+            phone.Post(text);
+            phone.Do("appbar 0");
+            phone.ShowUntil(text);
+            phone.Do("tap lbxStatus[0] " + text);
+            phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: " + StubServerFixture.UserName);
+            Assert.Equal(text, Host.OnUI(() => VM<WeiboDetailsViewModel>(phone).SelectStatus.Text));
+        }
+
+        [Fact] // 23
+        public void DeleteOwnStatusFromItsDetails()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("to delete");
+                OpenOwnPost(phone, text);
+                phone.Menu(TalnenexLanguages.DelTalnenex);
+                phone.Until(() => !phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post gone from the server");
+                phone.ShowUntil("page /View/MainUserView.xaml");
+            }
+        }
+
+        [Fact] // 24
+        public void CopyAndShareAStatusBySmsAndEmail()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("to share");
+                OpenOwnPost(phone, text);
+                phone.Menu(TalnenexLanguages.Copy);
+                Assert.Contains(text, Clipboard.GetText());
+                phone.Menu(TalnenexLanguages.SMSShare);
+                phone.ShowUntil("task: SmsComposeTask");
+                phone.Menu(TalnenexLanguages.EmailShare);
+                phone.ShowUntil("task: EmailComposeTask");
+            }
+        }
+
+        [Fact] // 25
+        public void ReportAnotherUsersStatusAsSpam()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                // the official account's post, found by search
+                phone.Do("appbar 3", "type wtbSearchTxt welcome", "tap searchButton");
+                phone.ShowUntil("lbxSearchTalnenex[0]");
+                phone.Do("tap lbxSearchTalnenex[0] #CyneRel# welcome");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: CyneRel");
+                phone.Menu(TalnenexLanguages.ReportSpam);
+                phone.ShowUntil("page /View/ReportSpamView.xaml");
+                phone.Do("type tbxStatus " + Unique("spam"), "appbar 0");
+                phone.ShowUntil("toast: " + TalnenexLanguages.ReportSpamSucceed);
+            }
+        }
+
+        [Fact] // 26
+        public void MentionsListTheStatusThatNamesMe()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("@" + StubServerFixture.UserName + " look");
+                phone.Post(text);
+                phone.Do("tap mainPivot[1]", "tap btnMentions");
+                phone.ShowUntil("page /View/Message/MentionView.xaml");
+                phone.Until(() => VM<MentionViewModel>(phone).Mentions.Any(s => s.Text == text), "the mention in the list");
+            }
+        }
+
+        /// <summary>The user holds the item's view and taps the item of its context menu with the header.</summary>
+        private static void HoldAndPick(UIElement row, string header)
+        {
+            var views = new System.Collections.Generic.List<UIElement> { row };
+            for (int i = 0; i < views.Count; i++)
+                for (int c = 0; c < System.Windows.Media.VisualTreeHelper.GetChildrenCount(views[i]); c++)
+                    if (System.Windows.Media.VisualTreeHelper.GetChild(views[i], c) is UIElement child) views.Add(child);
+            var owner = views.First(v => Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(v) != null);
+            owner.RaiseHold();
+            Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(owner).Items.OfType<Microsoft.Phone.Controls.MenuItem>().First(m => (string)m.Header == header).RaiseClick();
+        }
+
+        [Fact] // 27, 23 (a comment)
+        public void CommentsSentListMyCommentWhichIDelete()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string comment = Unique("my comment");
+                string id = (string)Newtonsoft.Json.Linq.JObject.Parse(phone.PostForm("statuses/update", "status", Unique("commented")))["idstr"];
+                phone.PostForm("comments/create", "id", id, "comment", comment);
+                phone.Do("tap mainPivot[1]", "tap btnComments");
+                phone.ShowUntil("page /View/Message/CommentView.xaml");
+                phone.Do("tap mainPivot[1]");
+                phone.Until(() => VM<CommentsViewModel>(phone).MyComments.Any(c => c.Text == comment), "my comment in the sent list");
+                Host.UI.Invoke(() =>
+                {
+                    var list = (System.Windows.Controls.ListBox)phone.Host.Find("lbxCommentsByMe");
+                    int i = VM<CommentsViewModel>(phone).MyComments.IndexOf(VM<CommentsViewModel>(phone).MyComments.First(c => c.Text == comment));
+                    HoldAndPick((UIElement)list.ItemContainerGenerator.ContainerFromIndex(i), TalnenexLanguages.Delete);
+                });
+                phone.Until(() => !phone.Get("comments/by_me").Contains(comment), "the comment gone from the server");
+            }
+        }
+
+        [Fact] // 28
+        public void NotificationsByAppThenTheAppsNotices()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("tap mainPivot[1]", "tap btnNotifications");
+                phone.ShowUntil("page /View/Message/NotificationByAppView.xaml", "lbxNotification[0]");
+                phone.Do("tap lbxNotification[0]");
+                phone.ShowUntil("page /View/NotificationView.xaml");
+                phone.Until(() => VM<GenericViewModel<AppNotice, AppNoticeList>>(phone).DataList.Any(n => n.Notice.Content == "welcome, " + StubServerFixture.UserName), "the app's notice");
+            }
+        }
+            private static byte[] Jpeg()
+        {
+            var jpeg = new System.IO.MemoryStream();
+            Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(16, 16), jpeg, 16, 16, 0, 90));
+            return jpeg.ToArray();
+        }
+
+        /// <summary>Waits until the server holds a post of the signed-in account with the text and a picture.</summary>
+        private static void UntilPostedWithPicture(SignedInPhone phone, string text)
+        {
+            phone.Until(() =>
+            {
+                string json = phone.Get("statuses/user_timeline?uid=" + phone.User.Uid);
+                int at = json.IndexOf(text);
+                return at >= 0 && json.IndexOf("original_pic", at) > 0;
+            }, "the post with its picture on the server");
+        }
+
+        [Fact] // 18
+        public void PhotoEffectAndRotateBeforePosting()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("with effect");
+                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = new System.IO.MemoryStream(Jpeg()), OriginalFileName = "a.jpg" });
+                phone.Do("appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto");
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml", "lbxFilters[1]");
+                phone.Do("tap lbxFilters[1]");
+                phone.Until(() => VM<PhotoEffectsViewModel>(phone).HandledImage != null, "the filtered picture");
+                phone.Do("appbar 2", "appbar 0");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Until(() => !string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.UploadImagePath), "the picture in the post");
+                phone.Do("appbar 0");
+                UntilPostedWithPicture(phone, text);
+            }
+        }
+
+        [Fact] // 19
+        public void PuzzleOfTwoSavedPhotos()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
+                {
+                    library.SavePicture("p1.jpg", Jpeg());
+                    library.SavePicture("p2.jpg", Jpeg());
+                }
+                phone.Do("appbar 2", "appbar 1", "tap btnPuzzle");
+                phone.ShowUntil("page /View/PuzzleChooserView.xaml");
+                phone.Do("tap pivot[2]");
+                phone.ShowUntil("lbxSavedImages[1]");
+                phone.Do("tap lbxSavedImages[0]", "tap lbxSavedImages[1]", "appbar 0");
+                phone.ShowUntil("page /View/PuzzleView.xaml");
+                phone.Do("appbar 0");
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+                Assert.True(Host.OnUI(() => VM<PhotoEffectsViewModel>(phone).SelectedImage.PixelWidth) > 16, "the collage is larger than one photo");
+            }
+        }
+
+        /// <summary>The send-only worker stops for good on the exit of the first app that used it; a phone
+        /// starts a new process, so here it runs again for this app.</summary>
+        private static void FreshSendOnlyWorker()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var type = typeof(CyneRel.Service.VerifyRequestService);
+            type.GetField("_exiting", flags).SetValue(null, false);
+            if (!((System.Threading.Thread)type.GetField("_thread", flags).GetValue(null)).IsAlive)
+                new System.Threading.Thread(() => type.GetMethod("WorkerThreadProc", flags).Invoke(null, new object[] { null })) { IsBackground = true }.Start();
+            object queue = type.GetField("_syncQueue", flags).GetValue(null);
+            lock (queue) System.Threading.Monitor.PulseAll(queue); // nor does it wait on a reply to the last app
+        }
+
+        [Fact] // 20
+        public void QuickPostASharedPicture()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("shared picture");
+                FreshSendOnlyWorker();
+                using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
+                    library.SavePicture("shared.jpg", Jpeg());
+                // the Photos hub's share opens the app on the composer with the picture's token
+                Host.UI.Invoke(() => phone.Host.Frame.Navigate(new Uri("/View/SendWeiboView.xaml?FileId=" + Uri.EscapeDataString("Saved Pictures/shared.jpg"), UriKind.Relative)));
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Do("type tbxStatus " + text, "appbar 0");
+                UntilPostedWithPicture(phone, text);
+            }
+        }
+
+        [Fact] // 68
+        public void RatePromptOnTheSeventhStartAndNever()
+        {
+            _server.SignIn();
+            Utils.PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
+            Utils.PersistData.AddOrUpdateValue("MaxLoginCount", 5);
+            Utils.PersistData.AddOrUpdateValue("CurrentLoginCount", 6);
+            typeof(ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var host = Host.Start(_server.ServerUri);
+            try
+            {
+                Assert.True(host.WaitUntil(() => System.Windows.Controls.Primitives.Popup.OpenPopups.Any(p => p.Child is CyneRel.UserControls.RemarkView)), host.Execute("show"));
+                host.Execute("tap btnRemarkNever");
+                Assert.Equal(-1, Utils.PersistData.GetValueOrDefault("MaxLoginCount", 5));
+            }
+            finally
+            {
+                Host.UI.Invoke(() => { foreach (var p in System.Windows.Controls.Primitives.Popup.OpenPopups.ToList()) p.IsOpen = false; });
+                host.Quit();
+            }
+        }
+    }
+}
