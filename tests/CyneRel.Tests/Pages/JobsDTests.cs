@@ -87,6 +87,7 @@ namespace CyneRel.Tests.Pages
                         return 0;
                     });
                     phone.ShowUntil("page /View/DirectMessageView.xaml");
+                    phone.Do("back");
                 }
                 finally
                 {
