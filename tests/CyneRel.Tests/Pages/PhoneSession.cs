@@ -16,6 +16,7 @@ namespace CyneRel.Tests.Pages
         private readonly Process _host;
         private readonly string _store;
         private readonly StringBuilder _out = new StringBuilder();
+        private volatile bool _exited;
 
         public PhoneSession(string serverUri)
         {
@@ -41,6 +42,7 @@ namespace CyneRel.Tests.Pages
         /// <summary>Runs a command; a command PhoneHost could not do (it printed "error: ...") fails the test.</summary>
         public string Run(string command)
         {
+            if (_exited) throw new Xunit.Sdk.XunitException(command + ": PhoneHost has exited:\n" + Output);
             _host.StandardInput.WriteLine(command);
             Output = Prompt();
             if (Output.StartsWith("error:")) throw new Xunit.Sdk.XunitException(command + ": " + Output);
@@ -67,7 +69,7 @@ namespace CyneRel.Tests.Pages
             int n;
             while ((n = _host.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
                 lock (_out) { _out.Append(buffer, 0, n); Monitor.PulseAll(_out); }
-            lock (_out) { _out.Append("\n(exited)> "); Monitor.PulseAll(_out); }
+            lock (_out) { _exited = true; _out.Append("\n(exited)\n> "); Monitor.PulseAll(_out); } // a prompt, so a wait ends at once
         }
 
         private string Prompt()
@@ -94,7 +96,7 @@ namespace CyneRel.Tests.Pages
         {
             try
             {
-                if (!_host.HasExited)
+                if (!_exited && !_host.HasExited)
                 {
                     _host.StandardInput.WriteLine("quit");
                     if (!_host.WaitForExit(5000)) _host.Kill(true);

@@ -62,19 +62,27 @@ namespace CyneRel.Tests.Pages
         internal static PhoneSession SignedIn(StubServerFixture server)
         {
             var phone = new PhoneSession(server.ServerUri);
-            phone.ShowUntil("page /View/WeiboSquareView.xaml");
-            phone.Run("tap SquareAppbarBack");
-            phone.ShowUntil("page /View/LoginPageView.xaml");
-            phone.Run("type username " + StubServerFixture.UserName);
-            phone.Run("type password " + StubServerFixture.Password);
-            phone.Run("appbar 0");
-            // the first start of this build shows the new-function wizard (job 6) on the way
-            phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
-            phone.Run("tap btnNext");
-            phone.Run("tap btnNext");
-            phone.Run("tap btnStart");
-            phone.ShowUntil("page /View/MainUserView.xaml", "lbxStatus[0]");
-            return phone;
+            try
+            {
+                phone.ShowUntil("page /View/WeiboSquareView.xaml");
+                phone.Run("tap SquareAppbarBack");
+                phone.ShowUntil("page /View/LoginPageView.xaml");
+                phone.Run("type username " + StubServerFixture.UserName);
+                phone.Run("type password " + StubServerFixture.Password);
+                phone.Run("appbar 0");
+                // the first start of this build shows the new-function wizard (job 6) on the way
+                phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
+                phone.Run("tap btnNext");
+                phone.Run("tap btnNext");
+                phone.Run("tap btnStart");
+                phone.ShowUntil("page /View/MainUserView.xaml", "lbxStatus[0]");
+                return phone;
+            }
+            catch
+            {
+                phone.Dispose(); // no phone left running when the sign-in fails
+                throw;
+            }
         }
 
         private static string Unique(string what)
