@@ -197,7 +197,9 @@ namespace PhoneHost
                 var items = Items(el);
                 if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
                 UIElement item = items[index];
-                var view = Visuals(item).Skip(1).FirstOrDefault() ?? item;
+                // the row's content: down the item's tree while it has one child (into the item view's own root)
+                UIElement view = item;
+                while (System.Windows.Media.VisualTreeHelper.GetChildrenCount(view) == 1 && System.Windows.Media.VisualTreeHelper.GetChild(view, 0) is UIElement only) view = only;
                 if (word != null)
                 {
                     view = Visuals(item).OfType<FrameworkElement>().FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || Describe(f) == word))

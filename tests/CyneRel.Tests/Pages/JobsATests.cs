@@ -42,7 +42,7 @@ namespace CyneRel.Tests.Pages
             phone.Do("appbar 0");
             phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == text), "the post on the home timeline");
             int i = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList().FindIndex(s => s.Text == text));
-            phone.Do("tap lbxStatus[" + i + "] " + text);
+            phone.Do("tap lbxStatus[" + i + "]");
             phone.ShowUntil("page /View/WeiboDetailsView.xaml");
         }
 
@@ -224,7 +224,7 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/SearchContactView.xaml");
                 phone.Do("type wtbKeword CyneRel", "tap searchContactButton");
                 phone.ShowUntil("page /View/SearchNetContactView.xaml", "lbxUserResults[0]");
-                phone.Do("tap lbxUserResults[0] CyneRel");
+                phone.Do("tap lbxUserResults[0]");
                 phone.ShowUntil("page /View/SendWeiboView.xaml", "tbxStatus: [@CyneRel ");
             }
         }
