@@ -7,7 +7,6 @@ using NetDefine;
 using PhoneHost;
 using TalbeVo.Model.JObjectDefine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace CyneRel.Tests.Pages
 {
@@ -16,12 +15,10 @@ namespace CyneRel.Tests.Pages
     public class JobsCTests
     {
         private readonly StubServerFixture _server;
-        private readonly ITestOutputHelper _out;
 
-        public JobsCTests(StubServerFixture server, ITestOutputHelper output)
+        public JobsCTests(StubServerFixture server)
         {
             _server = server;
-            _out = output;
         }
 
         private static T VM<T>(SignedInPhone phone) where T : class
@@ -160,7 +157,6 @@ namespace CyneRel.Tests.Pages
                 jpeg.Position = 0;
                 Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = jpeg, OriginalFileName = "me.jpg" });
                 phone.Do("menu 1", "tap btnEditHead");
-                _out.WriteLine(phone.Do("show"));
                 phone.Until(() => phone.Get("users/show?uid=" + phone.User.Uid) != before, "a new avatar on the server");
             }
         }
@@ -203,13 +199,13 @@ namespace CyneRel.Tests.Pages
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", "list me");
                 Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
-                _out.WriteLine(phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0]"));
+                phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0] bob");
                 phone.Do("tap lbxContacts[0] bob");
-                _out.WriteLine(phone.ShowUntil("page /View/DirectMessageView.xaml"));
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Until(() => Messages(phone).Contains("list me"), "the conversation");
                 phone.Do("back");
                 HoldMenu(phone, "lbxContacts", 0, Languages.TalnenexLanguages.Delete);
-                _out.WriteLine(phone.Do("show"));
-                _out.WriteLine(phone.Get("direct_messages/user_list"));
+                phone.Until(() => !phone.Get("direct_messages/user_list").Contains("\"bob\""), "the conversation gone from the server");
             }
         }
 
@@ -223,12 +219,12 @@ namespace CyneRel.Tests.Pages
                 Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
                 phone.ShowUntil("page /View/Message/ContactUserView.xaml");
                 phone.Do("appbar 1");
-                _out.WriteLine(phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0]"));
+                phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0] (bob)");
                 phone.Do("type tbxKeyword bo", "tap btnSearchInFans");
-                _out.WriteLine(phone.ShowUntil("page /View/SearchFansView.xaml", "lbxFans[0]"));
+                phone.ShowUntil("page /View/SearchFansView.xaml", "lbxFans[0] (bob)");
                 phone.Do("tap lbxFans[0] bob");
-                _out.WriteLine(phone.ShowUntil("page /View/DirectMessageView.xaml"));
-                _out.WriteLine(phone.Errors);
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                Assert.Equal(bob.Uid, Host.OnUI(() => VM<DirectMessageViewModel>(phone).SelectUser.Id));
             }
         }
 
@@ -243,9 +239,9 @@ namespace CyneRel.Tests.Pages
                 OpenBobFromFans(phone, bob);
                 phone.ShowUntil("appbar 2: " + Languages.TalnenexLanguages.SelectGroup);
                 phone.Do("appbar 2");
-                _out.WriteLine(phone.ShowUntil("dialog EditGroupView"));
+                phone.ShowUntil("dialog EditGroupView");
                 phone.Do("tap btnCreateGroup");
-                _out.WriteLine(phone.ShowUntil("dialog CreateGroupView"));
+                phone.ShowUntil("dialog CreateGroupView");
                 phone.Do("type username " + group, "tap btnSave");
                 phone.ShowUntil("dialog EditGroupView", "[x] " + group);
                 phone.Do("tap btnSave");
@@ -261,13 +257,16 @@ namespace CyneRel.Tests.Pages
             using (var phone = new SignedInPhone(_server))
             {
                 phone.PostForm("friendships/create", "uid", bob.Uid);
-                _out.WriteLine(phone.PostForm("groups/create", "name", group));
-                phone.Do("tap mainPivot[2]");
-                _out.WriteLine(phone.Do("show"));
-                phone.Do("tap btn_update");
-                System.Threading.Thread.Sleep(2000);
-                _out.WriteLine(phone.Do("show"));
-                _out.WriteLine(phone.Errors);
+                phone.PostForm("groups/create", "name", group);
+                string renamed = group + "x";
+                string contacts = phone.Do("tap mainPivot[2]", "tap btn_update") + phone.ShowUntil("(" + group + ")");
+                string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
+                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group);
+                phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);
+                phone.Do("appbar 0");
+                phone.ShowUntil("page /View/UserGroupEditView.xaml", "tbGroupName: [" + group + "]");
+                phone.Do("type tbGroupName " + renamed, "back");
+                phone.Until(() => phone.Get("groups").Contains("\"" + renamed + "\""), "the new name on the server");
             }
         }
     }
