@@ -21,6 +21,27 @@ namespace CyneRel.Tests.Pages
             _server = server;
         }
 
+        private static System.Threading.Thread _worker;
+
+        /// <summary>
+        /// A signed-in phone, after undoing what an earlier app in this process left in statics (on
+        /// the phone each start is a new process): the verified-request worker stops on the first
+        /// app's Exit, and an address book request cut off by a quit stays "requesting".
+        /// </summary>
+        private SignedInPhone Phone()
+        {
+            const System.Reflection.BindingFlags S = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var verify = typeof(CyneRel.Service.VerifyRequestService);
+            verify.GetField("_exiting", S).SetValue(null, false);
+            if (!((System.Threading.Thread)verify.GetField("_thread", S).GetValue(null)).IsAlive && (_worker == null || !_worker.IsAlive))
+            {
+                _worker = new System.Threading.Thread(() => verify.GetMethod("WorkerThreadProc", S).Invoke(null, new object[] { null })) { IsBackground = true };
+                _worker.Start();
+            }
+            typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
+            return new SignedInPhone(_server);
+        }
+
         private static T VM<T>(SignedInPhone phone) where T : class
         {
             return Host.OnUI(() => phone.Host.Page.DataContext as T);
@@ -95,7 +116,7 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string hi = "hi " + Guid.NewGuid().ToString("N").Substring(0, 6), reply = "re " + hi;
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", hi);
                 OpenBobFromFans(phone, bob);
@@ -112,7 +133,7 @@ namespace CyneRel.Tests.Pages
         public void MentionAndRecommendAUserFromTheProfile()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 OpenBobFromFans(phone, bob);
                 phone.Do("appbar 1");
@@ -129,7 +150,7 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string text = "share " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "friendships/create", "uid", phone.User.Uid);
                 phone.Post(text);
@@ -149,7 +170,7 @@ namespace CyneRel.Tests.Pages
         [Fact] // 36
         public void ChangeTheAvatarWithAChosenPhoto()
         {
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 string before = phone.Get("users/show?uid=" + phone.User.Uid);
                 var jpeg = new System.IO.MemoryStream();
@@ -164,7 +185,7 @@ namespace CyneRel.Tests.Pages
         [Fact] // 32
         public void RecordAndSendAVoiceMessage()
         {
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
                 phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
@@ -183,7 +204,7 @@ namespace CyneRel.Tests.Pages
         public void RemoveAFollowerFromTheirProfile()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 OpenBobFromFans(phone, bob);
                 phone.Menu("Remove follower");
@@ -195,7 +216,7 @@ namespace CyneRel.Tests.Pages
         public void ConversationListOpensAndDeletesAConversation()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", "list me");
                 Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
@@ -213,7 +234,7 @@ namespace CyneRel.Tests.Pages
         public void StartAChatWithAFanFoundBySearch()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "friendships/create", "uid", phone.User.Uid);
                 Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
@@ -233,7 +254,7 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string group = "g" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 phone.PostForm("friendships/create", "uid", bob.Uid);
                 OpenBobFromFans(phone, bob);
@@ -254,7 +275,7 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string group = "h" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 phone.PostForm("friendships/create", "uid", bob.Uid);
                 phone.PostForm("groups/create", "name", group);
