@@ -30,6 +30,7 @@ namespace CyneRel.Tests.Pages
         /// </summary>
         private SignedInPhone Phone()
         {
+            var phone = new SignedInPhone(_server);
             const System.Reflection.BindingFlags S = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
             var verify = typeof(CyneRel.Service.VerifyRequestService);
             verify.GetField("_exiting", S).SetValue(null, false);
@@ -39,7 +40,7 @@ namespace CyneRel.Tests.Pages
                 _worker.Start();
             }
             typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
-            return new SignedInPhone(_server);
+            return phone;
         }
 
         private static T VM<T>(SignedInPhone phone) where T : class
@@ -280,7 +281,7 @@ namespace CyneRel.Tests.Pages
                 phone.PostForm("friendships/create", "uid", bob.Uid);
                 phone.PostForm("groups/create", "name", group);
                 string renamed = group + "x";
-                string contacts = phone.Do("tap mainPivot[2]", "tap btn_update") + phone.ShowUntil("(" + group + ")");
+                string contacts = phone.Do("tap mainPivot[2]", "appbar 0") + phone.ShowUntil("(" + group + ")");
                 string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
                 phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group);
                 phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);
