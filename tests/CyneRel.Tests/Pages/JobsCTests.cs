@@ -48,7 +48,7 @@ namespace CyneRel.Tests.Pages
             return Host.OnUI(() => phone.Host.Page.DataContext as T);
         }
 
-        /// <summary>The second seeded account: signs in and follows the first (a fan of the phone's account).</summary>
+        /// <summary>The second seeded account, signed in through the engine (the phone stays signed in as the first).</summary>
         private JInnerUser Bob()
         {
             var reply = StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, DataType.InnerLogDataType);
