@@ -29,7 +29,10 @@ namespace CyneRel.Tests.Pages
             User = server.SignIn();
             PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
             PersistData.AddOrUpdateValue("MaxLoginCount", -1); // the rate prompt: "never"
-            // a fresh phone per test: the locator caches the first app's view models in a static
+            // a fresh phone per test: the address book database is opened for the account (as after a sign-in),
+            // and the locator caches the first app's view models in a static
+            CyneRel.Model.UserAccount.CurrentUser = User;
+            CyneRel.Service.AddressBookService.Clear();
             typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // and a send queue that runs again (the last app's quit stopped it; a phone starts a new process)
             typeof(CyneRel.Service.RequestQueue).GetField("isStopped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
