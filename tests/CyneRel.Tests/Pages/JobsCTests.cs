@@ -273,7 +273,7 @@ namespace CyneRel.Tests.Pages
         }
 
         [Fact] // 44
-        public void RenameAGroupFromTheContactsTab()
+        public void AddAMemberAndRenameAGroupFromTheContactsTab()
         {
             var bob = Bob();
             string group = "h" + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -288,6 +288,12 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);
                 phone.Do("appbar 0");
                 phone.ShowUntil("page /View/UserGroupEditView.xaml", "tbGroupName: [" + group + "]");
+                phone.Do("tap btnAddUser");
+                string users = phone.ShowUntil("page /View/UserGroupSelectView.xaml", "bob");
+                row = users.Split('\n').First(l => l.Contains("lbxGroups[") && l.Contains("bob"));
+                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " bob");
+                phone.Until(() => phone.Get("groups").Contains("\"name\":\"" + group + "\",\"mode\":\"private\",\"member_count\":\"1\""), "bob in the group on the server");
+                phone.ShowUntil("page /View/UserGroupEditView.xaml", "lbxGroupUsers[0] bob");
                 phone.Do("type tbGroupName " + renamed, "back");
                 phone.Until(() => phone.Get("groups").Contains("\"" + renamed + "\""), "the new name on the server");
             }
