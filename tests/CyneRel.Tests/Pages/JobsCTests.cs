@@ -26,7 +26,8 @@ namespace CyneRel.Tests.Pages
         /// <summary>
         /// A signed-in phone, after undoing what an earlier app in this process left in statics (on
         /// the phone each start is a new process): the verified-request worker stops on the first
-        /// app's Exit, and an address book request cut off by a quit stays "requesting".
+        /// app's Exit or waits on the last app's reply, and an address book request cut off by a
+        /// quit stays "requesting".
         /// </summary>
         private SignedInPhone Phone()
         {
@@ -39,6 +40,8 @@ namespace CyneRel.Tests.Pages
                 _worker = new System.Threading.Thread(() => verify.GetMethod("WorkerThreadProc", S).Invoke(null, new object[] { null })) { IsBackground = true };
                 _worker.Start();
             }
+            object queue = verify.GetField("_syncQueue", S).GetValue(null);
+            lock (queue) System.Threading.Monitor.PulseAll(queue); // nor does it wait on a reply to the last app
             typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
             return phone;
         }
