@@ -285,7 +285,7 @@ namespace CyneRel.Tests.Pages
                 phone.PostForm("friendships/create", "uid", bob.Uid);
                 phone.PostForm("groups/create", "name", group);
                 string renamed = group + "x";
-                string contacts = phone.Do("tap mainPivot[2]", "appbar 0") + phone.ShowUntil("(" + group + ")");
+                string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
                 string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
                 phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group);
                 phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);
