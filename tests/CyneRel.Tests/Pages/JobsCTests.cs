@@ -7,7 +7,6 @@ using NetDefine;
 using PhoneHost;
 using TalbeVo.Model.JObjectDefine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace CyneRel.Tests.Pages
 {
@@ -16,12 +15,35 @@ namespace CyneRel.Tests.Pages
     public class JobsCTests
     {
         private readonly StubServerFixture _server;
-        private readonly ITestOutputHelper _out;
 
-        public JobsCTests(StubServerFixture server, ITestOutputHelper output)
+        public JobsCTests(StubServerFixture server)
         {
             _server = server;
-            _out = output;
+        }
+
+        private static System.Threading.Thread _worker;
+
+        /// <summary>
+        /// A signed-in phone, after undoing what an earlier app in this process left in statics (on
+        /// the phone each start is a new process): the verified-request worker stops on the first
+        /// app's Exit or waits on the last app's reply, and an address book request cut off by a
+        /// quit stays "requesting".
+        /// </summary>
+        private SignedInPhone Phone()
+        {
+            var phone = new SignedInPhone(_server);
+            const System.Reflection.BindingFlags S = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var verify = typeof(CyneRel.Service.VerifyRequestService);
+            verify.GetField("_exiting", S).SetValue(null, false);
+            if (!((System.Threading.Thread)verify.GetField("_thread", S).GetValue(null)).IsAlive && (_worker == null || !_worker.IsAlive))
+            {
+                _worker = new System.Threading.Thread(() => verify.GetMethod("WorkerThreadProc", S).Invoke(null, new object[] { null })) { IsBackground = true };
+                _worker.Start();
+            }
+            object queue = verify.GetField("_syncQueue", S).GetValue(null);
+            lock (queue) System.Threading.Monitor.PulseAll(queue); // nor does it wait on a reply to the last app
+            typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
+            return phone;
         }
 
         private static T VM<T>(SignedInPhone phone) where T : class
@@ -29,7 +51,7 @@ namespace CyneRel.Tests.Pages
             return Host.OnUI(() => phone.Host.Page.DataContext as T);
         }
 
-        /// <summary>The second seeded account: signs in and follows the first (a fan of the phone's account).</summary>
+        /// <summary>The second seeded account, signed in through the engine (the phone stays signed in as the first).</summary>
         private JInnerUser Bob()
         {
             var reply = StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, DataType.InnerLogDataType);
@@ -98,7 +120,7 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string hi = "hi " + Guid.NewGuid().ToString("N").Substring(0, 6), reply = "re " + hi;
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", hi);
                 OpenBobFromFans(phone, bob);
@@ -115,7 +137,7 @@ namespace CyneRel.Tests.Pages
         public void MentionAndRecommendAUserFromTheProfile()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 OpenBobFromFans(phone, bob);
                 phone.Do("appbar 1");
@@ -132,7 +154,7 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string text = "share " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "friendships/create", "uid", phone.User.Uid);
                 phone.Post(text);
@@ -152,23 +174,23 @@ namespace CyneRel.Tests.Pages
         [Fact] // 36
         public void ChangeTheAvatarWithAChosenPhoto()
         {
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
-                string before = phone.Get("users/show?uid=" + phone.User.Uid);
+                Func<string> avatar = () => System.Text.RegularExpressions.Regex.Match(phone.Get("users/show?uid=" + phone.User.Uid), "\"profile_image_url\":\"([^\"]*)\"").Groups[1].Value;
+                string before = avatar();
                 var jpeg = new System.IO.MemoryStream();
                 PhoneHost.Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(16, 16), jpeg, 16, 16, 0, 90));
                 jpeg.Position = 0;
                 Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = jpeg, OriginalFileName = "me.jpg" });
                 phone.Do("menu 1", "tap btnEditHead");
-                _out.WriteLine(phone.Do("show"));
-                phone.Until(() => phone.Get("users/show?uid=" + phone.User.Uid) != before, "a new avatar on the server");
+                phone.Until(() => avatar() != before, "a new avatar on the server");
             }
         }
 
         [Fact] // 32
         public void RecordAndSendAVoiceMessage()
         {
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
                 phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
@@ -187,7 +209,7 @@ namespace CyneRel.Tests.Pages
         public void RemoveAFollowerFromTheirProfile()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 OpenBobFromFans(phone, bob);
                 phone.Menu("Remove follower");
@@ -199,17 +221,17 @@ namespace CyneRel.Tests.Pages
         public void ConversationListOpensAndDeletesAConversation()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", "list me");
                 Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
-                _out.WriteLine(phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0]"));
+                phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0] bob");
                 phone.Do("tap lbxContacts[0] bob");
-                _out.WriteLine(phone.ShowUntil("page /View/DirectMessageView.xaml"));
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Until(() => Messages(phone).Contains("list me"), "the conversation");
                 phone.Do("back");
                 HoldMenu(phone, "lbxContacts", 0, Languages.TalnenexLanguages.Delete);
-                _out.WriteLine(phone.Do("show"));
-                _out.WriteLine(phone.Get("direct_messages/user_list"));
+                phone.Until(() => !phone.Get("direct_messages/user_list").Contains("\"bob\""), "the conversation gone from the server");
             }
         }
 
@@ -217,18 +239,18 @@ namespace CyneRel.Tests.Pages
         public void StartAChatWithAFanFoundBySearch()
         {
             var bob = Bob();
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 As(bob, "friendships/create", "uid", phone.User.Uid);
                 Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.NavigateToContactViewCommand.Execute(null); return 0; });
                 phone.ShowUntil("page /View/Message/ContactUserView.xaml");
                 phone.Do("appbar 1");
-                _out.WriteLine(phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0]"));
+                phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0] (bob)");
                 phone.Do("type tbxKeyword bo", "tap btnSearchInFans");
-                _out.WriteLine(phone.ShowUntil("page /View/SearchFansView.xaml", "lbxFans[0]"));
+                phone.ShowUntil("page /View/SearchFansView.xaml", "lbxFans[0] (bob)");
                 phone.Do("tap lbxFans[0] bob");
-                _out.WriteLine(phone.ShowUntil("page /View/DirectMessageView.xaml"));
-                _out.WriteLine(phone.Errors);
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                Assert.Equal(bob.Uid, Host.OnUI(() => VM<DirectMessageViewModel>(phone).SelectUser.Id));
             }
         }
 
@@ -237,15 +259,15 @@ namespace CyneRel.Tests.Pages
         {
             var bob = Bob();
             string group = "g" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 phone.PostForm("friendships/create", "uid", bob.Uid);
                 OpenBobFromFans(phone, bob);
                 phone.ShowUntil("appbar 2: " + Languages.TalnenexLanguages.SelectGroup);
                 phone.Do("appbar 2");
-                _out.WriteLine(phone.ShowUntil("dialog EditGroupView"));
+                phone.ShowUntil("dialog EditGroupView");
                 phone.Do("tap btnCreateGroup");
-                _out.WriteLine(phone.ShowUntil("dialog CreateGroupView"));
+                phone.ShowUntil("dialog CreateGroupView");
                 phone.Do("type username " + group, "tap btnSave");
                 phone.ShowUntil("dialog EditGroupView", "[x] " + group);
                 phone.Do("tap btnSave");
@@ -254,20 +276,29 @@ namespace CyneRel.Tests.Pages
         }
 
         [Fact] // 44
-        public void RenameAGroupFromTheContactsTab()
+        public void AddAMemberAndRenameAGroupFromTheContactsTab()
         {
             var bob = Bob();
             string group = "h" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (var phone = new SignedInPhone(_server))
+            using (var phone = Phone())
             {
                 phone.PostForm("friendships/create", "uid", bob.Uid);
-                _out.WriteLine(phone.PostForm("groups/create", "name", group));
-                phone.Do("tap mainPivot[2]");
-                _out.WriteLine(phone.Do("show"));
-                phone.Do("tap btn_update");
-                System.Threading.Thread.Sleep(2000);
-                _out.WriteLine(phone.Do("show"));
-                _out.WriteLine(phone.Errors);
+                phone.PostForm("groups/create", "name", group);
+                string renamed = group + "x";
+                string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
+                string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
+                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group);
+                phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);
+                phone.Do("appbar 0");
+                phone.ShowUntil("page /View/UserGroupEditView.xaml", "tbGroupName: [" + group + "]");
+                phone.Do("tap btnAddUser");
+                string users = phone.ShowUntil("page /View/UserGroupSelectView.xaml", "bob");
+                row = users.Split('\n').First(l => l.Contains("lbxGroups[") && l.Contains("bob"));
+                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " bob");
+                phone.Until(() => phone.Get("groups").Contains("\"name\":\"" + group + "\",\"mode\":\"private\",\"member_count\":\"1\""), "bob in the group on the server");
+                phone.ShowUntil("page /View/UserGroupEditView.xaml", "lbxGroupUsers[0] bob");
+                phone.Do("type tbGroupName " + renamed, "back");
+                phone.Until(() => phone.Get("groups").Contains("\"" + renamed + "\""), "the new name on the server");
             }
         }
     }
