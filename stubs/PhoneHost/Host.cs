@@ -257,6 +257,7 @@ namespace PhoneHost
             Closed = true;
             UI.Invoke(() =>
             {
+                Frame.RaiseLeavingApp();
                 PhoneApplicationService.Current.RaiseClosing();
                 App.RaiseExit();
             });

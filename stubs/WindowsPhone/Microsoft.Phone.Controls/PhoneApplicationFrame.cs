@@ -21,6 +21,14 @@ namespace Microsoft.Phone.Controls
         public event EventHandler Unobscured;
         public event EventHandler<CancelEventArgs> BackKeyPress;
 
+        /// <summary>Host hook (not phone API): the app closes. As on the phone, its page is first left for
+        /// outside (OnNavigatedFrom, going back to app://external/).</summary>
+        public void RaiseLeavingApp()
+        {
+            var page = Content as Page;
+            if (page != null) page.InternalNavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null, new Uri("app://external/"), System.Windows.Navigation.NavigationMode.Back, true));
+        }
+
         /// <summary>Host hook (not phone API): the user presses the back key. The page may cancel it;
         /// otherwise the frame goes back. Returns false when there is nothing to go back to (the
         /// phone would close the app).</summary>
