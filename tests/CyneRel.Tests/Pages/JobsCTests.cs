@@ -192,6 +192,7 @@ namespace CyneRel.Tests.Pages
         {
             using (var phone = Phone())
             {
+                As(phone.User, "friendships/destroy", "uid", "2004287405"); // not following: no group button in the app bar
                 phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
                 phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
                 phone.Do("appbar 2");

@@ -29,9 +29,11 @@ namespace CyneRel.Tests.Pages
             User = server.SignIn();
             PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
             PersistData.AddOrUpdateValue("MaxLoginCount", -1); // the rate prompt: "never"
-            // a fresh phone per test: the address book database is opened for the account (as after a sign-in),
+            // a fresh phone per test: an empty address book database is opened for the account (as after a sign-in),
             // and the locator caches the first app's view models in a static
             CyneRel.Model.UserAccount.CurrentUser = User;
+            using (var book = new NetDefine.AddessBookDataContext("Data Source=isostore:/" + User.Uid + NetDefine.AddessBookDataContext.DBName))
+                if (book.DatabaseExists()) book.DeleteDatabase(); // a fresh phone has no address book yet
             CyneRel.Service.AddressBookService.Clear();
             typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // and a send queue that runs again (the last app's quit stopped it; a phone starts a new process)
