@@ -206,26 +206,12 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        /// <summary>The send-only worker stops for good on the exit of the first app that used it; a phone
-        /// starts a new process, so here it runs again for this app.</summary>
-        private static void FreshSendOnlyWorker()
-        {
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
-            var type = typeof(CyneRel.Service.VerifyRequestService);
-            type.GetField("_exiting", flags).SetValue(null, false);
-            if (!((System.Threading.Thread)type.GetField("_thread", flags).GetValue(null)).IsAlive)
-                new System.Threading.Thread(() => type.GetMethod("WorkerThreadProc", flags).Invoke(null, new object[] { null })) { IsBackground = true }.Start();
-            object queue = type.GetField("_syncQueue", flags).GetValue(null);
-            lock (queue) System.Threading.Monitor.PulseAll(queue); // nor does it wait on a reply to the last app
-        }
-
         [Fact] // 20
         public void QuickPostASharedPicture()
         {
             using (var phone = new SignedInPhone(_server))
             {
                 string text = Unique("shared picture");
-                FreshSendOnlyWorker();
                 using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
                     library.SavePicture("shared.jpg", Jpeg());
                 // the Photos hub's share opens the app on the composer with the picture's token

@@ -21,30 +21,7 @@ namespace CyneRel.Tests.Pages
             _server = server;
         }
 
-        private static System.Threading.Thread _worker;
-
-        /// <summary>
-        /// A signed-in phone, after undoing what an earlier app in this process left in statics (on
-        /// the phone each start is a new process): the verified-request worker stops on the first
-        /// app's Exit or waits on the last app's reply, and an address book request cut off by a
-        /// quit stays "requesting".
-        /// </summary>
-        private SignedInPhone Phone()
-        {
-            var phone = new SignedInPhone(_server);
-            const System.Reflection.BindingFlags S = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
-            var verify = typeof(CyneRel.Service.VerifyRequestService);
-            verify.GetField("_exiting", S).SetValue(null, false);
-            if (!((System.Threading.Thread)verify.GetField("_thread", S).GetValue(null)).IsAlive && (_worker == null || !_worker.IsAlive))
-            {
-                _worker = new System.Threading.Thread(() => verify.GetMethod("WorkerThreadProc", S).Invoke(null, new object[] { null })) { IsBackground = true };
-                _worker.Start();
-            }
-            object queue = verify.GetField("_syncQueue", S).GetValue(null);
-            lock (queue) System.Threading.Monitor.PulseAll(queue); // nor does it wait on a reply to the last app
-            typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
-            return phone;
-        }
+        private SignedInPhone Phone() { return new SignedInPhone(_server); }
 
         private static T VM<T>(SignedInPhone phone) where T : class
         {

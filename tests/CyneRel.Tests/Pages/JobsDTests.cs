@@ -24,9 +24,6 @@ namespace CyneRel.Tests.Pages
         public JobsDTests(StubServerFixture server)
         {
             _server = server;
-            // A phone runs one app a process: pages of the apps that ran before in this process still
-            // listen on the static messenger, and their view models would take this app's replies.
-            ((System.Collections.IList)typeof(JalvabexUI.Messaging.Messenger).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(JalvabexUI.Messaging.Messenger.Default)).Clear();
         }
 
         private static MainUserViewModel Main

@@ -19,6 +19,7 @@ namespace CyneRel.Tests.Pages
         public readonly Host Host;
         public readonly JInnerUser User;
         private readonly StubServerFixture _server;
+        private static Thread _worker;
 
         public SignedInPhone(StubServerFixture server)
         {
@@ -36,6 +37,21 @@ namespace CyneRel.Tests.Pages
             typeof(CyneRel.ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // and a send queue that runs again (the last app's quit stopped it; a phone starts a new process)
             typeof(CyneRel.Service.RequestQueue).GetField("isStopped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            // pages of the apps that ran before still listen on the static messenger
+            ((System.Collections.IList)typeof(JalvabexUI.Messaging.Messenger).GetField("_registrations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(JalvabexUI.Messaging.Messenger.Default)).Clear();
+            // the verified-request worker stops on the first app's exit or waits on the last app's reply, and an
+            // address book request cut off by a quit stays "requesting"
+            const System.Reflection.BindingFlags S = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var verify = typeof(CyneRel.Service.VerifyRequestService);
+            verify.GetField("_exiting", S).SetValue(null, false);
+            if (!((Thread)verify.GetField("_thread", S).GetValue(null)).IsAlive && (_worker == null || !_worker.IsAlive))
+            {
+                _worker = new Thread(() => verify.GetMethod("WorkerThreadProc", S).Invoke(null, new object[] { null })) { IsBackground = true };
+                _worker.Start();
+            }
+            object queue = verify.GetField("_syncQueue", S).GetValue(null);
+            lock (queue) Monitor.PulseAll(queue);
+            typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
             Host = Host.Start(server.ServerUri);
             Host.App.UnhandledException += (s, e) => { lock (_errors) _errors.Add(e.ExceptionObject.ToString()); };
         }
