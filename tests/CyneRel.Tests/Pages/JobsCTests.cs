@@ -164,7 +164,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact(Skip = "passes alone (dotnet test --filter JobsCTests); in the full run an earlier in-process app still holds state this job needs")] // 32
+        [Fact] // 32
         public void RecordAndSendAVoiceMessage()
         {
             using (var phone = Phone())
@@ -253,7 +253,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact(Skip = "passes alone (dotnet test --filter JobsCTests); in the full run an earlier in-process app still holds state this job needs")] // 44
+        [Fact] // 44
         public void AddAMemberAndRenameAGroupFromTheContactsTab()
         {
             var bob = Bob();
