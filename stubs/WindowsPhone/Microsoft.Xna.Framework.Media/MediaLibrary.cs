@@ -61,5 +61,11 @@ namespace Microsoft.Xna.Framework.Media
         }
 
         public void Dispose() { }
+
+        public Picture GetPictureFromToken(string token)
+        {
+            int slash = token.IndexOf('/');
+            return new Picture(new PictureAlbum(token.Substring(0, slash), null), token.Substring(slash + 1));
+        }
     }
 }

@@ -160,5 +160,7 @@ namespace System.Windows.Controls
 
         protected virtual void OnGotFocus(RoutedEventArgs e) { }
         protected virtual void OnLostFocus(RoutedEventArgs e) { }
+
+        protected virtual void OnManipulationDelta(System.Windows.Input.ManipulationDeltaEventArgs e) { }
     }
 }

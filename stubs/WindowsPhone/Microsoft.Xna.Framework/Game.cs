@@ -1,5 +1,5 @@
 // Stands in for the phone runtime (XNA Framework on Windows Phone 7.1): Microsoft.Xna.Framework.Game.
-// Added by the pages-start branch: the app calls new Game().Exit() to end itself (App.Quit).
+// The app calls new Game().Exit() to end itself (App.Quit).
 using System;
 
 namespace Microsoft.Xna.Framework

@@ -1,5 +1,5 @@
 // Stands in for the phone toolkit (Silverlight for Windows Phone Toolkit): VisualTreeExtensions.
-// Added by the pages-start branch: MainUserView reads the pivot's descendants.
+// MainUserView reads the pivot's descendants.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
