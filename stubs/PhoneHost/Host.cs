@@ -55,6 +55,14 @@ namespace PhoneHost
             HttpClient.DefaultProxy = new WebProxy(root) { BypassProxyOnLocal = true };
         }
 
+        /// <summary>Puts a contact "NAME:NUMBER" in the phone's address book, as PhoneHost's --contact does.</summary>
+        public static void UseContact(string spec)
+        {
+            int colon = spec.LastIndexOf(':');
+            if (colon <= 0) throw new ArgumentException("expected NAME:NUMBER, got " + spec);
+            Microsoft.Phone.UserData.Contacts.Add(spec.Substring(0, colon), spec.Substring(colon + 1));
+        }
+
         /// <summary>Starts the app as the phone does on a tap of its tile, and waits for the first page.</summary>
         public static Host Start(string serverUri = null)
         {

@@ -1,5 +1,6 @@
 // Stands in for the phone's start of the app (not phone API): the PhoneHost program.
-//   dotnet PhoneHost.dll [--server http://127.0.0.1:PORT/2/]
+//   dotnet PhoneHost.dll [--server http://127.0.0.1:PORT/2/] [--contact NAME:NUMBER ...]
+// (--contact puts a contact in the phone's address book; repeatable)
 // starts CyneRel and reads commands on standard input, one a line:
 //   tap NAME | tap NAME[i] [WORD] | type NAME TEXT | appbar N | menu N | back | show | quit
 // and prints "> " whenever it waits for the next one (the screen has settled).
@@ -15,6 +16,7 @@ namespace PhoneHost
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else if (args[i] == "--contact" && i + 1 < args.Length) Host.UseContact(args[++i]);
                 else
                 {
                     Console.Error.WriteLine("usage: PhoneHost [--server URL]");

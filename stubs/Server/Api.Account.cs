@@ -19,6 +19,7 @@ namespace StubServer
             foreach (Route r in SquareRoutes()) yield return r;
             foreach (Route r in MiscRoutes()) yield return r;
             foreach (Route r in MapRoutes()) yield return r;
+            foreach (Route r in ContactRoutes()) yield return r;
         }
 
         static Route R(string path, Access access, Func<Req, Reply> handle, string host = null)

@@ -1,10 +1,12 @@
 // Stands in for the service's servers: an ASP.NET Core minimal app that answers every request
 // the client sends, with its data in memory.
 //   dotnet Server.dll --urls http://127.0.0.1:PORT --user NAME:PASSWORD [--user ...] [--new-user NAME:PASSWORD]
+//                     [--mobile NAME:NUMBER ...]
 // --user seeds an account that signs in with that password; --new-user one that must still be
 // activated. The API answers under any path prefix (the app's server_uri is http://127.0.0.1:PORT/2/);
 // the fixed plain-HTTP hosts (emoticons, mobile-binding check, push, message attachments) arrive
 // through the proxy setting as absolute-form requests and are routed by Host and path.
+// --mobile gives a seeded account a bound mobile number (the address book finds it by that number).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +39,7 @@ namespace StubServer
         public static void Main(string[] args)
         {
             var rest = new List<string>();
+            var mobiles = new List<string>();
             for (int k = 0; k < args.Length; k++)
             {
                 if ((args[k] == "--user" || args[k] == "--new-user") && k + 1 < args.Length)
@@ -46,7 +49,15 @@ namespace StubServer
                     if (colon <= 0) throw new ArgumentException("expected NAME:PASSWORD, got " + spec);
                     Store.AddUser(spec.Substring(0, colon), spec.Substring(colon + 1), args[k - 1] == "--user");
                 }
+                else if (args[k] == "--mobile" && k + 1 < args.Length) mobiles.Add(args[++k]);
                 else rest.Add(args[k]);
+            }
+            foreach (string spec in mobiles)
+            {
+                int colon = spec.IndexOf(':');
+                User u = colon > 0 ? Store.ByName(spec.Substring(0, colon)) : null;
+                if (u == null) throw new ArgumentException("expected NAME:NUMBER of a seeded user, got " + spec);
+                u.Mobile = spec.Substring(colon + 1);
             }
             Store.Seed();
             foreach (User u in Store.Users.Values.ToList())

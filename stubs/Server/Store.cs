@@ -24,6 +24,8 @@ namespace StubServer
         public string Email = "";
         public string Birth = "";
         public string Mobile = "";
+        /// <summary>The last address book the user uploaded: contact name and phone number.</summary>
+        public List<KeyValuePair<string, string>> AddressBook = new List<KeyValuePair<string, string>>();
         public bool Verified;
         public DateTimeOffset Created = DateTimeOffset.Now;
         public byte[] Avatar;

@@ -1,6 +1,9 @@
 using System.Collections.ObjectModel;
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Windows;
 using Microsoft.Phone.Tasks;
+using Microsoft.Phone.UserData;
 using JalvabexUI.Command;
 using JalvabexUI.Sevices;
 using JalvabexUI.ViewModel;
@@ -20,8 +23,17 @@ namespace CyneRel.ViewModel
     /// </summary>
     public class AddressbookViewModel : ViewModelBase
     {
+        /// <summary>
+        /// The phone's contacts are written here as a vCard file for the upload.
+        /// </summary>
+        const string VcardFile = "contacts.vcf";
         private bool _isSyncing;
+        /// <summary>
+        /// The engine of the running sync; null once it is cancelled, so its late replies are dropped.
+        /// </summary>
+        NetEngine _engine;
         DelegateCommand _refreshCommand;
+        DelegateCommand _cancelCommand;
         DelegateCommand<PhoneUser> _followCommand;
         DelegateCommand<PhoneUser> _smsInviteCommand;
 
@@ -49,6 +61,22 @@ namespace CyneRel.ViewModel
             get
             {
                 return _refreshCommand ?? (_refreshCommand = new DelegateCommand(Refresh));
+            }
+        }
+
+        public DelegateCommand CancelCommand
+        {
+            get
+            {
+                return _cancelCommand ?? (_cancelCommand = new DelegateCommand(() =>
+                {
+                    if (_engine != null)
+                    {
+                        _engine.NetStopRequest();
+                        _engine = null;
+                    }
+                    IsSyncing = false;
+                }));
             }
         }
 
@@ -89,6 +117,10 @@ namespace CyneRel.ViewModel
             }
         }
 
+        /// <summary>
+        /// Reads the phone's contacts, uploads them as a vCard file (UPLOAD_VCARD) and lists what the
+        /// server matched with accounts (GET_CONTACTS).
+        /// </summary>
         private void Refresh()
         {
             if (IsSyncing)
@@ -96,11 +128,64 @@ namespace CyneRel.ViewModel
                 return;
             }
             IsSyncing = true;
-            NetEngine engine = new NetEngine();
+            NetEngine engine = _engine = new NetEngine();
+            var phoneContacts = new Microsoft.Phone.UserData.Contacts();
+            phoneContacts.SearchCompleted += (sender, e) =>
+            {
+                if (engine != _engine)
+                {
+                    return;
+                }
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                using (StreamWriter writer = new StreamWriter(store.CreateFile(VcardFile)))
+                {
+                    foreach (Contact contact in e.Results)
+                    {
+                        writer.WriteLine("BEGIN:VCARD");
+                        writer.WriteLine("VERSION:3.0");
+                        writer.WriteLine("FN:" + contact.DisplayName);
+                        foreach (ContactPhoneNumber number in contact.PhoneNumbers)
+                        {
+                            writer.WriteLine("TEL:" + number.PhoneNumber);
+                        }
+                        writer.WriteLine("END:VCARD");
+                    }
+                }
+                engine.insideCallBack = (type, isSuccess, response, state) =>
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(() =>
+                    {
+                        if (engine != _engine)
+                        {
+                            return;
+                        }
+                        if (isSuccess)
+                        {
+                            GetContacts(engine);
+                            return;
+                        }
+                        _engine = null;
+                        IsSyncing = false;
+                        ErrorHandler.DisplayError(response, type);
+                        InformCallbackCompleted();
+                    });
+                };
+                engine.NetRequest(ServiceType.UPLOAD_VCARD, new UploadVcardArg { VcardFilePath = VcardFile }, DataType.JSON);
+            };
+            phoneContacts.SearchAsync(string.Empty, FilterKind.None, null);
+        }
+
+        private void GetContacts(NetEngine engine)
+        {
             engine.insideCallBack = (type, isSuccess, response, state) =>
             {
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
+                    if (engine != _engine)
+                    {
+                        return;
+                    }
+                    _engine = null;
                     IsSyncing = false;
                     ContactRes res = response as ContactRes;
                     if (!isSuccess)
