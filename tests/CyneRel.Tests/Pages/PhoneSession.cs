@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 
@@ -18,7 +19,7 @@ namespace CyneRel.Tests.Pages
         private readonly StringBuilder _out = new StringBuilder();
         private volatile bool _exited;
 
-        public PhoneSession(string serverUri)
+        public PhoneSession(string serverUri, params string[] options)
         {
             _store = Path.Combine(Path.GetTempPath(), "cynerel-phone-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_store);
@@ -26,7 +27,7 @@ namespace CyneRel.Tests.Pages
             {
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
             };
-            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll"), "--server", serverUri })
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll"), "--server", serverUri }.Concat(options))
                 start.ArgumentList.Add(arg);
             start.Environment["XDG_DATA_HOME"] = _store;
             _host = Process.Start(start);

@@ -61,7 +61,12 @@ namespace CyneRel.Tests.Pages
         /// <summary>Job 2 from a fresh phone: square, sign-in page, the seeded account, the home timeline.</summary>
         internal static PhoneSession SignedIn(StubServerFixture server)
         {
-            var phone = new PhoneSession(server.ServerUri);
+            return SignedIn(new PhoneSession(server.ServerUri));
+        }
+
+        /// <summary>The same on a phone just started (e.g. with options of its own).</summary>
+        internal static PhoneSession SignedIn(PhoneSession phone)
+        {
             try
             {
                 phone.ShowUntil("page /View/WeiboSquareView.xaml");
