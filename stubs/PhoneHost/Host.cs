@@ -18,6 +18,7 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using JalvabexUI.PromptControl;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Controls.Primitives;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
 using Utils;
@@ -331,7 +332,7 @@ namespace PhoneHost
 
         static bool IsList(UIElement el)
         {
-            return (el is ItemsControl && !(el is Pivot) && !(el is Selector && !(el is ListBox))) || el is LongListSelector;
+            return (el is ItemsControl && !(el is Pivot)) || el is LongListSelector || el is LoopingSelector;
         }
 
         // ---- the screen as text ----
@@ -449,7 +450,13 @@ namespace PhoneHost
             var button = el as ButtonBase;
             if (button != null) return "(" + ContentText(button.Content) + ")" + (button.IsEnabled ? "" : " disabled");
             var picker = el as Selector;
-            if (picker != null && !(picker is ListBox)) return "< " + ContentText(picker.SelectedItem) + " >";
+            if (picker != null && !(picker is ListBox))
+            {
+                var shown = picker.ItemContainerGenerator.ContainerFromItem(picker.SelectedItem) as UIElement;
+                return "< " + (shown != null ? ItemText(shown) : "") + " >";
+            }
+            var looping = el as LoopingSelector;
+            if (looping != null) return "< " + Templated(looping.DataSource == null ? null : looping.DataSource.SelectedItem, looping.ItemTemplate) + " >";
             var pivot = el as Pivot;
             if (pivot != null)
             {
@@ -465,6 +472,15 @@ namespace PhoneHost
         static string InlineText(IEnumerable<Inline> inlines)
         {
             return string.Concat(inlines.Select(i => i is Run ? ((Run)i).Text : i is Span ? InlineText(((Span)i).Inlines) : ""));
+        }
+
+        /// <summary>An item as the item template shows it.</summary>
+        static string Templated(object item, DataTemplate template)
+        {
+            var view = template == null || item == null || item is UIElement ? null : template.LoadContent() as FrameworkElement;
+            if (view == null) return ContentText(item);
+            view.DataContext = item;
+            return ItemText(view);
         }
 
         static string ContentText(object content)

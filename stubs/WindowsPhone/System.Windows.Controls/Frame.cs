@@ -7,7 +7,7 @@ namespace System.Windows.Controls
     /// <summary>Holds the current page as Content; navigation as NavigationService says.</summary>
     public partial class Frame : ContentControl
     {
-        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(Uri), typeof(Frame), new PropertyMetadata(null));
+        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(Uri), typeof(Frame), new PropertyMetadata(null, OnSourceChanged));
         public static readonly DependencyProperty UriMapperProperty = DependencyProperty.Register("UriMapper", typeof(UriMapperBase), typeof(Frame), new PropertyMetadata(null));
 
         readonly NavigationService service;
@@ -33,6 +33,14 @@ namespace System.Windows.Controls
         public void GoForward() { service.GoForward(); }
         public void StopLoading() { service.StopLoading(); }
         public JournalEntry RemoveBackEntry() { return service.RemoveBackEntry(); }
+
+        /// <summary>Source set from code navigates there (a navigation sets it to the page it shows).</summary>
+        static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var frame = (Frame)d;
+            var uri = e.NewValue as Uri;
+            if (uri != null && !Equals(uri, frame.service.CurrentSource)) frame.service.Navigate(uri);
+        }
 
         internal void SetContentFromNavigation(object content, Uri uri)
         {

@@ -13,8 +13,19 @@ namespace System.Windows
 
         public IList<ResourceDictionary> MergedDictionaries { get { return merged ?? (merged = new List<ResourceDictionary>()); } }
 
-        /// <summary>Where the dictionary was loaded from; the XAML loader fills it.</summary>
-        public Uri Source { get; set; }
+        internal Uri source;
+
+        /// <summary>Where the dictionary was loaded from. Set from code, it loads that XAML into the
+        /// dictionary, as the XAML loader does for a Source attribute.</summary>
+        public Uri Source
+        {
+            get { return source; }
+            set
+            {
+                source = value;
+                if (value != null) WindowsPhone.Xaml.XamlLoader.LoadDictionary(this, value);
+            }
+        }
 
         public object this[object key]
         {

@@ -247,6 +247,13 @@ namespace WindowsPhone.Xaml
             return setter;
         }
 
+        /// <summary>A dictionary whose Source is set from code: relative sources are read from the app's assembly.</summary>
+        internal static void LoadDictionary(ResourceDictionary rd, Uri uri)
+        {
+            var app = Application.Current;
+            new XamlLoader(null, app != null ? app.GetType().Assembly : null, null).LoadDictionary(rd, uri.OriginalString);
+        }
+
         void LoadDictionary(ResourceDictionary rd, string source)
         {
             var uri = new Uri(source, UriKind.RelativeOrAbsolute);
@@ -270,7 +277,7 @@ namespace WindowsPhone.Xaml
                     if (obj != null) loader.AddToCollection(rd, obj, child);
                 }
             }
-            rd.Source = uri;
+            rd.source = uri;
         }
 
         // ---------------------------------------------------------------- attributes
