@@ -70,10 +70,10 @@ namespace CyneRel.Tests.Pages
                 string repost = Unique("jobs-a filtered out");
                 phone.PostForm("statuses/repost", "id", id, "status", repost);
                 phone.Do("appbar 1");
-                phone.ShowUntil("page /View/GroupPickerView.xaml");
-                // the user spins the left selector to "original"
-                Host.OnUI(() => { var c = VM<GroupPickerViewModel>(phone).CategoryCollection; c.SelectedItem = c.Items.First(x => x.Feature == "1"); return 0; });
-                phone.Do("appbar 0");
+                string orign = "] " + Languages.TalnenexLanguages.Talnenex_Orign;
+                // the user taps "original" on the left selector
+                string row = phone.ShowUntil("page /View/GroupPickerView.xaml", orign).Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("selectorLeft[") && l.EndsWith(orign));
+                phone.Do("tap " + row.Split(' ')[0], "appbar 0");
                 phone.ShowUntil("page /View/MainUserView.xaml");
                 phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == original), "the original post");
                 Assert.DoesNotContain(Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList()), s => s.Text == repost);

@@ -83,6 +83,8 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: CyneRel");
                 phone.Menu(TalnenexLanguages.ReportSpam);
                 phone.ShowUntil("page /View/ReportSpamView.xaml");
+                phone.Do("tap lp_spam[4]");
+                phone.ShowUntil("lp_spam: < " + Host.OnUI(() => VM<ReportSpamViewModel>(phone).SpamList[4].Name) + " >");
                 phone.Do("type tbxStatus " + Unique("spam"), "appbar 0");
                 phone.ShowUntil("toast: " + TalnenexLanguages.ReportSpamSucceed);
             }
