@@ -138,6 +138,9 @@ namespace PhoneHost
                 switch (cmd)
                 {
                     case "tap": Tap(rest); break;
+                    case "hold": Hold(rest); break;
+                    case "press": Press(rest, true); break;
+                    case "release": Press(rest, false); break;
                     case "type":
                         {
                             int s = rest.IndexOf(' ');
@@ -160,7 +163,7 @@ namespace PhoneHost
                         Quit();
                         return "";
                     default:
-                        return "unknown command: " + cmd + " (tap NAME, type NAME TEXT, appbar N, menu N, back, show, quit)\n";
+                        return "unknown command: " + cmd + " (tap NAME, hold NAME, press NAME, release NAME, type NAME TEXT, appbar N, menu N, back, show, quit)\n";
                 }
                 Settle();
                 return "";
@@ -173,8 +176,26 @@ namespace PhoneHost
         }
 
         /// <summary>tap NAME | tap NAME[i] | tap NAME[i] WORD: a named element, item i of a named list
-        /// (a pivot or picker: selects it), or an element inside that item named WORD or showing WORD.</summary>
+        /// (a pivot or picker: selects it), or the innermost element inside that item named WORD or
+        /// showing WORD. A tap is a touch: ManipulationStarted and ManipulationCompleted (no movement)
+        /// bubble from the element before its Tap (and a button's Click).</summary>
         public void Tap(string target)
+        {
+            UI.Invoke(() =>
+            {
+                var view = Target(target, false);
+                if (view == null) return;
+                Focus(view);
+                view.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs { ManipulationOrigin = FingerAt });
+                view.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt });
+                view.RaiseTap(Finger());
+            });
+        }
+
+        /// <summary>The element a finger aims at: NAME, item i of list NAME (hold: the part of it that
+        /// has a context menu), or the innermost element of that item named or showing WORD. Null
+        /// when NAME[i] selects a pivot or picker item.</summary>
+        UIElement Target(string target, bool hold)
         {
             string word = null;
             int sp = target.IndexOf(' ');
@@ -182,37 +203,73 @@ namespace PhoneHost
             int index = -1;
             int br = target.IndexOf('[');
             if (br > 0 && target.EndsWith("]")) { index = int.Parse(target.Substring(br + 1, target.Length - br - 2)); target = target.Substring(0, br); }
+            var el = Find(target);
+            if (!Shown(el)) throw new InvalidOperationException(target + " is not shown");
+            if (index < 0) return el;
+            if (el is Pivot) { ((Pivot)el).SelectedIndex = index; return null; }
+            if (el is Selector && !(el is ListBox)) { ((Selector)el).SelectedIndex = index; return null; }
+            var items = Items(el);
+            if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
+            UIElement item = items[index];
+            if (word == null)
+                return (hold ? Visuals(item).FirstOrDefault(v => ContextMenuService.GetContextMenu(v) != null) : null) ?? Visuals(item).Skip(1).FirstOrDefault() ?? item;
+            Func<UIElement, bool, FrameworkElement> match = (root, self) => Visuals(root).Skip(self ? 0 : 1).OfType<FrameworkElement>()
+                .FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || (Describe(f) ?? "").Trim() == word));
+            var view = match(item, true) ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
+            for (var inner = match(view, false); inner != null; inner = match(view, false)) view = inner;
+            return view;
+        }
+
+        /// <summary>hold NAME | hold NAME[i] [WORD]: a long press (Hold) on the element or item; with
+        /// WORD, then a tap on the item of the context menu that opened whose header shows WORD.</summary>
+        public void Hold(string target)
+        {
+            string word = null;
+            int sp = target.IndexOf(' ');
+            if (sp > 0) { word = target.Substring(sp + 1).Trim(); target = target.Substring(0, sp); }
             UI.Invoke(() =>
             {
-                var el = Find(target);
-                if (!Shown(el)) throw new InvalidOperationException(target + " is not shown");
-                if (index < 0)
-                {
-                    Focus(el);
-                    el.RaiseTap(Finger());
-                    return;
-                }
-                if (el is Pivot) { ((Pivot)el).SelectedIndex = index; return; }
-                if (el is Selector && !(el is ListBox)) { ((Selector)el).SelectedIndex = index; return; }
-                var items = Items(el);
-                if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
-                UIElement item = items[index];
-                var view = Visuals(item).Skip(1).FirstOrDefault() ?? item;
-                if (word != null)
-                {
-                    view = Visuals(item).OfType<FrameworkElement>().FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || Describe(f) == word))
-                        ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
-                }
-                Focus(view);
-                view.RaiseTap(Finger());
+                var view = Target(target, true);
+                if (view == null) throw new InvalidOperationException(target + " takes no hold");
+                view.RaiseHold(Finger());
+                if (word == null) return;
+                var item = OpenMenus().SelectMany(m => MenuItems(m)).FirstOrDefault(m => ContentText(m.Header).Trim() == word);
+                if (item == null) throw new InvalidOperationException("no context menu item '" + word + "'");
+                item.RaiseClick();
             });
+        }
+
+        /// <summary>press NAME / release NAME: a finger goes down on the element and stays
+        /// (ManipulationStarted), then lifts (ManipulationCompleted), as hold-to-talk wants.</summary>
+        public void Press(string target, bool down)
+        {
+            UI.Invoke(() =>
+            {
+                var view = Target(target, false);
+                if (view == null) throw new InvalidOperationException(target + " takes no press");
+                if (down) view.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs { ManipulationOrigin = FingerAt });
+                else view.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt });
+            });
+        }
+
+        /// <summary>The context menus now open on the screen (their owners are on it).</summary>
+        IEnumerable<ContextMenu> OpenMenus()
+        {
+            return Roots().SelectMany(r => Visuals(r)).Select(v => ContextMenuService.GetContextMenu(v)).Where(m => m != null && m.IsOpen).Distinct().ToList();
+        }
+
+        static IEnumerable<MenuItem> MenuItems(ContextMenu menu)
+        {
+            return menu.Items.OfType<MenuItem>().Where(m => m.Visibility == Visibility.Visible);
         }
 
         /// <summary>Nothing is laid out, so a tap lands where a finger aims: the middle of the 480x800 screen.</summary>
         static System.Windows.Input.GestureEventArgs Finger()
         {
-            return new System.Windows.Input.GestureEventArgs(new Point(240, 400));
+            return new System.Windows.Input.GestureEventArgs(FingerAt);
         }
+
+        static readonly Point FingerAt = new Point(240, 400);
 
         /// <summary>type NAME TEXT: the user focuses the box and types TEXT in place of what it held.</summary>
         public void Type(string name, string text)
@@ -346,6 +403,7 @@ namespace PhoneHost
             foreach (var p in Popup.OpenPopups)
                 if (p.Child != null) { sb.AppendLine("dialog " + p.Child.GetType().Name); Walk(p.Child, p.Child, sb); }
             if (page != null) Walk(page, page, sb);
+            foreach (var m in OpenMenus()) sb.AppendLine("context menu: " + string.Join(" | ", MenuItems(m).Select(i => ContentText(i.Header))));
             var bar = page == null ? null : page.ApplicationBar;
             if (bar != null && bar.IsVisible)
             {

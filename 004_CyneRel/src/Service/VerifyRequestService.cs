@@ -53,11 +53,15 @@ namespace CyneRel.Service
         }
 
         /// <summary>
-        /// The worker reads this flag only after it wakes from Wait.
+        /// The worker reads this flag only after it wakes from Wait, so the exit wakes it.
         /// </summary>
         private static void HandleApplicationExit(object sender, EventArgs e)
         {
             _exiting = true;
+            lock (_syncQueue)
+            {
+                Monitor.Pulse(_syncQueue);
+            }
         }
 
         public static void Request(RequestData data)
