@@ -158,7 +158,7 @@ namespace PhoneHost
                         break;
                     case "show":
                         Settle();
-                        return OnUI(() => Render(true));
+                        return rest.Length > 0 ? OnUI(() => ShowParts(rest)) : OnUI(() => Render(true));
                     case "quit":
                         Quit();
                         return "";
@@ -211,6 +211,9 @@ namespace PhoneHost
             var items = Items(el);
             if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
             UIElement item = items[index];
+            int part;
+            if (word != null && word.StartsWith("#") && int.TryParse(word.Substring(1), out part))
+                return Parts(item).ElementAtOrDefault(part) ?? throw new InvalidOperationException(target + "[" + index + "] has no part " + word);
             if (word == null)
                 return (hold ? Visuals(item).FirstOrDefault(v => ContextMenuService.GetContextMenu(v) != null) : null) ?? Visuals(item).Skip(1).FirstOrDefault() ?? item;
             Func<UIElement, bool, FrameworkElement> match = (root, self) => Visuals(root).Skip(self ? 0 : 1).OfType<FrameworkElement>()
@@ -218,6 +221,27 @@ namespace PhoneHost
             var view = match(item, true) ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
             for (var inner = match(view, false); inner != null; inner = match(view, false)) view = inner;
             return view;
+        }
+
+        /// <summary>The parts of a list item a finger can aim at: its texts and pictures, in order.</summary>
+        static List<FrameworkElement> Parts(UIElement item)
+        {
+            return Visuals(item).OfType<FrameworkElement>().Where(f => IsVisible(f, item) && (f is Image
+                || (f is TextBlock || f is TextBox || f is ButtonBase || f is RichTextBox) && !string.IsNullOrEmpty(Describe(f)))).ToList();
+        }
+
+        /// <summary>show NAME[i]: the parts of item i, numbered for tap NAME[i] #k (pictures show nothing else).</summary>
+        string ShowParts(string target)
+        {
+            int br = target.IndexOf('[');
+            if (br <= 0 || !target.EndsWith("]")) throw new InvalidOperationException("show NAME[i] shows the parts of a list item");
+            int index = int.Parse(target.Substring(br + 1, target.Length - br - 2));
+            var items = Items(Find(target.Substring(0, br)));
+            if (index >= items.Count) throw new InvalidOperationException(target.Substring(0, br) + " has " + items.Count + " items");
+            var parts = Parts(items[index]);
+            var sb = new StringBuilder();
+            for (int k = 0; k < parts.Count; k++) sb.AppendFormat("  {0} #{1} {2}", target, k, parts[k] is Image ? "(picture)" : Describe(parts[k])).AppendLine();
+            return sb.ToString();
         }
 
         /// <summary>hold NAME | hold NAME[i] [WORD]: a long press (Hold) on the element or item; with
@@ -233,7 +257,10 @@ namespace PhoneHost
                 if (view == null) throw new InvalidOperationException(target + " takes no hold");
                 view.RaiseHold(Finger());
                 if (word == null) return;
-                var item = OpenMenus().SelectMany(m => MenuItems(m)).FirstOrDefault(m => ContentText(m.Header).Trim() == word);
+                var opened = new List<ContextMenu>();
+                for (var e = view; e != null; e = System.Windows.Media.VisualTreeHelper.GetParent(e) as UIElement)
+                    if (ContextMenuService.GetContextMenu(e) != null && ContextMenuService.GetContextMenu(e).IsOpen) opened.Add(ContextMenuService.GetContextMenu(e));
+                var item = opened.SelectMany(m => MenuItems(m)).FirstOrDefault(m => ContentText(m.Header).Trim() == word);
                 if (item == null) throw new InvalidOperationException("no context menu item '" + word + "'");
                 item.RaiseClick();
             });
