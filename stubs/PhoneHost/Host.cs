@@ -1,7 +1,7 @@
 // Stands in for the phone's part in starting and using the app (not phone API): runs the UI thread
 // (the stand-in's dispatcher), creates CyneRel.App, raises Startup and Launching, navigates the frame
-// to the start page named in the app manifest, and then does what a user does (tap, type, app bar,
-// menu, back) and reads the screen back as text. PhoneHost's Program and the tests both use it.
+// to the start page named in the app manifest, and then does what a user does (tap, hold, press and release,
+// type, app bar, menu, back) and reads the screen back as text. PhoneHost's Program and the tests both use it.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -101,18 +101,6 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        /// <summary>The user holds the item's view and taps the item of its context menu with the header.</summary>
-        private static void HoldAndPick(UIElement row, string header)
-        {
-            var views = new System.Collections.Generic.List<UIElement> { row };
-            for (int i = 0; i < views.Count; i++)
-                for (int c = 0; c < System.Windows.Media.VisualTreeHelper.GetChildrenCount(views[i]); c++)
-                    if (System.Windows.Media.VisualTreeHelper.GetChild(views[i], c) is UIElement child) views.Add(child);
-            var owner = views.First(v => Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(v) != null);
-            owner.RaiseHold();
-            Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(owner).Items.OfType<Microsoft.Phone.Controls.MenuItem>().First(m => (string)m.Header == header).RaiseClick();
-        }
-
         [Fact] // 27, 23 (a comment)
         public void CommentsSentListMyCommentWhichIDelete()
         {
@@ -125,12 +113,8 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/Message/CommentView.xaml");
                 phone.Do("tap mainPivot[1]");
                 phone.Until(() => VM<CommentsViewModel>(phone).MyComments.Any(c => c.Text == comment), "my comment in the sent list");
-                Host.UI.Invoke(() =>
-                {
-                    var list = (System.Windows.Controls.ListBox)phone.Host.Find("lbxCommentsByMe");
-                    int i = VM<CommentsViewModel>(phone).MyComments.IndexOf(VM<CommentsViewModel>(phone).MyComments.First(c => c.Text == comment));
-                    HoldAndPick((UIElement)list.ItemContainerGenerator.ContainerFromIndex(i), TalnenexLanguages.Delete);
-                });
+                int i = Host.OnUI(() => VM<CommentsViewModel>(phone).MyComments.IndexOf(VM<CommentsViewModel>(phone).MyComments.First(c => c.Text == comment)));
+                phone.Do("hold lbxCommentsByMe[" + i + "] " + TalnenexLanguages.Delete);
                 phone.Until(() => !phone.Get("comments/by_me").Contains(comment), "the comment gone from the server");
             }
         }

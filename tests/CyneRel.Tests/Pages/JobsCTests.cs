@@ -54,19 +54,6 @@ namespace CyneRel.Tests.Pages
             phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: bob");
         }
 
-        /// <summary>Holds item i of a named list and picks the context menu item with that header.</summary>
-        private static void HoldMenu(SignedInPhone phone, string list, int i, string header)
-        {
-            PhoneHost.Host.UI.Invoke(() =>
-            {
-                var item = (System.Windows.UIElement)((System.Windows.Controls.ItemsControl)phone.Host.Find(list)).ItemContainerGenerator.ContainerFromIndex(i);
-                var owner = Descendants(item).First(e => Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(e) != null);
-                owner.RaiseHold();
-                Microsoft.Phone.Controls.ContextMenuService.GetContextMenu(owner).Items.OfType<Microsoft.Phone.Controls.MenuItem>().First(m => (m.Header as string) == header).RaiseClick();
-            });
-            phone.Host.Settle();
-        }
-
         /// <summary>A finger on the text shown in item i of a named list, away from the item's left edge (the avatar).</summary>
         private static void TapText(SignedInPhone phone, string list, int i, string text)
         {
@@ -175,10 +162,9 @@ namespace CyneRel.Tests.Pages
                 phone.Do("appbar 2");
                 phone.ShowUntil("page /View/DirectMessageView.xaml");
                 phone.Do("appbar 2"); // voice instead of text: the hold-to-talk panel
-                var recorder = Host.OnUI(() => phone.Host.Find("pan_Recorder"));
-                PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs()));
+                phone.Do("press pan_Recorder");
                 System.Threading.Thread.Sleep(1200);
-                PhoneHost.Host.UI.Invoke(() => recorder.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs()));
+                phone.Do("release pan_Recorder");
                 phone.Until(() => phone.Get("direct_messages/conversation?uid=2004287405").Contains("\"attachinfo\""), "a message with the recording attached on the server");
             }
         }
@@ -208,7 +194,7 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/DirectMessageView.xaml");
                 phone.Until(() => Messages(phone).Contains("list me"), "the conversation");
                 phone.Do("back");
-                HoldMenu(phone, "lbxContacts", 0, Languages.TalnenexLanguages.Delete);
+                phone.Do("hold lbxContacts[0] " + Languages.TalnenexLanguages.Delete);
                 phone.Until(() => !phone.Get("direct_messages/user_list").Contains("\"bob\""), "the conversation gone from the server");
             }
         }

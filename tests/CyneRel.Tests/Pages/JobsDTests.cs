@@ -77,12 +77,8 @@ namespace CyneRel.Tests.Pages
                     phone.ShowUntil("page /View/UserGroupView.xaml", Bob);
                     phone.Do("back");
                     int row = Row(phone, "lls_contacts", Bob);
-                    Host.OnUI(() =>
-                    {
-                        var item = Descendants(phone.Host.Find("lls_contacts")).OfType<System.Windows.Controls.StackPanel>().First().Children[row];
-                        Descendants(item).OfType<System.Windows.Controls.Image>().Last().RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs());
-                        return 0;
-                    });
+                    string icon = phone.Do("show lls_contacts[" + row + "]").Split('\n').Last(l => l.EndsWith("(picture)")).Trim().Split(' ')[1];
+                    phone.Do("press lls_contacts[" + row + "] " + icon, "release lls_contacts[" + row + "] " + icon); // the chat icon
                     phone.ShowUntil("page /View/DirectMessageView.xaml");
                     phone.Do("back");
                 }
@@ -92,13 +88,6 @@ namespace CyneRel.Tests.Pages
                     phone.PostForm("friendships/destroy", "screen_name", Bob);
                 }
             }
-        }
-
-        private static System.Collections.Generic.IEnumerable<DependencyObject> Descendants(DependencyObject root)
-        {
-            yield return root;
-            for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(root); i++)
-                foreach (var d in Descendants(System.Windows.Media.VisualTreeHelper.GetChild(root, i))) yield return d;
         }
 
         [Fact] // 46 (no mobile bound: the app asks to bind one and opens the binding page)
