@@ -192,10 +192,9 @@ namespace CyneRel.Tests.Pages
                 phone.Do("type tbIp " + _server.ServerUri, "tap btnAdd");
                 Assert.Contains(_server.ServerUri, new TalbeVo.NetEngine().GetServerList());
                 Assert.Contains("tbCurrent: " + _server.ServerUri, phone.Do("show"));
-                string other = _server.ServerUri.Replace("127.0.0.1", "localhost"); // picking a server: its row's text takes the tap
-                phone.Do("type tbIp " + other, "tap btnAdd", "tap lbServer[" + new TalbeVo.NetEngine().GetServerList().IndexOf(other) + "] " + other);
-                Assert.Contains("tbCurrent: " + other, phone.Do("show"));
-                phone.Do("tap lbServer[" + new TalbeVo.NetEngine().GetServerList().IndexOf(_server.ServerUri) + "] " + _server.ServerUri);
+                phone.Do("type tbIp " + _server.ServerUri.Replace("127.0.0.1", "localhost"), "tap btnAdd"); // current at once
+                phone.Do("tap lbServer[" + new TalbeVo.NetEngine().GetServerList().IndexOf(_server.ServerUri) + "] " + _server.ServerUri); // picked again: its row's text takes the tap
+                Assert.Contains("tbCurrent: " + _server.ServerUri, phone.Do("show"));
             }
         }
 
