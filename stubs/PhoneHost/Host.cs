@@ -1,7 +1,7 @@
 // Stands in for the phone's part in starting and using the app (not phone API): runs the UI thread
 // (the stand-in's dispatcher), creates CyneRel.App, raises Startup and Launching, navigates the frame
-// to the start page named in the app manifest, and then does what a user does (tap, type, app bar,
-// menu, back) and reads the screen back as text. PhoneHost's Program and the tests both use it.
+// to the start page named in the app manifest, and then does what a user does (tap, hold, press and release,
+// type, app bar, menu, back) and reads the screen back as text. PhoneHost's Program and the tests both use it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -147,6 +147,9 @@ namespace PhoneHost
                 switch (cmd)
                 {
                     case "tap": Tap(rest); break;
+                    case "hold": Hold(rest); break;
+                    case "press": Press(rest, true); break;
+                    case "release": Press(rest, false); break;
                     case "type":
                         {
                             int s = rest.IndexOf(' ');
@@ -164,12 +167,12 @@ namespace PhoneHost
                         break;
                     case "show":
                         Settle();
-                        return OnUI(() => Render(true));
+                        return rest.Length > 0 ? OnUI(() => ShowParts(rest)) : OnUI(() => Render(true));
                     case "quit":
                         Quit();
                         return "";
                     default:
-                        return "unknown command: " + cmd + " (tap NAME, type NAME TEXT, appbar N, menu N, back, show, quit)\n";
+                        return "unknown command: " + cmd + " (tap NAME, hold NAME, press NAME, release NAME, type NAME TEXT, appbar N, menu N, back, show, quit)\n";
                 }
                 Settle();
                 return "";
@@ -182,8 +185,26 @@ namespace PhoneHost
         }
 
         /// <summary>tap NAME | tap NAME[i] | tap NAME[i] WORD: a named element, item i of a named list
-        /// (a pivot or picker: selects it), or an element inside that item named WORD or showing WORD.</summary>
+        /// (a pivot or picker: selects it), or the innermost element inside that item named WORD or
+        /// showing WORD. A tap is a touch: ManipulationStarted and ManipulationCompleted (no movement)
+        /// bubble from the element before its Tap (and a button's Click).</summary>
         public void Tap(string target)
+        {
+            UI.Invoke(() =>
+            {
+                var view = Target(target, false);
+                if (view == null) return;
+                Focus(view);
+                view.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs { ManipulationOrigin = FingerAt });
+                view.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt });
+                view.RaiseTap(Finger());
+            });
+        }
+
+        /// <summary>The element a finger aims at: NAME, item i of list NAME (hold: the part of it that
+        /// has a context menu), or the innermost element of that item named or showing WORD. Null
+        /// when NAME[i] selects a pivot or picker item.</summary>
+        UIElement Target(string target, bool hold)
         {
             string word = null;
             int sp = target.IndexOf(' ');
@@ -191,37 +212,100 @@ namespace PhoneHost
             int index = -1;
             int br = target.IndexOf('[');
             if (br > 0 && target.EndsWith("]")) { index = int.Parse(target.Substring(br + 1, target.Length - br - 2)); target = target.Substring(0, br); }
+            var el = Find(target);
+            if (!Shown(el)) throw new InvalidOperationException(target + " is not shown");
+            if (index < 0) return el;
+            if (el is Pivot) { ((Pivot)el).SelectedIndex = index; return null; }
+            if (el is Selector && !(el is ListBox)) { ((Selector)el).SelectedIndex = index; return null; }
+            var items = Items(el);
+            if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
+            UIElement item = items[index];
+            int part;
+            if (word != null && word.StartsWith("#") && int.TryParse(word.Substring(1), out part))
+                return Parts(item).ElementAtOrDefault(part) ?? throw new InvalidOperationException(target + "[" + index + "] has no part " + word);
+            if (word == null)
+                return (hold ? Visuals(item).FirstOrDefault(v => ContextMenuService.GetContextMenu(v) != null) : null) ?? Visuals(item).Skip(1).FirstOrDefault() ?? item;
+            Func<UIElement, bool, FrameworkElement> match = (root, self) => Visuals(root).Skip(self ? 0 : 1).OfType<FrameworkElement>()
+                .FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || (Describe(f) ?? "").Trim() == word));
+            var view = match(item, true) ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
+            for (var inner = match(view, false); inner != null; inner = match(view, false)) view = inner;
+            return view;
+        }
+
+        /// <summary>The parts of a list item a finger can aim at: its texts and pictures, in order.</summary>
+        static List<FrameworkElement> Parts(UIElement item)
+        {
+            return Visuals(item).OfType<FrameworkElement>().Where(f => IsVisible(f, item) && (f is Image
+                || (f is TextBlock || f is TextBox || f is ButtonBase || f is RichTextBox) && !string.IsNullOrEmpty(Describe(f)))).ToList();
+        }
+
+        /// <summary>show NAME[i]: the parts of item i, numbered for tap NAME[i] #k (pictures show nothing else).</summary>
+        string ShowParts(string target)
+        {
+            int br = target.IndexOf('[');
+            if (br <= 0 || !target.EndsWith("]")) throw new InvalidOperationException("show NAME[i] shows the parts of a list item");
+            int index = int.Parse(target.Substring(br + 1, target.Length - br - 2));
+            var items = Items(Find(target.Substring(0, br)));
+            if (index >= items.Count) throw new InvalidOperationException(target.Substring(0, br) + " has " + items.Count + " items");
+            var parts = Parts(items[index]);
+            var sb = new StringBuilder();
+            for (int k = 0; k < parts.Count; k++) sb.AppendFormat("  {0} #{1} {2}", target, k, parts[k] is Image ? "(picture)" : Describe(parts[k])).AppendLine();
+            return sb.ToString();
+        }
+
+        /// <summary>hold NAME | hold NAME[i] [WORD]: a long press (Hold) on the element or item; with
+        /// WORD, then a tap on the item of the context menu that opened whose header shows WORD.</summary>
+        public void Hold(string target)
+        {
+            string word = null;
+            int sp = target.IndexOf(' ');
+            if (sp > 0) { word = target.Substring(sp + 1).Trim(); target = target.Substring(0, sp); }
             UI.Invoke(() =>
             {
-                var el = Find(target);
-                if (!Shown(el)) throw new InvalidOperationException(target + " is not shown");
-                if (index < 0)
-                {
-                    Focus(el);
-                    el.RaiseTap(Finger());
-                    return;
-                }
-                if (el is Pivot) { ((Pivot)el).SelectedIndex = index; return; }
-                if (el is Selector && !(el is ListBox)) { ((Selector)el).SelectedIndex = index; return; }
-                var items = Items(el);
-                if (index >= items.Count) throw new InvalidOperationException(target + " has " + items.Count + " items");
-                UIElement item = items[index];
-                var view = Visuals(item).Skip(1).FirstOrDefault() ?? item;
-                if (word != null)
-                {
-                    view = Visuals(item).OfType<FrameworkElement>().FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || Describe(f) == word))
-                        ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
-                }
-                Focus(view);
-                view.RaiseTap(Finger());
+                var view = Target(target, true);
+                if (view == null) throw new InvalidOperationException(target + " takes no hold");
+                view.RaiseHold(Finger());
+                if (word == null) return;
+                var opened = new List<ContextMenu>();
+                for (var e = view; e != null; e = System.Windows.Media.VisualTreeHelper.GetParent(e) as UIElement)
+                    if (ContextMenuService.GetContextMenu(e) != null && ContextMenuService.GetContextMenu(e).IsOpen) opened.Add(ContextMenuService.GetContextMenu(e));
+                var item = opened.SelectMany(m => MenuItems(m)).FirstOrDefault(m => ContentText(m.Header).Trim() == word);
+                if (item == null) throw new InvalidOperationException("no context menu item '" + word + "'");
+                item.RaiseClick();
             });
+        }
+
+        /// <summary>press NAME / release NAME: a finger goes down on the element and stays
+        /// (ManipulationStarted), then lifts (ManipulationCompleted), as hold-to-talk wants.</summary>
+        public void Press(string target, bool down)
+        {
+            UI.Invoke(() =>
+            {
+                var view = Target(target, false);
+                if (view == null) throw new InvalidOperationException(target + " takes no press");
+                if (down) view.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs { ManipulationOrigin = FingerAt });
+                else view.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt });
+            });
+        }
+
+        /// <summary>The context menus now open on the screen (their owners are on it).</summary>
+        IEnumerable<ContextMenu> OpenMenus()
+        {
+            return Roots().SelectMany(r => Visuals(r)).Select(v => ContextMenuService.GetContextMenu(v)).Where(m => m != null && m.IsOpen).Distinct().ToList();
+        }
+
+        static IEnumerable<MenuItem> MenuItems(ContextMenu menu)
+        {
+            return menu.Items.OfType<MenuItem>().Where(m => m.Visibility == Visibility.Visible);
         }
 
         /// <summary>Nothing is laid out, so a tap lands where a finger aims: the middle of the 480x800 screen.</summary>
         static System.Windows.Input.GestureEventArgs Finger()
         {
-            return new System.Windows.Input.GestureEventArgs(new Point(240, 400));
+            return new System.Windows.Input.GestureEventArgs(FingerAt);
         }
+
+        static readonly Point FingerAt = new Point(240, 400);
 
         /// <summary>type NAME TEXT: the user focuses the box and types TEXT in place of what it held.</summary>
         public void Type(string name, string text)
@@ -355,6 +439,7 @@ namespace PhoneHost
             foreach (var p in Popup.OpenPopups)
                 if (p.Child != null) { sb.AppendLine("dialog " + p.Child.GetType().Name); Walk(p.Child, p.Child, sb); }
             if (page != null) Walk(page, page, sb);
+            foreach (var m in OpenMenus()) sb.AppendLine("context menu: " + string.Join(" | ", MenuItems(m).Select(i => ContentText(i.Header))));
             var bar = page == null ? null : page.ApplicationBar;
             if (bar != null && bar.IsVisible)
             {
