@@ -55,8 +55,9 @@ namespace PhoneHost
             HttpClient.DefaultProxy = new WebProxy(root) { BypassProxyOnLocal = true };
         }
 
-        /// <summary>Starts the app as the phone does on a tap of its tile, and waits for the first page.</summary>
-        public static Host Start(string serverUri = null)
+        /// <summary>Starts the app as the phone does on a tap of its tile (or of a pinned tile, a toast, a share from the
+        /// Photos hub: startUri, PhoneHost's --start), and waits for the first page.</summary>
+        public static Host Start(string serverUri = null, string startUri = null)
         {
             if (serverUri != null) UseServer(serverUri);
             var host = new Host();
@@ -64,6 +65,7 @@ namespace PhoneHost
             lock (MessageBox.Shown) MessageBox.Shown.Clear();
             lock (ToastPrompt.Shown) ToastPrompt.Shown.Clear();
             TaskHost.ClearShown();
+            ShellTile.ClearChanged();
             UI.Invoke(() =>
             {
                 var type = System.Type.GetType(AppType, true);
@@ -71,7 +73,7 @@ namespace PhoneHost
                 host.App.RaiseStartup();
                 PhoneApplicationService.Current.RaiseLaunching();
                 host.Frame = (PhoneApplicationFrame)type.GetProperty("RootFrame").GetValue(host.App, null);
-                host.Frame.Navigate(new Uri(StartPage(), UriKind.Relative));
+                host.Frame.Navigate(new Uri(startUri ?? StartPage(), UriKind.Relative));
             });
             host.Settle();
             return host;
@@ -146,6 +148,9 @@ namespace PhoneHost
                         }
                     case "appbar": AppBar(int.Parse(rest), false); break;
                     case "menu": AppBar(int.Parse(rest), true); break;
+                    case "photo": Photo(rest); break;
+                    case "cancel": CancelChooser(); break;
+                    case "position": Position(rest); break;
                     case "back":
                         if (!OnUI(() => Frame.RaiseBackKeyPress()))
                         {
@@ -248,6 +253,38 @@ namespace PhoneHost
                 if (button != null) button.RaiseClick();
                 else ((ApplicationBarMenuItem)list[index]).RaiseClick();
             });
+        }
+
+        /// <summary>photo FILE: the user picks the JPEG FILE in the photo chooser (or takes it with the camera) that waits.</summary>
+        public void Photo(string file)
+        {
+            string path = System.IO.Path.GetFullPath(file);
+            var photo = new PhotoResult(TaskResult.OK) { ChosenPhoto = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(path)), OriginalFileName = path };
+            if (!TaskHost.Complete(photo)) throw new InvalidOperationException("no photo chooser or camera waits");
+        }
+
+        /// <summary>cancel: the user leaves the waiting chooser with the back key.</summary>
+        public void CancelChooser()
+        {
+            if (!TaskHost.Cancel()) throw new InvalidOperationException("no chooser waits");
+        }
+
+        /// <summary>position LAT,LON (PhoneHost's --position too): the phone's location service puts the phone there.</summary>
+        public static void Position(string latLon)
+        {
+            string[] parts = latLon.Split(',');
+            if (parts.Length != 2) throw new FormatException("position takes LAT,LON");
+            var ci = System.Globalization.CultureInfo.InvariantCulture;
+            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(double.Parse(parts[0], ci), double.Parse(parts[1], ci)));
+        }
+
+        /// <summary>PhoneHost's --picture FILE: the JPEG is among the phone's pictures (Saved Pictures), where the Photos
+        /// hub can share it; returns its FileId ("Saved Pictures/NAME").</summary>
+        public static string AddPicture(string file)
+        {
+            using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
+            using (var picture = library.SavePicture(System.IO.Path.GetFileName(file), System.IO.File.ReadAllBytes(file)))
+                return picture.Album.Name + "/" + picture.Name;
         }
 
         /// <summary>The app closes (as after the back key on its first page).</summary>
@@ -365,10 +402,25 @@ namespace PhoneHost
             lock (ToastPrompt.Shown) { toasts = ToastPrompt.Shown.ToList(); if (consume) ToastPrompt.Shown.Clear(); }
             var tasks = TaskHost.Shown;
             if (consume) TaskHost.ClearShown();
+            var tiles = ShellTile.Changed;
+            if (consume) ShellTile.ClearChanged();
             foreach (var m in boxes) sb.AppendLine("message: " + m);
             foreach (var t in toasts) sb.AppendLine("toast: " + t);
             foreach (var t in tasks) sb.AppendLine("task: " + t.GetType().Name);
+            foreach (var t in tiles) sb.AppendLine(TileText(t));
             return sb.ToString();
+        }
+
+        /// <summary>A Start tile: "tile: URI | TITLE | count N | back TEXT" (what it shows), or "tile deleted: URI".</summary>
+        static string TileText(ShellTile tile)
+        {
+            if (!ShellTile.ActiveTiles.Contains(tile)) return "tile deleted: " + tile.NavigationUri;
+            var d = tile.Data as StandardTileData;
+            string text = "tile: " + tile.NavigationUri;
+            if (!string.IsNullOrEmpty(tile.Data.Title)) text += " | " + tile.Data.Title;
+            if (d != null && d.Count > 0) text += " | count " + d.Count;
+            if (d != null && !string.IsNullOrEmpty(d.BackContent)) text += " | back " + d.BackContent;
+            return text;
         }
 
         static void Walk(UIElement el, UIElement root, StringBuilder sb)

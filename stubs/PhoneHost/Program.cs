@@ -2,7 +2,13 @@
 //   dotnet PhoneHost.dll [--server http://127.0.0.1:PORT/2/]
 // starts CyneRel and reads commands on standard input, one a line:
 //   tap NAME | tap NAME[i] [WORD] | type NAME TEXT | appbar N | menu N | back | show | quit
-// and prints "> " whenever it waits for the next one (the screen has settled).
+// and prints "> " whenever it waits for the next one (the screen has settled). The phone's own acts:
+//   photo FILE | cancel (the waiting photo chooser or camera: that JPEG, or the back key)
+//   position LAT,LON (where the phone's location service finds the phone)
+// Options: --position LAT,LON (the same before the start); --picture FILE (a JPEG among the phone's pictures,
+// its FileId "Saved Pictures/NAME", for a share from the Photos hub); --start URI (the app starts at URI as from
+// a pinned tile, a tapped toast or the Photos hub's share, e.g. /View/MainUserView.xaml?FileId=ID).
+// show also prints each Start tile created, updated or deleted since the last show.
 using System;
 
 namespace PhoneHost
@@ -12,16 +18,20 @@ namespace PhoneHost
         public static int Main(string[] args)
         {
             string server = null;
+            string start = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else if (args[i] == "--position" && i + 1 < args.Length) Host.Position(args[++i]);
+                else if (args[i] == "--picture" && i + 1 < args.Length) Host.AddPicture(args[++i]);
+                else if (args[i] == "--start" && i + 1 < args.Length) start = args[++i];
                 else
                 {
-                    Console.Error.WriteLine("usage: PhoneHost [--server URL]");
+                    Console.Error.WriteLine("usage: PhoneHost [--server URL] [--position LAT,LON] [--picture FILE] [--start URI]");
                     return 2;
                 }
             }
-            var host = Host.Start(server);
+            var host = Host.Start(server, start);
             string line;
             Console.Write("> ");
             while (!host.Closed && (line = Console.ReadLine()) != null)

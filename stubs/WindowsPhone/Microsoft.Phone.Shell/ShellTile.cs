@@ -1,4 +1,4 @@
-// Stands in for the phone runtime (Windows Phone 7.1): Microsoft.Phone.Shell.ShellTile: the application tile and pinned tiles are kept in memory.
+// Stands in for the phone runtime (Windows Phone 7.1): Microsoft.Phone.Shell.ShellTile: the application tile and pinned tiles are kept in memory; a host reads the tiles created, updated or deleted in Changed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +8,7 @@ namespace Microsoft.Phone.Shell
     public sealed partial class ShellTile
     {
         private static readonly List<ShellTile> tiles = new List<ShellTile> { new ShellTile(new Uri("/", UriKind.Relative), new StandardTileData()) };
+        private static readonly List<ShellTile> changed = new List<ShellTile>();
 
         private ShellTile(Uri navigationUri, ShellTileData data)
         {
@@ -26,6 +27,19 @@ namespace Microsoft.Phone.Shell
             get { lock (tiles) return tiles.ToList(); }
         }
 
+        /// <summary>Host hook (not phone API): the tiles created, updated or deleted since ClearChanged, each once (a copy).</summary>
+        public static List<ShellTile> Changed
+        {
+            get { lock (tiles) return changed.ToList(); }
+        }
+
+        public static void ClearChanged() { lock (tiles) changed.Clear(); }
+
+        private static void Record(ShellTile tile)
+        {
+            if (!changed.Contains(tile)) changed.Add(tile);
+        }
+
         public static void Create(Uri navigationUri, ShellTileData initialData)
         {
             if (navigationUri == null) throw new ArgumentNullException("navigationUri");
@@ -34,14 +48,21 @@ namespace Microsoft.Phone.Shell
             {
                 if (tiles.Skip(1).Any(t => t.NavigationUri.OriginalString == navigationUri.OriginalString))
                     throw new InvalidOperationException("Tiles can only be created when the application is in the foreground, and only once per URI.");
-                tiles.Add(new ShellTile(navigationUri, Copy(null, initialData)));
+                var tile = new ShellTile(navigationUri, Copy(null, initialData));
+                tiles.Add(tile);
+                Record(tile);
             }
         }
 
         public void Update(ShellTileData data)
         {
             if (data == null) throw new ArgumentNullException("data");
-            lock (tiles) Data = Copy(Data, data);
+            lock (tiles)
+            {
+                var old = Data;
+                Data = Copy(Data, data);
+                if (!Same(old, Data)) Record(this);
+            }
         }
 
         public void Delete()
@@ -51,7 +72,17 @@ namespace Microsoft.Phone.Shell
                 if (tiles.IndexOf(this) == 0)
                     throw new InvalidOperationException("The application tile cannot be deleted.");
                 tiles.Remove(this);
+                Record(this);
             }
+        }
+
+        // The tile looks the same (no count shows as a count of 0).
+        private static bool Same(ShellTileData a, ShellTileData b)
+        {
+            var x = (StandardTileData)a;
+            var y = (StandardTileData)b;
+            return x.Title == y.Title && (x.Count ?? 0) == (y.Count ?? 0) && x.BackgroundImage == y.BackgroundImage && x.BackTitle == y.BackTitle
+                && x.BackContent == y.BackContent && x.BackBackgroundImage == y.BackBackgroundImage;
         }
 
         // Update changes only the values that are set, as on the phone.
