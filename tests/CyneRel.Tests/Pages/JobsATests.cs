@@ -232,10 +232,10 @@ namespace CyneRel.Tests.Pages
         [Fact] // 17
         public void AttachAPlaceToAPost()
         {
-            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9, 116.4));
             string place = Unique("jobs-a cafe"), text = Unique("jobs-a at the cafe");
             using (var phone = new SignedInPhone(_server))
             {
+                phone.Do("position 39.9,116.4");
                 phone.PostForm("statuses/update", "status", "been here", "lat", "39.91", "long", "116.41", "poiid", "P" + place.GetHashCode(), "poititle", place);
                 phone.Do("appbar 2");
                 phone.ShowUntil("page /View/SendWeiboView.xaml");

@@ -154,6 +154,14 @@ namespace CyneRel.Tests.Pages
             return jpeg.ToArray();
         }
 
+        /// <summary>A JPEG file for PhoneHost's photo and --picture.</summary>
+        internal static string JpegFile(string name)
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + name);
+            System.IO.File.WriteAllBytes(file, Jpeg());
+            return file;
+        }
+
         /// <summary>Waits until the server holds a post of the signed-in account with the text and a picture.</summary>
         private static void UntilPostedWithPicture(SignedInPhone phone, string text)
         {
@@ -171,8 +179,7 @@ namespace CyneRel.Tests.Pages
             using (var phone = new SignedInPhone(_server))
             {
                 string text = Unique("with effect");
-                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = new System.IO.MemoryStream(Jpeg()), OriginalFileName = "a.jpg" });
-                phone.Do("appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto");
+                phone.Do("appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto", "photo " + JpegFile("a.jpg"));
                 phone.ShowUntil("page /View/PhotoEffectsView.xaml", "lbxFilters[1]");
                 phone.Do("tap lbxFilters[1]");
                 phone.Until(() => VM<PhotoEffectsViewModel>(phone).HandledImage != null, "the filtered picture");
@@ -209,14 +216,12 @@ namespace CyneRel.Tests.Pages
         [Fact] // 20
         public void QuickPostASharedPicture()
         {
-            using (var phone = new SignedInPhone(_server))
+            // the Photos hub's share starts the app with the picture's FileId (PhoneHost's --picture and --start)
+            string fileId = Host.AddPicture(JpegFile("shared.jpg"));
+            using (var phone = new SignedInPhone(_server, "/View/MainUserView.xaml?FileId=" + fileId))
             {
                 string text = Unique("shared picture");
-                using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
-                    library.SavePicture("shared.jpg", Jpeg());
-                // the Photos hub's share opens the app on the composer with the picture's token
-                Host.UI.Invoke(() => phone.Host.Frame.Navigate(new Uri("/View/SendWeiboView.xaml?FileId=" + Uri.EscapeDataString("Saved Pictures/shared.jpg"), UriKind.Relative)));
-                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.ShowUntil("page /View/SendWeiboView.xaml?FileId=");
                 phone.Do("type tbxStatus " + text, "appbar 0");
                 UntilPostedWithPicture(phone, text);
             }

@@ -155,11 +155,7 @@ namespace CyneRel.Tests.Pages
             {
                 Func<string> avatar = () => System.Text.RegularExpressions.Regex.Match(phone.Get("users/show?uid=" + phone.User.Uid), "\"profile_image_url\":\"([^\"]*)\"").Groups[1].Value;
                 string before = avatar();
-                var jpeg = new System.IO.MemoryStream();
-                PhoneHost.Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(16, 16), jpeg, 16, 16, 0, 90));
-                jpeg.Position = 0;
-                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = jpeg, OriginalFileName = "me.jpg" });
-                phone.Do("menu 1", "tap btnEditHead");
+                phone.Do("menu 1", "tap btnEditHead", "photo " + JobsBTests.JpegFile("me.jpg"));
                 phone.Until(() => avatar() != before, "a new avatar on the server");
             }
         }

@@ -21,7 +21,8 @@ namespace CyneRel.Tests.Pages
         private readonly StubServerFixture _server;
         private static Thread _worker;
 
-        public SignedInPhone(StubServerFixture server)
+        /// <summary>startUri: the app starts there (PhoneHost's --start), else at the manifest's start page.</summary>
+        public SignedInPhone(StubServerFixture server, string startUri = null)
         {
             _server = server;
             // only the seeded account on the phone: other tests of this process leave accounts made by hand
@@ -54,7 +55,7 @@ namespace CyneRel.Tests.Pages
             object queue = verify.GetField("_syncQueue", S).GetValue(null);
             lock (queue) Monitor.PulseAll(queue);
             typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
-            Host = Host.Start(server.ServerUri);
+            Host = Host.Start(server.ServerUri, startUri);
             Host.App.UnhandledException += (s, e) => { lock (_errors) _errors.Add(e.ExceptionObject.ToString()); };
         }
 

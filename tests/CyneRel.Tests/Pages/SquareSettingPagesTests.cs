@@ -130,9 +130,9 @@ namespace CyneRel.Tests.Pages
         [Fact] // 55, 56
         public void NearbyStatusesAndPeopleAndHidingMyPosition()
         {
-            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9, 116.4));
             using (var phone = new SignedInPhone(_server))
             {
+                phone.Do("position 39.9,116.4");
                 phone.PostForm("statuses/update", "status", "near here", "lat", "39.9", "long", "116.4");
                 OpenTile(phone, "nearbyweibo://");
                 phone.ShowUntil("page /View/Square/NearByWeiboView.xaml");

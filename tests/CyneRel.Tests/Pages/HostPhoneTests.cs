@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using CyneRel.Tests.Engine;
+using Languages;
+using Microsoft.Phone.Shell;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 12, 31, 60 and 62 of jobs.md §1 through the phone's own acts in PhoneHost: a photo from the
+    /// camera or the chooser, the position, a start from a pinned tile or a toast, the tiles in show.</summary>
+    [Collection("StubServer")]
+    public class HostPhoneTests
+    {
+        private readonly StubServerFixture _server;
+
+        public HostPhoneTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static void OpenOfficialProfile(SignedInPhone phone)
+        {
+            phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
+            phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel");
+        }
+
+        [Fact] // 12 (a photo from the camera and the position)
+        public void PostACameraPhotoWithTheLocation()
+        {
+            string text = "camera " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("position 31.23,121.47", "appbar 2", "type tbxStatus " + text);
+                phone.Menu(TalnenexLanguages.AttachLocation);
+                phone.Do("appbar 1", "tap btnTakePhoto");
+                phone.ShowUntil("task: CameraCaptureTask");
+                phone.Do("photo " + JobsBTests.JpegFile("cam.jpg"));
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+                phone.Do("appbar 0");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: 31.230N 121.470E");
+                phone.Do("appbar 0");
+                phone.Until(() => phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post on the server");
+                var status = JObject.Parse(phone.Get("statuses/user_timeline?uid=" + phone.User.Uid))["statuses"].First(s => ((string)s["text"]).StartsWith(text));
+                Assert.NotNull((string)status["original_pic"]);
+                Assert.Equal("31.23", (string)status["geo"]["coordinates"][0]);
+            }
+        }
+
+        [Fact] // 31 (a photo in a direct message; the first chooser cancelled)
+        public void SendAPhotoInADirectMessage()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                OpenOfficialProfile(phone);
+                var line = phone.Do("show").Split('\n').First(l => l.StartsWith("appbar ") && l.EndsWith(": " + TalnenexLanguages.PrivateMessage));
+                phone.Do(line.Substring(0, line.IndexOf(':')));
+                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                phone.Do("appbar 1", "cancel", "appbar 1", "photo " + JobsBTests.JpegFile("dm.jpg"));
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+                phone.Do("appbar 0");
+                phone.Until(() => phone.Get("direct_messages/sent").Contains("-dm.jpg\""), "the photo in a message on the server");
+            }
+        }
+
+        [Fact] // 62 (a pinned profile shows as a tile and starts the app on the profile)
+        public void APinnedProfileTileShowsAndStartsTheProfile()
+        {
+            string uri;
+            try
+            {
+                using (var phone = new SignedInPhone(_server))
+                {
+                    OpenOfficialProfile(phone);
+                    phone.Menu(TalnenexLanguages.PinToStart);
+                    var screen = phone.ShowUntil("tile: /View/UserProfileView.xaml?uid=");
+                    uri = screen.Split('\n').First(l => l.StartsWith("tile: ")).Substring(6).Split(' ')[0];
+                }
+                using (var phone = new SignedInPhone(_server, uri))
+                    phone.ShowUntil("page " + uri, "CyneRel | #CyneRel# welcome");
+            }
+            finally
+            {
+                foreach (var t in ShellTile.ActiveTiles.Skip(1).Where(t => t.NavigationUri.OriginalString.Contains("UserProfileView")).ToList()) t.Delete();
+            }
+        }
+
+        [Fact(Skip = "App.xaml.cs RootFrame_Navigating: the toast branch navigates to the same page again without cancelling; the view model goes to the first page, the one on top has none")] // 60 (a tapped message toast starts the app on the message contacts)
+        public void AMessageToastStartsOnTheContacts()
+        {
+            var form = new[] { ("gsid", _server.SignIn().Gsid), ("uid", "2004287405"), ("text", "toast " + Guid.NewGuid().ToString("N").Substring(0, 6)) };
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(_server.ServerUri + "direct_messages/new", new System.Net.Http.FormUrlEncodedContent(form.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.Item1, f.Item2)))).Result.EnsureSuccessStatusCode();
+            using (var phone = new SignedInPhone(_server, "/View/Message/ContactUserView.xaml"))
+                phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0] CyneRel");
+        }
+    }
+}
