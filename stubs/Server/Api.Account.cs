@@ -47,8 +47,15 @@ namespace StubServer
             if (bad != null) return bad;
             User u = Store.Users.Values.FirstOrDefault(x => string.Equals(x.Login, r["u"], StringComparison.OrdinalIgnoreCase));
             if (u == null) return Out.Error("20003", "user does not exist");
+            // after a wrong password the account signs in only with a captcha answered
+            if (u.NeedsCaptcha && !r.Has("cpt")) return Out.Error("20019", "enter the captcha", NewCaptcha(r));
             string password = RsaKey.Decrypt(r["p"]);
-            if (password == null || password != u.Password) return Out.Error("21302", "user name or password is wrong");
+            if (password == null || password != u.Password)
+            {
+                u.NeedsCaptcha = true;
+                return Out.Error("21302", "user name or password is wrong");
+            }
+            u.NeedsCaptcha = false;
             string gsid = NewKey(), token = NewKey();
             Store.Sessions[gsid] = u.Id;
             Store.Tokens[token] = u.Id;

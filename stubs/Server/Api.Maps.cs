@@ -1,7 +1,8 @@
 // Stands in for the map library's outside servers (005_NokiaMaps): the map-tile service's information
 // and copyright notices, and reverse geocoding against a small table of places, in the JSON shapes of
 // the library's reply models. The global and the Chinese server sets have hosts of their own; both
-// are reached through the proxy setting like the app's other fixed hosts.
+// are reached through the proxy setting like the app's other fixed hosts, as is the static map
+// picture of a located post's details.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,8 @@ namespace StubServer
         public const string MapTileHostChina = "maptile.maps-cn.invalid";
         public const string GeocoderHost = "geocoder.maps.invalid";
         public const string GeocoderHostChina = "geocoder.maps-cn.invalid";
+        /// <summary>The static-map host of the app's map address (004 ManufacturerConfig.MapUrl).</summary>
+        public const string StaticMapHost = "ditu.google.cn";
 
         /// <summary>The zoom levels the map-tile service describes.</summary>
         public const int MapMinZoom = 0, MapMaxZoom = 17;
@@ -46,6 +49,16 @@ namespace StubServer
             }
             yield return R("/reversegeocode", Access.Anyone, r => Credentials(r, ReverseGeocode), GeocoderHost);
             yield return R("/geocoder/rgc/2.0", Access.Anyone, r => Credentials(r, ReverseGeocodeChina), GeocoderHostChina);
+            yield return R("/staticmap", Access.Anyone, StaticMap, StaticMapHost);
+        }
+
+        /// <summary>The static map of a located post's details (size=WxH): a plain picture of that size.</summary>
+        static Reply StaticMap(Req r)
+        {
+            string[] size = (r["size"] ?? "").Split('x');
+            if (size.Length != 2 || !int.TryParse(size[0], out int w) || !int.TryParse(size[1], out int h) || w <= 0 || h <= 0)
+                return new Reply { Status = 400, ContentType = "text/plain", Body = System.Text.Encoding.UTF8.GetBytes("size is missing") };
+            return Out.Bytes(Media.Plain(w, h), "image/png");
         }
 
         /// <summary>The map services refuse a request without its application id and token with HTTP 403.</summary>

@@ -122,7 +122,12 @@ namespace StubServer
             var apps = new[]
             {
                 new[] { "1", "Hot", r.Base + "/e/smile.gif", "hotweibo://", "1", "Square" },
+                new[] { "5", "Free look", r.Base + "/e/laugh.gif", "freesee://", "1", "Square" },
+                new[] { "6", "Star users", r.Base + "/e/heart.gif", "starusers://", "1", "Square" },
+                new[] { "7", "Categories", r.Base + "/e/heart.gif", "topgenera://", "1", "Square" },
+                new[] { "8", "Hot topics", r.Base + "/e/smile.gif", "hottopic://", "1", "Square" },
                 new[] { "2", "Nearby", r.Base + "/e/laugh.gif", "nearbyweibo://", "1", "Square" },
+                new[] { "9", "Nearby people", r.Base + "/e/bear.gif", "nearbyuser://", "1", "Square" },
                 new[] { "4", "Help", r.Base + "/e/smile.gif", r.Base + "/help", "1", "Square" },
                 new[] { "3", "Topics", r.Base + "/e/heart.gif", "topics", "2", "Settings" },
             };
@@ -214,6 +219,9 @@ namespace StubServer
             return Out.Json(o);
         }
 
+        /// <summary>The host of short links: port-less, as the app's link pattern takes them; it reaches this server through the proxy.</summary>
+        public const string ShortHost = "t.talnenex.invalid";
+
         static string ShortFor(string longUrl, Req r)
         {
             string code = Store.ShortUrls.FirstOrDefault(kv => kv.Value == longUrl).Key;
@@ -224,7 +232,7 @@ namespace StubServer
                 while (Store.ShortUrls.ContainsKey(code)) code += "x";
                 Store.ShortUrls[code] = longUrl;
             }
-            return r.Base + "/s/" + code;
+            return "http://" + ShortHost + "/s/" + code;
         }
 
         /// <summary>0 web page, 1 video, 2 music, from the long address.</summary>
@@ -267,12 +275,17 @@ namespace StubServer
             foreach (string s in (r["url_short"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             {
                 string l = LongOf(s);
-                if (l == null) continue;
+                if (l == null)
+                {
+                    // not a short link of this server: nothing known about it
+                    list.Add(new JsonObject { ["url_short"] = s, ["url_long"] = "", ["type"] = 0, ["result"] = false, ["title"] = "", ["description"] = "", ["annotations"] = new JsonArray() });
+                    continue;
+                }
                 int kind = Kind(l);
                 string title = Uri.UnescapeDataString(System.IO.Path.GetFileNameWithoutExtension(l.Split('?')[0]));
                 var ann = new JsonArray();
                 if (kind != 0) ann.Add(new JsonObject { ["pic"] = r.Base + "/e/smile.gif", ["mp4"] = kind == 1 ? l : "", ["type"] = kind, ["title"] = title });
-                list.Add(new JsonObject { ["url_short"] = s, ["url_long"] = l, ["type"] = kind, ["title"] = title, ["description"] = "", ["annotations"] = ann });
+                list.Add(new JsonObject { ["url_short"] = s, ["url_long"] = l, ["type"] = kind, ["result"] = true, ["title"] = title, ["description"] = "", ["annotations"] = ann });
             }
             return Out.Json(list);
         }

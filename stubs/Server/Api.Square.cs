@@ -165,20 +165,24 @@ namespace StubServer
             return Out.Result(true);
         }
 
+        /// <summary>The places within range (5 km unless asked) of the position, nearest first: the known ones and those posts carry.</summary>
         static Reply NearbyPois(Req r)
         {
             if (!Position(r, out double lat, out double lon)) return Out.Error("10016", "lat/long is missing");
             string q = r["q"] ?? "";
-            var pois = Public().Where(s => s.PoiId != null && s.Lat.HasValue && s.Lon.HasValue && Like(s.PoiTitle ?? "", q))
+            double range = r.Int("range", 5000);
+            var fromPosts = Public().Where(s => s.PoiId != null && s.Lat.HasValue && s.Lon.HasValue && !Store.Pois.ContainsKey(s.PoiId))
                 .GroupBy(s => s.PoiId).Select(g => g.Last())
-                .Select(s => new { s, d = Distance(lat, lon, s.Lat.Value, s.Lon.Value) }).OrderBy(x => x.d).ToList();
+                .Select(s => new Poi { Id = s.PoiId, Title = s.PoiTitle ?? "", Address = "", Category = "", Lat = s.Lat.Value, Lon = s.Lon.Value });
+            var pois = Store.Pois.Values.Concat(fromPosts).Where(x => Like(x.Title, q))
+                .Select(x => new { x, d = Distance(lat, lon, x.Lat, x.Lon) }).Where(x => x.d <= range).OrderBy(x => x.d).ToList();
             var page = Paged.ByPage(pois, r, out Paged p);
             var list = new JsonArray();
             foreach (var x in page)
                 list.Add(new JsonObject
                 {
-                    ["poiid"] = x.s.PoiId, ["title"] = x.s.PoiTitle ?? "", ["address"] = "", ["category"] = "", ["categorys"] = "",
-                    ["lat"] = x.s.Lat.Value.ToString(CultureInfo.InvariantCulture), ["lon"] = x.s.Lon.Value.ToString(CultureInfo.InvariantCulture),
+                    ["poiid"] = x.x.Id, ["title"] = x.x.Title, ["address"] = x.x.Address, ["category"] = x.x.Category, ["categorys"] = x.x.Category,
+                    ["lat"] = x.x.Lat.ToString(CultureInfo.InvariantCulture), ["lon"] = x.x.Lon.ToString(CultureInfo.InvariantCulture),
                     ["distance"] = ((int)Math.Round(x.d)).ToString(CultureInfo.InvariantCulture), ["url"] = ""
                 });
             return Out.Json(new JsonObject { ["total_number"] = p.Total, ["pois"] = list });
@@ -216,7 +220,8 @@ namespace StubServer
         static Reply UnfollowTopic(Req r)
         {
             if (!r.Me.Topics.Remove(r.Long("trend_id"))) return Out.Error("20701", "topic is not followed");
-            return Out.Xml("<?xml version=\"1.0\" encoding=\"UTF-8\"?><result>true</result>");
+            // JSON for every caller: the engine reads a reply that is not XML as JSON in its XML mode too.
+            return Out.Result(true);
         }
 
         static Reply IsTopicFollowed(Req r)

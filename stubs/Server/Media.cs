@@ -1,7 +1,10 @@
 // Stands in for the service's servers: the image and file addresses the replies hand out
 // (avatars at /img/50/ and /img/180/, status pictures, attachments, emoticons, captcha
-// pictures) and the short-link redirects.
+// pictures), the short-link redirects and plain placeholder pictures.
 using System;
+using System.Buffers.Binary;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 
 namespace StubServer
@@ -10,6 +13,48 @@ namespace StubServer
     {
         /// <summary>A 1x1 PNG, the picture of anything that has none of its own.</summary>
         public static readonly byte[] Blank = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+
+        /// <summary>A plain light-grey PNG of the given size (a placeholder picture, e.g. a static map).</summary>
+        public static byte[] Plain(int width, int height)
+        {
+            var raw = new MemoryStream();
+            for (int y = 0; y < height; y++)
+            {
+                raw.WriteByte(0); // filter: none
+                for (int x = 0; x < width * 3; x++) raw.WriteByte(0xDD);
+            }
+            var packed = new MemoryStream();
+            using (var z = new ZLibStream(packed, CompressionLevel.Optimal, true)) raw.WriteTo(z);
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
+            var header = new byte[13];
+            BinaryPrimitives.WriteInt32BigEndian(header, width);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+            header[8] = 8; // bits per channel
+            header[9] = 2; // RGB
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", packed.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            var head = new byte[8];
+            BinaryPrimitives.WriteInt32BigEndian(head, data.Length);
+            for (int i = 0; i < 4; i++) head[4 + i] = (byte)type[i];
+            png.Write(head);
+            png.Write(data);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in head.Skip(4).Concat(data))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            var tail = new byte[4];
+            BinaryPrimitives.WriteUInt32BigEndian(tail, ~crc);
+            png.Write(tail);
+        }
 
         public static Reply Serve(Req r, string path)
         {

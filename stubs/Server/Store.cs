@@ -14,6 +14,8 @@ namespace StubServer
         /// <summary>The account name it signs in with; a new nickname (activation, profile edit) changes Name only.</summary>
         public string Login;
         public string Password;
+        /// <summary>Set by a wrong password: the next sign-in must answer a captcha.</summary>
+        public bool NeedsCaptcha;
         public bool Activated = true;
         public string Description = "";
         public string Gender = "n";
@@ -136,6 +138,13 @@ namespace StubServer
         public string Name;
     }
 
+    /// <summary>A place a post can be attached to.</summary>
+    public class Poi
+    {
+        public string Id, Title, Address, Category;
+        public double Lat, Lon;
+    }
+
     public class Notice
     {
         public long Id;
@@ -175,6 +184,7 @@ namespace StubServer
         public static List<Notice> Notices = new List<Notice>();
         public static Dictionary<string, string> ShortUrls = new Dictionary<string, string>();
         public static Dictionary<string, Captcha> Captchas = new Dictionary<string, Captcha>();
+        public static Dictionary<string, Poi> Pois = new Dictionary<string, Poi>();
         /// <summary>gsid -> uid, oauth token -> uid, the client's "i" value -> uid of its last session.</summary>
         public static Dictionary<string, long> Sessions = new Dictionary<string, long>();
         public static Dictionary<string, long> Tokens = new Dictionary<string, long>();
@@ -314,13 +324,27 @@ namespace StubServer
             return n;
         }
 
-        /// <summary>The fixed account that the app follows and shows, with one post of its own.</summary>
+        /// <summary>The fixed account that the app follows and shows, with one post of its own; and the places.</summary>
         public static void Seed()
         {
             User official = AddUser("CyneRel", Guid.NewGuid().ToString("N"), true, OfficialUid);
             official.Verified = true;
             official.Description = "CyneRel";
             Post(official, "#CyneRel# welcome", "");
+            SeedPlace("Tiananmen Square", "Dongcheng, Beijing", "Sights", 39.9055, 116.3976);
+            SeedPlace("Forbidden City", "4 Jingshan Front Street, Dongcheng, Beijing", "Sights", 39.9163, 116.3972);
+            SeedPlace("Wangfujing Bookstore", "218 Wangfujing Street, Dongcheng, Beijing", "Shops", 39.9139, 116.4103);
+            SeedPlace("Zhongguancun Cafe", "27 Zhongguancun Street, Haidian, Beijing", "Food", 39.9834, 116.3160);
+            SeedPlace("The Bund", "Zhongshan Road East 1, Huangpu, Shanghai", "Sights", 31.2400, 121.4900);
+            SeedPlace("Nanjing Road Station", "Nanjing Road East, Huangpu, Shanghai", "Transport", 31.2363, 121.4803);
+            SeedPlace("Canton Tower", "222 Yuejiang Road West, Haizhu, Guangzhou", "Sights", 23.1066, 113.3245);
+            SeedPlace("West Lake", "Xihu, Hangzhou", "Sights", 30.2590, 120.1300);
+        }
+
+        static void SeedPlace(string title, string address, string category, double lat, double lon)
+        {
+            var p = new Poi { Id = "P" + (Pois.Count + 1).ToString("D4"), Title = title, Address = address, Category = category, Lat = lat, Lon = lon };
+            Pois[p.Id] = p;
         }
     }
 }
