@@ -50,10 +50,11 @@ namespace CyneRel.Tests.Engine
         [Fact]
         public void ErrorReplyReachesCallbackAsErrorResWithItsCode()
         {
-            var reply = StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = StubServerFixture.UserName, _passWord = "wrong" });
+            // an account that does not exist: a wrong password would make the seeded account's next sign-in ask for a captcha
+            var reply = StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = "nobody", _passWord = "wrong" });
 
             Assert.False(reply.Success);
-            Assert.Equal("21302", Assert.IsType<ErrorRes>(reply.Response).ErrCode);
+            Assert.Equal("20003", Assert.IsType<ErrorRes>(reply.Response).ErrCode);
         }
 
         [Fact]

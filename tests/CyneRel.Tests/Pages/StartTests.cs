@@ -9,8 +9,8 @@ namespace CyneRel.Tests.Pages
 {
     /// <summary>
     /// The first jobs through the whole chain (jobs.md §1): signed out, the square page (1); sign in
-    /// with a seeded account from a phone with no saved account, landing on the home timeline (2), or
-    /// a wrong password and the server's error; the home timeline's refresh (7).
+    /// with a seeded account from a phone with no saved account, landing on the home timeline (2; a wrong
+    /// password and the captcha: ServerJobsTests); the home timeline's refresh (7).
     /// </summary>
     [Collection("StubServer")]
     public class StartTests
@@ -88,21 +88,6 @@ namespace CyneRel.Tests.Pages
         private static string Unique(string what)
         {
             return what + " " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
-        }
-
-        [Fact]
-        public void AWrongPasswordShowsTheServersError()
-        {
-            using (var phone = new PhoneSession(_server.ServerUri))
-            {
-                phone.ShowUntil("page /View/WeiboSquareView.xaml");
-                phone.Run("tap SquareAppbarBack");
-                phone.Run("type username " + StubServerFixture.UserName);
-                phone.Run("type password not-" + StubServerFixture.Password);
-                phone.Run("appbar 0");
-                string screen = phone.ShowUntil("user name or password is wrong");
-                Assert.Contains("page /View/LoginPageView.xaml", screen);
-            }
         }
 
         private void PostAs(string name, string password, string text)

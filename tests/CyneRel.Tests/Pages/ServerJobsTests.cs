@@ -1,0 +1,188 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using Newtonsoft.Json.Linq;
+using PhoneHost;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 2, 5, 9, 11, 17, 49 and 51 of jobs.md §1, where the stub server's replies carry the job.</summary>
+    [Collection("StubServer")]
+    public class ServerJobsTests
+    {
+        private readonly StubServerFixture _server;
+
+        public ServerJobsTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        private static string Unique(string what)
+        {
+            return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
+        /// <summary>The captcha dialog's question is a small sum; its result is the code.</summary>
+        private static string Answer(string screen)
+        {
+            var m = Regex.Matches(screen, @"tbkInputTip: (\d+) \+ (\d+) = \?").Cast<Match>().Last();
+            return (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[2].Value)).ToString();
+        }
+
+        [Fact] // 2
+        public void AfterAWrongPasswordTheSignInAsksForTheCaptcha()
+        {
+            using (var phone = new PhoneSession(_server.ServerUri))
+            {
+                phone.ShowUntil("page /View/WeiboSquareView.xaml");
+                phone.Run("tap SquareAppbarBack");
+                phone.Run("type username " + StubServerFixture.OtherName);
+                phone.Run("type password not-" + StubServerFixture.OtherPassword);
+                phone.Run("appbar 0");
+                phone.ShowUntil("user name or password is wrong");
+                phone.Run("type password " + StubServerFixture.OtherPassword);
+                phone.Run("appbar 0");
+                string first = phone.ShowUntil("dialog AccountAbnormalView", "tbkInputTip: ");
+                // a wrong code is refused with a new captcha
+                phone.Run("type wtbSearchTxt " + (int.Parse(Answer(first)) + 1));
+                phone.Run("tap btnSubmit");
+                string second = phone.ShowUntil("dialog AccountAbnormalView", "tbkInputTip: ");
+                Assert.Contains("page /View/LoginPageView.xaml", second);
+                phone.Run("type wtbSearchTxt " + Answer(second));
+                phone.Run("tap btnSubmit");
+                phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
+            }
+        }
+
+        [Fact] // 5
+        public void TheGuideUnfollowsATopic()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                Host.OnUI(() =>
+                {
+                    var nav = new JalvabexUI.Sevices.ApplicationFrameNavigationService(phone.Host.Frame);
+                    nav.Navigate(new Uri("/View/UserGuideView.xaml", UriKind.Relative), () => new UserGuideViewModel(nav) { SelectIndex = 0 });
+                    return 0;
+                });
+                phone.ShowUntil("page /View/UserGuideView.xaml");
+                // the topics load on the third tab and show on the first
+                phone.Do("tap guidePivot[2]", "tap guidePivot[0]");
+                phone.ShowUntil("lbxTrends[0] CyneRel");
+                phone.Do("tap lbxTrends[0] " + Languages.TalnenexLanguages.AddFollow);
+                phone.Until(() => phone.Get("trends?uid=" + phone.User.Uid).Contains("CyneRel"), "the followed topic on the server");
+                phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.CancelFollow + ")");
+                phone.Do("tap lbxTrends[0] " + Languages.TalnenexLanguages.CancelFollow);
+                phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.AddFollow + ")");
+                Assert.DoesNotContain("CyneRel", phone.Get("trends?uid=" + phone.User.Uid));
+            }
+        }
+
+        [Fact] // 49
+        public void TheTopicPageUnfollowsItsTopic()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("tap mainPivot[3]");
+                int tile = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.ToList().FindIndex(t => t.Link == "hottopic://"));
+                phone.Do("tap lbxSquareTile[" + tile + "]");
+                phone.ShowUntil("page /View/Square/HotTopicView.xaml", "lbxHotTopic[0] (#CyneRel#)");
+                phone.Do("tap lbxHotTopic[0]");
+                phone.ShowUntil("page /View/TopicResultView.xaml", "lbxSearchWeibo[0]");
+                phone.Do("appbar 1");
+                phone.ShowUntil(Languages.TalnenexLanguages.FollowSuccess);
+                phone.Do("appbar 1");
+                phone.ShowUntil(Languages.TalnenexLanguages.CancelFollowSuccess, "appbar 1: " + Languages.TalnenexLanguages.AddFollow);
+                Assert.DoesNotContain("CyneRel", phone.Get("trends?uid=" + phone.User.Uid));
+            }
+        }
+
+        [Fact] // 9
+        public void ShortLinksShowTheirMusicAndVideoOnTheDetails()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string music = (string)JObject.Parse(phone.Get("short_url/shorten?url_long=http://example.org/music/Quiet%2520Band%2520-%2520Night%2520Tune.mp3"))["urls"][0]["url_short"];
+                string video = (string)JObject.Parse(phone.Get("short_url/shorten?url_long=http://example.org/video/harbour.mp4"))["urls"][0]["url_short"];
+                string text = "listen " + music + " and watch " + video;
+                phone.Post(text);
+                phone.Do("appbar 0");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == text), "the post on the home timeline");
+                int i = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList().FindIndex(s => s.Text == text));
+                phone.Do("tap lbxStatus[" + i + "] " + text);
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "btnPlayMusic: (Night Tune)", "itemsVideo[0]");
+            }
+        }
+
+        [Fact] // 11
+        public void ALocatedPostShowsItsMapPicture()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string text = Unique("located post");
+                phone.PostForm("statuses/update", "status", text, "lat", "39.9055", "long", "116.3976");
+                phone.Do("appbar 0");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text == text), "the post on the home timeline");
+                int i = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList().FindIndex(s => s.Text == text));
+                phone.Do("tap lbxStatus[" + i + "] " + text);
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml");
+                phone.Until(() => VM<WeiboDetailsViewModel>(phone).ImgMapSource is System.Windows.Media.Imaging.BitmapImage, "the map picture");
+                Assert.Equal(430, Host.OnUI(() => ((System.Windows.Media.Imaging.BitmapImage)VM<WeiboDetailsViewModel>(phone).ImgMapSource).PixelWidth));
+                Assert.DoesNotContain(Languages.TalnenexLanguages.DownloadImageFailed, phone.Do("show"));
+            }
+        }
+
+        [Fact] // 17
+        public void TheNearestSeededPlaceIsAttachedToAPost()
+        {
+            // near Tiananmen Square (the position would come from PhoneHost's position command)
+            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9042, 116.3975));
+            string text = Unique("at the square");
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("appbar 2");
+                phone.ShowUntil("page /View/SendWeiboView.xaml");
+                phone.Menu(Languages.TalnenexLanguages.AttachLocation);
+                phone.Do("appbar 1", "tap btnSelectPOI");
+                phone.ShowUntil("page /View/POISelectView.xaml", "lbxPOIs[0] Tiananmen Square", "lbxPOIs[1] Forbidden City");
+                phone.Do("tap lbxPOIs[0] Tiananmen Square");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: Tiananmen Square");
+                phone.Do("type tbxStatus " + text, "appbar 0");
+                phone.Until(() => phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post on the server");
+            }
+        }
+
+        [Fact] // 51
+        public void TheSquareHasATileForEachPageAndEachOpensIt()
+        {
+            var pages = new[]
+            {
+                Tuple.Create("hotweibo://", "HotWeiboView"), Tuple.Create("freesee://", "HotWeiboView"), Tuple.Create("starusers://", "StarUserView"),
+                Tuple.Create("topgenera://", "StarUserView"), Tuple.Create("hottopic://", "HotTopicView"), Tuple.Create("nearbyweibo://", "NearByWeiboView"),
+                Tuple.Create("nearbyuser://", "NearByPersonView"),
+            };
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("tap mainPivot[3]");
+                phone.ShowUntil("lbxSquareTile[" + pages.Length + "]");
+                foreach (var p in pages)
+                {
+                    int tile = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.ToList().FindIndex(t => t.Link == p.Item1));
+                    Assert.True(tile >= 0, p.Item1);
+                    phone.Do("tap lbxSquareTile[" + tile + "]");
+                    phone.ShowUntil("page /View/Square/" + p.Item2 + ".xaml");
+                    phone.Do("back");
+                    phone.ShowUntil("page /View/MainUserView.xaml");
+                }
+            }
+        }
+    }
+}
