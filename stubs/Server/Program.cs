@@ -3,8 +3,9 @@
 //   dotnet Server.dll --urls http://127.0.0.1:PORT --user NAME:PASSWORD [--user ...] [--new-user NAME:PASSWORD]
 // --user seeds an account that signs in with that password; --new-user one that must still be
 // activated. The API answers under any path prefix (the app's server_uri is http://127.0.0.1:PORT/2/);
-// the fixed plain-HTTP hosts (emoticons, mobile-binding check, push, message attachments) arrive
-// through the proxy setting as absolute-form requests and are routed by Host and path.
+// the fixed plain-HTTP hosts (emoticons, mobile-binding check, push, message attachments, short
+// links, the static map) arrive through the proxy setting as absolute-form requests and are routed
+// by Host and path.
 using System;
 using System.Collections.Generic;
 using System.Linq;
