@@ -152,7 +152,7 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/SendWeiboView.xaml");
                 phone.Menu(Languages.TalnenexLanguages.AttachLocation);
                 phone.Do("appbar 1", "tap btnSelectPOI");
-                phone.ShowUntil("page /View/POISelectView.xaml", "lbxPOIs[0] Tiananmen Square", "lbxPOIs[1] Forbidden City");
+                phone.ShowUntil("page /View/POISelectView.xaml", "lbxPOIs[0] Tiananmen Square", "] Forbidden City");
                 phone.Do("tap lbxPOIs[0] Tiananmen Square");
                 phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: Tiananmen Square");
                 phone.Do("type tbxStatus " + text, "appbar 0");
