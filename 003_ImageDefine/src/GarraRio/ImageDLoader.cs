@@ -273,13 +273,13 @@ namespace GarraRio
                             // Only a directory named exactly with today's yyyyMMdd date and the
                             // head image directory survive. Every other directory under the image
                             // root is emptied and deleted.
-                            if (DateTime.Now.ToString("yyyyMMdd") != item && path + "\\" != ImagePather.GetHeadImage())
+                            if (DateTime.Now.ToString("yyyyMMdd") != item && path + "/" != ImagePather.GetHeadImage())
                             {
-                                string searchFile = path + "\\*";
+                                string searchFile = path + "/*";
                                 string[] files = islateStorage.GetFileNames(searchFile);
                                 foreach (string file in files)
                                 {
-                                    string filePath = path + "\\" + file;
+                                    string filePath = path + "/" + file;
                                     islateStorage.DeleteFile(filePath);
                                 }
                                 islateStorage.DeleteDirectory(path);
@@ -324,11 +324,11 @@ namespace GarraRio
                             string pathh = path + item;
                             if (islateStorage.DirectoryExists(pathh))
                             {
-                                string searchFilee = pathh + "\\*";
+                                string searchFilee = pathh + "/*";
                                 string[] filess = islateStorage.GetFileNames(searchFilee);
                                 foreach (string file in filess)
                                 {
-                                    string filePath = pathh + "\\" + file;
+                                    string filePath = pathh + "/" + file;
                                     if (islateStorage.FileExists(filePath))
                                     {
                                         islateStorage.DeleteFile(filePath);
@@ -900,8 +900,7 @@ namespace GarraRio
 
                     if (files != null && files.Length > 0)
                     {
-                        // Where '\' is no path separator (the framework's store off Windows) the name comes back with its folder.
-                        path = dir + files[0].Substring(files[0].LastIndexOf('\\') + 1);
+                        path = dir + files[0];
 
                     }
                     // Returns "" when nothing matches and null on an error. Callers test both with

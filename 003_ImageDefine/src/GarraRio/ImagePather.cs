@@ -4,7 +4,7 @@ using System;
 namespace GarraRio
 {
     /// <summary>
-    /// Returned paths start at the store root and end in a backslash, so a file name can be
+    /// Returned paths start at the store root and end in a slash, so a file name can be
     /// appended directly.
     /// </summary>
     public static class ImagePather
@@ -45,13 +45,13 @@ namespace GarraRio
             {
                 lock (syncHeadDir)
                 {
-                    if (!store.DirectoryExists(path + "\\"))
+                    if (!store.DirectoryExists(path + "/"))
                     {
                         store.CreateDirectory(path);
                     }
                 }
             }
-            return path + "\\";
+            return path + "/";
         }
 
         public static string GetAppImgDir()
@@ -60,11 +60,11 @@ namespace GarraRio
             {
                 lock (syncAppImgDir)
                 {
-                    if (!store.DirectoryExists(string.Format(@"\{0}\", ImageDir)))
-                        store.CreateDirectory(string.Format(@"\{0}", ImageDir));
+                    if (!store.DirectoryExists(string.Format("/{0}/", ImageDir)))
+                        store.CreateDirectory(string.Format("/{0}", ImageDir));
                 }
             }
-            return string.Format(@"\{0}\", ImageDir);
+            return string.Format("/{0}/", ImageDir);
         }
 
         private static string _imageDir;
@@ -94,13 +94,13 @@ namespace GarraRio
             {
                 lock (syncDateImg)
                 {
-                    if (!store.DirectoryExists(path + "\\"))
+                    if (!store.DirectoryExists(path + "/"))
                     {
                         store.CreateDirectory(path);
                     }
                 }
             }
-            return path + "\\";
+            return path + "/";
         }
     }
 }

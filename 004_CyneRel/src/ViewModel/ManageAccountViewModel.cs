@@ -279,7 +279,7 @@ namespace CyneRel.ViewModel
                                    ShellTileHelper.UnPin(ResourceConstants.SendWeiboPinUrl);
                                }
 
-                               var tList = ShellTile.ActiveTiles.Where(s => s.NavigationUri.ToString().Contains("/View/UserProfileView.xaml?uid={0}")).ToList();
+                               var tList = ShellTile.ActiveTiles.Where(s => s.NavigationUri.ToString().Contains("/View/UserProfileView.xaml?uid=")).ToList();
                                tList.ForEach(s =>
                                    {
                                        s.Delete();

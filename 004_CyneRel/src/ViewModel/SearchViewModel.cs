@@ -444,7 +444,7 @@ namespace CyneRel.ViewModel
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     Messenger.Default.Send(Visibility.Collapsed,
-                        "WeiboResultsTextVisibility");
+                        "TalnenexResultsTextVisibility");
                 });
 
                 NetEngine n = new NetEngine();
@@ -472,7 +472,7 @@ namespace CyneRel.ViewModel
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
                         Messenger.Default.Send(Visibility.Collapsed,
-                            "userResultsTextVisibility");
+                            "UserResultsTextVisibility");
                     });
 
                 NetEngine n = new NetEngine();
@@ -534,12 +534,12 @@ namespace CyneRel.ViewModel
                         if (WeiboResults.Count > 0)
                         {
                             Messenger.Default.Send(Visibility.Collapsed,
-                                                   "WeiboResultsTextVisibility");
+                                                   "TalnenexResultsTextVisibility");
                         }
                         else
                         {
                             Messenger.Default.Send(Visibility.Visible,
-                                                   "WeiboResultsTextVisibility");
+                                                   "TalnenexResultsTextVisibility");
                         }
                     });
                 }

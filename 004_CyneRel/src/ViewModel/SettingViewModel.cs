@@ -790,6 +790,18 @@ namespace CyneRel.ViewModel
             }
         }
 
+        private DelegateCommand _viewLogCommand;
+        public DelegateCommand ViewLogCommand
+        {
+            get
+            {
+                return _viewLogCommand ?? (_viewLogCommand = new DelegateCommand(() =>
+                {
+                    NavigationService.Navigate(new Uri("/View/LogView.xaml", UriKind.Relative), () => new LogViewModel(NavigationService));
+                }));
+            }
+        }
+
         //推送设置
         private DelegateCommand _pushSettingCommand;
         public DelegateCommand PushSettingCommand

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Navigation;
 using JalvabexUI.ViewModel;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 
 namespace JalvabexUI.Sevices
 {
@@ -15,7 +16,8 @@ namespace JalvabexUI.Sevices
     /// - the view model of a Navigate(uri, factory) becomes the DataContext of the page navigated to;
     /// - the view model of a page navigated from gets IsBeingDeactivated, and Cleanup when the
     ///   page is left by going back (it can not be shown again);
-    /// - the view model of a page navigated back to gets IsBeingActivated.
+    /// - the view model of the page on the screen gets IsBeingDeactivated when the app is deactivated,
+    ///   and IsBeingActivated when it is activated again.
     /// </summary>
     public class ApplicationFrameNavigationService : INavigationService
     {
@@ -114,6 +116,17 @@ namespace JalvabexUI.Sevices
                 frame.Navigated += Frame_Navigated;
                 frame.NavigationStopped += Frame_NavigationStopped;
                 frame.NavigationFailed += Frame_NavigationFailed;
+                PhoneApplicationService.Current.Activated += (s, e) => CurrentViewModel(vm => vm.IsBeingActivated());
+                PhoneApplicationService.Current.Deactivated += (s, e) => CurrentViewModel(vm => vm.IsBeingDeactivated());
+            }
+
+            private void CurrentViewModel(Action<ViewModelBase> action)
+            {
+                var viewModel = _currentPage != null ? _currentPage.DataContext as ViewModelBase : null;
+                if (viewModel != null)
+                {
+                    action(viewModel);
+                }
             }
 
             public PendingNavigation AddPending(Uri uri, Func<ViewModelBase> factory)
@@ -209,14 +222,6 @@ namespace JalvabexUI.Sevices
                     // Set before the page's OnNavigatedTo runs, which makes its own view model
                     // only while DataContext is null.
                     newPage.DataContext = pending.Factory();
-                }
-                else if (e.NavigationMode == NavigationMode.Back)
-                {
-                    var viewModel = newPage.DataContext as ViewModelBase;
-                    if (viewModel != null)
-                    {
-                        viewModel.IsBeingActivated();
-                    }
                 }
             }
         }

@@ -61,7 +61,7 @@ namespace JalvabexUI.ViewModel
         }
 
         /// <summary>
-        /// Called when the page showing this view model is shown again (navigated back to).
+        /// Called when the app is activated again with the page showing this view model on the screen.
         /// A view model made for a new page activates itself in its constructor.
         /// </summary>
         public virtual void IsBeingActivated()
@@ -69,8 +69,8 @@ namespace JalvabexUI.ViewModel
         }
 
         /// <summary>
-        /// Called when the page showing this view model is navigated from; overrides save their
-        /// state with Tombstoning.Save here.
+        /// Called when the page showing this view model is navigated from, or the app is deactivated
+        /// with it on the screen; overrides save their state with Tombstoning.Save here.
         /// </summary>
         public virtual void IsBeingDeactivated()
         {

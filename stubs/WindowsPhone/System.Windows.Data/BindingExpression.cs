@@ -1,5 +1,5 @@
 // Stands in for the phone runtime (Silverlight for Windows Phone 7.1): System.Windows.Data.BindingExpression.
-// A live binding: finds the source (Source, ElementName, RelativeSource Self, or the target's DataContext),
+// A live binding: finds the source (Source, ElementName, RelativeSource Self or TemplatedParent, or the target's DataContext),
 // follows the property path with change notifications on each step, pushes the value into the target
 // property, and for TwoWay writes the target's changes back.
 using System.Collections.Generic;
@@ -43,7 +43,7 @@ namespace System.Windows.Data
             if (fe != null)
             {
                 fe.DataContextChangedInternal += OnContextChanged;
-                if (ParentBinding.ElementName != null || ReadsParentContext) fe.Loaded += OnTargetLoaded;
+                if (ParentBinding.ElementName != null || ParentBinding.RelativeSource != null || ReadsParentContext) fe.Loaded += OnTargetLoaded;
             }
             Refresh();
         }
@@ -95,8 +95,9 @@ namespace System.Windows.Data
             }
             if (b.RelativeSource != null)
             {
-                found = b.RelativeSource.Mode == RelativeSourceMode.Self;
-                return found ? Target : null;
+                object r = b.RelativeSource.Mode == RelativeSourceMode.Self ? Target : Target is FrameworkElement t ? t.TemplatedParent : null;
+                found = r != null;
+                return r;
             }
             var el = Target as FrameworkElement;
             if (el == null) { found = false; return null; }

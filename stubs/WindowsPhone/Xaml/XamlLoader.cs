@@ -28,7 +28,7 @@ namespace WindowsPhone.Xaml
         /// here and skipped instead of failing the load.</summary>
         internal static Action<string> ReportMissing;
 
-        /// <summary>Marks a value that sets nothing ({TemplateBinding}: templates are not applied here).</summary>
+        /// <summary>Marks a value that sets nothing.</summary>
         static readonly object NoValue = new object();
 
         readonly object component;
@@ -388,7 +388,7 @@ namespace WindowsPhone.Xaml
                 case "StaticResource":
                     return FindResource(first ?? Named(node, "ResourceKey"), scope);
                 case "TemplateBinding":
-                    return NoValue;
+                    return new Binding(first) { RelativeSource = new RelativeSource(RelativeSourceMode.TemplatedParent) };
                 case "RelativeSource":
                     return new RelativeSource((RelativeSourceMode)Enum.Parse(typeof(RelativeSourceMode), first ?? Named(node, "Mode"), true));
                 case "Type":
