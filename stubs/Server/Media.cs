@@ -1,6 +1,6 @@
 // Stands in for the service's servers: the image and file addresses the replies hand out
 // (avatars at /img/50/ and /img/180/, status pictures, attachments, emoticons, captcha
-// pictures) and the short-link redirects.
+// pictures, static maps) and the short-link redirects.
 using System;
 using System.Linq;
 
@@ -45,6 +45,9 @@ namespace StubServer
                 case "e":
                     return seg.Length == 2 && Api.Emotions.Any(e => e.Item2 + ".gif" == seg[1] || e.Item2 == seg[1]) ? Out.Bytes(Blank, "image/png") : null;
                 case "cap":
+                    return seg.Length == 1 ? Out.Bytes(Blank, "image/png") : null;
+                case "staticmap":
+                    // the map picture of a status's position on its details page
                     return seg.Length == 1 ? Out.Bytes(Blank, "image/png") : null;
                 case "s":
                     if (seg.Length == 2)

@@ -60,11 +60,11 @@ namespace GarraRio
             {
                 lock (syncAppImgDir)
                 {
-                    if (!store.DirectoryExists(string.Format("/{0}/", ImageDir)))
-                        store.CreateDirectory(string.Format("/{0}", ImageDir));
+                    if (!store.DirectoryExists(string.Format("{0}/", ImageDir)))
+                        store.CreateDirectory(ImageDir);
                 }
             }
-            return string.Format("/{0}/", ImageDir);
+            return string.Format("{0}/", ImageDir);
         }
 
         private static string _imageDir;

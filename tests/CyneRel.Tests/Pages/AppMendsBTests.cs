@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using CyneRel.Tests.Engine;
+using CyneRel.ViewModel;
+using PhoneHost;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Mends of issue 16 (items 8-15) whose jobs had no test that broke with them.</summary>
+    [Collection("StubServer")]
+    public class AppMendsBTests
+    {
+        private readonly StubServerFixture _server;
+
+        public AppMendsBTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static T VM<T>(SignedInPhone phone) where T : class
+        {
+            return Host.OnUI(() => phone.Host.Page.DataContext as T);
+        }
+
+        [Fact] // 9 (a picture posted from the phone with its position: the details also show the place's map)
+        public void PictureAndPlacePostedFromThePhoneShowInItsDetails()
+        {
+            string text = "mends-b photo " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9, 116.4));
+            using (var phone = new SignedInPhone(_server))
+            {
+                var jpeg = new System.IO.MemoryStream();
+                Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(40, 30), jpeg, 40, 30, 0, 90));
+                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = new System.IO.MemoryStream(jpeg.ToArray()), OriginalFileName = "a.jpg" });
+                phone.Do("appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto");
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+                phone.Do("appbar 0");
+                phone.Until(() => !string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.UploadImagePath), "the picture in the post");
+                phone.Menu(Languages.TalnenexLanguages.AttachLocation);
+                phone.Until(() => !string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.Address), "the place in the post");
+                phone.Do("appbar 0");
+                phone.Until(() => phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post on the server");
+                phone.Do("appbar 0");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Any(s => s.Text.StartsWith(text)), "the post on the home timeline");
+                int i = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.ToList().FindIndex(s => s.Text.StartsWith(text)));
+                phone.Do("show", "tap lbxStatus[" + i + "] " + Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines[i].Text));
+                phone.Until(() => VM<WeiboDetailsViewModel>(phone) != null && VM<WeiboDetailsViewModel>(phone).IsImageDownloaded, "the picture downloaded");
+                string seen = "";
+                for (int k = 0; k < 10; k++, System.Threading.Thread.Sleep(200)) seen += phone.Do("show");
+                Assert.DoesNotContain(Languages.TalnenexLanguages.DownloadImageFailed, seen);
+            }
+        }
+    }
+}
