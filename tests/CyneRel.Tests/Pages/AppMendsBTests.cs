@@ -51,5 +51,23 @@ namespace CyneRel.Tests.Pages
                 Assert.DoesNotContain(Languages.TalnenexLanguages.DownloadImageFailed, seen);
             }
         }
+
+        [Fact] // 59 (deleting the last account unpins the profiles pinned with it)
+        public void DeletingTheLastAccountUnpinsItsProfileTiles()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                string official = (string)Newtonsoft.Json.Linq.JObject.Parse(phone.Get("users/show?screen_name=CyneRel"))["idstr"];
+                Host.UI.Invoke(() => phone.Host.Frame.Navigate(new Uri("/View/UserProfileView.xaml?uid=" + official, UriKind.Relative)));
+                phone.ShowUntil("page /View/UserProfileView.xaml");
+                phone.Until(() => phone.Host.Execute("show").Contains(Languages.TalnenexLanguages.PinToStart), "the pin menu");
+                phone.Menu(Languages.TalnenexLanguages.PinToStart);
+                phone.Until(() => Microsoft.Phone.Shell.ShellTile.ActiveTiles.Any(t => t.NavigationUri.OriginalString.Contains("UserProfileView.xaml?uid=" + official)), "the pinned profile");
+                phone.Do("back", "menu 0", "tap pivotSetting[2]");
+                phone.Do("tap lbxAccounts[0] (" + Languages.TalnenexLanguages.DeleteAccount + ")");
+                phone.ShowUntil("page /View/WeiboSquareView.xaml", "toast: " + Languages.TalnenexLanguages.DeleteSuccess);
+                Assert.DoesNotContain(Microsoft.Phone.Shell.ShellTile.ActiveTiles, t => t.NavigationUri.OriginalString.Contains("UserProfileView.xaml"));
+            }
+        }
     }
 }

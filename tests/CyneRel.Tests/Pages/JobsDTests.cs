@@ -121,6 +121,7 @@ namespace CyneRel.Tests.Pages
                 phone.Until(() => Main.SquareTiles.Count >= 3, "the square tiles");
                 int hot = Host.OnUI(() => Main.SquareTiles.IndexOf(Main.SquareTiles.First(t => t.Link == "hotweibo://")));
                 int web = Host.OnUI(() => Main.SquareTiles.IndexOf(Main.SquareTiles.First(t => t.Link.StartsWith("http"))));
+                phone.ShowUntil("lbxSquareTile[" + hot + "] () | " + Host.OnUI(() => Main.SquareTiles[hot].Title));
                 phone.Do("tap lbxSquareTile[" + hot + "]");
                 phone.ShowUntil("page /View/Square/HotWeiboView.xaml");
                 phone.Do("back", "tap lbxSquareTile[" + web + "]");
@@ -227,17 +228,17 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 65 (no page of the app opens the log: the test navigates as a caller would)
+        [Fact] // 65
         public void LogPageShowsTheLog()
         {
             using (var phone = new SignedInPhone(_server))
             {
                 string line = "log line " + Guid.NewGuid().ToString("N").Substring(0, 6);
                 Logger.Info(line);
-                Host.OnUI(() => { Main.NavigationService.Navigate(new Uri("/View/LogView.xaml", UriKind.Relative), () => new LogViewModel(Main.NavigationService)); return 0; });
+                phone.Do("menu 0", "tap pivotSetting[3]", "tap btnViewLog");
                 phone.ShowUntil("page /View/LogView.xaml", line);
                 phone.Do("back");
-                phone.ShowUntil("page /View/MainUserView.xaml");
+                phone.ShowUntil("page /View/SettingView.xaml");
             }
         }
 

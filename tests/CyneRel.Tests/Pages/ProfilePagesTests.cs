@@ -75,6 +75,10 @@ namespace CyneRel.Tests.Pages
                 Assert.Contains("welcome", Host.OnUI(() => VM<SearchViewModel>(phone).WeiboResults[0].Text));
                 phone.Do("tap pivot[1]", "type wtbSearchTxt CyneRel", "tap searchButton");
                 phone.Until(() => VM<SearchViewModel>(phone).UserResults.Count > 0, "users found");
+                phone.Do("type wtbSearchTxt nosuchwordzz", "tap searchButton");
+                phone.ShowUntil("userResultsText: " + Languages.TalnenexLanguages.NoRecord);
+                phone.Do("tap pivot[0]", "tap searchButton");
+                phone.ShowUntil("talnenexResultsText: " + Languages.TalnenexLanguages.NoRecord);
             }
         }
 

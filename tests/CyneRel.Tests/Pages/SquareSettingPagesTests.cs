@@ -99,6 +99,7 @@ namespace CyneRel.Tests.Pages
                 phone.Do("tap lbxHotTopic[0]");
                 phone.ShowUntil("page /View/TopicResultView.xaml");
                 phone.Until(() => VM<TopicResultViewModel>(phone).WeiboResults.Count > 0, "the topic's statuses");
+                Assert.DoesNotContain(Languages.TalnenexLanguages.NoRecord, phone.ShowUntil("weiboResultsText: " + Languages.TalnenexLanguages.Talnenex));
                 phone.Do("appbar 1");
                 phone.Until(() => phone.Get("trends?uid=" + phone.User.Uid).Contains("CyneRel"), "the followed topic on the server");
                 phone.PostForm("trends/destroy", "trend_id", Host.OnUI(() => VM<TopicResultViewModel>(phone).CurTopicId));
@@ -176,8 +177,15 @@ namespace CyneRel.Tests.Pages
         {
             using (var phone = new SignedInPhone(_server))
             {
+                // the avatars of the home timeline are in the image cache
+                phone.Post("cached " + Guid.NewGuid().ToString("N").Substring(0, 6));
+                phone.Do("appbar 0");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.Timelines.Count > 0, "the home timeline");
+                string avatar = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.Timelines[0].User.ProfileImageUrl);
+                phone.Until(() => GarraRio.ImageDLoader.IfImageExist(avatar, ImageDefine.DImageType.Head), "the avatar in the image cache");
                 phone.Do("menu 0", "tap pivotSetting[1]", "tap btnClearCache");
                 phone.ShowUntil("toast: " + Languages.TalnenexLanguages.ClearSucess);
+                Assert.False(GarraRio.ImageDLoader.IfImageExist(avatar, ImageDefine.DImageType.Head));
             }
         }
 
