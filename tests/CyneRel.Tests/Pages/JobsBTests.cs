@@ -228,12 +228,21 @@ namespace CyneRel.Tests.Pages
             _server.SignIn();
             Utils.PersistData.AddOrUpdateValue("IsFirstTimeStartUp", false);
             Utils.PersistData.AddOrUpdateValue("MaxLoginCount", 5);
-            Utils.PersistData.AddOrUpdateValue("CurrentLoginCount", 6);
+            Utils.PersistData.AddOrUpdateValue("CurrentLoginCount", 5);
             typeof(ViewModelLocator).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             var host = Host.Start(_server.ServerUri);
             try
             {
+                // the sixth start, and returns to the home page, are no launches
+                host.Execute("menu 0");
+                host.Execute("back");
+                Assert.Equal(6, Utils.PersistData.GetValueOrDefault("CurrentLoginCount", 0));
+                Assert.DoesNotContain(System.Windows.Controls.Primitives.Popup.OpenPopups, p => p.Child is CyneRel.UserControls.RemarkView);
+                // the seventh: the app back from the background, on the tab it left
+                host.Execute("tap mainPivot[1]");
+                Host.UI.Invoke(() => { Microsoft.Phone.Shell.PhoneApplicationService.Current.RaiseDeactivated(); Microsoft.Phone.Shell.PhoneApplicationService.Current.RaiseActivated(true); });
                 Assert.True(host.WaitUntil(() => System.Windows.Controls.Primitives.Popup.OpenPopups.Any(p => p.Child is CyneRel.UserControls.RemarkView)), host.Execute("show"));
+                Assert.Contains("mainPivot: pivot 1 of 4", host.Execute("show"));
                 host.Execute("tap btnRemarkNever");
                 Assert.Equal(-1, Utils.PersistData.GetValueOrDefault("MaxLoginCount", 5));
             }
