@@ -7,7 +7,8 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Mends of issue 16 (items 8-15) whose jobs had no test that broke with them.</summary>
+    /// <summary>Jobs 9 and 59 of jobs.md §1 on paths no test took before issue 16 (items 15 and 13): a picture
+    /// posted from the phone with its place, and deleting the last account.</summary>
     [Collection("StubServer")]
     public class AppMendsBTests
     {
