@@ -30,7 +30,7 @@ namespace CyneRel.Service
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     AddCancelFavorite(obj as JFavorite, true);
-                    ToastPrompt.Show(TalnenexLanguages.CancelCollectSuccess);
+                    ToastPrompt.Show(TalnenexLanguages.CollectDone);
                     succeed(obj);
                 });
             }, (NetDefine.ErrorRes errInfo, NetDefine.ServiceType type) =>

@@ -170,6 +170,7 @@ namespace CyneRel.ViewModel
         public void Open(EditGroupViewModel parent)
         {
             parentVm = parent;
+            isNewGroupFromMain = false;
             parent.Close();
             base.Open();
         }
