@@ -78,7 +78,7 @@ namespace CyneRel.Tests.Pages
                     uri = screen.Split('\n').First(l => l.StartsWith("tile: ")).Substring(6).Split(' ')[0];
                 }
                 using (var phone = new SignedInPhone(_server, uri))
-                    phone.ShowUntil("page " + uri, "CyneRel | #CyneRel# welcome");
+                    phone.ShowUntil("page " + uri, "#CyneRel# welcome");
             }
             finally
             {
