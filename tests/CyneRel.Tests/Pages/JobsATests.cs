@@ -144,8 +144,7 @@ namespace CyneRel.Tests.Pages
                         phone.Run("tap rbFemale");
                         phone.Run("appbar 0");
                         // job 5: the guide after the first sign-in
-                        phone.ShowUntil("page /View/UserGuideView.xaml");
-                        phone.Run("tap guidePivot[1]");
+                        phone.ShowUntil("page /View/UserGuideView.xaml", "guidePivot: pivot 0 of 3: " + Languages.TalnenexLanguages.StarUsers);
                         string row = phone.ShowUntil("| CyneRel |").Split('\n').First(l => l.Contains("| CyneRel |"));
                         phone.Run("tap " + row.Trim().Split(' ')[0] + " (" + Languages.TalnenexLanguages.AddFollow + ")");
                         JObject bob = JObject.Parse(http.GetStringAsync(api + "users/show?screen_name=bobby").Result);
@@ -167,6 +166,9 @@ namespace CyneRel.Tests.Pages
             string[] here = { "lat", "39.9", "long", "116.4" };
             using (var phone = new SignedInPhone(_server))
             {
+                OpenOwnPost(phone, Unique("jobs-a nowhere"));
+                Assert.DoesNotContain("btnStatusMap", phone.ShowUntil("tbk_username: " + StubServerFixture.UserName));
+                phone.Do("back");
                 OpenOwnPost(phone, Unique("jobs-a here"), here);
                 phone.Do("tap btnStatusMap");
                 var task = Assert.IsType<Microsoft.Phone.Tasks.BingMapsTask>(Microsoft.Phone.Tasks.TaskHost.Shown.Last());

@@ -161,6 +161,10 @@ namespace CyneRel.Tests.Pages
                 Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = jpeg, OriginalFileName = "me.jpg" });
                 phone.Do("menu 1", "tap btnEditHead");
                 phone.Until(() => avatar() != before, "a new avatar on the server");
+                string now = avatar();
+                phone.Until(() => ViewModelLocator.Instance.MyProfileVM.SelectUser.ProfileImageUrl == now, "the new avatar on the page");
+                Assert.Equal("", phone.Errors);
+                phone.ShowUntil("page /View/MyProfileView.xaml");
             }
         }
 
@@ -224,7 +228,9 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/Message/ContactUserView.xaml");
                 phone.Do("appbar 1");
                 phone.ShowUntil("page /View/SelectChatUserView.xaml", "lbxFollowers[0] (bob)");
-                phone.Do("type tbxKeyword bo", "tap btnSearchInFans");
+                phone.Do("type tbxKeyword zz", "tap btnSearchInFans");
+                phone.ShowUntil("page /View/SearchFansView.xaml", "tbk_noRecord: " + Languages.TalnenexLanguages.NoRecord);
+                phone.Do("back", "type tbxKeyword bo", "tap btnSearchInFans");
                 phone.ShowUntil("page /View/SearchFansView.xaml", "lbxFans[0] (bob)");
                 phone.Do("tap lbxFans[0] bob");
                 phone.ShowUntil("page /View/DirectMessageView.xaml");
@@ -240,6 +246,11 @@ namespace CyneRel.Tests.Pages
             using (var phone = Phone())
             {
                 phone.PostForm("friendships/create", "uid", bob.Uid);
+                phone.Do("tap mainPivot[2]", "appbar 2");
+                phone.ShowUntil("dialog CreateGroupView");
+                phone.Do("type username " + group + "c", "tap btnSave");
+                phone.Until(() => phone.Get("groups").Contains("\"" + group + "c\""), "the contacts tab's group on the server");
+                phone.Do("tap mainPivot[0]");
                 OpenBobFromFans(phone, bob);
                 phone.ShowUntil("appbar 2: " + Languages.TalnenexLanguages.SelectGroup);
                 phone.Do("appbar 2");
@@ -264,6 +275,9 @@ namespace CyneRel.Tests.Pages
                 phone.PostForm("groups/create", "name", group);
                 string renamed = group + "x";
                 string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
+                phone.Do("appbar 3", "type tb_keyword bo");
+                phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
+                phone.Do("back");
                 string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
                 phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group);
                 phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);

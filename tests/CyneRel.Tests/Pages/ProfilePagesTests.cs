@@ -32,6 +32,10 @@ namespace CyneRel.Tests.Pages
                 phone.Post(text);
                 phone.Do("menu 1");
                 phone.ShowUntil("page /View/MyProfileView.xaml", "usernameTextBlock: alice");
+                var shown = Host.OnUI(() => VM<MyProfileViewModel>(phone).SelectUser);
+                phone.Do("appbar 0");
+                phone.Until(() => ViewModelLocator.Instance.MyProfileVM.SelectUser != shown, "the refreshed account");
+                Assert.Equal("", phone.Errors);
                 phone.Do("tap weiboCountButton");
                 phone.Until(() => VM<MyProfileViewModel>(phone).Timelines.Count > 0 && VM<MyProfileViewModel>(phone).Timelines[0].Text == text, "my post in the list");
                 Assert.Contains("pivotProfile: pivot 1 of 5", phone.Do("show"));
@@ -48,6 +52,8 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/EditProfileView.xaml");
                 phone.Do("type wtbDesc " + desc, "appbar 0");
                 phone.Until(() => phone.Get("users/show?uid=" + phone.User.Uid).Contains(desc), "the server holds the new description");
+                phone.ShowUntil("page /View/MyProfileView.xaml", "descriptionTextBlock: " + desc);
+                Assert.Equal("", phone.Errors);
             }
         }
 
