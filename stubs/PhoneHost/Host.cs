@@ -177,7 +177,7 @@ namespace PhoneHost
                         Quit();
                         return "";
                     default:
-                        return "unknown command: " + cmd + " (tap NAME, hold NAME, press NAME, release NAME, type NAME TEXT, appbar N, menu N, back, show, quit)\n";
+                        return "unknown command: " + cmd + " (tap NAME, hold NAME, press NAME, release NAME, type NAME TEXT, appbar N, menu N, photo FILE, cancel, position LAT,LON, back, show, quit)\n";
                 }
                 Settle();
                 return "";

@@ -151,6 +151,13 @@ namespace CyneRel.Tests.Pages
                         Assert.Equal("f", (string)bob["gender"]);
                         for (int i = 0; i < 50 && !http.GetStringAsync(api + "friendships/friends?uid=" + bob["idstr"]).Result.Contains("idstr"); i++) System.Threading.Thread.Sleep(200);
                         Assert.True(http.GetStringAsync(api + "friendships/friends?uid=" + bob["idstr"]).Result.Contains("idstr"), phone.Run("show"));
+                        // and follows a topic, then drops it again
+                        phone.Run("tap guidePivot[2]");
+                        phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.AddFollow + ")");
+                        phone.Run("tap lbxTrends[0] " + Languages.TalnenexLanguages.AddFollow);
+                        phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.CancelFollow + ")", "tbkFollowTrendCount: 1");
+                        phone.Run("tap lbxTrends[0] " + Languages.TalnenexLanguages.CancelFollow);
+                        Assert.DoesNotContain("toast:", phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.AddFollow + ")", "tbkFollowTrendCount: 0"));
                     }
                 }
                 finally

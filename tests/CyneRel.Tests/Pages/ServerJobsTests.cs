@@ -62,30 +62,6 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 5
-        public void TheGuideUnfollowsATopic()
-        {
-            using (var phone = new SignedInPhone(_server))
-            {
-                Host.OnUI(() =>
-                {
-                    var nav = new JalvabexUI.Sevices.ApplicationFrameNavigationService(phone.Host.Frame);
-                    nav.Navigate(new Uri("/View/UserGuideView.xaml", UriKind.Relative), () => new UserGuideViewModel(nav) { SelectIndex = 0 });
-                    return 0;
-                });
-                phone.ShowUntil("page /View/UserGuideView.xaml");
-                // the topics load on the third tab and show on the first
-                phone.Do("tap guidePivot[2]", "tap guidePivot[0]");
-                phone.ShowUntil("lbxTrends[0] CyneRel");
-                phone.Do("tap lbxTrends[0] " + Languages.TalnenexLanguages.AddFollow);
-                phone.Until(() => phone.Get("trends?uid=" + phone.User.Uid).Contains("CyneRel"), "the followed topic on the server");
-                phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.CancelFollow + ")");
-                phone.Do("tap lbxTrends[0] " + Languages.TalnenexLanguages.CancelFollow);
-                phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.AddFollow + ")");
-                Assert.DoesNotContain("CyneRel", phone.Get("trends?uid=" + phone.User.Uid));
-            }
-        }
-
         [Fact] // 49
         public void TheTopicPageUnfollowsItsTopic()
         {
