@@ -33,9 +33,11 @@ namespace SharpGIS
             return request.EndGetResponse(asyncResult);
         }
 
+        /// <summary>As on the phone, the callback of an aborted request runs later on another thread: the
+        /// framework's request may run it inside Abort, while the caller still holds its locks.</summary>
         public override void Abort()
         {
-            request.Abort();
+            System.Threading.ThreadPool.QueueUserWorkItem(s => request.Abort());
         }
     }
 }
