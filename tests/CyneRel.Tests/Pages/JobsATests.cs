@@ -237,28 +237,5 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/SendWeiboView.xaml", "tbxStatus: [@CyneRel ");
             }
         }
-
-        [Fact] // 17
-        public void AttachAPlaceToAPost()
-        {
-            string place = Unique("jobs-a cafe"), text = Unique("jobs-a at the cafe");
-            using (var phone = new SignedInPhone(_server))
-            {
-                phone.Do("position 39.9,116.4");
-                phone.PostForm("statuses/update", "status", "been here", "lat", "39.91", "long", "116.41", "poiid", "P" + place.GetHashCode(), "poititle", place);
-                phone.Do("appbar 2");
-                phone.ShowUntil("page /View/SendWeiboView.xaml");
-                phone.Menu(Languages.TalnenexLanguages.AttachLocation);
-                phone.Do("appbar 1", "tap btnSelectPOI");
-                phone.ShowUntil("page /View/POISelectView.xaml", place);
-                int i = Host.OnUI(() => VM<POISelectViewModel>(phone).POIs.ToList().FindIndex(p => p.Title == place));
-                phone.Do("tap lbxPOIs[" + i + "] " + place);
-                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: " + place);
-                phone.Do("type tbxStatus " + text, "appbar 0");
-                phone.Until(() => phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post on the server");
-                var status = JObject.Parse(phone.Get("statuses/user_timeline?uid=" + phone.User.Uid))["statuses"].First(x => (string)x["text"] == text);
-                Assert.Equal("39.91", (string)status["geo"]["coordinates"][0]);
-            }
-        }
     }
 }

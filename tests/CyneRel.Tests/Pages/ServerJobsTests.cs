@@ -119,11 +119,10 @@ namespace CyneRel.Tests.Pages
         [Fact] // 17
         public void TheNearestSeededPlaceIsAttachedToAPost()
         {
-            // near Tiananmen Square (the position would come from PhoneHost's position command)
-            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9042, 116.3975));
             string text = Unique("at the square");
             using (var phone = new SignedInPhone(_server))
             {
+                phone.Do("position 39.9042,116.3975"); // near Tiananmen Square
                 phone.Do("appbar 2");
                 phone.ShowUntil("page /View/SendWeiboView.xaml");
                 phone.Menu(Languages.TalnenexLanguages.AttachLocation);
