@@ -28,13 +28,9 @@ namespace CyneRel.Tests.Pages
         public void PictureAndPlacePostedFromThePhoneShowInItsDetails()
         {
             string text = "mends-b photo " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(39.9, 116.4));
             using (var phone = new SignedInPhone(_server))
             {
-                var jpeg = new System.IO.MemoryStream();
-                Host.UI.Invoke(() => System.Windows.Media.Imaging.Extensions.SaveJpeg(new System.Windows.Media.Imaging.WriteableBitmap(40, 30), jpeg, 40, 30, 0, 90));
-                Microsoft.Phone.Tasks.TaskHost.Enqueue(new Microsoft.Phone.Tasks.PhotoResult(Microsoft.Phone.Tasks.TaskResult.OK) { ChosenPhoto = new System.IO.MemoryStream(jpeg.ToArray()), OriginalFileName = "a.jpg" });
-                phone.Do("appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto");
+                phone.Do("position 39.9,116.4", "appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto", "photo " + JobsBTests.JpegFile("mends-b.jpg"));
                 phone.ShowUntil("page /View/PhotoEffectsView.xaml");
                 phone.Do("appbar 0");
                 phone.Until(() => !string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.UploadImagePath), "the picture in the post");
@@ -59,15 +55,13 @@ namespace CyneRel.Tests.Pages
             using (var phone = new SignedInPhone(_server))
             {
                 string official = (string)Newtonsoft.Json.Linq.JObject.Parse(phone.Get("users/show?screen_name=CyneRel"))["idstr"];
-                Host.UI.Invoke(() => phone.Host.Frame.Navigate(new Uri("/View/UserProfileView.xaml?uid=" + official, UriKind.Relative)));
-                phone.ShowUntil("page /View/UserProfileView.xaml");
+                HostPhoneTests.OpenOfficialProfile(phone);
                 phone.Until(() => phone.Host.Execute("show").Contains(Languages.TalnenexLanguages.PinToStart), "the pin menu");
                 phone.Menu(Languages.TalnenexLanguages.PinToStart);
-                phone.Until(() => Microsoft.Phone.Shell.ShellTile.ActiveTiles.Any(t => t.NavigationUri.OriginalString.Contains("UserProfileView.xaml?uid=" + official)), "the pinned profile");
-                phone.Do("back", "menu 0", "tap pivotSetting[2]");
+                phone.ShowUntil("tile: /View/UserProfileView.xaml?uid=" + official);
+                phone.Do("back", "tap pivotSetting[2]");
                 phone.Do("tap lbxAccounts[0] (" + Languages.TalnenexLanguages.DeleteAccount + ")");
-                phone.ShowUntil("page /View/WeiboSquareView.xaml", "toast: " + Languages.TalnenexLanguages.DeleteSuccess);
-                Assert.DoesNotContain(Microsoft.Phone.Shell.ShellTile.ActiveTiles, t => t.NavigationUri.OriginalString.Contains("UserProfileView.xaml"));
+                phone.ShowUntil("page /View/WeiboSquareView.xaml", "toast: " + Languages.TalnenexLanguages.DeleteSuccess, "tile deleted: /View/UserProfileView.xaml?uid=" + official);
             }
         }
     }

@@ -20,7 +20,7 @@ namespace CyneRel.Tests.Pages
             _server = server;
         }
 
-        private static void OpenOfficialProfile(SignedInPhone phone)
+        internal static void OpenOfficialProfile(SignedInPhone phone)
         {
             phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
             phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel");
