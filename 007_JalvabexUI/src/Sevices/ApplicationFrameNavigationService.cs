@@ -56,10 +56,11 @@ namespace JalvabexUI.Sevices
 
         public void Navigate(Uri uri, Func<ViewModelBase> viewModelFactory)
         {
-            var pending = _tracker.AddPending(uri, viewModelFactory);
-            if (!_frame.Navigate(uri))
+            // Pending only once the frame has taken it: a navigation to the same URI that this one
+            // stops (NavigationStopped, raised in Navigate) must not take the view model.
+            if (_frame.Navigate(uri))
             {
-                _tracker.RemovePending(pending);
+                _tracker.AddPending(uri, viewModelFactory);
             }
         }
 
@@ -137,14 +138,6 @@ namespace JalvabexUI.Sevices
                     _pending.Add(pending);
                 }
                 return pending;
-            }
-
-            public void RemovePending(PendingNavigation pending)
-            {
-                lock (_sync)
-                {
-                    _pending.Remove(pending);
-                }
             }
 
             public void ClearBackStackAfterPending()

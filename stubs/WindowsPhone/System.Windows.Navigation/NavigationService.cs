@@ -34,14 +34,36 @@ namespace System.Windows.Navigation
         public bool Navigate(Uri source)
         {
             if (source == null) throw new ArgumentNullException("source");
-            frame.Dispatcher.BeginInvoke(() => Run(source, NavigationMode.New));
+            if (!frame.Dispatcher.CheckAccess()) { frame.Dispatcher.BeginInvoke(() => Navigate(source)); return true; }
+            var navigating = Begin(source, NavigationMode.New);
+            frame.Dispatcher.BeginInvoke(() => Run(navigating));
             return true;
         }
 
         public void GoBack()
         {
             if (!CanGoBack) throw new InvalidOperationException("Cannot go back.");
-            frame.Dispatcher.BeginInvoke(() => { if (CanGoBack) Run(backStack[backStack.Count - 1].Source, NavigationMode.Back); });
+            var navigating = Begin(backStack[backStack.Count - 1].Source, NavigationMode.Back);
+            frame.Dispatcher.BeginInvoke(() => { if (CanGoBack) Run(navigating); else if (inProgress == navigating) Stop(); });
+        }
+
+        /// <summary>The navigation queued or being decided (Navigating). As on the phone, a navigation
+        /// started meanwhile stops it: NavigationStopped, at once.</summary>
+        NavigatingCancelEventArgs inProgress;
+
+        NavigatingCancelEventArgs Begin(Uri uri, NavigationMode mode)
+        {
+            if (inProgress != null) Stop();
+            return inProgress = new NavigatingCancelEventArgs(uri, mode);
+        }
+
+        void Stop()
+        {
+            var stopped = new NavigationEventArgs(frame.Content, inProgress.Uri, inProgress.NavigationMode, true);
+            inProgress = null;
+            var s = NavigationStopped;
+            if (s != null) s(frame, stopped);
+            frame.RaiseNavigationStopped(stopped);
         }
 
         public void GoForward() { throw new InvalidOperationException("Cannot go forward."); }
@@ -58,26 +80,27 @@ namespace System.Windows.Navigation
             return e;
         }
 
-        void Run(Uri uri, NavigationMode mode)
+        void Run(NavigatingCancelEventArgs navigating)
         {
+            if (inProgress != navigating) return;
+            var uri = navigating.Uri;
+            var mode = navigating.NavigationMode;
             var mapped = frame.UriMapper != null ? frame.UriMapper.MapUri(uri) ?? uri : uri;
             var oldPage = frame.Content as Page;
-            var navigating = new NavigatingCancelEventArgs(uri, mode);
             if (oldPage != null) oldPage.InternalNavigatingFrom(navigating);
-            if (!navigating.Cancel)
+            if (!navigating.Cancel && inProgress == navigating)
             {
                 var h = Navigating;
                 if (h != null) h(frame, navigating);
                 frame.RaiseNavigating(navigating);
             }
+            if (inProgress != navigating) return;
             if (navigating.Cancel)
             {
-                var stopped = new NavigationEventArgs(frame.Content, uri, mode, true);
-                var s = NavigationStopped;
-                if (s != null) s(frame, stopped);
-                frame.RaiseNavigationStopped(stopped);
+                Stop();
                 return;
             }
+            inProgress = null;
 
             object content;
             if (mode == NavigationMode.Back) content = backStack[backStack.Count - 1].Content;
