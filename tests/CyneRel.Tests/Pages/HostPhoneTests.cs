@@ -86,14 +86,17 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact(Skip = "App.xaml.cs RootFrame_Navigating: the toast branch navigates to the same page again without cancelling; the view model goes to the first page, the one on top has none")] // 60 (a tapped message toast starts the app on the message contacts)
+        [Fact] // 60 (a tapped message toast starts the app on the message contacts, one page: back closes the app)
         public void AMessageToastStartsOnTheContacts()
         {
             var form = new[] { ("gsid", _server.SignIn().Gsid), ("uid", "2004287405"), ("text", "toast " + Guid.NewGuid().ToString("N").Substring(0, 6)) };
             using (var http = new System.Net.Http.HttpClient())
                 http.PostAsync(_server.ServerUri + "direct_messages/new", new System.Net.Http.FormUrlEncodedContent(form.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.Item1, f.Item2)))).Result.EnsureSuccessStatusCode();
             using (var phone = new SignedInPhone(_server, "/View/Message/ContactUserView.xaml"))
+            {
                 phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0] CyneRel");
+                Assert.Equal("(the app closed)\n", phone.Do("back"));
+            }
         }
     }
 }
