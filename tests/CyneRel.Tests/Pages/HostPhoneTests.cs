@@ -89,12 +89,14 @@ namespace CyneRel.Tests.Pages
         [Fact] // 60 (a tapped message toast starts the app on the message contacts, one page: back closes the app)
         public void AMessageToastStartsOnTheContacts()
         {
-            var form = new[] { ("gsid", _server.SignIn().Gsid), ("uid", "2004287405"), ("text", "toast " + Guid.NewGuid().ToString("N").Substring(0, 6)) };
+            string text = "toast " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var form = new[] { ("gsid", _server.SignIn().Gsid), ("uid", "2004287405"), ("text", text) };
             using (var http = new System.Net.Http.HttpClient())
                 http.PostAsync(_server.ServerUri + "direct_messages/new", new System.Net.Http.FormUrlEncodedContent(form.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.Item1, f.Item2)))).Result.EnsureSuccessStatusCode();
             using (var phone = new SignedInPhone(_server, "/View/Message/ContactUserView.xaml"))
             {
-                phone.ShowUntil("page /View/Message/ContactUserView.xaml", "lbxContacts[0] CyneRel");
+                // the contacts list shows the message (the name may be a remark another test gave the official account)
+                phone.ShowUntil("page /View/Message/ContactUserView.xaml", " | " + text);
                 Assert.Equal("(the app closed)\n", phone.Do("back"));
             }
         }
