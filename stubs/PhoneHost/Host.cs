@@ -192,7 +192,9 @@ namespace PhoneHost
         /// <summary>tap NAME | tap NAME[i] | tap NAME[i] WORD: a named element, item i of a named list
         /// (a pivot or picker: selects it), or the innermost element inside that item named WORD or
         /// showing WORD. A tap is a touch: ManipulationStarted and ManipulationCompleted (no movement)
-        /// bubble from the element before its Tap (and a button's Click).</summary>
+        /// bubble from the element before its Tap (and a button's Click), which a handled manipulation
+        /// takes the place of, as the app's items expect (an icon in a row acts on the manipulation and
+        /// marks it handled; the row acts on Tap).</summary>
         public void Tap(string target)
         {
             UI.Invoke(() =>
@@ -200,9 +202,11 @@ namespace PhoneHost
                 var view = Target(target, false);
                 if (view == null) return;
                 Focus(view);
-                view.RaiseManipulationStarted(new System.Windows.Input.ManipulationStartedEventArgs { ManipulationOrigin = FingerAt });
-                view.RaiseManipulationCompleted(new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt });
-                view.RaiseTap(Finger());
+                var started = new System.Windows.Input.ManipulationStartedEventArgs { ManipulationOrigin = FingerAt };
+                view.RaiseManipulationStarted(started);
+                var completed = new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt };
+                view.RaiseManipulationCompleted(completed);
+                if (!started.Handled && !completed.Handled) view.RaiseTap(Finger());
             });
         }
 

@@ -3,7 +3,7 @@
 // starts CyneRel and reads commands on standard input, one a line:
 //   tap NAME | tap NAME[i] [WORD | #k] | hold NAME | hold NAME[i] [WORD] | press NAME | release NAME
 //   | type NAME TEXT | appbar N | menu N | back | show | show NAME[i] | quit
-// (tap: a touch, ManipulationStarted/Completed then Tap, on the innermost element showing WORD; hold: a long
+// (tap: a touch, ManipulationStarted/Completed then Tap unless handled, on the innermost element showing WORD; hold: a long
 // press, with WORD then a tap on that item of the context menu that opened; press/release: a finger down and
 // up; show NAME[i]: the item's parts numbered for #k) and prints "> " whenever it waits for the next one.
 // The phone's own acts:

@@ -78,9 +78,10 @@ namespace CyneRel.Tests.Pages
                     phone.Do("back");
                     int row = Row(phone, "lls_contacts", Bob);
                     string icon = phone.Do("show lls_contacts[" + row + "]").Split('\n').Last(l => l.EndsWith("(picture)")).Trim().Split(' ')[1];
-                    phone.Do("press lls_contacts[" + row + "] " + icon, "release lls_contacts[" + row + "] " + icon); // the chat icon
+                    phone.Do("tap lls_contacts[" + row + "] " + icon); // the chat icon, and not the row's profile
                     phone.ShowUntil("page /View/DirectMessageView.xaml");
                     phone.Do("back");
+                    phone.ShowUntil("page /View/MainUserView.xaml");
                 }
                 finally
                 {
