@@ -194,7 +194,8 @@ namespace PhoneHost
         /// showing WORD. A tap is a touch: ManipulationStarted and ManipulationCompleted (no movement)
         /// bubble from the element before its Tap (and a button's Click), which a handled manipulation
         /// takes the place of, as the app's items expect (an icon in a row acts on the manipulation and
-        /// marks it handled; the row acts on Tap).</summary>
+        /// marks it handled; the row acts on Tap). A button clicks on the finger's press and release all the
+        /// same. Then the toolkit's GestureListener Tap of the element and of its ancestors that have one.</summary>
         public void Tap(string target)
         {
             UI.Invoke(() =>
@@ -206,12 +207,23 @@ namespace PhoneHost
                 view.RaiseManipulationStarted(started);
                 var completed = new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt };
                 view.RaiseManipulationCompleted(completed);
+                var button = Up(view).OfType<ButtonBase>().FirstOrDefault();
                 if (!started.Handled && !completed.Handled) view.RaiseTap(Finger());
+                else if (button != null) button.RaiseClick();
+                var gesture = new Microsoft.Phone.Controls.GestureEventArgs(FingerAt);
+                foreach (var listener in Up(view).Select(e => e.GetValue(GestureService.GestureListenerProperty) as GestureListener).Where(l => l != null))
+                    if (!gesture.Handled) listener.RaiseTap(gesture);
             });
         }
 
-        /// <summary>The element a finger aims at: NAME, item i of list NAME (hold: the part of it that
-        /// has a context menu), or the innermost element of that item named or showing WORD. Null
+        /// <summary>The element and its ancestors.</summary>
+        static IEnumerable<UIElement> Up(UIElement el)
+        {
+            for (var e = el; e != null; e = System.Windows.Media.VisualTreeHelper.GetParent(e) as UIElement) yield return e;
+        }
+
+        /// <summary>The element a finger aims at: NAME, item i of list NAME (the part of it that has a
+        /// context menu for hold, a GestureListener for tap), or the innermost element of that item named or showing WORD. Null
         /// when NAME[i] selects a pivot or picker item.</summary>
         UIElement Target(string target, bool hold)
         {
@@ -233,7 +245,7 @@ namespace PhoneHost
             if (word != null && word.StartsWith("#") && int.TryParse(word.Substring(1), out part))
                 return Parts(item).ElementAtOrDefault(part) ?? throw new InvalidOperationException(target + "[" + index + "] has no part " + word);
             if (word == null)
-                return (hold ? Visuals(item).FirstOrDefault(v => ContextMenuService.GetContextMenu(v) != null) : null) ?? Visuals(item).Skip(1).FirstOrDefault() ?? item;
+                return Visuals(item).FirstOrDefault(v => hold ? ContextMenuService.GetContextMenu(v) != null : v.GetValue(GestureService.GestureListenerProperty) != null) ?? Visuals(item).Skip(1).FirstOrDefault() ?? item;
             Func<UIElement, bool, FrameworkElement> match = (root, self) => Visuals(root).Skip(self ? 0 : 1).OfType<FrameworkElement>()
                 .FirstOrDefault(f => IsVisible(f, item) && (f.Name == word || (Describe(f) ?? "").Trim() == word));
             var view = match(item, true) ?? throw new InvalidOperationException("no '" + word + "' in " + target + "[" + index + "]");
@@ -269,15 +281,18 @@ namespace PhoneHost
             string word = null;
             int sp = target.IndexOf(' ');
             if (sp > 0) { word = target.Substring(sp + 1).Trim(); target = target.Substring(0, sp); }
+            UIElement view = null;
             UI.Invoke(() =>
             {
-                var view = Target(target, true);
+                view = Target(target, true);
                 if (view == null) throw new InvalidOperationException(target + " takes no hold");
                 view.RaiseHold(Finger());
-                if (word == null) return;
-                var opened = new List<ContextMenu>();
-                for (var e = view; e != null; e = System.Windows.Media.VisualTreeHelper.GetParent(e) as UIElement)
-                    if (ContextMenuService.GetContextMenu(e) != null && ContextMenuService.GetContextMenu(e).IsOpen) opened.Add(ContextMenuService.GetContextMenu(e));
+            });
+            if (word == null) return;
+            UI.WaitForIdle(5000); // the opened menu's Loaded (queued) may set its headers
+            UI.Invoke(() =>
+            {
+                var opened = Up(view).Select(e => ContextMenuService.GetContextMenu(e)).Where(m => m != null && m.IsOpen);
                 var item = opened.SelectMany(m => MenuItems(m)).FirstOrDefault(m => ContentText(m.Header).Trim() == word);
                 if (item == null) throw new InvalidOperationException("no context menu item '" + word + "'");
                 item.RaiseClick();

@@ -1,4 +1,4 @@
-// Stands in for the phone toolkit (Windows Phone 7.1 toolkit): Microsoft.Phone.Controls.ContextMenu: opens on its owner's Hold (or IsOpen); while open it is live, so Loaded fires, and Unloaded when it closes. Nothing is drawn.
+// Stands in for the phone toolkit (Windows Phone 7.1 toolkit): Microsoft.Phone.Controls.ContextMenu: opens on its owner's Hold (or IsOpen); while open it is live, so Loaded fires, and Unloaded when it closes, and it takes the back key: it closes and the page stays. Nothing is drawn.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -32,8 +32,17 @@ namespace Microsoft.Phone.Controls
             if (open && menu.DataContext == null && menu.Owner is FrameworkElement)
                 menu.DataContext = ((FrameworkElement)menu.Owner).DataContext;
             menu.SetLive(open);
+            var frame = Application.Current == null ? null : Application.Current.RootVisual as PhoneApplicationFrame;
+            if (frame != null && open) frame.BackKeyPress += menu.OnBackKeyPress;
+            else if (frame != null) frame.BackKeyPress -= menu.OnBackKeyPress;
             var h = open ? menu.Opened : menu.Closed;
             if (h != null) h(menu, new RoutedEventArgs());
+        }
+
+        private void OnBackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            IsOpen = false;
         }
 
         internal void OnOwnerHold(object sender, System.Windows.Input.GestureEventArgs e)
