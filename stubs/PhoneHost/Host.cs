@@ -289,8 +289,7 @@ namespace PhoneHost
                 view.RaiseHold(Finger());
             });
             if (word == null) return;
-            UI.WaitForIdle(5000); // the opened menu's Loaded (queued) may set its headers
-            UI.Invoke(() =>
+            UI.Invoke(() => // after the opened menu's Loaded (queued), which may set its headers
             {
                 var opened = Up(view).Select(e => ContextMenuService.GetContextMenu(e)).Where(m => m != null && m.IsOpen);
                 var item = opened.SelectMany(m => MenuItems(m)).FirstOrDefault(m => ContentText(m.Header).Trim() == word);
