@@ -192,10 +192,10 @@ namespace PhoneHost
         /// <summary>tap NAME | tap NAME[i] | tap NAME[i] WORD: a named element, item i of a named list
         /// (a pivot or picker: selects it), or the innermost element inside that item named WORD or
         /// showing WORD. A tap is a touch: ManipulationStarted and ManipulationCompleted (no movement)
-        /// bubble from the element before its Tap (and a button's Click), which a handled manipulation
-        /// takes the place of, as the app's items expect (an icon in a row acts on the manipulation and
-        /// marks it handled; the row acts on Tap). A button clicks on the finger's press and release all the
-        /// same. Then the toolkit's GestureListener Tap of the element and of its ancestors that have one.</summary>
+        /// bubble from the element before its Tap, which a handled manipulation takes the place of, as the
+        /// app's items expect (an icon in a row acts on the manipulation and marks it handled; the row acts
+        /// on Tap). A button under it clicks either way (the finger's press and release). Then the toolkit's
+        /// GestureListener Tap of the element and of its ancestors that have one.</summary>
         public void Tap(string target)
         {
             UI.Invoke(() =>
