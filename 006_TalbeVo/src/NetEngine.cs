@@ -357,7 +357,8 @@ namespace TalbeVo
                             int inx = response.Content.IndexOf("\"errno\"");
                             if (-1 != inx)
                             {
-                                if (state.dataType == NetDefine.DataType.XML)
+                                // 按XML方式请求、服务器却返回JSON错误时，也按JSON解析
+                                if (state.dataType == NetDefine.DataType.XML && response.Content.TrimStart().StartsWith("<"))
                                 {
                                     var xml = XElement.Parse(response.Content);
                                     if (xml.Element("error_code") != null)
