@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using Newtonsoft.Json.Linq;
 using Utils;
@@ -18,7 +19,7 @@ namespace CyneRel.UIAdapter
         /// <summary>
         /// The reply of ListAction. Items are merged on the UI dispatcher (a refresh at the top, a
         /// load-more at the end), then the list is written to the cache that FillListCache reads,
-        /// and m_AdapterCallBack is told on this thread.
+        /// and m_AdapterCallBack is told on a pool thread once the items are in.
         /// </summary>
         private void JsonBackToList(NetDefine.ServiceType type, bool success, object response, ResState resState,
             ListState listState, ListAct act)
@@ -135,12 +136,11 @@ namespace CyneRel.UIAdapter
                     m_SourceList[m_SourceList.Count - 1].IsMore = hasMore;
                 }
                 SaveListCache(fileName);
+                if (null != m_AdapterCallBack)
+                {
+                    ThreadPool.QueueUserWorkItem(p => m_AdapterCallBack(type, true, adaState, null));
+                }
             });
-
-            if (null != m_AdapterCallBack)
-            {
-                m_AdapterCallBack(type, true, adaState, null);
-            }
         }
 
         /// <summary>
