@@ -85,6 +85,11 @@ namespace CyneRel.UIAdapter
                 // The first page of a since-id list.
                 m_ifHasMore = !lastPage && newItems.Count > 0;
             }
+            else if (RefleshType.BY_SINCEID == refType && m_SourceList.Count + newItems.Count >= listState.count)
+            {
+                // A full page (as from the cache) has more below it, whatever list came before.
+                m_ifHasMore = true;
+            }
 
             // A full page of newer statuses may leave a gap below it, so the older ones go.
             bool ifDelete = ListAct.LIST_UP == act && IfStatusType(type) && newItems.Count >= listState.count;
