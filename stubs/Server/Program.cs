@@ -1,13 +1,15 @@
 // Stands in for the service's servers: an ASP.NET Core minimal app that answers every request
 // the client sends, with its data in memory.
 //   dotnet Server.dll --urls http://127.0.0.1:PORT --user NAME:PASSWORD [--user ...] [--new-user NAME:PASSWORD]
-//                     [--mobile NAME:NUMBER ...]
+//                     [--mobile NAME:NUMBER ...] [--delay PATH:MS ...]
 // --user seeds an account that signs in with that password; --new-user one that must still be
 // activated. The API answers under any path prefix (the app's server_uri is http://127.0.0.1:PORT/2/);
 // the fixed plain-HTTP hosts (emoticons, mobile-binding check, push, message attachments, short
 // links, the static map) arrive through the proxy setting as absolute-form requests and are routed
 // by Host and path.
 // --mobile gives a seeded account a bound mobile number (the address book finds it by that number).
+// --delay answers requests whose path holds PATH MS milliseconds late (a slow network); one the
+// client drops meanwhile is not carried out.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,6 +38,7 @@ namespace StubServer
         public const string WeipanHost = "file.api.talnenex.com";
 
         static List<Route> routes;
+        static readonly Dictionary<string, int> delays = new Dictionary<string, int>();
 
         public static void Main(string[] args)
         {
@@ -51,6 +54,7 @@ namespace StubServer
                     Store.AddUser(spec.Substring(0, colon), spec.Substring(colon + 1), args[k - 1] == "--user");
                 }
                 else if (args[k] == "--mobile" && k + 1 < args.Length) mobiles.Add(args[++k]);
+                else if (args[k] == "--delay" && k + 1 < args.Length) delays[args[++k].Split(':')[0]] = int.Parse(args[k].Split(':')[1]);
                 else rest.Add(args[k]);
             }
             foreach (string spec in mobiles)
@@ -76,6 +80,9 @@ namespace StubServer
         static async Task Handle(HttpContext ctx)
         {
             Req r = await Req.Read(ctx);
+            foreach (var d in delays)
+                if (r.Path.Contains(d.Key))
+                    try { await Task.Delay(d.Value, ctx.RequestAborted); } catch (OperationCanceledException) { return; }
             Reply reply;
             try
             {

@@ -92,7 +92,7 @@ namespace CyneRel.Service
                 item.DataContent = SerializeCmd(data);
                 item.Content = GetText(data);
                 item.Date = DateTime.Now;
-                item.State = saveOnly ? SendState.Faild : SendState.Waitting;
+                SetState(item, saveOnly ? SendState.Faild : SendState.Waitting);
                 queueDB.SubmitChanges();
                 SendNext();
             });
@@ -220,7 +220,7 @@ namespace CyneRel.Service
             item.net = net;
             net.FileProgress += item.FileProgressNotify;
             net.insideCallBack = (type, success, response, state) =>
-                Deployment.Current.Dispatcher.BeginInvoke(() => SendCompleted(item, type, success, response));
+                Deployment.Current.Dispatcher.BeginInvoke(() => { if (item.net == net) SendCompleted(item, type, success, response); });
             net.NetRequest(item.CmdType, data, DataType.JSON);
         }
 
