@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using Newtonsoft.Json.Linq;
 using Utils;
@@ -18,7 +19,7 @@ namespace CyneRel.UIAdapter
         /// <summary>
         /// The reply of ListAction. Items are merged on the UI dispatcher (a refresh at the top, a
         /// load-more at the end), then the list is written to the cache that FillListCache reads,
-        /// and m_AdapterCallBack is told on this thread.
+        /// and m_AdapterCallBack is told on a pool thread once the items are in.
         /// </summary>
         private void JsonBackToList(NetDefine.ServiceType type, bool success, object response, ResState resState,
             ListState listState, ListAct act)
@@ -84,6 +85,11 @@ namespace CyneRel.UIAdapter
                 // The first page of a since-id list.
                 m_ifHasMore = !lastPage && newItems.Count > 0;
             }
+            else if (RefleshType.BY_SINCEID == refType && m_SourceList.Count + newItems.Count >= listState.count)
+            {
+                // A full page (as from the cache) has more below it, whatever list came before.
+                m_ifHasMore = true;
+            }
 
             // A full page of newer statuses may leave a gap below it, so the older ones go.
             bool ifDelete = ListAct.LIST_UP == act && IfStatusType(type) && newItems.Count >= listState.count;
@@ -135,12 +141,11 @@ namespace CyneRel.UIAdapter
                     m_SourceList[m_SourceList.Count - 1].IsMore = hasMore;
                 }
                 SaveListCache(fileName);
+                if (null != m_AdapterCallBack)
+                {
+                    ThreadPool.QueueUserWorkItem(p => m_AdapterCallBack(type, true, adaState, null));
+                }
             });
-
-            if (null != m_AdapterCallBack)
-            {
-                m_AdapterCallBack(type, true, adaState, null);
-            }
         }
 
         /// <summary>
