@@ -70,7 +70,7 @@ namespace PhoneHost
         {
             if (serverUri != null) UseServer(serverUri);
             var host = new Host();
-            Microsoft.Xna.Framework.Game.Exiting += (s, e) => host.Closed = true;
+            Microsoft.Xna.Framework.Game.Exiting += (s, e) => host.Quit();
             lock (MessageBox.Shown) MessageBox.Shown.Clear();
             lock (ToastPrompt.Shown) ToastPrompt.Shown.Clear();
             TaskHost.ClearShown();
@@ -384,7 +384,7 @@ namespace PhoneHost
                 return picture.Album.Name + "/" + picture.Name;
         }
 
-        /// <summary>The app closes (as after the back key on its first page).</summary>
+        /// <summary>The app closes (as after the back key on its first page; also when the app closes itself, Game.Exit).</summary>
         public void Quit()
         {
             if (Closed) return;
@@ -395,7 +395,7 @@ namespace PhoneHost
                 PhoneApplicationService.Current.RaiseClosing();
                 App.RaiseExit();
             });
-            UI.WaitForIdle(5000);
+            if (!UI.CheckAccess()) UI.WaitForIdle(5000);
         }
 
         void Focus(UIElement el)

@@ -38,6 +38,8 @@ namespace PhoneHost
                 }
             }
             var host = Host.Start(server, start);
+            // the app closing itself (Game.Exit): the host has closed it (its handler comes first); the process ends
+            Microsoft.Xna.Framework.Game.Exiting += (s, e) => { Console.Write("(the app closed)\n"); Environment.Exit(0); };
             string line;
             Console.Write("> ");
             while (!host.Closed && (line = Console.ReadLine()) != null)
