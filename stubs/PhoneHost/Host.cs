@@ -163,6 +163,7 @@ namespace PhoneHost
                     case "photo": Photo(rest); break;
                     case "cancel": CancelChooser(); break;
                     case "position": Position(rest); break;
+                    case "browse": Browse(rest); break;
                     case "back":
                         if (!OnUI(() => Frame.RaiseBackKeyPress()))
                         {
@@ -177,7 +178,7 @@ namespace PhoneHost
                         Quit();
                         return "";
                     default:
-                        return "unknown command: " + cmd + " (tap NAME, hold NAME, press NAME, release NAME, type NAME TEXT, appbar N, menu N, photo FILE, cancel, position LAT,LON, back, show, quit)\n";
+                        return "unknown command: " + cmd + " (tap NAME, hold NAME, press NAME, release NAME, type NAME TEXT, appbar N, menu N, photo FILE, cancel, position LAT,LON, browse URL, back, show, quit)\n";
                 }
                 Settle();
                 return "";
@@ -375,6 +376,17 @@ namespace PhoneHost
             System.Device.Location.GeoCoordinateWatcher.SetPosition(new System.Device.Location.GeoCoordinate(double.Parse(parts[0], ci), double.Parse(parts[1], ci)));
         }
 
+        /// <summary>browse URL: the page's web browser goes to URL (Navigating, then Navigated), as when the user submits a web form in it.</summary>
+        public void Browse(string url)
+        {
+            UI.Invoke(() =>
+            {
+                var browser = Roots().SelectMany(r => Visuals(r)).OfType<WebBrowser>().FirstOrDefault(b => Shown(b));
+                if (browser == null) throw new InvalidOperationException("no web browser is shown");
+                browser.Navigate(new Uri(url));
+            });
+        }
+
         /// <summary>PhoneHost's --picture FILE: the JPEG is among the phone's pictures (Saved Pictures), where the Photos
         /// hub can share it; returns its FileId ("Saved Pictures/NAME").</summary>
         public static string AddPicture(string file)
@@ -470,13 +482,15 @@ namespace PhoneHost
 
         // ---- the screen as text ----
 
-        /// <summary>The page, its visible named elements, lists, app bar, and (consume: and then forgets)
+        /// <summary>The page, the status bar's progress text, its visible named elements, lists, app bar, and (consume: and then forgets)
         /// the message boxes, toasts and launchers shown since the last show.</summary>
         public string Render(bool consume)
         {
             var sb = new StringBuilder();
             var page = Frame.Content as PhoneApplicationPage;
             sb.Append("page ").Append(Frame.CurrentSource).AppendLine();
+            var tray = page == null ? null : SystemTray.GetProgressIndicator(page);
+            if (tray != null && tray.IsVisible && SystemTray.GetIsVisible(page) && !string.IsNullOrEmpty(tray.Text)) sb.AppendLine("status bar: " + tray.Text);
             foreach (var p in Popup.OpenPopups)
                 if (p.Child != null) { sb.AppendLine("dialog " + p.Child.GetType().Name); Walk(p.Child, p.Child, sb); }
             if (page != null) Walk(page, page, sb);

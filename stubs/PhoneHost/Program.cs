@@ -2,10 +2,11 @@
 //   dotnet PhoneHost.dll [--server http://127.0.0.1:PORT/2/]
 // starts CyneRel and reads commands on standard input, one a line:
 //   tap NAME | tap NAME[i] [WORD | #k] | hold NAME | hold NAME[i] [WORD] | press NAME | release NAME
-//   | type NAME TEXT | appbar N | menu N | back | show | show NAME[i] | quit
+//   | type NAME TEXT | appbar N | menu N | browse URL | back | show | show NAME[i] | quit
 // (tap: a touch, ManipulationStarted/Completed then Tap unless handled, on the innermost element showing WORD; hold: a long
 // press, with WORD then a tap on that item of the context menu that opened; press/release: a finger down and
-// up; show NAME[i]: the item's parts numbered for #k) and prints "> " whenever it waits for the next one.
+// up; browse: the page's web browser goes to URL, as when the user submits a web form in it; show NAME[i]: the
+// item's parts numbered for #k) and prints "> " whenever it waits for the next one.
 // The phone's own acts:
 //   photo FILE | cancel (the waiting photo chooser or camera: that JPEG, or the back key)
 //   position LAT,LON (where the phone's location service finds the phone)

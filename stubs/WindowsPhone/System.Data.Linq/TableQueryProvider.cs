@@ -1,6 +1,6 @@
 // Part of the phone runtime stand-in (LINQ to SQL): runs queries over the in-memory tables with
-// LINQ to Objects. Ordering by a string member stored as an INT column orders by its number, as the
-// database would.
+// LINQ to Objects. Ordering by a string member stored as an INT column orders by its number, and
+// Contains on a NULL string column is false (SQL LIKE), as the database would.
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Linq.Mapping;
@@ -44,6 +44,11 @@ namespace System.Data.Linq
         protected override Expression VisitMethodCall(MethodCallExpression node)
         {
             MethodInfo m = node.Method;
+            if (m.DeclaringType == typeof(string) && m.Name == "Contains")
+            {
+                var call = (MethodCallExpression)base.VisitMethodCall(node);
+                return Expression.AndAlso(Expression.NotEqual(call.Object, Expression.Constant(null)), call);
+            }
             if (m.DeclaringType == typeof(Queryable) && node.Arguments.Count == 2
                 && (m.Name == "OrderBy" || m.Name == "OrderByDescending" || m.Name == "ThenBy" || m.Name == "ThenByDescending"))
             {
