@@ -482,8 +482,8 @@ namespace PhoneHost
 
         // ---- the screen as text ----
 
-        /// <summary>The page, the status bar's progress text, its visible named elements, lists, app bar, and (consume: and then forgets)
-        /// the message boxes, toasts and launchers shown since the last show.</summary>
+        /// <summary>The page, the status bar's progress text, its visible named elements, lists, app bar, and
+        /// (consume: and then forgets) the message boxes, toasts and launchers shown since the last show.</summary>
         public string Render(bool consume)
         {
             var sb = new StringBuilder();
