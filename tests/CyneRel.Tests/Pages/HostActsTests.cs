@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using CyneRel.Tests.Engine;
 using Languages;
 using Xunit;
@@ -38,8 +37,7 @@ namespace CyneRel.Tests.Pages
             using (var phone = StartTests.SignedIn(_server))
             {
                 phone.Run("quit"); // the same phone started again from the tile
-                string store = (string)typeof(PhoneSession).GetField("_store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(phone);
-                using (var host = Start(store, "PhoneHost.dll", "--server", _server.ServerUri, "--start", "/View/SendWeiboView.xaml?IsSendWeiboOnly=true"))
+                using (var host = Start(phone.Store, "PhoneHost.dll", "--server", _server.ServerUri, "--start", "/View/SendWeiboView.xaml?IsSendWeiboOnly=true"))
                 {
                     host.StandardInput.WriteLine("type tbxStatus from the tile " + Guid.NewGuid().ToString("N"));
                     host.StandardInput.WriteLine("appbar 0");

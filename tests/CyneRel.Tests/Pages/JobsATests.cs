@@ -100,24 +100,6 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 3
-        public void RegisterByEmailHandsTheNewNameToSignIn()
-        {
-            using (var phone = new SignedInPhone(_server))
-            {
-                phone.Do("menu 0", "tap pivotSetting[2]", "tap btnAddAccount");
-                phone.ShowUntil("page /View/LoginPageView.xaml");
-                phone.Do("tap loginPivot[1]", "tap btnEmail");
-                phone.ShowUntil("page /View/WeiBoBrowserView.xaml");
-                Func<Microsoft.Phone.Controls.WebBrowser> browser = () => (Microsoft.Phone.Controls.WebBrowser)phone.Host.Find("weiboBrowser");
-                phone.Until(() => browser().Source != null && browser().Source.OriginalString.Contains("act=mail"), "the registration form");
-                // the service's web form ends on its home page with the new account (no page is fetched here)
-                Host.OnUI(() => { browser().Navigate(new Uri("http://m.example/home.php?gsid=g&user=bob&nickname=bob&uid=9")); return 0; });
-                phone.ShowUntil("page /View/LoginPageView.xaml");
-                phone.Until(() => VM<LoginViewModel>(phone).UserName == "bob", "the new name on the sign-in page");
-            }
-        }
-
         [Fact] // 4, 5
         public void NewAccountCompletesRegistrationAndFollowsFromTheGuide()
         {

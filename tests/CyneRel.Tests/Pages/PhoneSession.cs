@@ -37,6 +37,9 @@ namespace CyneRel.Tests.Pages
             Output = Prompt();
         }
 
+        /// <summary>The phone's storage (XDG_DATA_HOME), for the same phone started again.</summary>
+        public string Store { get { return _store; } }
+
         /// <summary>What the last command printed.</summary>
         public string Output { get; private set; }
 
