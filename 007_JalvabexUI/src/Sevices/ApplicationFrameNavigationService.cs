@@ -14,8 +14,8 @@ namespace JalvabexUI.Sevices
     /// INavigationService over the application's frame. Any number of these may wrap one frame;
     /// they share one tracker per frame, which follows the frame's navigations:
     /// - the view model of a Navigate(uri, factory) becomes the DataContext of the page navigated to;
-    /// - the view model of a page navigated from gets IsBeingDeactivated, and Cleanup when the
-    ///   page is left by going back (it can not be shown again);
+    /// - the view model of a page navigated from gets Cleanup when the page is left by going back
+    ///   (it can not be shown again);
     /// - the view model of the page on the screen gets IsBeingDeactivated when the app is deactivated,
     ///   and IsBeingActivated when it is activated again.
     /// </summary>
@@ -194,7 +194,6 @@ namespace JalvabexUI.Sevices
                     var oldViewModel = oldPage.DataContext as ViewModelBase;
                     if (oldViewModel != null)
                     {
-                        oldViewModel.IsBeingDeactivated();
                         if (e.NavigationMode == NavigationMode.Back)
                         {
                             oldViewModel.Cleanup();
