@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Utils
 {
@@ -78,6 +79,28 @@ namespace Utils
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The last error entries (FATAL, as Fatal and LogException write them, each with its following
+        /// lines) that fit in maxChars together, or "" when there are none.
+        /// </summary>
+        public static string ReadErrorLog(int maxChars)
+        {
+            string errors = string.Empty;
+            string[] entries = Regex.Split(ReadLog(int.MaxValue), @"(?m)^(?=\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3} \[)");
+            for (int i = entries.Length - 1; i >= 0; i--)
+            {
+                if (Regex.IsMatch(entries[i], @"^\S+ \S+ \[FATAL\] "))
+                {
+                    if (errors.Length + entries[i].Length > maxChars)
+                    {
+                        break;
+                    }
+                    errors = entries[i] + errors;
+                }
+            }
+            return errors;
         }
 
         private static void Write(string level, string message)

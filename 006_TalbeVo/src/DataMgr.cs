@@ -641,11 +641,11 @@ namespace TalbeVo
         }
 
         /// <summary>
-        /// 日志最后的maxChars个字符
+        /// 日志中最后的错误条目（Fatal、LogException所写），共不超过maxChars个字符
         /// </summary>
         public string ReadUploadLog(int maxChars)
         {
-            return Logger.ReadLog(maxChars);
+            return Logger.ReadErrorLog(maxChars);
         }
 
         #endregion

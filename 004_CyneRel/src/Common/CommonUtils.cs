@@ -48,7 +48,7 @@ namespace CyneRel.Common
             {
                 To = DataMgr.Instance.LogEmail,
                 Subject = TalnenexLanguages.EmailLogTopic + " " + DeviceInfo,
-                Body = DataMgr.Instance.ReadUploadLog(30000)
+                Body = Logger.ReadLog(30000)
             };
             task.Show();
         }
