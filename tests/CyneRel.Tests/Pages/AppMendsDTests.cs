@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using CyneRel.Tests.Engine;
+using Languages;
+using PhoneHost;
+using Xunit;
+
+namespace CyneRel.Tests.Pages
+{
+    /// <summary>Jobs 25, 65, 40, 34 and 52 of jobs.md §1 as issue 22 found them (items 4-8).</summary>
+    [Collection("StubServer")]
+    public class AppMendsDTests
+    {
+        private readonly StubServerFixture _server;
+
+        public AppMendsDTests(StubServerFixture server)
+        {
+            _server = server;
+        }
+
+        [Fact] // 25 (a second report opens empty, not with the first one's reason)
+        public void SecondSpamReportStartsEmpty()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("appbar 3", "type wtbSearchTxt welcome", "tap searchButton");
+                phone.ShowUntil("lbxSearchTalnenex[0]");
+                phone.Do("tap lbxSearchTalnenex[0] #CyneRel# welcome");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: CyneRel");
+                phone.Menu(TalnenexLanguages.ReportSpam);
+                phone.Do("tap lp_spam[4]", "type tbxStatus first report", "appbar 0");
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "toast: " + TalnenexLanguages.ReportSpamSucceed);
+                phone.Menu(TalnenexLanguages.ReportSpam);
+                Assert.Contains("tbxStatus: []", phone.ShowUntil("page /View/ReportSpamView.xaml"));
+            }
+        }
+
+        [Fact] // 65 (after a picture the phone can't read, the error part holds the error entries only)
+        public void LogPageErrorPartHoldsOnlyErrors()
+        {
+            string bad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
+            File.WriteAllText(bad, "not a picture");
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("appbar 2", "appbar 1", "tap btnChoosePhoto", "photo " + bad);
+                phone.Until(() => phone.Errors.Length > 0, "the app's error");
+                phone.Do("back", "menu 0", "tap pivotSetting[3]", "tap btnViewLog");
+                string log = phone.ShowUntil("page /View/LogView.xaml", "NormalLog:");
+                string errors = log.Substring(log.IndexOf("ErrorLog:"), log.IndexOf("NormalLog:") - log.IndexOf("ErrorLog:"));
+                Assert.Contains("[FATAL]", errors);
+                Assert.DoesNotContain("[INFO]", errors);
+            }
+        }
+
+        [Fact] // 40 (the confirmation before blocking asks to block)
+        public void BlockConfirmationAsksToBlock()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                try
+                {
+                    HostPhoneTests.OpenOfficialProfile(phone);
+                    phone.Menu(TalnenexLanguages.DropBlackList);
+                    phone.ShowUntil("message: Add CyneRel to the blacklist?: You will no longer see posts from");
+                }
+                finally
+                {
+                    phone.PostForm("blocks/destroy", "uid", (string)Newtonsoft.Json.Linq.JObject.Parse(phone.Get("users/show?screen_name=CyneRel"))["idstr"]);
+                }
+            }
+        }
+
+        [Fact] // 34 (no button that selects a tab the page doesn't have)
+        public void OwnProfileHasNoDraftTabButton()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 1");
+                Assert.DoesNotContain("draftCountButton", phone.ShowUntil("page /View/MyProfileView.xaml", "usernameTextBlock: "));
+            }
+        }
+
+        [Fact] // 52 (hot and random posts each show their own title)
+        public void HotAndRandomPostsShowTheirTitles()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                Func<string, string> tile = link => "tap lbxSquareTile[" + Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.ToList().FindIndex(t => t.Link == link)) + "]";
+                phone.Do("tap mainPivot[3]");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.Count >= 3, "the square tiles");
+                phone.Do(tile("hotweibo://"));
+                phone.ShowUntil("page /View/Square/HotWeiboView.xaml", "tbkPageTitle: " + TalnenexLanguages.HotTalnenex);
+                phone.Do("back", tile("freesee://"));
+                phone.ShowUntil("page /View/Square/HotWeiboView.xaml", "tbkPageTitle: " + TalnenexLanguages.RandomContent);
+            }
+        }
+    }
+}
