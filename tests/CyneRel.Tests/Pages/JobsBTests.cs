@@ -210,6 +210,7 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/SendWeiboView.xaml?FileId=");
                 phone.Do("type tbxStatus " + text, "appbar 0");
                 UntilPostedWithPicture(phone, text);
+                phone.Until(() => phone.Host.Closed, "the app closed itself"); // before the next phone starts in this process
             }
         }
 

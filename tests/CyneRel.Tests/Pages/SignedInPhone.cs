@@ -64,10 +64,15 @@ namespace CyneRel.Tests.Pages
         /// <summary>The exceptions the app did not handle so far (its crash handler goes to the home page).</summary>
         public string Errors { get { lock (_errors) return string.Join("\n", _errors); } }
 
-        /// <summary>Runs PhoneHost commands; returns what they printed (errors included).</summary>
+        /// <summary>Runs PhoneHost commands; returns what they printed. A command PhoneHost could not do (it printed "error: ...") fails the test.</summary>
         public string Do(params string[] commands)
         {
-            return string.Concat(commands.Select(c => Host.Execute(c)));
+            return string.Concat(commands.Select(c =>
+            {
+                string output = Host.Execute(c);
+                if (output.StartsWith("error:")) throw new Xunit.Sdk.XunitException(c + ": " + output + Host.Execute("show") + Errors);
+                return output;
+            }));
         }
 
         /// <summary>Shows the screen until it holds every text (network replies take a moment), at most 20 s.</summary>
