@@ -208,9 +208,8 @@ namespace PhoneHost
                 view.RaiseManipulationStarted(started);
                 var completed = new System.Windows.Input.ManipulationCompletedEventArgs { ManipulationOrigin = FingerAt };
                 view.RaiseManipulationCompleted(completed);
-                var button = Up(view).OfType<ButtonBase>().FirstOrDefault();
                 if (!started.Handled && !completed.Handled) view.RaiseTap(Finger());
-                else if (button != null) button.RaiseClick();
+                else Up(view).OfType<ButtonBase>().FirstOrDefault()?.RaiseClick();
                 var gesture = new Microsoft.Phone.Controls.GestureEventArgs(FingerAt);
                 foreach (var listener in Up(view).Select(e => e.GetValue(GestureService.GestureListenerProperty) as GestureListener).Where(l => l != null))
                     if (!gesture.Handled) listener.RaiseTap(gesture);

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 25, 65, 40, 34 and 52 of jobs.md §1 as issue 22 found them (items 4-8).</summary>
+    /// <summary>Jobs 65, 40, 34 and 52 of jobs.md §1 as issue 22 found them (items 5-8; item 4 is in the job 25 test).</summary>
     [Collection("StubServer")]
     public class AppMendsDTests
     {
@@ -17,23 +17,6 @@ namespace CyneRel.Tests.Pages
         public AppMendsDTests(StubServerFixture server)
         {
             _server = server;
-        }
-
-        [Fact] // 25 (a second report opens empty, not with the first one's reason)
-        public void SecondSpamReportStartsEmpty()
-        {
-            using (var phone = new SignedInPhone(_server))
-            {
-                phone.Do("appbar 3", "type wtbSearchTxt welcome", "tap searchButton");
-                phone.ShowUntil("lbxSearchTalnenex[0]");
-                phone.Do("tap lbxSearchTalnenex[0] #CyneRel# welcome");
-                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: CyneRel");
-                phone.Menu(TalnenexLanguages.ReportSpam);
-                phone.Do("tap lp_spam[4]", "type tbxStatus first report", "appbar 0");
-                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "toast: " + TalnenexLanguages.ReportSpamSucceed);
-                phone.Menu(TalnenexLanguages.ReportSpam);
-                Assert.Contains("tbxStatus: []", phone.ShowUntil("page /View/ReportSpamView.xaml"));
-            }
         }
 
         [Fact] // 65 (after a picture the phone can't read, the error part holds the error entries only)

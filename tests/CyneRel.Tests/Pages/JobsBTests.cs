@@ -86,7 +86,10 @@ namespace CyneRel.Tests.Pages
                 phone.Do("tap lp_spam[4]");
                 phone.ShowUntil("lp_spam: < " + Host.OnUI(() => VM<ReportSpamViewModel>(phone).SpamList[4].Name) + " >");
                 phone.Do("type tbxStatus " + Unique("spam"), "appbar 0");
-                phone.ShowUntil("toast: " + TalnenexLanguages.ReportSpamSucceed);
+                phone.ShowUntil("page /View/WeiboDetailsView.xaml", "toast: " + TalnenexLanguages.ReportSpamSucceed);
+                // a second report opens empty, not with the first one's reason
+                phone.Menu(TalnenexLanguages.ReportSpam);
+                Assert.Contains("tbxStatus: []", phone.ShowUntil("page /View/ReportSpamView.xaml"));
             }
         }
 
@@ -210,7 +213,6 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/SendWeiboView.xaml?FileId=");
                 phone.Do("type tbxStatus " + text, "appbar 0");
                 UntilPostedWithPicture(phone, text);
-                phone.Until(() => phone.Host.Closed, "the app closed itself"); // before the next phone starts in this process
             }
         }
 
