@@ -1011,7 +1011,6 @@ namespace CyneRel.ViewModel
                     _poiTitle = poiTitle
                 };
                 svType1 = ServiceType.UploadPicLocation;
-                SendWeibo(svType1, data, TalnenexLanguages.Me);
             }
             else
             {
@@ -1023,8 +1022,6 @@ namespace CyneRel.ViewModel
                     _poiID = poiID,
                     _poiTitle = poiTitle
                 };
-
-                SendWeibo(svType1, data, TalnenexLanguages.Me);
             }
             RequestQueue.InserNetRequest(svType1, data, preText, this.SendingQueueId, true);
             Logger.Info("end save status into sending queue..");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 65, 40, 34 and 52 of jobs.md §1 as issue 22 found them (items 5-8; item 4 is in the job 25 test).</summary>
+    /// <summary>Jobs 65, 40, 34, 52 and 53 of jobs.md §1 as issue 22 found them (items 5-8; item 4 is in the job 25 test).</summary>
     [Collection("StubServer")]
     public class AppMendsDTests
     {
@@ -64,18 +64,22 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 52 (hot and random posts each show their own title)
-        public void HotAndRandomPostsShowTheirTitles()
+        [Fact] // 52 and 53 (hot and random posts, star users and hot genera each show their own title)
+        public void SquarePagesShowTheirTitles()
         {
             using (var phone = new SignedInPhone(_server))
             {
                 Func<string, string> tile = link => "tap lbxSquareTile[" + Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.ToList().FindIndex(t => t.Link == link)) + "]";
                 phone.Do("tap mainPivot[3]");
-                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.Count >= 3, "the square tiles");
+                phone.Until(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.Count >= 4, "the square tiles");
                 phone.Do(tile("hotweibo://"));
                 phone.ShowUntil("page /View/Square/HotWeiboView.xaml", "tbkPageTitle: " + TalnenexLanguages.HotTalnenex);
                 phone.Do("back", tile("freesee://"));
                 phone.ShowUntil("page /View/Square/HotWeiboView.xaml", "tbkPageTitle: " + TalnenexLanguages.RandomContent);
+                phone.Do("back", tile("starusers://"));
+                phone.ShowUntil("page /View/Square/StarUserView.xaml", "tbkPageTitle: " + TalnenexLanguages.StarUsers);
+                phone.Do("back", tile("topgenera://"));
+                phone.ShowUntil("page /View/Square/StarUserView.xaml", "tbkPageTitle: " + TalnenexLanguages.HotGenera);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace CyneRel.Tests.Pages
 {
     /// <summary>
     /// PhoneHost's acts of issue 20: the app closing itself ends PhoneHost (job 20), show prints the status
-    /// bar's text (job 21), browse sends the page's web browser on (job 3); a group opens twice (job 44).
+    /// bar's text (job 21), a quick post with no network is queued once (jobs 20 and 62), browse sends the page's web browser on (job 3); a group opens twice (job 44).
     /// </summary>
     [Collection("StubServer")]
     public class HostActsTests
@@ -45,6 +45,36 @@ namespace CyneRel.Tests.Pages
                     if (!ended) host.Kill(true);
                     Assert.True(ended, "PhoneHost still runs");
                     Assert.Contains("(the app closed)", host.StandardOutput.ReadToEnd());
+                }
+            }
+        }
+
+        [Fact] // 20 and 62: the tile's post finds no network, goes into the queue once and is sent on a later start
+        public void AQuickPostWithNoNetworkIsQueuedOnceAndTheAppCloses()
+        {
+            string text = "written on the train " + Guid.NewGuid().ToString("N");
+            using (var phone = StartTests.SignedIn(_server))
+            {
+                phone.Run("quit");
+                using (var host = Start(phone.Store, "PhoneHost.dll", "--server", "http://127.0.0.1:" + StubServerFixture.FreePort() + "/2/", "--start", "/View/SendWeiboView.xaml?IsSendWeiboOnly=true"))
+                {
+                    host.StandardInput.WriteLine("type tbxStatus " + text);
+                    host.StandardInput.WriteLine("appbar 0");
+                    bool ended = host.WaitForExit(30000);
+                    if (!ended) host.Kill(true);
+                    Assert.True(ended, "PhoneHost still runs");
+                    string output = host.StandardOutput.ReadToEnd();
+                    Assert.Contains("[Toast] " + TalnenexLanguages.QuickSendFailAlert, output);
+                    Assert.Contains("(the app closed)", output);
+                }
+                using (var again = new PhoneSession(phone.Store, _server.ServerUri, new string[0]))
+                {
+                    again.Run("menu 4");
+                    Assert.DoesNotContain("lbxQueue[1]", again.ShowUntil("page /View/SendingQueueView.xaml", "lbxQueue[0]"));
+                    again.Run("appbar 0");
+                    again.Run("back");
+                    again.Run("appbar 0");
+                    again.ShowUntil("page /View/MainUserView.xaml", text);
                 }
             }
         }

@@ -19,9 +19,14 @@ namespace CyneRel.Tests.Pages
         private readonly StringBuilder _out = new StringBuilder();
         private volatile bool _exited;
 
-        public PhoneSession(string serverUri, params string[] options)
+        public PhoneSession(string serverUri, params string[] options) : this(null, serverUri, options)
         {
-            _store = Path.Combine(Path.GetTempPath(), "cynerel-phone-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>The phone whose storage is given started again (null: a fresh phone).</summary>
+        public PhoneSession(string store, string serverUri, string[] options)
+        {
+            _store = store ?? Path.Combine(Path.GetTempPath(), "cynerel-phone-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_store);
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
