@@ -9,7 +9,8 @@ namespace CyneRel.Tests.Pages
 {
     /// <summary>
     /// PhoneHost's acts of issue 20: the app closing itself ends PhoneHost (job 20), show prints the status
-    /// bar's text (job 21), a quick post with no network is queued once (jobs 20 and 62), browse sends the page's web browser on (job 3); a group opens twice (job 44).
+    /// bar's text (job 21), a quick post with no network is queued once (jobs 20 and 62), browse sends the
+    /// page's web browser on (job 3); a group opens twice (job 44).
     /// </summary>
     [Collection("StubServer")]
     public class HostActsTests
