@@ -138,9 +138,9 @@ namespace Utils
                 }
                 else
                 {//异步移动
-                    using (IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication())
+                    IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
                     {
-                        using (IsolatedStorageFileStream sourceFileStream = isoFile.OpenFile(sourceFileName, FileMode.Open))
+                        IsolatedStorageFileStream sourceFileStream = isoFile.OpenFile(sourceFileName, FileMode.Open);
                         {
                             String directoryPath = System.IO.Path.GetDirectoryName(destinationFileName);
 
@@ -154,7 +154,7 @@ namespace Utils
                                 isoFile.DeleteFile(destinationFileName);
                             }
 
-                            using (IsolatedStorageFileStream destinationFileStream = isoFile.OpenFile(destinationFileName, FileMode.CreateNew))
+                            IsolatedStorageFileStream destinationFileStream = isoFile.OpenFile(destinationFileName, FileMode.CreateNew);
                             {
                                 FileState state = new FileState(BUFFER_SIZE);
                                 state.sourcePath = sourceFileName;
@@ -184,8 +184,9 @@ namespace Utils
         private static void ReadCallback(IAsyncResult asyncResult)
         {
             FileState state = (FileState)asyncResult.AsyncState;
-            using (IsolatedStorageFileStream sourceFileStream = state.sourceStream)
-            using (IsolatedStorageFileStream destinationFileStream = state.desStream)
+            IsolatedStorageFileStream sourceFileStream = state.sourceStream;
+            IsolatedStorageFileStream destinationFileStream = state.desStream;
+            bool pending = false;
             {
                 try
                 {
@@ -194,6 +195,7 @@ namespace Utils
                     {
                         destinationFileStream.Write(state.bufferRead, 0, len);
                         sourceFileStream.BeginRead(state.bufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallback), state);
+                        pending = true;
                     }
                     else
                     {
@@ -215,11 +217,11 @@ namespace Utils
                 }
                 finally
                 {
-                    if (sourceFileStream != null)
+                    if (!pending && sourceFileStream != null)
                     {
                         sourceFileStream.Close();
                     }
-                    if (destinationFileStream != null)
+                    if (!pending && destinationFileStream != null)
                     {
                         destinationFileStream.Close();
                     }
@@ -246,7 +248,8 @@ namespace Utils
                 {
                     // The old file is removed before serializing, so an exception during Serialize
                     // leaves no earlier copy.
-                    isf.DeleteFile(filePath);
+                    if (isf.FileExists(filePath))
+                        isf.DeleteFile(filePath);
                     using (IsolatedStorageFileStream isfs = isf.CreateFile(filePath))
                     {
                         XmlSerializer xmlSerializer = new XmlSerializer(type);
