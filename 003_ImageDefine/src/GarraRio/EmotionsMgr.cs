@@ -129,7 +129,7 @@ namespace GarraRio
                 // Duplicate phrases in the list are collapsed here, keeping the first occurrence.
                 // This runs before the "[0]" rewrite below, so it compares phrases as they appear
                 // in the file.
-                IEnumerable<Emotion> emotionNew = emotions._Emotions.Distinct(new EmotionEquatity());
+                IEnumerable<Emotion> emotionNew = emotions._Emotions.Where(p => p != null && !string.IsNullOrEmpty(p.Phrase)).Distinct(new EmotionEquatity());
                 foreach (var e in emotionNew)
                 {
                     // The phrase "[0]" is stored as "[o]". Lookups for this emotion must therefore
@@ -324,6 +324,7 @@ namespace GarraRio
             if (allFaces != null)
                 allFaces.Clear();
             allFaces = new Dictionary<string, string>(faces.Count());
+            localFaces = null;
             for (int i = 0; i < faces.Count(); i++)
             {
                 Emotion face = faces[i];
