@@ -573,6 +573,7 @@ namespace GarraRio
                 {//通过文件头来判定图片格式
                     byte[] fileHeader = new byte[2];
                     memStream.Read(fileHeader, 0, 2);
+                    memStream.Position = 0L;
                     // Each header byte is written as a decimal number and the two are joined, so
                     // bytes 12 and 34 give "1234". The result is searched for inside gifFormat; a
                     // match selects ".gif", anything else is treated as ".jpg".
@@ -632,6 +633,7 @@ namespace GarraRio
                         MemoryStream temStream = new MemoryStream();
                         var jpgEncoder = new JpegEncoder();
                         jpgEncoder.Encode(image, temStream);
+                        temStream.Position = 0L;
                         Deployment.Current.Dispatcher.BeginInvoke(() => {
                                 try
                                 {
@@ -738,7 +740,10 @@ namespace GarraRio
                 // a file path.
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    task.loadCompleted(task.id, task.url, null);
+                    if (task.loadCompleted != null)
+                    {
+                        task.loadCompleted(task.id, task.url, null);
+                    }
                 }); //通知调用线程任务已完成
                 Utils.Logger.Info(string.Format("Image Url:{0},FileName:{1}.",task.url,task.fileName));
             }
@@ -752,9 +757,12 @@ namespace GarraRio
         private static object LoadInMemList(string fileName)
         {
             if (string.IsNullOrEmpty(fileName)) return null;
-            if (thumbImageList.ContainsKey(fileName))
+            lock (_syncImageList)
             {
-                return thumbImageList[fileName];
+                if (thumbImageList.ContainsKey(fileName))
+                {
+                    return thumbImageList[fileName];
+                }
             }
             return null;
         }
