@@ -79,7 +79,7 @@ namespace CyneRel.DataBase
 
         private string _Content;
 
-        [Column]
+        [Column(Storage = "_Content")]
         public string Content
         {
             get
