@@ -311,7 +311,7 @@ namespace CyneRel
                     // 例如： 全部总数和已发送数量为 2 - 0，则发送第一个失败后，为 2 - 1，队列中只剩下一个，置位总数和已发送数为0 （RequestQueue.cs-->ResetSendStatus）
                     // 若全部总数和已发送数量为 5 - 3， 则发送第4个失败后，为 5 - 3 ， 队列中剩余 5 - 3 - 1 = 1个，应减去发送失败的1个置位 TotalCount - 1
                     Logger.Info("Action:Send Fail, But there is some. TotalCount minus 1---TotalCount:" + TotalCount + ",SendedCount:" + SendedCount);
-                    TotalCount -= 1;
+                    _totalCount -= 1;
                 }
                 _timer.Interval = TimeSpan.FromSeconds(2);
                 _timer.Tick += (sender, e) =>
