@@ -101,20 +101,20 @@ namespace CyneRel.Helper
         public static void RefreshCurrentSource()
         {
             string currentSource = (Application.Current.RootVisual as Frame).CurrentSource.ToString();
-            int i = currentSource.IndexOf("=");
+            int i = currentSource.LastIndexOf("=");
             int j = 0;
-            if (i > 0)
+            // The text after the last '=' is taken as the counter only when it parses as an int.
+            if (i > 0 && int.TryParse(currentSource.Substring(i + 1, currentSource.Length - i - 1), out j))
             {
-                // The text after the first '=' must parse as an int, or Convert.ToInt32 throws.
-                j = Convert.ToInt32(currentSource.Substring(i + 1, currentSource.Length - i - 1));
                 j = j + 1;
-                currentSource = currentSource.Substring(0, i);
+                currentSource = currentSource.Substring(0, i + 1);
                 (Application.Current.RootVisual as Frame).Source = new Uri(currentSource + j, UriKind.Relative);
             }
             else
             {
+                j = 0;
                 (Application.Current.RootVisual as Frame).Source = new Uri(string.Format(
-                    "{0}?count={1}", currentSource, j), UriKind.Relative);
+                    "{0}{1}count={2}", currentSource, currentSource.Contains("?") ? "&" : "?", j), UriKind.Relative);
             }
         }
 

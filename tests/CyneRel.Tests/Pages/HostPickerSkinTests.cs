@@ -69,13 +69,16 @@ namespace CyneRel.Tests.Pages
         [Fact] // 57
         public void NightModeAndAThemeChangeTheSkin()
         {
-            using (var phone = new SignedInPhone(_server))
+            // started from the account's pinned tile, whose address holds the account's name
+            using (var phone = new SignedInPhone(_server, "/View/MainUserView.xaml?LID=" + StubServerFixture.UserName))
             {
                 try
                 {
                     phone.Menu(TalnenexLanguages.NightMode);
-                    phone.ShowUntil("page /View/MainUserView.xaml?count=0", ": " + TalnenexLanguages.DaytimeMode);
+                    phone.ShowUntil("page /View/MainUserView.xaml?LID=" + StubServerFixture.UserName + "&count=0", ": " + TalnenexLanguages.DaytimeMode);
                     Assert.IsType<Color>(Host.OnUI(() => Application.Current.Resources["S_SendingPrompt_Background"]));
+                    phone.Menu(TalnenexLanguages.DaytimeMode);
+                    phone.ShowUntil("page /View/MainUserView.xaml?LID=" + StubServerFixture.UserName + "&count=1", ": " + TalnenexLanguages.NightMode);
                     phone.Do("menu 0");
                     string settings = phone.ShowUntil("page /View/SettingView.xaml", "] " + TalnenexLanguages.Pink);
                     phone.Do(TapRow(settings, "lp_theme", TalnenexLanguages.Pink));
