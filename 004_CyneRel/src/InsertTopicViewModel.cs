@@ -352,8 +352,8 @@ namespace CyneRel
             {
                 foreach (var topic in RecentTopics.Trends)
                 {
-                    // Recent topics are matched first. A hot topic is added only while no
-                    // collected entry's name contains the key.
+                    // Recent topics are matched first. A hot topic is added only when no
+                    // collected entry has the same name.
                     if (topic.Topic.Contains(key))
                     {
                         temp.Trends.Add(topic);
@@ -366,7 +366,7 @@ namespace CyneRel
                 {
                     if (topic.Topic.Contains(key))
                     {
-                        Trend t = temp.Trends.FirstOrDefault(x => x.name.Contains(key));
+                        Trend t = temp.Trends.FirstOrDefault(x => x.name == topic.name);
                         if (t == null)
                         {
                             temp.Trends.Add(topic);
