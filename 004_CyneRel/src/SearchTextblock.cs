@@ -14,23 +14,26 @@ namespace CyneRel
     public class SearchTextblock : ContentControl
     {
         public readonly DependencyProperty SearchTextProperty;
-        public SearchTextblock()
-        {
-            SearchTextProperty =
+        private static readonly DependencyProperty SharedSearchTextProperty =
             DependencyProperty.Register("SearchText",
             typeof(string),
             typeof(SearchTextblock),
             new PropertyMetadata(null));
-            TextBlockStyleProperty =
+        private static readonly DependencyProperty SharedTextBlockStyleProperty =
             DependencyProperty.Register("TextBlockStyle",
             typeof(Style),
             typeof(SearchTextblock),
             new PropertyMetadata(null));
-            SearchTextColorProperty =
+        private static readonly DependencyProperty SharedSearchTextColorProperty =
             DependencyProperty.Register("SearchTextColor",
             typeof(SolidColorBrush),
             typeof(SearchTextblock),
             new PropertyMetadata(new SolidColorBrush(Colors.Red)));
+        public SearchTextblock()
+        {
+            SearchTextProperty = SharedSearchTextProperty;
+            TextBlockStyleProperty = SharedTextBlockStyleProperty;
+            SearchTextColorProperty = SharedSearchTextColorProperty;
 
         }
         public SolidColorBrush SearchTextColor
@@ -81,7 +84,7 @@ namespace CyneRel
             {
                 // SearchText and TextBlockStyle are read only here, so they must be set before
                 // Status. Changing them later keeps the old rendering.
-                var ss = e.NewValue.ToString();
+                var ss = e.NewValue == null ? string.Empty : e.NewValue.ToString();
                 var prevIndex = 0;
                 var index = 0;
                 var fif = new TextBlock();
