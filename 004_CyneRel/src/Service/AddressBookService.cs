@@ -298,13 +298,13 @@ namespace CyneRel.Service
                         }
                         // The action runs only when the response is a GroupAndFriends for
                         // GET_ADDRESS.
-                        action(true);
+                        if (action != null) action(true);
                     }
                 }
                 else
                 {
                     ErrorHandler.DisplayError(response);
-                    action(false);
+                    if (action != null) action(false);
                 }
 
             };
@@ -320,7 +320,7 @@ namespace CyneRel.Service
                 // GroupId holds a comma-joined list of group ids, built by the callback below.
                 // Contains finds users in several groups, and the equality check covers a user in
                 // just one.
-                List<JUser> query = attachDB.GroupUsers.Cast<JUser>().Where(user => (user.GroupId == groupId) || (user.GroupId.Contains(groupId))).ToList<JUser>();
+                List<JUser> query = attachDB.GroupUsers.Cast<JUser>().Where(user => (user.GroupId == groupId) || (("," + user.GroupId + ",").Contains("," + groupId + ","))).ToList<JUser>();
                 action(true, query);
             }
             else//没有分组
