@@ -122,8 +122,7 @@ namespace CyneRel.Service
                 };
                 NetEngine engine = new NetEngine() { insideCallBack = (type, isOk, resData, resState) =>
                     {
-                        // When the request fails, neither loadCompleted nor DloadProgress is ever
-                        // called.
+                        // When the request fails, loadCompleted is called with an empty file name.
                         if (isOk)
                         {
                             var json = resData as TalbeVo.Model.JObjectDefine.GetAttanchmentInfo;
@@ -160,6 +159,10 @@ namespace CyneRel.Service
                                     TaskDownLoad(task);
                                 }
                             }
+                        }
+                        else if (task.loadCompleted != null)
+                        {
+                            Deployment.Current.Dispatcher.BeginInvoke(() => task.loadCompleted(task.Fid, null, ""));
                         }
                     } };
 
@@ -214,6 +217,11 @@ namespace CyneRel.Service
                 // Cancelled requests are ignored silently inside HandleException, so Abort
                 // produces no log entry.
                 HandleException(ex);
+                AttachTask failedTask = result.AsyncState as AttachTask;
+                if (failedTask != null && failedTask.isEffective && failedTask.loadCompleted != null)
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(() => failedTask.loadCompleted(failedTask.Fid, null, ""));
+                }
             }
 
         }
@@ -302,6 +310,8 @@ namespace CyneRel.Service
                             copy = false;
                         }
                         sita += count;
+                        var received = sita;
+                        Deployment.Current.Dispatcher.BeginInvoke(() => task.DloadProgress(task.Fid, received, task.totalSize));
                     }
                 }
                 else
