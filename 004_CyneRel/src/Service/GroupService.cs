@@ -137,7 +137,8 @@ namespace CyneRel.Service
             {
                 ErrorHandler.DisplayError(response, type);
                 // Leaving isDownloaded false lets the next call retry.
-                CallBack(false);
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                    CallBack(false));
             }
             // Cleared on both paths so a later RequestGroupList can run.
             _isBusy = false;
