@@ -101,6 +101,8 @@ namespace CyneRel.Service
                     ToastPrompt.Show(Languages.TalnenexLanguages.GetGpsFailed);
                 });
             }
+            watcher.Stop();
+            watcher.Dispose();
             #endregion
         }
     }
