@@ -146,20 +146,22 @@ namespace CyneRel.Service
         //批量插入新消息
         public static void InsertMessageItems(List<CyneRel.DataBase.MessageItem> items)
         {
-            if (items == null || items.Count == 0)
+            if (items == null || items.Count == 0 || XMessageItems == null)
             {
                 return;
             }
             lock (syncMessageDB)
             {
+                List<CyneRel.DataBase.MessageItem> newItems = new List<CyneRel.DataBase.MessageItem>();
                 for (int x = 0; x < items.Count; x++)
                 {
                     if (!XMessageItems.Any(p => items[x].Msgid == p.Msgid))
                     {
                         XMessageItems.Add(items[x]);
+                        newItems.Add(items[x]);
                     }
                 }
-                weiboDB.MessageTable.InsertAllOnSubmit(items);
+                weiboDB.MessageTable.InsertAllOnSubmit(newItems);
                 weiboDB.SubmitChanges();
             }
         }
