@@ -93,6 +93,7 @@ namespace CyneRel.Service
                         {
                             // The whole file is held in memory because the whole-file md5 and each
                             // part are both read from it.
+                            m_FileStream.SetLength(0);
                             isfs.CopyTo(m_FileStream);
                         }
                         attachSize = m_FileStream.Length;
@@ -281,8 +282,8 @@ namespace CyneRel.Service
                     m_UIItem.UpState = NetDefine.UploadState.isFailed;
                 });
                 Utils.Logger.Info("UpLoadWholeBack failed,file:" + m_DBItem.FilePath);
-                Utils.Logger.Info("errCode:" + uploadRes.ErrCode);
-                if (callBack != null) callBack(false, null, uploadRes.ErrCode.ToString(), uploadRes.ErrMsg, null);
+                Utils.Logger.Info("errCode:" + (uploadRes != null ? uploadRes.ErrCode.ToString() : ""));
+                if (callBack != null) callBack(false, null, uploadRes != null ? uploadRes.ErrCode.ToString() : "", uploadRes != null ? uploadRes.ErrMsg : "", null);
             }
             else
             {
@@ -292,7 +293,7 @@ namespace CyneRel.Service
                     m_UIItem.UpState = NetDefine.UploadState.isFailed;
                 });
                 var pr = response as NetDefine.ErrorRes;
-                if (callBack != null) callBack(false, null, pr.ErrCode, pr.ErrInfo, null);
+                if (callBack != null) callBack(false, null, pr != null ? pr.ErrCode : "", pr != null ? pr.ErrInfo : "", null);
             }
         }
 
@@ -335,7 +336,7 @@ namespace CyneRel.Service
             if (success)
             {
                 UploadInitRes rsp = response as UploadInitRes;
-                if (rsp.ErrCode == 0 && rsp.Data != null)
+                if (rsp != null && rsp.ErrCode == 0 && rsp.Data != null)
                 {
                     lock (AttachmentsMgr.syncAttachDB)
                     {
@@ -357,7 +358,7 @@ namespace CyneRel.Service
                 else
                 {
                     Utils.Logger.Info("UploadInit Failed,file:" + m_DBItem.FilePath);
-                    if (callBack != null) callBack(false, null, rsp.ErrCode.ToString(), rsp.ErrMsg, null);
+                    if (callBack != null) callBack(false, null, rsp != null ? rsp.ErrCode.ToString() : "", rsp != null ? rsp.ErrMsg : "", null);
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
                         m_UIItem.UpState = NetDefine.UploadState.isFailed;
@@ -372,7 +373,7 @@ namespace CyneRel.Service
                     m_UIItem.UpState = NetDefine.UploadState.isFailed;
                 });
                 var pr = response as NetDefine.ErrorRes;
-                if (callBack != null) callBack(false, null, pr.ErrCode, pr.ErrInfo, null);
+                if (callBack != null) callBack(false, null, pr != null ? pr.ErrCode : "", pr != null ? pr.ErrInfo : "", null);
             }
         }
         /// <summary>
@@ -516,7 +517,7 @@ namespace CyneRel.Service
                     m_UIItem.UpState = NetDefine.UploadState.isFailed;
                 });
                 var pr = response as NetDefine.ErrorRes;
-                if (callBack != null) callBack(false, null, pr.ErrCode, pr.ErrInfo, null);
+                if (callBack != null) callBack(false, null, pr != null ? pr.ErrCode : "", pr != null ? pr.ErrInfo : "", null);
             }
         }
 
@@ -572,7 +573,7 @@ namespace CyneRel.Service
                     m_UIItem.UpState = NetDefine.UploadState.isFailed;
                 });
                 var pr = response as NetDefine.ErrorRes;
-                if (callBack != null) callBack(false, null, pr.ErrCode, pr.ErrInfo, null);
+                if (callBack != null) callBack(false, null, pr != null ? pr.ErrCode : "", pr != null ? pr.ErrInfo : "", null);
             }
         }
 
