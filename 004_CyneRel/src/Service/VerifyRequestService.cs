@@ -138,6 +138,11 @@ namespace CyneRel.Service
                             ViewModelLocator.Instance.AccountAbnoamalVM.Close();
                         });
 
+                        lock (_syncQueue)
+                        {
+                            Monitor.Pulse(_syncQueue);
+                        }
+
                         pendingRequest.CallBack(type, isSuccess, response, state);
                     }
                     else
