@@ -366,7 +366,14 @@ namespace CyneRel.UIAdapter
                 }
               });
             }
-            this.m_SinceId = this.GetSinceID();
+            this.m_SinceId = "";
+            for (int n = resItems.Count - 1; n >= 0 && string.IsNullOrEmpty(this.m_SinceId); n--)
+            {
+              if (resItems[n] != null && resItems[n].MsgToSend == null)
+              {
+                this.m_SinceId = resItems[n].Msgid;
+              }
+            }
             callback();
           }
           return;
@@ -407,6 +414,8 @@ namespace CyneRel.UIAdapter
       this.m_SourceList.Clear();
       // Changing m_UserId makes any in-flight list response stale.
       MessageMgr.PullConversationOfUser(userId);
+      this.m_SinceId = "";
+      this.m_ifHasMore = true;
       this.m_UserId = userId;
     }
 
