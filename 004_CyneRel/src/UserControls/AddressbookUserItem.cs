@@ -214,7 +214,7 @@ namespace CyneRel.UserControls
                         // The control may have been rebound to another contact during the
                         // download; the image is applied only if its id still matches the current
                         // user.
-                        if (c != null && !string.IsNullOrEmpty(a) && a.Equals(Data.User.Id))
+                        if (c != null && !string.IsNullOrEmpty(a) && Data.User != null && a.Equals(Data.User.Id))
                         {
                             var bImg = c as BitmapImage;
                             this.Data.User.SetProfileImageSource(bImg);
