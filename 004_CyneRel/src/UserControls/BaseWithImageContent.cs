@@ -185,6 +185,15 @@ namespace CyneRel.UserControls
             VerticalContentAlignment = VerticalAlignment.Stretch;
 
             Loaded += new RoutedEventHandler(BaseWithImageContent_Loaded);
+            Unloaded += new RoutedEventHandler(BaseWithImageContent_Unloaded);
+        }
+
+        private void BaseWithImageContent_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (scrollViewerVisualStateGroup != null)
+                scrollViewerVisualStateGroup.CurrentStateChanged -= scrollViewerVisualStateGroup_CurrentStateChanging;
+            scrollViewerVisualStateGroup = null;
+            IsScrolling = false;
         }
 
         private bool isLoaded;
@@ -193,7 +202,7 @@ namespace CyneRel.UserControls
             isLoaded = true;
             // Loaded can fire again after the item re-enters the tree; the null check keeps the
             // state handler from being attached twice.
-            if (scrollViewer == null)
+            if (scrollViewerVisualStateGroup == null)
             {
                 scrollViewer = this.GetParent<System.Windows.Controls.ScrollViewer>();
                 HookScrollingEvents();
