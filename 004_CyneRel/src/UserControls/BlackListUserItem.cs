@@ -50,11 +50,12 @@ namespace CyneRel.UserControls
         {
             if (Data != null)
             {
+                Data.PropertyChanged -= newValue_PropertyChanged;
                 Data.PropertyChanged += newValue_PropertyChanged;
-            }
 
-            // IsMore may have changed while the control was unloaded.
-            UpdateLoadMoreButton();
+                // IsMore may have changed while the control was unloaded.
+                UpdateLoadMoreButton();
+            }
         }
 
         public override void JItemBaseControl_Unloaded(object sender, RoutedEventArgs e)
@@ -239,6 +240,7 @@ namespace CyneRel.UserControls
                 return;
             if (Data.User.IsImageLoaded)
                 return;
+            var user = Data.User;
             ImageDLoader.InserToPool(new ImageDLoader.ImageTask() 
             {
                 url = Data.User.ProfileImageUrl,
@@ -248,8 +250,9 @@ namespace CyneRel.UserControls
                     if (c != null)
                     {
                         var bImg = c as BitmapImage;
-                        this.Data.User.SetProfileImageSource(bImg);
-                        SetProfileImage(bImg);
+                        user.SetProfileImageSource(bImg);
+                        if (this.Data != null && this.Data.User == user)
+                            SetProfileImage(bImg);
                     }
                 }
             });
