@@ -109,6 +109,7 @@ namespace CyneRel.UserControls
                 return;
             if (Data.IsImageLoaded)
                 return;
+            var user = Data;
             ImageDLoader.InserToPool(new ImageDLoader.ImageTask() 
             {
                 url = Data.ProfileImageUrl,
@@ -119,9 +120,12 @@ namespace CyneRel.UserControls
                     {
                         // Stored on the user object, so later entries bound to the same user can
                         // take ImageSource from it.
-                        Data.SetProfileImageSource(c as BitmapImage);
-                        ProfileImage.Source = Data.ImageSource;
-                        ProfileImgStoryboard.Begin();
+                        user.SetProfileImageSource(c as BitmapImage);
+                        if (Data == user)
+                        {
+                            ProfileImage.Source = user.ImageSource;
+                            ProfileImgStoryboard.Begin();
+                        }
                     }
                 }
             });
