@@ -66,12 +66,18 @@ namespace CyneRel.UserControls {
         }
 
         public override void JItemBaseControl_Loaded(object sender, RoutedEventArgs e) {
+            ViewModelLocator.Instance.SettingVM.PropertyChanged -= SettingVM_PropertyChanged;
+            ViewModelLocator.Instance.SettingVM.PropertyChanged += SettingVM_PropertyChanged;
+            // Sizes may have changed while the item was unloaded and unsubscribed.
+            SettingVM_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("FontSize"));
+            SettingVM_PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("RetweetFontSize"));
             if (Data != null) {
+                Data.PropertyChanged -= newValue_PropertyChanged;
                 Data.PropertyChanged += newValue_PropertyChanged;
+                // IsMore may have changed while the item was unloaded and unsubscribed, so the button
+                // is brought back in line here.
+                UpdateLoadMoreButton();
             }
-            // IsMore may have changed while the item was unloaded and unsubscribed, so the button
-            // is brought back in line here.
-            UpdateLoadMoreButton();
         }
 
         public override void JItemBaseControl_Unloaded(object sender, RoutedEventArgs e) {
@@ -80,6 +86,7 @@ namespace CyneRel.UserControls {
             if (menu != null && menu.IsOpen) {
                 menu.IsOpen = false;
             }
+            ViewModelLocator.Instance.SettingVM.PropertyChanged -= SettingVM_PropertyChanged;
             if (Data != null) {
                 Data.PropertyChanged -= newValue_PropertyChanged;
             }
@@ -171,7 +178,7 @@ namespace CyneRel.UserControls {
                 HorizontalAlignment = HorizontalAlignment.Right,
                 CacheMode = new BitmapCache()
             };
-            imgComment.ManipulationStarted += imgComment_ManipulationStarted;
+            imgComment.Tap += imgComment_Tap;
             Grid.SetColumn(imgComment, 1);
             Grid.SetColumn(panUserName, 1);
 
@@ -256,8 +263,8 @@ namespace CyneRel.UserControls {
             isButtonClicked = true;
         }
 
-        void imgComment_ManipulationStarted(object sender, ManipulationStartedEventArgs e) {
-            // Runs on ManipulationStarted, so the reply opens as soon as the icon is touched.
+        void imgComment_Tap(object sender, System.Windows.Input.GestureEventArgs e) {
+            // Tap fires only when a touch ends without turning into a scroll; handled, it does not reach root_Tap.
             ViewModelLocator.Instance.MainUserPageVM.ReplyCommentCommand.Execute(Data);
             e.Handled = true;
         }
