@@ -253,23 +253,24 @@ namespace CyneRel.UserControls {
             if (IsNoImage || Data.User.IsImageLoaded)
                 return;
 
+            var user = Data.User;
             GarraRio.ImageDLoader.InserToPool(new GarraRio.ImageDLoader.ImageTask {
                 url = Data.User.ProfileImageUrl,
                 type = ImageDefine.DImageType.HighTimeLine,
                 loadCompleted = (id, url, img, stream) => {
                     if (img != null) {
                         var bmp = img as BitmapImage;
-                        Data.User.SetProfileImageSource(bmp);
-                        SetProfileImage(bmp);
+                        user.SetProfileImageSource(bmp);
+                        if (Data.User == user) SetProfileImage(bmp);
                     }
                 }
             });
         }
 
         private void gdProfile_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e) {
-            // Opens the profile only when the gesture's translation is below 10 on both axes.
-            if (e.TotalManipulation.Translation.X < 10 &&
-                e.TotalManipulation.Translation.Y < 10)
+            // Opens the profile only when the gesture's translation is below 10 in size on both axes.
+            if (Math.Abs(e.TotalManipulation.Translation.X) < 10 &&
+                Math.Abs(e.TotalManipulation.Translation.Y) < 10)
                 ViewProfile();
         }
         protected virtual void ViewProfile() {
