@@ -241,9 +241,9 @@ namespace CyneRel.UserControls
         protected void gdProfile_ManipulationCompleted(object sender, System.Windows.Input.ManipulationCompletedEventArgs e)
         {
             Point totalTranslation = e.TotalManipulation.Translation;
-            if (totalTranslation.X < 10)
+            if (Math.Abs(totalTranslation.X) < 10)
             {
-                if (e.TotalManipulation.Translation.Y < 10)
+                if (Math.Abs(e.TotalManipulation.Translation.Y) < 10)
                 {
                     ViewProfile();
                 }
@@ -436,12 +436,13 @@ namespace CyneRel.UserControls
             var url = Data.AttachPicUrl as string;
             if (!string.IsNullOrEmpty(url) && !Data.IsImageDownloaded)
             {
+                var msg = Data;
                 if (Data.MsgToSend != null)
                 {
                     GarraRio.ImageDLoader.ReadLocalImage(url,
                         (BitmapImage img) =>
                         {
-                            Data.SetImageSource(img);
+                            msg.SetImageSource(img);
                         });
                 }
                 else
@@ -454,7 +455,7 @@ namespace CyneRel.UserControls
                         {
                             if (data != null)
                             {
-                                Data.SetImageSource(data as BitmapImage);
+                                msg.SetImageSource(data as BitmapImage);
                             }
                         }
                     });
