@@ -15,9 +15,9 @@ namespace CyneRel.UserControls
     {
         private static PropertyChangedCallback cbTextBlockStyle, cbColorfulControlStyle;
 
-        public readonly DependencyProperty TextBlockStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(FollowResultTextBlock), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty TextBlockStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(FollowResultTextBlock), new PropertyMetadata((PropertyChangedCallback)null));
         
-        public readonly DependencyProperty FollowedPersonsCountProperty = DependencyProperty.Register("FollowedPersonsCount", typeof(int), typeof(FollowResultTextBlock),
+        public static readonly DependencyProperty FollowedPersonsCountProperty = DependencyProperty.Register("FollowedPersonsCount", typeof(int), typeof(FollowResultTextBlock),
             new PropertyMetadata(default(int), (obj, e) =>
                 {
                     var ftb = obj as FollowResultTextBlock;
@@ -27,7 +27,7 @@ namespace CyneRel.UserControls
                     }
                 }));
 
-        public readonly DependencyProperty FollowedTopicsCountProperty = DependencyProperty.Register("FollowedTopicsCount", typeof(int), typeof(FollowResultTextBlock),
+        public static readonly DependencyProperty FollowedTopicsCountProperty = DependencyProperty.Register("FollowedTopicsCount", typeof(int), typeof(FollowResultTextBlock),
             new PropertyMetadata(default(int), (obj, e) =>
             {
                 var ftb = obj as FollowResultTextBlock;
