@@ -299,7 +299,7 @@ namespace CyneRel.UserControls
         /// </summary>
         private void UpdateLoadMoreButton()
         {
-            if (Data.IsMore)
+            if (Data != null && Data.IsMore)
             {
                 if (btnLoadMore == null)
                 {
