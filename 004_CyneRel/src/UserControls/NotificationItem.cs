@@ -53,8 +53,8 @@ namespace CyneRel.UserControls
             {
                 Data.PropertyChanged -= new PropertyChangedEventHandler(NewValue_PropertyChanged);
                 Data.PropertyChanged += new PropertyChangedEventHandler(NewValue_PropertyChanged);
+                UpdateLoadMoreButton();
             }
-            UpdateLoadMoreButton();
         }
         protected override void BuildBody(Canvas header)
         {
@@ -341,7 +341,7 @@ namespace CyneRel.UserControls
                 {
                     // The id check drops an avatar that arrives after the row was rebound to a
                     // different sender. Results arriving while scrolling are not cached either.
-                    if (!IsScrolling && o != null && !string.IsNullOrEmpty(id) && id.Equals(Data.User.Id))
+                    if (!IsScrolling && o != null && !string.IsNullOrEmpty(id) && Data != null && Data.User != null && id.Equals(Data.User.Id))
                     {
                         var img = o as BitmapImage;
                         Data.User.SetProfileImageSource(img);
