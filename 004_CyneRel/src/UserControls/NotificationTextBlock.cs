@@ -54,6 +54,10 @@ namespace CyneRel.UserControls
                     Run remain = new Run() { Text = txt.Substring(endOf, txt.Length - endOf) };
                     block.Inlines.Add(remain);
                 }
+                else
+                {
+                    block.Text = txt;
+                }
             }
             else
             {
