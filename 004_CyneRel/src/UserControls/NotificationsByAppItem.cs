@@ -63,7 +63,10 @@ namespace CyneRel.UserControls
 
             // IsMore may have changed while the item was unloaded and unsubscribed, so the button
             // is brought back in line here.
-            UpdateLoadMoreButton();
+            if (Data != null)
+            {
+                UpdateLoadMoreButton();
+            }
         }
 
         protected override void BuildBody(Canvas header)
@@ -471,7 +474,7 @@ namespace CyneRel.UserControls
                     // The item may be rebound to another user before the download ends. A result
                     // for a different id, a null image, or one arriving while scrolling is dropped
                     // without being stored on the user.
-                    if (!IsScrolling&&o != null && !string.IsNullOrEmpty(i) && i.Equals(Data.User.Id))
+                    if (!IsScrolling&&o != null && !string.IsNullOrEmpty(i) && Data.User != null && i.Equals(Data.User.Id))
                     {
                         BitmapImage img = o as BitmapImage;
                         Data.User.SetProfileImageSource(img);
