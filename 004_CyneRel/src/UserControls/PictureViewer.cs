@@ -36,11 +36,10 @@ namespace CyneRel.UserControls
             , CountTextBlock = "countTextBlock";
 
         /// <summary>
-        /// Static field written by the ViewerMode property callback. The last value set on any
-        /// instance applies to all of them, and it is read when the template is applied and on
-        /// every tap.
+        /// Field written by the ViewerMode property callback for this instance. It is read when
+        /// the template is applied and on every tap.
         /// </summary>
-        private static ViewMode viwerMode = ViewMode.PictureListViewer;
+        private ViewMode viwerMode = ViewMode.PictureListViewer;
 
         /// <summary>
         /// Gets or sets ViewerMode
@@ -51,7 +50,7 @@ namespace CyneRel.UserControls
                 typeof(PictureViewer),
                 new PropertyMetadata(ViewMode.PictureListViewer, (s, e) =>
                 {
-                    viwerMode = (ViewMode)e.NewValue;
+                    ((PictureViewer)s).viwerMode = (ViewMode)e.NewValue;
                 }));
 
         /// <summary>
@@ -211,11 +210,12 @@ namespace CyneRel.UserControls
                 }
 
                 // Rebinding only happens once the template is applied. Before that,
-                // OnApplyTemplate does the same steps from Items. If the index is already 0,
-                // setting it to 0 again does not trigger the callback.
+                // OnApplyTemplate does the same steps from Items. The index is moved to -1 first
+                // so that setting it to 0 always triggers the callback.
                 if (pic.PicView != null && pic.Items != null)
                 {
                     pic.PicView.Items = pic.Items;
+                    pic.SelectedIndex = -1;
                     pic.SelectedIndex = 0;
                 }
             }
@@ -276,7 +276,7 @@ namespace CyneRel.UserControls
             // Nothing is redrawn or raised when the index is unchanged, negative, or the list is
             // empty. Because unchanged values are ignored, a caller that needs a full rebind must
             // first move the index off its current value.
-            if (newSelectedIndex == oldSelectedIndex || newSelectedIndex < 0 || itemHub.Items.Count == 0)
+            if (newSelectedIndex == oldSelectedIndex || newSelectedIndex < 0 || itemsCount == 0)
             {
                 return;
             }
@@ -373,8 +373,7 @@ namespace CyneRel.UserControls
             }
             else
             {
-                // Returning from 1 to 0 rebinds the first three pictures and returns here.
-                // SelectedItem and SelectionChanged are not updated on this path.
+                // Returning from 1 to 0 rebinds the first three pictures.
                 if (newSelectedIndex == 0 && oldSelectedIndex == 1)
                 {
                     switch (itemHub.Items.Count)
@@ -383,17 +382,17 @@ namespace CyneRel.UserControls
                             itemHub.LeftImagePanel.DataContext = itemHub.Items[0];
                             itemHub.RightImagePanel.Visibility = Visibility.Collapsed;
                             itemHub.CenterImagePanel.Visibility = Visibility.Collapsed;
-                            return;
+                            break;
                         case 2:
                             itemHub.LeftImagePanel.DataContext = itemHub.Items[0];
                             itemHub.CenterImagePanel.DataContext = itemHub.Items[1];
                             itemHub.RightImagePanel.Visibility = Visibility.Collapsed;
-                            return;
+                            break;
                         default:
                             itemHub.LeftImagePanel.DataContext = itemHub.Items[0];
                             itemHub.CenterImagePanel.DataContext = itemHub.Items[1];
                             itemHub.RightImagePanel.DataContext = itemHub.Items[2];
-                            return;
+                            break;
                     }
                 }
                 else
@@ -755,13 +754,13 @@ namespace CyneRel.UserControls
         /// <summary>
         /// The ifTaped
         /// </summary>
-        private static bool ifTaped = false;
+        private bool ifTaped = false;
 
         /// <summary>
-        /// This handler is shared by all three slot images and is static. It only acts while
+        /// This handler is shared by all three slot images. It only acts while
         /// captions are hidden.
         /// </summary>
-        private static void leftImagelisnter_PinchDelta(object sender, PinchGestureEventArgs e)
+        private void leftImagelisnter_PinchDelta(object sender, PinchGestureEventArgs e)
         {
             if (ifTaped)
             {
@@ -779,7 +778,7 @@ namespace CyneRel.UserControls
             }
         }
 
-        private static void leftImagelisnter_PinchStarted(object sender, PinchStartedGestureEventArgs e)
+        private void leftImagelisnter_PinchStarted(object sender, PinchStartedGestureEventArgs e)
         {
             // Saves the scale at pinch start. Each PinchDelta multiplies this value by the
             // distance ratio instead of adding to the current scale.
