@@ -37,7 +37,7 @@ namespace CyneRel.UserControls
         {
             // Pairs with the removal on Unload so an unloaded entry stops reacting to IsMore
             // changes. UpdateData also moves the handler from the old item to the new one.
-            if (Data != null) Data.PropertyChanged += newValue_PropertyChanged;
+            if (Data != null) { Data.PropertyChanged -= newValue_PropertyChanged; Data.PropertyChanged += newValue_PropertyChanged; }
             UpdateLoadMoreButton();
         }
         public override void JItemBaseControl_Unloaded(object sender, RoutedEventArgs e)
@@ -321,6 +321,7 @@ namespace CyneRel.UserControls
                 return;
             }
 
+            var item = Data;
             ImageDLoader.InserToPool(new ImageDLoader.ImageTask()
               {
                   url = Data.User.Portrait,
@@ -330,8 +331,8 @@ namespace CyneRel.UserControls
                       if (obj != null)
                       {
                           var img = obj as System.Windows.Media.Imaging.BitmapImage;
-                          SetProfileImage(img);
-                          Data.SetProfileImageSource(img);
+                          if (item == Data) SetProfileImage(img);
+                          item.SetProfileImageSource(img);
                       };
                   }
               });
