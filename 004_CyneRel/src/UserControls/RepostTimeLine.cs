@@ -53,6 +53,7 @@ namespace CyneRel.UserControls
         {
             if (Data != null)
             {
+                Data.PropertyChanged -= newValue_PropertyChanged;
                 Data.PropertyChanged += newValue_PropertyChanged;
             }
             UpdateLoadMoreButton();
@@ -97,6 +98,10 @@ namespace CyneRel.UserControls
                     timeline.Content = timeline.BuildUI();
                     timeline.UpdateData(e.OldValue as JStatus, e.NewValue as JStatus);
                 }
+            }
+            else if (e.OldValue != null)
+            {
+                ((JStatus)e.OldValue).PropertyChanged -= timeline.newValue_PropertyChanged;
             }
         }
         #endregion
@@ -156,9 +161,8 @@ namespace CyneRel.UserControls
                 Margin = new Thickness(0, 0, 0, 0),
                 HorizontalAlignment = HorizontalAlignment.Right
             };
-            // ManipulationStarted fires as soon as a touch begins, so repost runs even when the
-            // touch turns into a scroll.
-            imgRepost.ManipulationStarted += imgRepost_ManipulationStarted;
+            // Tap fires only when a touch ends without turning into a scroll.
+            imgRepost.Tap += imgRepost_Tap;
             Grid.SetColumn(imgRepost, 2);
             root.Children.Add(imgRepost);
 
@@ -205,7 +209,7 @@ namespace CyneRel.UserControls
             ViewModelLocator.Instance.MainUserPageVM.ViewProfileCommand.Execute(Data.User);
         }
  
-        void imgRepost_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
+        void imgRepost_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             ViewModelLocator.Instance.MainUserPageVM.RepostCommand.Execute(Data);
         }
@@ -303,11 +307,15 @@ namespace CyneRel.UserControls
         #endregion
         #region Use For Count
         /// <summary>
-        /// Expects Data and root to be set. The button is created once and then kept, only being
-        /// added to or removed from the grid.
+        /// Does nothing while Data is null; once Data is set, root is set too. The button is
+        /// created once and then kept, only being added to or removed from the grid.
         /// </summary>
         private void UpdateLoadMoreButton()
         {
+            if (Data == null)
+            {
+                return;
+            }
             if (Data.IsMore)
             {
                 if (btnLoadMore == null)
@@ -336,6 +344,7 @@ namespace CyneRel.UserControls
                 var person = (RepostTimeLine)p;
                 if (e.NewValue != null && person.btnLoadMore != null)
                 {
+                    person.btnLoadMore.Tap -= person.button_Tap;
                     person.btnLoadMore.SetCommand(e.NewValue as ICommand);
                     person.btnLoadMore.Content = Languages.TalnenexLanguages.More;
                 }
@@ -385,6 +394,10 @@ namespace CyneRel.UserControls
         /// </summary>
         private void SetupMenuCommand()
         {
+            if (root == null)
+            {
+                return;
+            }
             ContextMenuService.SetContextMenu(root, menu);
             if (miRepost != null)
             {
@@ -399,6 +412,10 @@ namespace CyneRel.UserControls
 
         private void ClearMenuCommand()
         {
+            if (root == null)
+            {
+                return;
+            }
             ContextMenuService.SetContextMenu(root, null);
             if (miRepost != null)
             {
