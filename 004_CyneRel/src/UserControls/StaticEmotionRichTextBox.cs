@@ -29,9 +29,6 @@ namespace CyneRel.UserControls
             HorizontalAlignment = HorizontalAlignment.Left;
             TextAlignment = TextAlignment.Left;
 
-            TextBlockStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(StaticEmotionRichTextBox), new PropertyMetadata(null));
-            ScreenNameStyleProperty = DependencyProperty.Register("ScreenNameStyle", typeof(SolidColorBrush), typeof(StaticEmotionRichTextBox), new PropertyMetadata(null));
-
             // All content is built into this single paragraph, which every rebuild clears and
             // refills.
             ParagContent = new Paragraph();
@@ -42,8 +39,8 @@ namespace CyneRel.UserControls
             CacheMode = new BitmapCache();        
         }
 
-        public readonly DependencyProperty TextBlockStyleProperty;
-        public readonly DependencyProperty ScreenNameStyleProperty;
+        public static readonly DependencyProperty TextBlockStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(StaticEmotionRichTextBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty ScreenNameStyleProperty = DependencyProperty.Register("ScreenNameStyle", typeof(SolidColorBrush), typeof(StaticEmotionRichTextBox), new PropertyMetadata(null));
 
         public bool IsRetweet { get; set; }
 
@@ -51,7 +48,7 @@ namespace CyneRel.UserControls
         /// Link colour defaults to the app resource "S_HyperLinkForeground" unless it is set on the
         /// control.
         /// </summary>
-        public DependencyProperty HyperLinkForegroundProperty = DependencyProperty.Register("HyperLinkForeground", typeof(SolidColorBrush), typeof(StaticEmotionRichTextBox), new PropertyMetadata((SolidColorBrush)Application.Current.Resources["S_HyperLinkForeground"]));
+        public static readonly DependencyProperty HyperLinkForegroundProperty = DependencyProperty.Register("HyperLinkForeground", typeof(SolidColorBrush), typeof(StaticEmotionRichTextBox), new PropertyMetadata((SolidColorBrush)Application.Current.Resources["S_HyperLinkForeground"]));
         public SolidColorBrush HyperLinkForeground
         {
             get { return (SolidColorBrush)GetValue(HyperLinkForegroundProperty); }
@@ -184,10 +181,10 @@ namespace CyneRel.UserControls
 
         private void AnalyzeEntities(WeiboStatus status)
         {
-            if (status.Entities == null) return;
             // Entities are copied so that consumed ones can be removed without touching the source
             // collection.
             var lstentities = new System.Collections.Generic.List<StatusEntity>();
+            if (status.Entities != null)
             foreach (StatusEntity en in status.Entities)
             {
                 lstentities.Add(en);
