@@ -127,6 +127,7 @@ namespace CyneRel.UserControls
             {
                 return;
             }
+            J_Suggestion suggestion = this.Data;
             SIMC imageTask = new SIMC
             {
                 url = this.Data.ProfileImage,
@@ -136,8 +137,11 @@ namespace CyneRel.UserControls
                     if (imageSource != null)
                     {
                         BitmapImage bmpImage = imageSource as BitmapImage;
-                        this.Data.SetProfileImageSource(bmpImage);
-                        this.SetProfileImage(bmpImage);
+                        suggestion.SetProfileImageSource(bmpImage);
+                        if (this.Data == suggestion)
+                        {
+                            this.SetProfileImage(bmpImage);
+                        }
                     }
                 }
             };
