@@ -185,11 +185,11 @@ namespace CyneRel.UserControls
                 Data.PropertyChanged += NewValue_PropertyChanged;
                 ShowCommentCountAndPic(Data);
                 ShowForwardCountAndPic(Data);
+                SetupMenuCommand();
+                UpdateLoadMoreButton();
+                UpdateRefreshTimePanel();
             }
             UpdateFontSize();
-            SetupMenuCommand();
-            UpdateLoadMoreButton();
-            UpdateRefreshTimePanel();
         }
 
         /// <summary>
@@ -938,15 +938,15 @@ namespace CyneRel.UserControls
 
         /// <summary>
         /// Keeps the rule that a warning panel is in the tree exactly when the shown status (or its
-        /// quoted status) is a rumour. Removal is keyed on oldValue, so oldValue must be the status
-        /// that was last rendered. Otherwise a panel could be added while it is still a child,
+        /// quoted status) is a rumour. Removal checks whether each panel is still a child, since
+        /// oldValue may not be the status that was last rendered. Otherwise a panel could be added while it is still a child,
         /// which throws. The quoted warning is inserted at index 0 so it sits above the quoted
         /// text.
         /// </summary>
         private void UpdateRumourPanel(JStatus newValue, JStatus oldValue)
         {
 
-            if (null != oldValue && oldValue.IsRumour && null != rumourPanel)
+            if (null != rumourPanel && root.Children.Contains(rumourPanel))
             {
                 root.Children.Remove(rumourPanel);
             }
@@ -963,7 +963,7 @@ namespace CyneRel.UserControls
             }
 
 
-            if (null != oldValue && null != oldValue.RetweetedStatus && oldValue.RetweetedStatus.IsRumour && null != repostRumourPanel)
+            if (null != repostRumourPanel && panRepost.Children.Contains(repostRumourPanel))
             {
                 panRepost.Children.Remove(repostRumourPanel);
             }
@@ -1429,7 +1429,7 @@ namespace CyneRel.UserControls
                 {
                     // Caches the bitmap on the user before showing it. The id check keeps a late
                     // download from painting another author's avatar on a rebound card.
-                    if (!IsScrolling && c != null && !string.IsNullOrEmpty(a) && a.Equals(Data.User.Id))
+                    if (!IsScrolling && c != null && !string.IsNullOrEmpty(a) && Data.User != null && a.Equals(Data.User.Id))
                     {
                         Data.User.SetProfileImageSource(c as BitmapImage);
                         SetProfileImage(Data.User.ImageSource);
