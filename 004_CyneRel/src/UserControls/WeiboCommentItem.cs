@@ -43,6 +43,7 @@ namespace CyneRel.UserControls
                                                                                                         WeiboCommentItem uc = (WeiboCommentItem)p;
                                                                                                         if (e.NewValue != null && uc.btnLoadMore != null)
                                                                                                         {
+                                                                                                            uc.btnLoadMore.Tap -= uc.button_Tap;
                                                                                                             uc.btnLoadMore.SetCommand(e.NewValue as ICommand);
                                                                                                             uc.btnLoadMore.Content = Languages.TalnenexLanguages.More;
                                                                                                         }
@@ -102,9 +103,9 @@ namespace CyneRel.UserControls
             if (Data != null)
             {
                 Data.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(newValue_PropertyChanged);
+                UpdateLoadMoreButton();
+                ClearMenuCommand();
             }
-            UpdateLoadMoreButton();
-            ClearMenuCommand();
         }
 
         /// <summary>
@@ -115,9 +116,10 @@ namespace CyneRel.UserControls
         {
             if (Data != null)
             {
+                Data.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(newValue_PropertyChanged);
                 Data.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(newValue_PropertyChanged);
+                SetupMenuCommand();
             }
-            SetupMenuCommand();
         }
 
         public ICommand LoadMoreCommand
@@ -216,9 +218,9 @@ namespace CyneRel.UserControls
                 Margin = new Thickness(0, 0, 0, 0),
                 HorizontalAlignment = HorizontalAlignment.Right
             };
-            // Reply fires on touch-down. Marking it handled keeps the same touch from also
-            // reaching the row or the list behind it.
-            imgComment.ManipulationStarted += new EventHandler<ManipulationStartedEventArgs>(imgComment_ManipulationStarted);
+            // Reply fires on a tap, which a touch that turns into a scroll does not give. Marking it
+            // handled keeps the same tap from also reaching the row or the list behind it.
+            imgComment.Tap += imgComment_Tap;
             Grid.SetColumn(imgComment, 2);
             root.Children.Add(imgComment);
 
@@ -266,7 +268,7 @@ namespace CyneRel.UserControls
             ViewModelLocator.Instance.MainUserPageVM.ViewProfileCommand.Execute(Data.User);
         }
 
-        void imgComment_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
+        void imgComment_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             ViewModelLocator.Instance.MainUserPageVM.ReplyCommentCommand.Execute(Data);
             e.Handled = true;
@@ -313,10 +315,9 @@ namespace CyneRel.UserControls
 
             if (oldValue == null || oldValue.CanDelete != newValue.CanDelete)
             {
-                if (menu != null && menu.Items.Count == 2)
+                if (miDelete != null)
                 {
-                    MenuItem miProfile = menu.Items[1] as MenuItem;
-                    miProfile.Visibility = newValue.CanDelete ? Visibility.Visible : Visibility.Collapsed;
+                    miDelete.Visibility = newValue.CanDelete ? Visibility.Visible : Visibility.Collapsed;
                 }
             }
 

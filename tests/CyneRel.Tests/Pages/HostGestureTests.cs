@@ -56,7 +56,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 14: the reply icon acts on ManipulationStarted
+        [Fact] // 14: the reply icon acts on a tap
         public void ReplyToACommentFromItsIcon()
         {
             using (var phone = new SignedInPhone(_server))
