@@ -51,6 +51,7 @@ namespace CyneRel.View
         /// Path in isolated storage of the last clip requested, compared to detect a second tap.
         /// </summary>
         private string currentPlayingUrl;
+        private IsolatedStorageFileStream playingStream;
         #endregion
 
         public DirectMessageView()
@@ -356,6 +357,7 @@ namespace CyneRel.View
             this.ApplicationBar.Buttons.Add(_insertPhotoButton);
             this.ApplicationBar.Buttons.Add(_insertVoiceButton);
             this.ApplicationBar.Buttons.Add(_emotionButton);
+            this.ApplicationBar.MenuItems.Add(_attachLocationMenu);
             this.ApplicationBar.MenuItems.Add(_attachMentionMenu);
             appbar.BackgroundColor = ResourceConstants.AppbarColor;
             this.ApplicationBar.ForegroundColor = ResourceConstants.AppbarForeground;
@@ -500,11 +502,13 @@ namespace CyneRel.View
                         {
                             if (isfile.FileExists(p))
                             {
-                                using (IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(p, System.IO.FileMode.Open, isfile))
+                                if (playingStream != null)
                                 {
-                                    this.mediaPlayer.SetSource(isoStream);
-                                    this.mediaPlayer.Play();
+                                    playingStream.Dispose();
                                 }
+                                playingStream = new IsolatedStorageFileStream(p, System.IO.FileMode.Open, isfile);
+                                this.mediaPlayer.SetSource(playingStream);
+                                this.mediaPlayer.Play();
                             }
                             else if (Vm.PlayingMsg != null)
                             {
@@ -594,6 +598,11 @@ namespace CyneRel.View
             // page is not shown.
             this.StopCurrentPlaying();
             this.mediaPlayer.Source = null;
+            if (playingStream != null)
+            {
+                playingStream.Dispose();
+                playingStream = null;
+            }
 
             if (this.tmRefres != null)
             {
