@@ -86,7 +86,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 60 (a tapped message toast starts the app on the message contacts, one page: back closes the app)
+        [Fact] // 60 (a tapped message toast starts the app on the message contacts, one page: back opens the home page)
         public void AMessageToastStartsOnTheContacts()
         {
             string text = "toast " + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -97,7 +97,8 @@ namespace CyneRel.Tests.Pages
             {
                 // the contacts list shows the message (the name may be a remark another test gave the official account)
                 phone.ShowUntil("page /View/Message/ContactUserView.xaml", " | " + text);
-                Assert.Equal("(the app closed)\n", phone.Do("back"));
+                phone.Do("back");
+                phone.ShowUntil("page /View/MainUserView.xaml");
             }
         }
     }

@@ -159,13 +159,17 @@ namespace CyneRel.View.Message
             }
             else
             {
-                Messenger.Default.Unregister<bool>(this, "ScrollToTop");
                 // When the back stack is empty, meaning this page was the first one shown, the
                 // main user view is navigated to before the base handler runs.
                 if (base.NavigationService.BackStack.Count<JournalEntry>() <= 0)
                 {
+                    e.Cancel = true;
                     base.NavigationService.Navigate(new Uri("/View/MainUserView.xaml",
                         UriKind.Relative));
+                }
+                else
+                {
+                    Messenger.Default.Unregister<bool>(this, "ScrollToTop");
                 }
                 base.OnBackKeyPress(e);
             }
