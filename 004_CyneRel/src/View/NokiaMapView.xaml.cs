@@ -86,6 +86,10 @@ namespace CyneRel.View
         void NokiaMapView_Loaded(object sender, RoutedEventArgs e)
         {
             InitAppbar();
+            if (locationIcon != null)
+            {
+                return;
+            }
             var locationlayer = new MapLayer();
             MapControl.Layers.Add(locationlayer);
             locationIcon = new MapIcon
