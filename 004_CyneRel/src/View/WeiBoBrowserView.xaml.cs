@@ -196,6 +196,7 @@ namespace CyneRel.View
                         {
                             weiboBrowser.Tag = "sms";
 
+                            _timer.Tick -= _timer_Tick;
                             _timer.Tick += _timer_Tick;
                             _timer.Interval = TimeSpan.FromSeconds(1);
                         }
@@ -250,8 +251,9 @@ namespace CyneRel.View
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 for (int i = 0; i < params1.Length; i++)
                 {
-                    string key = params1[i].Substring(0, params1[i].IndexOf('='));
-                    string value = params1[i].Substring(params1[i].IndexOf('=') + 1);
+                    int eq = params1[i].IndexOf('=');
+                    string key = eq < 0 ? params1[i] : params1[i].Substring(0, eq);
+                    string value = eq < 0 ? "" : params1[i].Substring(eq + 1);
                     dict[key] = value;
                 }
                 string username = HttpUtility.UrlDecode(dict["user"]);
@@ -320,6 +322,7 @@ namespace CyneRel.View
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
             Utils.Logger.Info("From " + this.ToString() + " To " + e.Uri.ToString());
+            _timer.Stop();
             VM.ClearValue();
             base.OnNavigatedFrom(e);
         }
