@@ -25,6 +25,7 @@ namespace CyneRel.View
 
         #region fields
         private bool isNavigated = false;
+        private string _lastNavigatedToUri;
         private Microsoft.Phone.Shell.ApplicationBarIconButton _refreshButton;
         private Microsoft.Phone.Shell.ApplicationBarIconButton _replyButton;
         private Microsoft.Phone.Shell.ApplicationBarIconButton _repostButton;
@@ -511,7 +512,7 @@ namespace CyneRel.View
             this.ApplicationBar.MenuItems.Add(this._copyStatusMenu);
             this.ApplicationBar.MenuItems.Add(this._repostToDirectMessage);
             // Report spam is offered only for other users' posts. This check uses CurrentUser.Uid.
-            if (VM.SelectStatus.User.Id != UserAccount.CurrentUser.Uid)
+            if (VM.SelectStatus != null && VM.SelectStatus.User.Id != UserAccount.CurrentUser.Uid)
             {
                 this.ApplicationBar.MenuItems.Add(this._reportSpamMenu);
             }
@@ -596,7 +597,7 @@ namespace CyneRel.View
             VM.SetPlayStateChangedDelegate();
             // Coming back from SendWeiboView, the counts are reloaded so a comment or repost just
             // sent is reflected.
-            if (e.Uri.ToString().Contains("SendWeiboView"))
+            if (_lastNavigatedToUri != null && _lastNavigatedToUri.Contains("SendWeiboView"))
             {
                 VM.LoadRepostAndCommentCount(VM.SelectStatus);
             }
@@ -608,6 +609,7 @@ namespace CyneRel.View
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
             Utils.Logger.Info("From " + this.ToString() + " To " + e.Uri.ToString());
+            _lastNavigatedToUri = e.Uri.ToString();
             base.OnNavigatedFrom(e);
         }
 
