@@ -171,6 +171,7 @@ namespace CyneRel.ViewModel
                         {
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {
+                                IsBusy = false;
                                 if (succ)
                                 {
                                     // On success, a fresh login view model signs in with the
