@@ -911,19 +911,23 @@ namespace CyneRel.ViewModel
         }
 
         /// <summary>
-        /// Runs on a pool thread and only reads Messages there. Every visibility change is queued
+        /// Runs on a pool thread and only reads a snapshot of Messages there. Every visibility change is queued
         /// to the dispatcher, which runs the queued actions in order. An item's collapse is always
         /// queued before any later "visible" for it, so the final state is correct.
         /// </summary>
         private void GroupByCreatedTime()
         {
+            // The snapshot is taken on the UI thread, after the list changes already queued there.
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+            var snapshot = Messages.ToList();
             ThreadPool.QueueUserWorkItem((p) =>
                 {
-                    if (Messages.Count == 0)
+                    if (snapshot.Count == 0)
                     {
                         return;
                     }
-                    double datetimeb = ConvertDatetimeStringToDouble(Messages[Messages.Count - 1].Time);
+                    double datetimeb = ConvertDatetimeStringToDouble(snapshot[snapshot.Count - 1].Time);
                     // Walks from the newest message (the last index) back to the oldest. The
                     // anchor, datetimeb, holds the time of the latest message in the current
                     // group. A gap of groupInterval or more starts a new group, and the time is
@@ -931,9 +935,9 @@ namespace CyneRel.ViewModel
                     // indices 0..3: the anchor is 25; i=1 gives 25-5=20 >= 10, so index 2 shows
                     // its time and the anchor becomes 5. Index 0 then shows its time below, so the
                     // headers are at 0 and 20.
-                    for (int i = Messages.Count - 2; i >= 0; i--)
+                    for (int i = snapshot.Count - 2; i >= 0; i--)
                     {
-                        var item = Messages[i];
+                        var item = snapshot[i];
                         if (item.IsTimeVisible == System.Windows.Visibility.Visible)
                         {
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -944,7 +948,7 @@ namespace CyneRel.ViewModel
                         var time = ConvertDatetimeStringToDouble(item.Time);
                         if ((datetimeb - time) >= groupInterval)
                         {
-                            var beforeItem = Messages[i + 1];
+                            var beforeItem = snapshot[i + 1];
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {
                                 beforeItem.IsTimeVisible = System.Windows.Visibility.Visible;
@@ -954,7 +958,7 @@ namespace CyneRel.ViewModel
                         }
                     }
                     // The oldest message always shows its time, whatever the gaps.
-                    var firstMsg = Messages.FirstOrDefault();
+                    var firstMsg = snapshot.FirstOrDefault();
                     if (firstMsg != null)
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -965,6 +969,7 @@ namespace CyneRel.ViewModel
 
                     }
                 });
+            });
         }
 
         /// <summary>
