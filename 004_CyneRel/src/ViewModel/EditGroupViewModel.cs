@@ -259,8 +259,9 @@ namespace CyneRel.ViewModel
             }
             else
             {
-                // A user not yet in the address book is stored with groupId as its only group.
-                selectUser.GroupId = groupId;
+                // A user not yet in the address book is stored with groupId as its only group, or
+                // with no group on removal.
+                selectUser.GroupId = isRemove ? string.Empty : groupId;
                 AddressBookService.AddUser(selectUser);
             }
             Deployment.Current.Dispatcher.BeginInvoke(() =>
@@ -345,9 +346,8 @@ namespace CyneRel.ViewModel
                     {
                         foreach (JGroup item in items)
                         {
-                            // Checked state is matched by name here, while the pass below matches
-                            // by id.
-                            if (item.Name.Equals(g.Name))
+                            // Checked state is matched by id, as in the pass below.
+                            if (item.Id.Equals(g.Id))
                             {
                                 model.IsChecked = true;
                             }
