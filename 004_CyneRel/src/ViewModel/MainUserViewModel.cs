@@ -1643,7 +1643,7 @@ namespace CyneRel.ViewModel
                     }
                 }
                 //如果有缓存数据，则从缓存读，刷新的时候要重新去请求
-                if (type == NetDefine.ServiceType.API_S_GLOBAL && timelineCache != null)
+                if (type == NetDefine.ServiceType.API_S_GLOBAL && timelineCache != null && timelineCache.Count > 0)
                 {
                     // The cache is passed by ref so LoadPreloadedCache can null it after use;
                     // later loads of the all-group then go through the adapter.
@@ -2204,6 +2204,7 @@ namespace CyneRel.ViewModel
             ViewModelLocator.Instance.GroupPickerVM.Clear();
             _currentAccount = null;
             ClearData();
+            _selectGroup = null;
             // ClearData has just emptied Timelines, so moving to pivot 0 starts
             // LoadWeiboFirstTime. It reloads CurrentAccount from DataMgr's current username,
             // because _currentAccount is null at this point.
@@ -2212,8 +2213,8 @@ namespace CyneRel.ViewModel
             {
                 timeLineAdapter.Feature = "0";
             }
-            // This changes Id on the stored JGroup object itself. When no group is stored, the
-            // getter returns a fresh placeholder, so the assignment has no lasting effect.
+            // No group is stored at this point, so the getter returns a fresh placeholder and the
+            // assignment has no lasting effect.
             if (SelectGroup != null && SelectGroup.Id != "-1000")
                 SelectGroup.Id = "-1000";
             RaisePropertyChanged(() => Title);
