@@ -295,9 +295,10 @@ namespace CyneRel.ViewModel
                                this.NavigationService.ClearBackStack();
                            }
 
-                           // The push switch runs only when an account was current before. sUid
-                           // may be empty here.
-                           if (!string.IsNullOrEmpty(oldUid))
+                           // The push switch runs only when an account was current before and
+                           // the current account has changed. sUid may be empty here.
+                           if (!string.IsNullOrEmpty(oldUid) &&
+                               (UserAccount.CurrentUser == null || UserAccount.CurrentUser.Uid != oldUid))
                            {
                                PushService.Instance.SwitchUser(sUid, oldUid);
                            }
