@@ -230,7 +230,7 @@ namespace CyneRel.ViewModel {
         public string AtUser {
             get { return "@" + Keyword; }
             set {
-                AtUser = value;
+                Keyword = value != null && value.StartsWith("@") ? value.Substring(1) : value;
                 RaisePropertyChanged("AtUser");
             }
         }
