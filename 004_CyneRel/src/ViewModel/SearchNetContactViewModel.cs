@@ -73,6 +73,7 @@ namespace CyneRel.ViewModel
                 if (_keyword != value)//需要清空搜索结果
                 {
                     this.UserResults.Clear();
+                    userStartPage = 1;
                     _keyword = value;
                     RaisePropertyChanged("Keyword");
                 }
