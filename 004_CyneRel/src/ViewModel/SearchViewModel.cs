@@ -327,6 +327,8 @@ namespace CyneRel.ViewModel
                     IsBusy = true;
                     if (string.IsNullOrEmpty(Keyword))
                     {
+                        isFollowing = false;
+                        IsBusy = false;
                         return;
                     }
                     NetEngine n = new NetEngine();
@@ -391,7 +393,7 @@ namespace CyneRel.ViewModel
 
         private string GetHotword(string keyword)
         {
-            if (IsTopic(keyword))
+            if (IsTopic(keyword) && keyword.Length >= 2)
             {
                 // Strips one '#' from each end: "#abc#" gives "abc".
                 return keyword.Substring(1,keyword.Length-2);

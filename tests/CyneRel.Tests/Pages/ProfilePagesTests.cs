@@ -85,6 +85,9 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("userResultsText: " + Languages.TalnenexLanguages.NoRecord);
                 phone.Do("tap pivot[0]", "tap searchButton");
                 phone.ShowUntil("talnenexResultsText: " + Languages.TalnenexLanguages.NoRecord);
+                // following the topic "#" is refused by the server
+                phone.Do("type wtbSearchTxt #", "appbar 1");
+                phone.ShowUntil("toast: trend_name is missing");
             }
         }
 
