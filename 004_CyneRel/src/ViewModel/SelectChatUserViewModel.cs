@@ -55,6 +55,7 @@ namespace CyneRel.ViewModel
 
         //不让加载和获取更多，只是供搜索
         private bool isRequestingFans;
+        private bool reloadAfterRequest;
         private bool _isBusy;
         public bool IsBusy
         {
@@ -191,6 +192,12 @@ namespace CyneRel.ViewModel
                 
             });
 
+            if (isRequestingFans)
+            {
+                reloadAfterRequest = true;
+                return;
+            }
+
             LoadFollowers(true);
         }
 
@@ -252,6 +259,18 @@ namespace CyneRel.ViewModel
         private void AdapterCallBack(NetDefine.ServiceType type, bool success, AdapterState state, object errObject)
         {
             isRequestingFans = false;
+
+            if (reloadAfterRequest)
+            {
+                reloadAfterRequest = false;
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    FollowersDisplay.Clear();
+                    Followers.Clear();
+                    LoadFollowers(true);
+                });
+                return;
+            }
 
             // 加载数据
             if (success )
