@@ -238,9 +238,12 @@ namespace CyneRel.ViewModel
             {
                 return _cancelCommand ?? (_cancelCommand = new DelegateCommand<QueueItem>(p =>
                 {
-                    // Subtracts one with no state check, unlike DeleteCommand.
-                    GlobalSending.Instance.TotalCount -= 1;
-                    Logger.Info("Action:Cancel, ---TotalCount:" + GlobalSending.Instance.TotalCount + ",SendedCount:" + GlobalSending.Instance.SendedCount);
+                    // Subtracts one only for items still counted, like DeleteCommand.
+                    if (p.State != SendState.Stop && p.State != SendState.Faild)
+                    {
+                        GlobalSending.Instance.TotalCount -= 1;
+                        Logger.Info("Action:Cancel, ---TotalCount:" + GlobalSending.Instance.TotalCount + ",SendedCount:" + GlobalSending.Instance.SendedCount);
+                    }
                     RequestQueue.ChangeState(p.Id, SendState.Stop);
                 }));
             }
