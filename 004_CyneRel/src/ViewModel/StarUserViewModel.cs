@@ -43,7 +43,7 @@ namespace CyneRel.ViewModel
 
             if (StarUsers.Count == 0)
             {
-                System.Threading.ThreadPool.QueueUserWorkItem((p) =>
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     LoadStarUsers();
                 });
@@ -324,6 +324,7 @@ namespace CyneRel.ViewModel
                         }, (error, type) =>
                         {
                             HandlerError(error, type,null);
+                            SetButtonEnable(p.User.Uid, p.IsFollowed);
                         }, () =>
                         {
                             // Runs after either outcome, so IsBusy is cleared on success and on
@@ -347,6 +348,7 @@ namespace CyneRel.ViewModel
                         }, (error, type) =>
                         {
                             HandlerError(error, type, null);
+                            SetButtonEnable(p.User.Uid, p.IsFollowed);
                         }, () =>
                         {
                             Deployment.Current.Dispatcher.BeginInvoke(() => { IsBusy = false; });
