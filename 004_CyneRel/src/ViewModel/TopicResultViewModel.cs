@@ -270,6 +270,8 @@ namespace CyneRel.ViewModel
                 //关注话题
                 if(string.IsNullOrEmpty(this._keyword))
                 {
+                    this.isFollowing = false;
+                    this.IsBusy = false;
                     return;
                 }
                 TalbeVo.NetEngine netEngine = new NetEngine();
@@ -324,7 +326,7 @@ namespace CyneRel.ViewModel
 
         private string GetHotword(string keyword)
         {
-            if (this.IsTopic(keyword))
+            if (this.IsTopic(keyword) && keyword.Length >= 2)
             {
                 // Strips one # from each end, e.g. "#abc#" gives "abc". Text without both marks is
                 // returned unchanged.
