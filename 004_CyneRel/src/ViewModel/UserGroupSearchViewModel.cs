@@ -60,6 +60,7 @@ namespace CyneRel.ViewModel
         public JUser SelectUser { get; set; }
         public bool IsAdded { get; set; }
         private bool isRequesting;
+        private string previousGroupId;
 
         public UserGroupSearchViewModel(INavigationService nav)
             : base(nav)
@@ -141,6 +142,7 @@ namespace CyneRel.ViewModel
             // An empty or null key restores the full list instead of filtering.
             if (String.IsNullOrEmpty(key))
             {
+                preKey = "";
                 Reset();
                 return;
             }
@@ -230,6 +232,7 @@ namespace CyneRel.ViewModel
             }
             else
             {
+                SelectUser.GroupId = previousGroupId;
                 ErrorHandler.DisplayError(response, type);
             }
         }
@@ -344,6 +347,7 @@ namespace CyneRel.ViewModel
                         // request then fails.
                         IsAddToGroup = false;
                         SelectUser = p;
+                        previousGroupId = p.GroupId;
                         string groupId = ViewModelLocator.Instance.UserGroupVM.SelectedGroup.Id;
                         // GroupId is a comma-separated list. "g1" plus group "g2" gives "g1,g2".
                         // It is set before the request so UpdateUser saves it on success.
