@@ -22,6 +22,7 @@ namespace CyneRel.ViewModel
     {
         public JUser SelectUser { get; set; }
         private bool isRequesting;
+        private string previousGroupId;
 
         public UserGroupSelectViewModel(INavigationService nav)
             : base(nav)
@@ -48,6 +49,7 @@ namespace CyneRel.ViewModel
                     }
                     isRequesting = true;
                     SelectUser = p;
+                    previousGroupId = p.GroupId;
                     string groupId = ViewModelLocator.Instance.UserGroupVM.SelectedGroup.Id;
                     // Appends the group to the comma-separated GroupId, for example "g1" becomes
                     // "g1,g2". It is set before the request so UpdateUser saves it.
@@ -89,6 +91,7 @@ namespace CyneRel.ViewModel
             }
             else
             {
+                SelectUser.GroupId = previousGroupId;
                 ErrorHandler.DisplayError(response, type);
             }
         }
