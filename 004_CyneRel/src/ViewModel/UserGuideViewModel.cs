@@ -211,6 +211,10 @@ namespace CyneRel.ViewModel
                         {
                             // Passing a null state skips the trend-specific branch in HandleError.
                             this.HandleError(error, type, null);
+                            Deployment.Current.Dispatcher.BeginInvoke(() =>
+                            {
+                                p.IsFollowEnabled = true;
+                            });
                         },
                         () =>
                         {
@@ -239,6 +243,10 @@ namespace CyneRel.ViewModel
                         (error, type) =>
                         {
                             this.HandleError(error, type, null);
+                            Deployment.Current.Dispatcher.BeginInvoke(() =>
+                            {
+                                p.IsFollowEnabled = true;
+                            });
                         },
                         () =>
                         {

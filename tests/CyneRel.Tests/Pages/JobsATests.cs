@@ -133,6 +133,11 @@ namespace CyneRel.Tests.Pages
                         Assert.Equal("f", (string)bob["gender"]);
                         for (int i = 0; i < 50 && !http.GetStringAsync(api + "friendships/friends?uid=" + bob["idstr"]).Result.Contains("idstr"); i++) System.Threading.Thread.Sleep(200);
                         Assert.True(http.GetStringAsync(api + "friendships/friends?uid=" + bob["idstr"]).Result.Contains("idstr"), phone.Run("show"));
+                        // following oneself is refused, and the row's button is enabled again
+                        row = phone.ShowUntil("| bobby |").Split('\n').First(l => l.Contains("| bobby |")).Trim().Split(' ')[0];
+                        phone.Run("tap " + row + " (" + Languages.TalnenexLanguages.AddFollow + ")");
+                        phone.ShowUntil("toast: you cannot follow yourself");
+                        phone.ShowUntil(row + " (bobby Followers 0 Add follow) | bobby | Followers | 0 | (" + Languages.TalnenexLanguages.AddFollow + ") | ");
                         // and follows a topic, then drops it again
                         phone.Run("tap guidePivot[2]");
                         phone.ShowUntil("lbxTrends[0] CyneRel | (" + Languages.TalnenexLanguages.AddFollow + ")");
