@@ -1598,7 +1598,7 @@ namespace CyneRel.ViewModel
                     {
                         // Only this specific inner error closes the player. Any other exception is
                         // dropped.
-                        if (e.InnerException.Message == "0x803a00d1")
+                        if (e.InnerException != null && e.InnerException.Message == "0x803a00d1")
                         {
                             bapi.Close();                            
                         }
@@ -2209,7 +2209,7 @@ namespace CyneRel.ViewModel
                         {
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {
-                                // Busy is cleared only when a widget came back.
+                                // Busy is cleared again once the widget is applied.
                                 IsBusy = false;
                                 HasSong = true;
                                 if (AudioList == null)
@@ -2243,7 +2243,7 @@ namespace CyneRel.ViewModel
                                 }
                                 catch(Exception e)
                                 {
-                                    if (e.InnerException.Message == "0x803a00d1")
+                                    if (e.InnerException != null && e.InnerException.Message == "0x803a00d1")
                                     {
                                         bapi.Close();
                                     }
@@ -2251,6 +2251,7 @@ namespace CyneRel.ViewModel
                             });
                         }
                     }
+                    IsBusy = false;
                 };
                 engine.NetRequest(NetDefine.ServiceType.NS_SHORTURLMUSICINFO,
                      new NetDefine.WidgetCmd()
