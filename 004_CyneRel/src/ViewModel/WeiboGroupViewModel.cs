@@ -138,7 +138,7 @@ namespace CyneRel.ViewModel
                     isDownloaded = p;
                 }, true);
             }
-            else if (!isDownloaded && Groups.Count == 2)
+            else if (!isDownloaded && Groups.Count == 6)
             {
                 IsBusy = true;
 
