@@ -566,12 +566,12 @@ namespace CyneRel.ViewModel
 
                 if (status != null && origList != null)
                 {
-                    if (SelectIndex == 0 && hotweiboPage == 1)
+                    if (origList == HotReposts && hotweiboPage == 1)
                     {
                         origList.Clear();
                     }
 
-                    if (SelectIndex == 1 && freeseePage == 1)
+                    if (origList == Timelines && freeseePage == 1)
                     {
                         origList.Clear();
                     }
