@@ -195,7 +195,7 @@ namespace WeiboPush
                 {
                     Switch = StateToSwitchString(state),
                     Gdid = gdid,
-                    IsOpen = state.IsMessage,
+                    IsOpen = state.IsComment || state.IsAtMe || state.IsMessage || state.IsFans,
                     EndTime = time2,
                     StartTime = time1
                 };
