@@ -21,6 +21,10 @@ namespace CyneRel
     /// </summary>
     public class WeiboTextBlock : RichTextBox
     {
+        private static readonly DependencyProperty textBlockStyleProperty =
+            DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
+        private static readonly DependencyProperty screenNameStyleProperty =
+            DependencyProperty.Register("ScreenNameStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
         public readonly DependencyProperty TextBlockStyleProperty;
         public readonly DependencyProperty ScreenNameStyleProperty;
         /// <summary>
@@ -36,11 +40,12 @@ namespace CyneRel
         /// Defaults to the app's S_HyperLinkForeground brush. Each hyperlink copies the brush when
         /// it is built, so a later change only affects text built afterwards.
         /// </summary>
-        public DependencyProperty HyperLinkForegroundProperty = DependencyProperty.Register(
+        private static readonly DependencyProperty hyperLinkForegroundProperty = DependencyProperty.Register(
             "HyperLinkForeground", 
             typeof(SolidColorBrush), 
             typeof(WeiboTextBlock), 
             new PropertyMetadata((SolidColorBrush)Application.Current.Resources["S_HyperLinkForeground"]));
+        public DependencyProperty HyperLinkForegroundProperty = hyperLinkForegroundProperty;
 
         public WeiboTextBlock()
         {
@@ -51,8 +56,8 @@ namespace CyneRel
             TextAlignment = TextAlignment.Left;
             // Despite the name, this brush is the foreground of every plain run and of emoticon
             // codes that show as text.
-            TextBlockStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
-            ScreenNameStyleProperty = DependencyProperty.Register("ScreenNameStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
+            TextBlockStyleProperty = textBlockStyleProperty;
+            ScreenNameStyleProperty = screenNameStyleProperty;
 
             // The control keeps this one paragraph. Every rebuild clears its inlines rather than
             // replacing blocks.
