@@ -150,6 +150,7 @@ namespace Nokia.Maps
             double height;
             double width;
             ComputeBoxDimensions(nbCenter, coordinate, out height, out width);
+            width = Math.Min(width, 360 - width);
             return height <= (nbHeight * 0.5) && width <= (nbWidth * 0.5);
         }
 
@@ -190,6 +191,7 @@ namespace Nokia.Maps
 
             double height, width;
             ComputeBoxDimensions(nbCenter, otherCenter, out height, out width);
+            width = Math.Min(width, 360 - width);
 
             // The boxes overlap when the distance between centers on each axis is no more than the
             // sum of half sizes; touching edges count as intersecting.
