@@ -54,7 +54,7 @@ namespace Nokia.Maps
                     {
                         bitmapImage = null;
                     }
-                    bitmapImage = new BitmapImage(source);
+                    bitmapImage = source != null ? new BitmapImage(source) : null;
                     image.Source = bitmapImage;
                     Content = image;
 
@@ -128,7 +128,10 @@ namespace Nokia.Maps
         {
             get
             {
-                return base.PositionOrigin;
+                var origin = base.PositionOrigin;
+                origin.X -= previousOffset.X;
+                origin.Y -= previousOffset.Y;
+                return origin;
             }
             set
             {
@@ -167,7 +170,7 @@ namespace Nokia.Maps
             // Undo the old offset, then add the new one, so repeated calls never add up. Origin
             // (100,100) with old (-30,-30) goes back to (130,130), and a new (0,-60) gives
             // (130,70).
-            var originalPosition = PositionOrigin;
+            var originalPosition = base.PositionOrigin;
             originalPosition.X -= previousOffset.X;
             originalPosition.Y -= previousOffset.Y;
             previousOffset = offset;
