@@ -131,8 +131,17 @@ namespace Nokia.Maps
           }
           break;
         case NotifyCollectionChangedAction.Add:
-        // Replace only sets up the incoming items; the replaced ones keep their Layer and Map.
+        // Replace detaches the replaced items from the map and the layer, then sets up the incoming items.
         case NotifyCollectionChangedAction.Replace:
+          if (null != e.OldItems)
+          {
+            foreach (var overlay in e.OldItems)
+            {
+              var mapObject = (MapOverlay)overlay;
+              mapObject.Map = null;
+              mapObject.Layer = null;
+            }
+          }
           if (null != e.NewItems)
           {
             foreach (var overlay in e.NewItems)
