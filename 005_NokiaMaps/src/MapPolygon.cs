@@ -89,8 +89,8 @@ namespace Nokia.Maps
                 // With AutoThickness the dash is 10 times and the gap 5 times the drawn stroke
                 // width, so the pattern scales with zoom; a drawn width of 0.01 gives 0.1 and
                 // 0.05. Otherwise the fixed lengths apply.
-                dashArray.Add(this.AutoThickness ? this.StrokeThickness * this.ThicknessFactor * 10 : this.DashPrimaryLength);
-                dashArray.Add(this.AutoThickness ? this.StrokeThickness * this.ThicknessFactor * 5 : this.DashSecondaryLength);
+                dashArray.Add(this.AutoThickness ? 10 : this.DashPrimaryLength);
+                dashArray.Add(this.AutoThickness ? 5 : this.DashSecondaryLength);
             }
         }
     }
