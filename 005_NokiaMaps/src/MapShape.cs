@@ -283,6 +283,12 @@ namespace Nokia.Maps
 
             set
             {
+                if (this.observeZoomEvent && base.Map != null)
+                {
+                    base.Map.ZoomLevelChanged -= this.MapZoomLevelChanged;
+                    this.observeZoomEvent = false;
+                }
+
                 // The base is assigned first so that this.Map below reads the new map.
                 base.Map = value;
                 if (this.AutoThickness)
@@ -384,7 +390,7 @@ namespace Nokia.Maps
                 this.points.Add(MapMath.GeoToPixel(coord));
             }
 
-            // Mirrors later edits of Path into points. Only Replace, Remove and Add are handled.
+            // Mirrors later edits of Path into points. Replace, Remove, Add, Move and Reset are handled.
             this.shapeProperties.Path.CollectionChanged += delegate(object sender, NotifyCollectionChangedEventArgs e)
             {
                 switch (e.Action)
@@ -424,6 +430,20 @@ namespace Nokia.Maps
                                 Point point = MapMath.GeoToPixel(coord);
                                 this.points.Insert(index, point);
                             }
+                        }
+                        break;
+                    case NotifyCollectionChangedAction.Move:
+                        {
+                            Point moved = this.points[e.OldStartingIndex];
+                            this.points.RemoveAt(e.OldStartingIndex);
+                            this.points.Insert(e.NewStartingIndex, moved);
+                        }
+                        break;
+                    case NotifyCollectionChangedAction.Reset:
+                        this.points.Clear();
+                        foreach (GeoCoordinate coord in this.shapeProperties.Path)
+                        {
+                            this.points.Add(MapMath.GeoToPixel(coord));
                         }
                         break;
                 }
