@@ -52,7 +52,7 @@ namespace Nokia.Maps.Services
                 throw new InvalidOperationException("Error authenticating with server: Configuration.ApplicationId and Configuration.AuthenticationToken must be set to valid values.");
             }
 
-            request.BeginGetResponse(OnRequestCompleted, null);
+            request.BeginGetResponse(OnRequestCompleted, request);
         }
 
         public override void CancelAsync()
@@ -70,11 +70,13 @@ namespace Nokia.Maps.Services
 
         private void OnRequestCompleted(IAsyncResult handle)
         {
+            var current = (WebRequest)handle.AsyncState;
+            bool aborted = false;
             List<Location> locations = null;
             Exception e = null;
             try
             {
-                using (WebResponse response = request.EndGetResponse(handle))
+                using (WebResponse response = current.EndGetResponse(handle))
                 using (var stream = response.GetResponseStream())
                 {
                     // The two server sets return different JSON, so the matching template is
@@ -102,8 +104,13 @@ namespace Nokia.Maps.Services
             finally
             {
                 // Cleared before any event is raised, so a handler may start the query again.
-                this.request = null;
+                aborted = current != this.request;
+                if (!aborted)
+                    this.request = null;
             }
+
+            if (aborted)
+                return;
 
             // Events are raised outside the try, so an exception thrown by a handler is not
             // reported back as a query failure.
