@@ -41,7 +41,7 @@ namespace Nokia.Maps.Services
             // ApplicationId or AuthenticationToken.
             throw new InvalidOperationException("Error authenticating with server: Configuration.ApplicationId and Configuration.AuthenticationToken must be set to valid values.");
         }
-        request.BeginGetResponse(OnRequestCompleted, null);
+        request.BeginGetResponse(OnRequestCompleted, request);
     }
     /// <summary>
     /// cancels async query
@@ -64,9 +64,11 @@ namespace Nokia.Maps.Services
     {
       Route result = null;
       Exception exception = null;
+      var current = (WebRequest)handle.AsyncState;
+      bool cancelled = false;
       try
       {
-        using (var response = request.EndGetResponse(handle))
+        using (var response = current.EndGetResponse(handle))
         {
           using (var stream = response.GetResponseStream())
           {
@@ -86,7 +88,11 @@ namespace Nokia.Maps.Services
       {
         // Cleared even on failure and before completion is raised, so a handler can start a new
         // query.
-        request = null;
+        cancelled = System.Threading.Interlocked.CompareExchange(ref request, null, current) != current;
+      }
+
+      if (cancelled) {
+        return;
       }
 
       if (null == exception) {
