@@ -45,7 +45,7 @@ namespace Nokia.Maps.Services
             // offset, in the form yyyy-MM-ddTHH:mm:ss.
             if (Configuration.DepartureTime.CompareTo(DateTime.Now) > 0)
             {
-                var departureTime = string.Format("{0:yyyy-MM-ddTHH:mm:ss}", Configuration.DepartureTime);
+                var departureTime = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-ddTHH:mm:ss}", Configuration.DepartureTime);
                 requestURL.AppendQuery("departure", departureTime);
             }
 
