@@ -124,6 +124,30 @@ namespace CyneRel.Tests.Pages
             }
         }
 
+        [Fact] // 23 (a comment in another user's post's details: Delete for its writer only)
+        public void MyCommentOnAnotherUsersPostIsDeletedWhereOthersCannotBe()
+        {
+            var bob = Assert.IsType<JInnerUser>(StubServerFixture.Call(NetDefine.ServiceType.eInnerLogSrv, new NetDefine.InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, NetDefine.DataType.InnerLogDataType).Response);
+            using (var phone = new SignedInPhone(_server))
+            {
+                string mine = Unique("mine"), bobs = Unique("bob's");
+                phone.Do("appbar 3", "type wtbSearchTxt welcome", "tap searchButton");
+                phone.ShowUntil("lbxSearchTalnenex[0]");
+                phone.Do("tap lbxSearchTalnenex[0] #CyneRel# welcome");
+                string page = phone.ShowUntil("page /View/WeiboDetailsView.xaml?id=", "tbk_username: CyneRel");
+                string id = page.Split('\n').First(l => l.StartsWith("page ")).Split('=')[1];
+                phone.PostForm("comments/create", "id", id, "comment", mine);
+                using (var http = new System.Net.Http.HttpClient())
+                    http.PostAsync(_server.ServerUri + "comments/create", new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { "gsid", bob.Gsid }, { "id", id }, { "comment", bobs } })).Result.EnsureSuccessStatusCode();
+                phone.Do("tap pivotParent[1]");
+                Func<string, string> row = text => phone.ShowUntil("| " + text).Split('\n').First(l => l.Contains("| " + text)).Trim().Split(' ')[0];
+                phone.Do("hold " + row(mine) + " " + TalnenexLanguages.Delete);
+                phone.Until(() => !phone.Get("comments/show?id=" + id).Contains(mine), "my comment gone from the server");
+                phone.Do("hold " + row(bobs));
+                Assert.DoesNotContain(TalnenexLanguages.Delete, phone.ShowUntil("context menu: ").Split('\n').First(l => l.StartsWith("context menu: ")));
+            }
+        }
+
         [Fact] // 28
         public void NotificationsByAppThenTheAppsNotices()
         {

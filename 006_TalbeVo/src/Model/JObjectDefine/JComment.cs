@@ -37,7 +37,7 @@ namespace TalbeVo.Model.JObjectDefine
         /// 评论数据源
         /// </summary>
         [JsonProperty("source")]
-        public string Source { get { return _source; } set { _source = value; if (!string.IsNullOrEmpty(Source)) { int begin = _source.IndexOf(">"); if (-1 != begin) { int end = _source.IndexOf("</a>", begin, Source.Length - begin); this.From = Languages.TalnenexLanguages.From + _source.Substring(begin + 1, end - begin - 1); } } } }
+        public string Source { get { return _source; } set { _source = value; if (!string.IsNullOrEmpty(Source)) { int begin = _source.IndexOf(">"); if (-1 != begin) { int end = _source.IndexOf("</a>", begin, Source.Length - begin); if (-1 != end) this.From = Languages.TalnenexLanguages.From + _source.Substring(begin + 1, end - begin - 1); } } } }
         /// <summary>
         /// 回复评论
         /// </summary>
@@ -96,7 +96,7 @@ namespace TalbeVo.Model.JObjectDefine
                 if (this.Status != null)
                 {
                     if ((this.Status.User.Id == TalbeVo.DataMgr.Instance.CurrentUserID)
-                         && (this.User.Id == TalbeVo.DataMgr.Instance.CurrentUserID))
+                         || (this.User.Id == TalbeVo.DataMgr.Instance.CurrentUserID))
                     {
                         return true;
                     }
