@@ -168,7 +168,7 @@ namespace TalbeVo.Model.JObjectDefine
             {
                 // Only U+2029 paragraph separators at either end are removed. Ones inside the text
                 // stay.
-                _text = value.Trim(new char[]{ '\u2029' });
+                _text = value == null ? null : value.Trim(new char[]{ '\u2029' });
             }
         }
 
@@ -197,7 +197,7 @@ namespace TalbeVo.Model.JObjectDefine
                     if (-1 != startIndex)
                     {
                         int endIndex = _source.IndexOf("</a>", startIndex, Source.Length - startIndex);
-                        string fromString = _source.Substring(startIndex + 1, endIndex - startIndex - 1);
+                        string fromString = -1 == endIndex ? string.Empty : _source.Substring(startIndex + 1, endIndex - startIndex - 1);
                         if (!string.IsNullOrEmpty(fromString))
                         {
                             From = TalnenexLanguages.From + fromString;
