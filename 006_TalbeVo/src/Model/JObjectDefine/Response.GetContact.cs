@@ -25,10 +25,10 @@ namespace TalbeVo.Model.JObjectDefine
          [JsonProperty("flag")]
         public int Flag { get; set; }
         /// <summary>
-        /// Flags 0 and 3 both read as following. The setter only ever writes 0 or 1, so values -1,
+        /// Only flag 0 reads as following. The setter only ever writes 0 or 1, so values -1,
         /// 2 and 3 do not survive a write through IsFollowing.
         /// </summary>
-        public bool IsFollowing { get { if (Flag == 0||Flag==3) return true; 
+        public bool IsFollowing { get { if (Flag == 0) return true; 
             else return false; }
             set {
                 if (value == true)
