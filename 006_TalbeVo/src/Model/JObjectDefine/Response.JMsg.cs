@@ -83,7 +83,7 @@ namespace TalbeVo.Model.JObjectDefine
                     {
                         // With exactly one attachment that is neither image nor audio, its S3_url
                         // is appended before cutting to 20. With a single image or audio
-                        // attachment, nothing is set here. Empty Content falls back to the
+                        // attachment, only the text is cut to 20. Empty Content falls back to the
                         // outgoing message's text.
                         if (Attachments != null && Attachments._Attachments != null && Attachments._Attachments.Length == 1)
                         {
@@ -91,6 +91,8 @@ namespace TalbeVo.Model.JObjectDefine
                             if(attach.Type!=null&&!attach.Type.Contains(imgTag)&&
                                 !attach.Type.Contains(audioTag))
                             _displayContentShort = ChineseWordHelper.GetString(Content.Trim() + attach.S3_url, 20);
+                            else
+                            _displayContentShort = ChineseWordHelper.GetString(Content.Trim(), 20);
                         }
                         else
                         _displayContentShort= ChineseWordHelper.GetString(Content.Trim(), 20);
