@@ -16,7 +16,7 @@ namespace TalbeVo.Model.JObjectDefine
         {
             get {
                 // Case-insensitive test of the fileName extension.
-                if (fileName.EndsWith(".jpg",StringComparison.OrdinalIgnoreCase) || fileName.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase))
+                if (fileName.EndsWith(".jpg",StringComparison.OrdinalIgnoreCase) || fileName.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
                 return true;
                 return false;
             }
