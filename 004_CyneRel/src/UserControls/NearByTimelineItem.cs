@@ -118,11 +118,11 @@ namespace CyneRel.UserControls
                 // they are refreshed here.
                 ShowCommentCountAndPic(Data);
                 ShowForwardCountAndPic(Data);
+                SetupMenuCommand();
+                UpdateMenuData();
+                UpdateLoadMoreButton();
             }
             UpdateFontSize();
-            SetupMenuCommand();
-            UpdateMenuData();
-            UpdateLoadMoreButton();
         }
 
         protected virtual void ClearMenuCommand()
@@ -1166,7 +1166,7 @@ namespace CyneRel.UserControls
                             {
                                 // The avatar is cached on the user object, so other items showing
                                 // the same user can reuse it.
-                                if (c != null && !string.IsNullOrEmpty(a) && a.Equals(Data.User.Id))
+                                if (c != null && !string.IsNullOrEmpty(a) && Data.User != null && a.Equals(Data.User.Id))
                                 {
                                     var bimg = c as BitmapImage;
                                     Data.User.SetProfileImageSource(bimg);
