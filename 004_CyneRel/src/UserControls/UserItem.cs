@@ -41,8 +41,8 @@ namespace CyneRel.UserControls
                 // once.
                 this.Data.PropertyChanged -= new PropertyChangedEventHandler(newValue_PropertyChanged);
                 this.Data.PropertyChanged += new PropertyChangedEventHandler(newValue_PropertyChanged);
+                UpdateLoadMoreButton();
             }
-            UpdateLoadMoreButton();
         }
 
         public override void JItemBaseControl_Unloaded(object sender, RoutedEventArgs e)
