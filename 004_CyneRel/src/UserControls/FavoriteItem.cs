@@ -92,11 +92,11 @@ namespace CyneRel.UserControls
                 // they are read again here.
                 ShowCommentCountAndPic(Data.Statues);
                 ShowForwardCountAndPic(Data.Statues);
+                SetupMenuCommand();
+                UpdateLoadMoreButton();
             }
 
             UpdateFontSize();
-            SetupMenuCommand();
-            UpdateLoadMoreButton();      
         }
 
         void Statues_PropertyChanged(object sender, PropertyChangedEventArgs e)
