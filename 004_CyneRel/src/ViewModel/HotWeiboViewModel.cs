@@ -98,9 +98,9 @@ namespace CyneRel.ViewModel
                 Timeline = new ObservableCollection<JStatus>();
 
 
-            // The cache is read off the UI thread, but items still reach the bound collection
-            // through the dispatcher.
-            ThreadPool.QueueUserWorkItem((p) =>
+            // The cache is read once the caller's initializer has set IsHotWeibo; items reach the
+            // bound collection through the dispatcher.
+            System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 lock (Timeline)
                 {
