@@ -1,4 +1,4 @@
-// Stands in for the map library's outside servers (005_NokiaMaps): the map-tile service's information
+// Stands in for the map library's outside servers (Nokia.Maps): the map-tile service's information
 // and copyright notices, and reverse geocoding against a small table of places, in the JSON shapes of
 // the library's reply models. The global and the Chinese server sets have hosts of their own; both
 // are reached through the proxy setting like the app's other fixed hosts, as is the static map
