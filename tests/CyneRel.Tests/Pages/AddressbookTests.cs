@@ -10,11 +10,11 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Job 46 of jobs.md §1: find friends from the phone's address book, on a server of its own
+    /// <summary>Find friends from the phone's address book, on a server of its own
     /// where alice and bob have bound mobiles, from a phone whose address book holds bob and a number of nobody.</summary>
     public class AddressbookTests
     {
-        [Fact] // 46
+        [Fact]
         public void AddressBookListsBobToFollowAndInvitesTheOtherNumber()
         {
             int port = StubServerFixture.FreePort();

@@ -6,7 +6,7 @@ using Xunit;
 namespace CyneRel.Tests.Pages
 {
     /// <summary>
-    /// Jobs of the status and compose pages (jobs.md §1: 9, 12, 14, 16, 21, 22), done as a user does them
+    /// Jobs of the status and compose pages, done as a user does them
     /// through PhoneHost against the stub server: each test signs in on a fresh phone first.
     /// </summary>
     [Collection("StubServer")]
@@ -24,7 +24,7 @@ namespace CyneRel.Tests.Pages
             return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
         }
 
-        /// <summary>Job 12: new post from the home app bar; it shows on the refreshed timeline.</summary>
+        /// <summary>New post from the home app bar; it shows on the refreshed timeline.</summary>
         private static void Post(PhoneSession phone, string text)
         {
             phone.Run("appbar 2");
@@ -39,11 +39,11 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void PostAStatusAndOpenItsDetails()
         {
-            string text = Unique("pages-b post");
+            string text = Unique("post");
             using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, text);
-                // job 9: the newest status opens in the details page with its author
+                // the newest status opens in the details page with its author
                 phone.Run("tap lbxStatus[0] " + text);
                 phone.ShowUntil("page /View/WeiboDetailsView.xaml", "tbk_username: " + StubServerFixture.UserName);
             }
@@ -52,8 +52,8 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void CommentOnAStatusFromItsDetails()
         {
-            string text = Unique("pages-b commented");
-            string comment = Unique("pages-b comment");
+            string text = Unique("commented");
+            string comment = Unique("comment");
             using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, text);
@@ -72,7 +72,7 @@ namespace CyneRel.Tests.Pages
         [Fact]
         public void FavouriteAStatusFromItsDetails()
         {
-            string text = Unique("pages-b favourite");
+            string text = Unique("favourite");
             using (var phone = StartTests.SignedIn(_server))
             {
                 Post(phone, text);
@@ -92,16 +92,16 @@ namespace CyneRel.Tests.Pages
                 phone.ShowUntil("page /View/SendWeiboView.xaml");
                 phone.Run("menu 0");
                 phone.ShowUntil("page /View/InsertTopicView.xaml");
-                phone.Run("type wtbTopic pagesb");
+                phone.Run("type wtbTopic composetopic");
                 phone.Run("tap btnInsertTyped");
-                phone.ShowUntil("page /View/SendWeiboView.xaml", "#pagesb#");
+                phone.ShowUntil("page /View/SendWeiboView.xaml", "#composetopic#");
             }
         }
 
         [Fact]
         public void LeavingAPostSavesItAsADraft()
         {
-            string text = Unique("pages-b draft");
+            string text = Unique("draft");
             using (var phone = StartTests.SignedIn(_server))
             {
                 phone.Run("appbar 2");

@@ -8,9 +8,8 @@ using Xunit;
 namespace CyneRel.Tests.Pages
 {
     /// <summary>
-    /// PhoneHost's acts of issue 20: the app closing itself ends PhoneHost (job 20), show prints the status
-    /// bar's text (job 21), a quick post with no network is queued once (jobs 20 and 62), browse sends the
-    /// page's web browser on (job 3); a group opens twice (job 44).
+    /// PhoneHost's acts: the app closing itself ends PhoneHost, show prints the status bar's text, a quick
+    /// post with no network is queued once, browse sends the page's web browser on; a group opens twice.
     /// </summary>
     [Collection("StubServer")]
     public class HostActsTests
@@ -32,7 +31,7 @@ namespace CyneRel.Tests.Pages
             return Process.Start(start);
         }
 
-        [Fact] // 20: a post from the "write post" tile, then the app closes itself
+        [Fact] // a post from the "write post" tile, then the app closes itself
         public void ThePostTileClosesTheAppAndPhoneHost()
         {
             using (var phone = StartTests.SignedIn(_server))
@@ -50,7 +49,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 20 and 62: the tile's post finds no network, goes into the queue once and is sent on a later start
+        [Fact] // the tile's post finds no network, goes into the queue once and is sent on a later start
         public void AQuickPostWithNoNetworkIsQueuedOnceAndTheAppCloses()
         {
             string text = "written on the train " + Guid.NewGuid().ToString("N");
@@ -80,7 +79,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 21: the server is gone when the queue sends the post
+        [Fact] // the server is gone when the queue sends the post
         public void AFailedPostShowsInTheStatusBar()
         {
             int port = StubServerFixture.FreePort();
@@ -99,7 +98,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 3: the registration form ends on the service's home page with the new account
+        [Fact] // the registration form ends on the service's home page with the new account
         public void BrowseToTheFormsEndSignsInWithTheGuide()
         {
             using (var phone = new SignedInPhone(_server))
@@ -113,7 +112,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 44: the official account, followed on the sign-in, is in no group
+        [Fact] // the official account, followed on the sign-in, is in no group
         public void AGroupOpensASecondTime()
         {
             string group = "g" + Guid.NewGuid().ToString("N").Substring(0, 6);

@@ -7,8 +7,8 @@ using Xunit;
 namespace CyneRel.Tests.Pages
 {
     /// <summary>
-    /// PhoneHost's finger (issue 14): a tap is a touch (jobs 7, 12, 14), a long press opens an item's
-    /// context menu (job 22), and quit ends the phone after a sign-in.
+    /// PhoneHost's finger: a tap is a touch (load more, emoticons, the reply icon), a long press opens an
+    /// item's context menu, and quit ends the phone after a sign-in.
     /// </summary>
     [Collection("StubServer")]
     public class HostGestureTests
@@ -32,7 +32,7 @@ namespace CyneRel.Tests.Pages
                 Assert.Contains("(exited)", phone.Run("quit"));
         }
 
-        [Fact] // 7: the "More" row acts on ManipulationCompleted
+        [Fact] // the "More" row acts on ManipulationCompleted
         public void TheMoreRowLoadsTheNextPageOfTheHomeTimeline()
         {
             using (var phone = new SignedInPhone(_server))
@@ -46,7 +46,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 12: an emoticon is picked on ManipulationCompleted
+        [Fact] // an emoticon is picked on ManipulationCompleted
         public void AnEmoticonGoesIntoThePost()
         {
             using (var phone = new SignedInPhone(_server))
@@ -56,7 +56,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 14: the reply icon acts on a tap
+        [Fact] // the reply icon acts on a tap
         public void ReplyToACommentFromItsIcon()
         {
             using (var phone = new SignedInPhone(_server))
@@ -76,7 +76,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 22: a long press on a timeline item, then its menu
+        [Fact] // a long press on a timeline item, then its menu
         public void FavouriteAStatusFromItsContextMenu()
         {
             using (var phone = new SignedInPhone(_server))

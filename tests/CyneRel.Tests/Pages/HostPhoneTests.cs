@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 12, 31, 60 and 62 of jobs.md §1 through the phone's own acts in PhoneHost: a photo from the
+    /// <summary>Jobs through the phone's own acts in PhoneHost: a photo from the
     /// camera or the chooser, the position, a start from a pinned tile or a toast, the tiles in show.</summary>
     [Collection("StubServer")]
     public class HostPhoneTests
@@ -26,7 +26,7 @@ namespace CyneRel.Tests.Pages
             phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel");
         }
 
-        [Fact] // 12 (a photo from the camera and the position)
+        [Fact] // a photo from the camera and the position
         public void PostACameraPhotoWithTheLocation()
         {
             string text = "camera " + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -36,7 +36,7 @@ namespace CyneRel.Tests.Pages
                 phone.Menu(TalnenexLanguages.AttachLocation);
                 phone.Do("appbar 1", "tap btnTakePhoto");
                 phone.ShowUntil("task: CameraCaptureTask");
-                phone.Do("photo " + JobsBTests.JpegFile("cam.jpg"));
+                phone.Do("photo " + StatusActionsAndPhotoTests.JpegFile("cam.jpg"));
                 phone.ShowUntil("page /View/PhotoEffectsView.xaml");
                 phone.Do("appbar 0");
                 phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: 31.230N 121.470E");
@@ -48,7 +48,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 31 (a photo in a direct message; the first chooser cancelled)
+        [Fact] // a photo in a direct message; the first chooser cancelled
         public void SendAPhotoInADirectMessage()
         {
             using (var phone = new SignedInPhone(_server))
@@ -57,14 +57,14 @@ namespace CyneRel.Tests.Pages
                 var line = phone.Do("show").Split('\n').First(l => l.StartsWith("appbar ") && l.EndsWith(": " + TalnenexLanguages.PrivateMessage));
                 phone.Do(line.Substring(0, line.IndexOf(':')));
                 phone.ShowUntil("page /View/DirectMessageView.xaml");
-                phone.Do("appbar 1", "cancel", "appbar 1", "photo " + JobsBTests.JpegFile("dm.jpg"));
+                phone.Do("appbar 1", "cancel", "appbar 1", "photo " + StatusActionsAndPhotoTests.JpegFile("dm.jpg"));
                 phone.ShowUntil("page /View/PhotoEffectsView.xaml");
                 phone.Do("appbar 0");
                 phone.Until(() => phone.Get("direct_messages/sent").Contains("-dm.jpg\""), "the photo in a message on the server");
             }
         }
 
-        [Fact] // 62 (a pinned profile shows as a tile and starts the app on the profile)
+        [Fact] // a pinned profile shows as a tile and starts the app on the profile
         public void APinnedProfileTileShowsAndStartsTheProfile()
         {
             string uri;
@@ -86,7 +86,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 60 (a tapped message toast starts the app on the message contacts, one page: back opens the home page)
+        [Fact] // a tapped message toast starts the app on the message contacts, one page: back opens the home page
         public void AMessageToastStartsOnTheContacts()
         {
             string text = "toast " + Guid.NewGuid().ToString("N").Substring(0, 6);

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 8 and 57 of jobs.md §1 through the host's picker and skin commands: a group picked on
+    /// <summary>Jobs through the host's picker and skin commands: a group picked on
     /// the looping selector, night mode and a theme chosen in the settings.</summary>
     [Collection("StubServer")]
     public class HostPickerSkinTests
@@ -41,7 +41,7 @@ namespace CyneRel.Tests.Pages
                 return http.PostAsync(_server.ServerUri + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
         }
 
-        [Fact] // 8
+        [Fact]
         public void PickingAGroupShowsOnlyItsMembersPosts()
         {
             var bob = Assert.IsType<JInnerUser>(StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, DataType.InnerLogDataType).Response);
@@ -66,7 +66,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 57
+        [Fact]
         public void NightModeAndAThemeChangeTheSkin()
         {
             // started from the account's pinned tile, whose address holds the account's name

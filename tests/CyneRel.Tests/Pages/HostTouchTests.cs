@@ -9,9 +9,8 @@ using Xunit;
 namespace CyneRel.Tests.Pages
 {
     /// <summary>
-    /// PhoneHost's touches (issue 20): a button clicks under a handled manipulation (job 10), the toolkit's
-    /// GestureListener hears a tap (job 19), a context menu's item is found once the menu has loaded (job 22),
-    /// and an open context menu takes the back key (job 29).
+    /// PhoneHost's touches: a button clicks under a handled manipulation, the toolkit's GestureListener hears
+    /// a tap, a context menu's item is found once the menu has loaded, and an open context menu takes the back key.
     /// </summary>
     [Collection("StubServer")]
     public class HostTouchTests
@@ -28,7 +27,7 @@ namespace CyneRel.Tests.Pages
             return what + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
         }
 
-        [Fact] // 10: the middle-size picture's dialog marks every manipulation handled
+        [Fact] // the middle-size picture's dialog marks every manipulation handled
         public void TheFullSizeViewerOpensFromARowsPicture()
         {
             using (var phone = new SignedInPhone(_server))
@@ -36,7 +35,7 @@ namespace CyneRel.Tests.Pages
                 string text = Unique("picture row");
                 using (var http = new HttpClient())
                 using (var form = new MultipartFormDataContent { { new StringContent(phone.User.Gsid), "gsid" }, { new StringContent(text), "status" },
-                    { new ByteArrayContent(System.IO.File.ReadAllBytes(JobsBTests.JpegFile("row.jpg"))), "pic", "row.jpg" } })
+                    { new ByteArrayContent(System.IO.File.ReadAllBytes(StatusActionsAndPhotoTests.JpegFile("row.jpg"))), "pic", "row.jpg" } })
                     http.PostAsync(_server.ServerUri + "statuses/upload", form).Result.EnsureSuccessStatusCode();
                 phone.Do("appbar 0");
                 phone.ShowUntil("lbxStatus[0] ", text);
@@ -48,13 +47,13 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 19: a puzzle cell is selected by its picture's GestureListener Tap
+        [Fact] // a puzzle cell is selected by its picture's GestureListener Tap
         public void APuzzleCellIsSelectedAndFlipped()
         {
             using (var phone = new SignedInPhone(_server))
             {
                 using (var library = new Microsoft.Xna.Framework.Media.MediaLibrary())
-                    for (int i = 0; i < 2; i++) library.SavePicture("cell" + i + ".jpg", System.IO.File.ReadAllBytes(JobsBTests.JpegFile("cell.jpg")));
+                    for (int i = 0; i < 2; i++) library.SavePicture("cell" + i + ".jpg", System.IO.File.ReadAllBytes(StatusActionsAndPhotoTests.JpegFile("cell.jpg")));
                 phone.Do("appbar 2", "appbar 1", "tap btnPuzzle", "tap pivot[2]");
                 phone.ShowUntil("lbxSavedImages[1]");
                 phone.Do("tap lbxSavedImages[0]", "tap lbxSavedImages[1]", "appbar 0");
@@ -65,7 +64,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 22: the favourite item's header is set by the menu's Loaded
+        [Fact] // the favourite item's header is set by the menu's Loaded
         public void TheFirstHoldOfARowFavouritesIt()
         {
             using (var phone = new SignedInPhone(_server))
@@ -79,7 +78,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 29: back closes the open menu; the page stays
+        [Fact] // back closes the open menu; the page stays
         public void BackClosesAContactsContextMenu()
         {
             using (var phone = new SignedInPhone(_server, "/View/Message/ContactUserView.xaml"))

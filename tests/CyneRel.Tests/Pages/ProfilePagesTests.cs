@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 34-50 of jobs.md §1: own and other profiles, relations, groups, search and topics.</summary>
+    /// <summary>Own and other profiles, relations, groups, search and topics.</summary>
     [Collection("StubServer")]
     public class ProfilePagesTests
     {
@@ -23,7 +23,7 @@ namespace CyneRel.Tests.Pages
             return Host.OnUI(() => phone.Host.Page.DataContext as T);
         }
 
-        [Fact] // 34
+        [Fact]
         public void OwnProfileShowsTheAccountAndItsPosts()
         {
             using (var phone = new SignedInPhone(_server))
@@ -42,7 +42,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 35
+        [Fact]
         public void EditProfileSavesTheDescriptionOnTheServer()
         {
             using (var phone = new SignedInPhone(_server))
@@ -57,7 +57,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 47
+        [Fact]
         public void InviteFriendsOpensTheSmsComposer()
         {
             using (var phone = new SignedInPhone(_server))
@@ -69,7 +69,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 48
+        [Fact]
         public void SearchFindsStatusesAndUsers()
         {
             using (var phone = new SignedInPhone(_server))
@@ -91,7 +91,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 50
+        [Fact]
         public void FollowedTopicsListAndUnfollow()
         {
             using (var phone = new SignedInPhone(_server))

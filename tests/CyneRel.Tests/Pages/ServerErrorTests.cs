@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Issue 21: a refusal of the server to a request the engine sends in its XML mode shows the
+    /// <summary>A refusal of the server to a request the engine sends in its XML mode shows the
     /// server's reason (and the app's own check of its code runs), not the network error 005.</summary>
     [Collection("StubServer")]
     public class ServerErrorTests
@@ -35,7 +35,7 @@ namespace CyneRel.Tests.Pages
             return page.Substring(at, page.IndexOf('\n', at) - at);
         }
 
-        [Fact] // 5, 38, 46
+        [Fact]
         public void FollowingSomeoneFollowedFromAnotherPhoneSaysAlreadyFollowing()
         {
             using (var phone = new SignedInPhone(_server))
@@ -52,7 +52,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 9
+        [Fact]
         public void CommentsOfAPostDeletedMeanwhileSayItDoesNotExist()
         {
             using (var phone = new SignedInPhone(_server))
@@ -63,7 +63,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 22
+        [Fact]
         public void FavouritingAPostFavouritedFromAnotherPhoneShowsItFavourited()
         {
             using (var phone = new SignedInPhone(_server))

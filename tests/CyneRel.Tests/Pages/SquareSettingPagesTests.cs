@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 37-43 and 49-67 of jobs.md §1: another user's profile, the square pages, settings and tools.</summary>
+    /// <summary>Another user's profile, the square pages, settings and tools.</summary>
     [Collection("StubServer")]
     public class SquareSettingPagesTests
     {
@@ -32,14 +32,14 @@ namespace CyneRel.Tests.Pages
             phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel");
         }
 
-        /// <summary>What a tap on the home page's square tile with the link does (the tiles tab, job 51, is not ours).</summary>
+        /// <summary>What a tap on the home page's square tile with the link does (the tiles tab is not ours).</summary>
         private static void OpenTile(SignedInPhone phone, string link)
         {
             Host.OnUI(() => { ViewModelLocator.Instance.MainUserPageVM.WeiboSqureTileCommand.Execute(new TalbeVo.Model.JObjectDefine.AppItem { Link = link }); return 0; });
             phone.Host.Settle();
         }
 
-        [Fact] // 37, 38
+        [Fact]
         public void OtherProfileShowsTheUserAndFollowsAndUnfollows()
         {
             using (var phone = new SignedInPhone(_server))
@@ -55,7 +55,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 40
+        [Fact]
         public void BlockAndUnblockFromTheProfile()
         {
             using (var phone = new SignedInPhone(_server))
@@ -75,7 +75,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 41
+        [Fact]
         public void RemarkIsSavedOnTheServer()
         {
             using (var phone = new SignedInPhone(_server))
@@ -89,7 +89,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 49, 54
+        [Fact]
         public void HotTopicOpensItsStatusesAndFollowsIt()
         {
             using (var phone = new SignedInPhone(_server))
@@ -106,7 +106,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 52
+        [Fact]
         public void HotStatusesList()
         {
             using (var phone = new SignedInPhone(_server))
@@ -117,7 +117,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 53
+        [Fact]
         public void StarUsersList()
         {
             using (var phone = new SignedInPhone(_server))
@@ -128,7 +128,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 55, 56
+        [Fact]
         public void NearbyStatusesAndPeopleAndHidingMyPosition()
         {
             using (var phone = new SignedInPhone(_server))
@@ -146,7 +146,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 57
+        [Fact]
         public void SettingsPickerStoresTheFontSize()
         {
             using (var phone = new SignedInPhone(_server))
@@ -159,7 +159,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 58
+        [Fact]
         public void DetailSettingTogglesExitConfirm()
         {
             using (var phone = new SignedInPhone(_server))
@@ -172,7 +172,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 63
+        [Fact]
         public void ClearCacheTellsItIsDone()
         {
             using (var phone = new SignedInPhone(_server))
@@ -189,7 +189,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 67
+        [Fact]
         public void TenTapsOpenDiagnosticsWhichAddsAServer()
         {
             using (var phone = new SignedInPhone(_server))
@@ -206,7 +206,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 64
+        [Fact]
         public void EmailTheLog()
         {
             using (var phone = new SignedInPhone(_server))

@@ -8,9 +8,9 @@ using Xunit;
 namespace CyneRel.Tests.Pages
 {
     /// <summary>
-    /// The first jobs through the whole chain (jobs.md §1): signed out, the square page (1); sign in
-    /// with a seeded account from a phone with no saved account, landing on the home timeline (2; a wrong
-    /// password and the captcha: ServerJobsTests); the home timeline's refresh (7).
+    /// The first jobs through the whole chain: signed out, the square page; sign in with a seeded account
+    /// from a phone with no saved account, landing on the home timeline (a wrong password and the captcha:
+    /// ServerReplyTests); the home timeline's refresh.
     /// </summary>
     [Collection("StubServer")]
     public class StartTests
@@ -27,7 +27,7 @@ namespace CyneRel.Tests.Pages
         {
             using (var phone = new PhoneSession(_server.ServerUri))
             {
-                // job 1: the first pivot item lists the server's hot posts; the app bar stays hidden
+                // the first pivot item lists the server's hot posts; the app bar stays hidden
                 string screen = phone.ShowUntil("page /View/WeiboSquareView.xaml", "lbxHotRepost[0]", "#CyneRel# welcome");
                 Assert.DoesNotContain("appbar 0", screen);
             }
@@ -50,7 +50,7 @@ namespace CyneRel.Tests.Pages
         {
             using (var phone = SignedIn(_server))
             {
-                // job 7: a post made elsewhere shows after the app bar's refresh
+                // a post made elsewhere shows after the app bar's refresh
                 string text = Unique("later post");
                 PostAs(StubServerFixture.UserName, StubServerFixture.Password, text);
                 phone.Run("appbar 0");
@@ -58,7 +58,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        /// <summary>Job 2 from a fresh phone: square, sign-in page, the seeded account, the home timeline.</summary>
+        /// <summary>Sign-in from a fresh phone: square, sign-in page, the seeded account, the home timeline.</summary>
         internal static PhoneSession SignedIn(StubServerFixture server)
         {
             return SignedIn(new PhoneSession(server.ServerUri));
@@ -75,7 +75,7 @@ namespace CyneRel.Tests.Pages
                 phone.Run("type username " + StubServerFixture.UserName);
                 phone.Run("type password " + StubServerFixture.Password);
                 phone.Run("appbar 0");
-                // the first start of this build shows the new-function wizard (job 6) on the way
+                // the first start of this build shows the new-function wizard on the way
                 phone.ShowUntil("page /View/NewFunctionWizardView.xaml");
                 phone.Run("tap btnNext");
                 phone.Run("tap btnNext");

@@ -10,13 +10,13 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 29-33, 36, 39, 42-44 of jobs.md §1: direct messages, avatar, followers, mentions and groups.</summary>
+    /// <summary>Direct messages, avatar, followers, mentions and groups.</summary>
     [Collection("StubServer")]
-    public class JobsCTests
+    public class MessagesFollowersAndGroupsTests
     {
         private readonly StubServerFixture _server;
 
-        public JobsCTests(StubServerFixture server)
+        public MessagesFollowersAndGroupsTests(StubServerFixture server)
         {
             _server = server;
         }
@@ -79,7 +79,7 @@ namespace CyneRel.Tests.Pages
             return Host.OnUI(() => VM<DirectMessageViewModel>(phone).Messages.Select(m => m.Content).ToList());
         }
 
-        [Fact] // 31, 42 (a private message from a profile)
+        [Fact] // a private message from a profile
         public void DirectMessageFromAProfileShowsTheConversationAndSends()
         {
             var bob = Bob();
@@ -97,7 +97,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 42
+        [Fact]
         public void MentionAndRecommendAUserFromTheProfile()
         {
             var bob = Bob();
@@ -113,7 +113,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 33
+        [Fact]
         public void RepostAStatusIntoADirectMessage()
         {
             var bob = Bob();
@@ -135,14 +135,14 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 36
+        [Fact]
         public void ChangeTheAvatarWithAChosenPhoto()
         {
             using (var phone = Phone())
             {
                 Func<string> avatar = () => System.Text.RegularExpressions.Regex.Match(phone.Get("users/show?uid=" + phone.User.Uid), "\"profile_image_url\":\"([^\"]*)\"").Groups[1].Value;
                 string before = avatar();
-                phone.Do("menu 1", "tap btnEditHead", "photo " + JobsBTests.JpegFile("me.jpg"));
+                phone.Do("menu 1", "tap btnEditHead", "photo " + StatusActionsAndPhotoTests.JpegFile("me.jpg"));
                 phone.Until(() => avatar() != before, "a new avatar on the server");
                 string now = avatar();
                 phone.Until(() => ViewModelLocator.Instance.MyProfileVM.SelectUser.ProfileImageUrl == now, "the new avatar on the page");
@@ -151,7 +151,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 32
+        [Fact]
         public void RecordAndSendAVoiceMessage()
         {
             using (var phone = Phone())
@@ -169,7 +169,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 39
+        [Fact]
         public void RemoveAFollowerFromTheirProfile()
         {
             var bob = Bob();
@@ -181,7 +181,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 29
+        [Fact]
         public void ConversationListOpensAndDeletesAConversation()
         {
             var bob = Bob();
@@ -199,7 +199,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 30
+        [Fact]
         public void StartAChatWithAFanFoundBySearch()
         {
             var bob = Bob();
@@ -220,7 +220,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 43
+        [Fact]
         public void CreateAGroupAndPutTheUserInIt()
         {
             var bob = Bob();
@@ -246,7 +246,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 44
+        [Fact]
         public void AddAMemberAndRenameAGroupFromTheContactsTab()
         {
             var bob = Bob();

@@ -8,18 +8,18 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 65, 40, 34, 52 and 53 of jobs.md §1 as issue 22 found them (items 5-8; item 4 is in the job 25 test).</summary>
+    /// <summary>The log page's error part, the confirmation before blocking, the own profile's tabs and the square pages' titles.</summary>
     [Collection("StubServer")]
-    public class AppMendsDTests
+    public class LogBlockTabAndTitleTests
     {
         private readonly StubServerFixture _server;
 
-        public AppMendsDTests(StubServerFixture server)
+        public LogBlockTabAndTitleTests(StubServerFixture server)
         {
             _server = server;
         }
 
-        [Fact] // 65 (after a picture the phone can't read, the error part holds the error entries only)
+        [Fact] // after a picture the phone can't read, the error part holds the error entries only
         public void LogPageErrorPartHoldsOnlyErrors()
         {
             string bad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
@@ -36,7 +36,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 40 (the confirmation before blocking asks to block)
+        [Fact] // the confirmation before blocking asks to block
         public void BlockConfirmationAsksToBlock()
         {
             using (var phone = new SignedInPhone(_server))
@@ -54,7 +54,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 34 (no button that selects a tab the page doesn't have)
+        [Fact] // no button that selects a tab the page doesn't have
         public void OwnProfileHasNoDraftTabButton()
         {
             using (var phone = new SignedInPhone(_server))
@@ -64,7 +64,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 52 and 53 (hot and random posts, star users and hot genera each show their own title)
+        [Fact] // hot and random posts, star users and hot genera each show their own title
         public void SquarePagesShowTheirTitles()
         {
             using (var phone = new SignedInPhone(_server))

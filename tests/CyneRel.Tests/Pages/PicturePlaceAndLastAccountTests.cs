@@ -7,14 +7,14 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 9 and 59 of jobs.md §1 on paths no test took before issue 16 (items 15 and 13): a picture
+    /// <summary>A picture
     /// posted from the phone with its place, and deleting the last account.</summary>
     [Collection("StubServer")]
-    public class AppMendsBTests
+    public class PicturePlaceAndLastAccountTests
     {
         private readonly StubServerFixture _server;
 
-        public AppMendsBTests(StubServerFixture server)
+        public PicturePlaceAndLastAccountTests(StubServerFixture server)
         {
             _server = server;
         }
@@ -24,13 +24,13 @@ namespace CyneRel.Tests.Pages
             return Host.OnUI(() => phone.Host.Page.DataContext as T);
         }
 
-        [Fact] // 9 (a picture posted from the phone with its position: the details also show the place's map)
+        [Fact] // a picture posted from the phone with its position: the details also show the place's map
         public void PictureAndPlacePostedFromThePhoneShowInItsDetails()
         {
-            string text = "mends-b photo " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string text = "placed photo " + Guid.NewGuid().ToString("N").Substring(0, 6);
             using (var phone = new SignedInPhone(_server))
             {
-                phone.Do("position 39.9,116.4", "appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto", "photo " + JobsBTests.JpegFile("mends-b.jpg"));
+                phone.Do("position 39.9,116.4", "appbar 2", "type tbxStatus " + text, "appbar 1", "tap btnChoosePhoto", "photo " + StatusActionsAndPhotoTests.JpegFile("placed.jpg"));
                 phone.ShowUntil("page /View/PhotoEffectsView.xaml");
                 phone.Do("appbar 0");
                 phone.Until(() => !string.IsNullOrEmpty(ViewModelLocator.Instance.SendWeiBoViewModel.UploadImagePath), "the picture in the post");
@@ -49,7 +49,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 59 (deleting the last account unpins the profiles pinned with it)
+        [Fact] // deleting the last account unpins the profiles pinned with it
         public void DeletingTheLastAccountUnpinsItsProfileTiles()
         {
             using (var phone = new SignedInPhone(_server))

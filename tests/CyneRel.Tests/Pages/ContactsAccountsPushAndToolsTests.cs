@@ -13,15 +13,15 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 45, 46, 51, 59-62, 65 and 66 of jobs.md §1: contacts, address book, square tiles,
+    /// <summary>Contacts, address book, square tiles,
     /// accounts, push, unread counts, tiles, the log and the help links.</summary>
     [Collection("StubServer")]
-    public class JobsDTests
+    public class ContactsAccountsPushAndToolsTests
     {
         private const string Bob = StubServerFixture.OtherName;
         private readonly StubServerFixture _server;
 
-        public JobsDTests(StubServerFixture server)
+        public ContactsAccountsPushAndToolsTests(StubServerFixture server)
         {
             _server = server;
         }
@@ -60,7 +60,7 @@ namespace CyneRel.Tests.Pages
             foreach (var t in ShellTile.ActiveTiles.Skip(1).Where(t => t.NavigationUri.OriginalString.Contains(uriPart)).ToList()) t.Delete();
         }
 
-        [Fact] // 45
+        [Fact]
         public void ContactsTabListsFollowsAndGroupsAndOpensAChat()
         {
             using (var phone = new SignedInPhone(_server))
@@ -91,7 +91,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 46 (no mobile bound: the app asks to bind one and opens the binding page)
+        [Fact] // no mobile bound: the app asks to bind one and opens the binding page
         public void AddressBookAsksToBindAMobileFirst()
         {
             using (var phone = new SignedInPhone(_server))
@@ -102,7 +102,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 51
+        [Fact]
         public void SquareTilesOpenTheirPagesAndWebLinks()
         {
             using (var phone = new SignedInPhone(_server))
@@ -119,7 +119,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 59 (in a phone process of its own: sign-in's request queue lives as long as the first app)
+        [Fact] // in a phone process of its own: sign-in's request queue lives as long as the first app
         public void AddSwitchAndDeleteAnAccount()
         {
             using (var phone = StartTests.SignedIn(_server))
@@ -144,7 +144,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 60
+        [Fact]
         public void PushRegistersTheDeviceAndSendsItsSettings()
         {
             using (var phone = new SignedInPhone(_server))
@@ -162,7 +162,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 61, 62 (the account tile)
+        [Fact] // the account tile
         public void UnreadCountsShowOnTheHubAndThePinnedTile()
         {
             using (var phone = new SignedInPhone(_server))
@@ -194,7 +194,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 62 (the post and profile tiles)
+        [Fact] // the post and profile tiles
         public void PinThePostPageAndAProfile()
         {
             using (var phone = new SignedInPhone(_server))
@@ -218,7 +218,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 65
+        [Fact]
         public void LogPageShowsTheLog()
         {
             using (var phone = new SignedInPhone(_server))
@@ -232,7 +232,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 66
+        [Fact]
         public void HelpLinksOpenTheirPagesCallsAndStore()
         {
             using (var phone = new SignedInPhone(_server))

@@ -7,18 +7,18 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs of issue 16 (items 1-7) that had no test: job 22, favouriting from a status's details.</summary>
+    /// <summary>Favouriting a status from its details page.</summary>
     [Collection("StubServer")]
-    public class AppMendsATests
+    public class FavouriteFromDetailsTests
     {
         private readonly StubServerFixture _server;
 
-        public AppMendsATests(StubServerFixture server)
+        public FavouriteFromDetailsTests(StubServerFixture server)
         {
             _server = server;
         }
 
-        [Fact] // 22
+        [Fact]
         public void FavouriteAStatusFromItsDetailsAndCancelIt()
         {
             using (var phone = new SignedInPhone(_server))

@@ -10,13 +10,13 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 18-20, 23-28 and 68 of jobs.md §1: pictures, deleting, sharing, reporting, the message pages and the rate prompt.</summary>
+    /// <summary>Pictures, deleting, sharing, reporting, the message pages and the rate prompt.</summary>
     [Collection("StubServer")]
-    public class JobsBTests
+    public class StatusActionsAndPhotoTests
     {
         private readonly StubServerFixture _server;
 
-        public JobsBTests(StubServerFixture server)
+        public StatusActionsAndPhotoTests(StubServerFixture server)
         {
             _server = server;
         }
@@ -42,7 +42,7 @@ namespace CyneRel.Tests.Pages
             Assert.Equal(text, Host.OnUI(() => VM<WeiboDetailsViewModel>(phone).SelectStatus.Text));
         }
 
-        [Fact] // 23
+        [Fact]
         public void DeleteOwnStatusFromItsDetails()
         {
             using (var phone = new SignedInPhone(_server))
@@ -55,7 +55,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 24
+        [Fact]
         public void CopyAndShareAStatusBySmsAndEmail()
         {
             using (var phone = new SignedInPhone(_server))
@@ -71,7 +71,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 25
+        [Fact]
         public void ReportAnotherUsersStatusAsSpam()
         {
             using (var phone = new SignedInPhone(_server))
@@ -93,7 +93,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 26
+        [Fact]
         public void MentionsListTheStatusThatNamesMe()
         {
             using (var phone = new SignedInPhone(_server))
@@ -106,7 +106,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 27, 23 (a comment)
+        [Fact] // a comment
         public void CommentsSentListMyCommentWhichIDelete()
         {
             using (var phone = new SignedInPhone(_server))
@@ -124,7 +124,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 23 (a comment in another user's post's details: Delete for its writer only)
+        [Fact] // a comment in another user's post's details: Delete for its writer only
         public void MyCommentOnAnotherUsersPostIsDeletedWhereOthersCannotBe()
         {
             var bob = Assert.IsType<JInnerUser>(StubServerFixture.Call(NetDefine.ServiceType.eInnerLogSrv, new NetDefine.InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, NetDefine.DataType.InnerLogDataType).Response);
@@ -148,7 +148,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 28
+        [Fact]
         public void NotificationsByAppThenTheAppsNotices()
         {
             using (var phone = new SignedInPhone(_server))
@@ -186,7 +186,7 @@ namespace CyneRel.Tests.Pages
             }, "the post with its picture on the server");
         }
 
-        [Fact] // 18
+        [Fact]
         public void PhotoEffectAndRotateBeforePosting()
         {
             using (var phone = new SignedInPhone(_server))
@@ -204,7 +204,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 19
+        [Fact]
         public void PuzzleOfTwoSavedPhotos()
         {
             using (var phone = new SignedInPhone(_server))
@@ -226,7 +226,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 20
+        [Fact]
         public void QuickPostASharedPicture()
         {
             // the Photos hub's share starts the app with the picture's FileId (PhoneHost's --picture and --start)
@@ -240,7 +240,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 68
+        [Fact]
         public void RatePromptOnTheSeventhStartAndNever()
         {
             _server.SignIn();

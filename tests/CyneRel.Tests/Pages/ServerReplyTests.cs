@@ -9,13 +9,13 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 2, 5, 9, 11, 17, 49 and 51 of jobs.md §1, where the stub server's replies carry the job.</summary>
+    /// <summary>Jobs where the stub server's replies carry the job: the captcha, topics, short links, places and the square's tiles.</summary>
     [Collection("StubServer")]
-    public class ServerJobsTests
+    public class ServerReplyTests
     {
         private readonly StubServerFixture _server;
 
-        public ServerJobsTests(StubServerFixture server)
+        public ServerReplyTests(StubServerFixture server)
         {
             _server = server;
         }
@@ -37,7 +37,7 @@ namespace CyneRel.Tests.Pages
             return (int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[2].Value)).ToString();
         }
 
-        [Fact] // 2
+        [Fact]
         public void AfterAWrongPasswordTheSignInAsksForTheCaptcha()
         {
             using (var phone = new PhoneSession(_server.ServerUri))
@@ -62,7 +62,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 49
+        [Fact]
         public void TheTopicPageUnfollowsItsTopic()
         {
             using (var phone = new SignedInPhone(_server))
@@ -81,7 +81,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 9
+        [Fact]
         public void ShortLinksShowTheirMusicAndVideoOnTheDetails()
         {
             using (var phone = new SignedInPhone(_server))
@@ -98,7 +98,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 11
+        [Fact]
         public void ALocatedPostShowsItsMapPicture()
         {
             using (var phone = new SignedInPhone(_server))
@@ -116,7 +116,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 17
+        [Fact]
         public void TheNearestSeededPlaceIsAttachedToAPost()
         {
             string text = Unique("at the square");
@@ -135,7 +135,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 51
+        [Fact]
         public void TheSquareHasATileForEachPageAndEachOpensIt()
         {
             var pages = new[]

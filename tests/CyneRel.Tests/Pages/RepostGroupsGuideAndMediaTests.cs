@@ -8,13 +8,13 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 3, 4, 5, 6, 8, 10, 11, 13, 15 and 17 of jobs.md §1, done through the app as a user does them.</summary>
+    /// <summary>Reposting, the group picker, the first start, registration and the guide, a post's map and picture, and mentions, done through the app as a user does them.</summary>
     [Collection("StubServer")]
-    public class JobsATests
+    public class RepostGroupsGuideAndMediaTests
     {
         private readonly StubServerFixture _server;
 
-        public JobsATests(StubServerFixture server)
+        public RepostGroupsGuideAndMediaTests(StubServerFixture server)
         {
             _server = server;
         }
@@ -46,13 +46,13 @@ namespace CyneRel.Tests.Pages
             phone.ShowUntil("page /View/WeiboDetailsView.xaml");
         }
 
-        [Fact] // 13
+        [Fact]
         public void RepostAStatusFromItsDetails()
         {
             using (var phone = new SignedInPhone(_server))
             {
-                string id = OpenOwnPost(phone, Unique("jobs-a original"));
-                string words = Unique("jobs-a repost");
+                string id = OpenOwnPost(phone, Unique("original"));
+                string words = Unique("repost");
                 phone.Do("appbar 2");
                 phone.ShowUntil("page /View/SendWeiboView.xaml");
                 phone.Do("type tbxStatus " + words, "appbar 0");
@@ -60,14 +60,14 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 8
+        [Fact]
         public void GroupPickerFiltersTheTimelineToOriginalPosts()
         {
             using (var phone = new SignedInPhone(_server))
             {
-                string original = Unique("jobs-a kept");
+                string original = Unique("kept");
                 string id = (string)JObject.Parse(phone.PostForm("statuses/update", "status", original))["idstr"];
-                string repost = Unique("jobs-a filtered out");
+                string repost = Unique("filtered out");
                 phone.PostForm("statuses/repost", "id", id, "status", repost);
                 phone.Do("appbar 1");
                 string orign = "] " + Languages.TalnenexLanguages.Talnenex_Orign;
@@ -80,7 +80,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 6
+        [Fact]
         public void FirstStartWizardLeadsToTheHomeTimeline()
         {
             using (var phone = new PhoneSession(_server.ServerUri))
@@ -100,7 +100,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 4, 5
+        [Fact]
         public void NewAccountCompletesRegistrationAndFollowsFromTheGuide()
         {
             int port = StubServerFixture.FreePort();
@@ -120,12 +120,12 @@ namespace CyneRel.Tests.Pages
                         phone.Run("type username bob");
                         phone.Run("type password bob-pw");
                         phone.Run("appbar 0");
-                        // job 4: the account is not activated yet
+                        // the account is not activated yet
                         phone.ShowUntil("page /View/CompleteRegistrationView.xaml");
                         phone.Run("type wtbkNickname bobby");
                         phone.Run("tap rbFemale");
                         phone.Run("appbar 0");
-                        // job 5: the guide after the first sign-in
+                        // the guide after the first sign-in
                         phone.ShowUntil("page /View/UserGuideView.xaml", "guidePivot: pivot 0 of 3: " + Languages.TalnenexLanguages.StarUsers);
                         string row = phone.ShowUntil("| CyneRel |").Split('\n').First(l => l.Contains("| CyneRel |"));
                         phone.Run("tap " + row.Trim().Split(' ')[0] + " (" + Languages.TalnenexLanguages.AddFollow + ")");
@@ -154,16 +154,16 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 11
+        [Fact]
         public void MapOfAPostOpensTheMapPageOrTheMapsApp()
         {
             string[] here = { "lat", "39.9", "long", "116.4" };
             using (var phone = new SignedInPhone(_server))
             {
-                OpenOwnPost(phone, Unique("jobs-a nowhere"));
+                OpenOwnPost(phone, Unique("nowhere"));
                 Assert.DoesNotContain("btnStatusMap", phone.ShowUntil("tbk_username: " + StubServerFixture.UserName));
                 phone.Do("back");
-                OpenOwnPost(phone, Unique("jobs-a here"), here);
+                OpenOwnPost(phone, Unique("here"), here);
                 phone.Do("tap btnStatusMap");
                 var task = Assert.IsType<Microsoft.Phone.Tasks.BingMapsTask>(Microsoft.Phone.Tasks.TaskHost.Shown.Last());
                 Assert.Equal(116.4, task.Center.Longitude, 3);
@@ -174,7 +174,7 @@ namespace CyneRel.Tests.Pages
             {
                 using (var phone = new SignedInPhone(_server))
                 {
-                    OpenOwnPost(phone, Unique("jobs-a here"), here);
+                    OpenOwnPost(phone, Unique("here"), here);
                     phone.Do("tap btnStatusMap");
                     phone.ShowUntil("page /View/NokiaMapView.xaml");
                     var map = Host.OnUI(() => ((Nokia.Maps.Map)phone.Host.Find("MapControl")).Center);
@@ -187,10 +187,10 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 10
+        [Fact]
         public void PictureOfAPostOpensFullSizeAndIsSavedToThePhone()
         {
-            string text = Unique("jobs-a picture");
+            string text = Unique("picture");
             using (var phone = new SignedInPhone(_server))
             using (var http = new System.Net.Http.HttpClient())
             {
@@ -209,7 +209,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 15
+        [Fact]
         public void MentionAUserFoundOnTheNetwork()
         {
             using (var phone = new SignedInPhone(_server))

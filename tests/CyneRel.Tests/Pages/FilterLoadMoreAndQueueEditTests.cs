@@ -10,19 +10,19 @@ using Xunit;
 
 namespace CyneRel.Tests.Pages
 {
-    /// <summary>Jobs 30, 8 and 21 of jobs.md §1 on the paths of issue 22 (items 1-3): the follower filter, load more
+    /// <summary>The follower filter, load more
     /// after a filter, and editing a queued post while it is sent.</summary>
     [Collection("StubServer")]
-    public class AppMendsCTests
+    public class FilterLoadMoreAndQueueEditTests
     {
         private readonly StubServerFixture _server;
 
-        public AppMendsCTests(StubServerFixture server)
+        public FilterLoadMoreAndQueueEditTests(StubServerFixture server)
         {
             _server = server;
         }
 
-        [Fact] // 30 (the filter reads each follower's spelling, set once the rows are in)
+        [Fact] // the filter reads each follower's spelling, set once the rows are in
         public void TypingANameFiltersTheFollowers()
         {
             var bob = Assert.IsType<JInnerUser>(StubServerFixture.Call(ServiceType.eInnerLogSrv, new InnerLogin { _userName = StubServerFixture.OtherName, _passWord = StubServerFixture.OtherPassword }, DataType.InnerLogDataType).Response);
@@ -44,12 +44,12 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 8 (a full page after the short picture list loads more again)
+        [Fact] // a full page after the short picture list loads more again
         public void AllAfterThePictureFilterLoadsMore()
         {
             using (var phone = new SignedInPhone(_server))
             {
-                for (int i = 0; i < 21; i++) phone.Post("mends-c filler " + Guid.NewGuid().ToString("N").Substring(0, 6));
+                for (int i = 0; i < 21; i++) phone.Post("filler " + Guid.NewGuid().ToString("N").Substring(0, 6));
                 phone.Do("appbar 0");
                 phone.ShowUntil("| More");
                 foreach (string filter in new[] { TalnenexLanguages.Talnenex_Pic, TalnenexLanguages.All })
@@ -65,7 +65,7 @@ namespace CyneRel.Tests.Pages
             }
         }
 
-        [Fact] // 21 (the edited text is what the server gets, over a slow reply)
+        [Fact] // the edited text is what the server gets, over a slow reply
         public void EditingAPostBeingSentSendsTheEditedText()
         {
             int port = StubServerFixture.FreePort();
