@@ -68,6 +68,8 @@ namespace CyneRel.Tests.Pages
             using (var phone = new SignedInPhone(_server))
             {
                 phone.Do("tap mainPivot[3]");
+                // the tiles come in one by one after a clear: the whole list is in first
+                phone.ShowUntil("lbxSquareTile[7]");
                 int tile = Host.OnUI(() => ViewModelLocator.Instance.MainUserPageVM.SquareTiles.ToList().FindIndex(t => t.Link == "hottopic://"));
                 phone.Do("tap lbxSquareTile[" + tile + "]");
                 phone.ShowUntil("page /View/Square/HotTopicView.xaml", "lbxHotTopic[0] (#CyneRel#)");
