@@ -244,9 +244,9 @@ namespace GarraRio
                             {
                                 url = url,
                                 type = DImageType.Content,
-                                loadCompleted = (a, b, c, s) =>
+                                loadCompleted = (id, path, image, stream) =>
                                 {
-                                    ExtendedImage m = c as ExtendedImage;
+                                    ExtendedImage m = image as ExtendedImage;
                                     try
                                     {
                                         if (m != null)
@@ -440,9 +440,9 @@ namespace GarraRio
                                 {
                                     url = url,
                                     type = DImageType.Content,
-                                    loadCompleted = (a, b, c, s) =>
+                                    loadCompleted = (id, path, image, stream) =>
                                     {
-                                        ExtendedImage m = c as ExtendedImage;
+                                        ExtendedImage m = image as ExtendedImage;
                                         try
                                         {
                                             if (m != null)
