@@ -212,12 +212,12 @@ namespace TalbeVo
             {
                 if (string.IsNullOrEmpty(_iValue))
                 {
-                    string str = DeviceMd5UniqueId;
-                    string str2 = str.Substring(str.Length - 6, 6);
-                    string str3 = str2 + str2.Substring(0, 4);
-                    string str4 = MD5.GetMd5String(str3);
-                    string str5 = str4.Substring(str4.Length - 1, 1);
-                    _iValue = str2 + str5;
+                    string deviceId = DeviceMd5UniqueId;
+                    string last6 = deviceId.Substring(deviceId.Length - 6, 6);
+                    string salted = last6 + last6.Substring(0, 4);
+                    string hash = MD5.GetMd5String(salted);
+                    string checkChar = hash.Substring(hash.Length - 1, 1);
+                    _iValue = last6 + checkChar;
                 }
                 return _iValue;
             }
