@@ -568,10 +568,10 @@ namespace TalbeVo
                                 res = JsonConvert.DeserializeObject<PushDefine>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.GET_CONTACTS:
-                                var a = JsonConvert.DeserializeObject<ContactRes>(jsonStr);
-                                if (a.Contacts.Count > 0)
+                                var contacts = JsonConvert.DeserializeObject<ContactRes>(jsonStr);
+                                if (contacts.Contacts.Count > 0)
                                 {
-                                    a.Contacts.ForEach((p) => {
+                                    contacts.Contacts.ForEach((p) => {
                                         JObject jo = JsonConvert.DeserializeObject<JObject>(p.UserStr);
                                         if (!string.IsNullOrEmpty(p.UserStr))
                                         {
@@ -580,7 +580,7 @@ namespace TalbeVo
                                         }
                                     });
                                 }
-                                res = a;
+                                res = contacts;
                                 break;
                             case NetDefine.ServiceType.GET_REMARKBATCH:
                                 var rs = JsonConvert.DeserializeObject<JObject>(jsonStr).First.ToString().Replace("\"", "").Split(':');
