@@ -654,13 +654,11 @@ namespace TalbeVo
                                 break;
                             case NetDefine.ServiceType.FOLLOW_TREND:
                                 {
-                                    var trendId = JsonConvert.DeserializeObject<TopicId>(jsonStr);
-                                    res = trendId;
+                                    res = JsonConvert.DeserializeObject<TopicId>(jsonStr);
                                 }
                                 break;
                             case NetDefine.ServiceType.GET_TRENDS:
-                                GetTrend[] gts = JsonConvert.DeserializeObject<GetTrend[]>(jsonStr);
-                                res = gts;
+                                res = JsonConvert.DeserializeObject<GetTrend[]>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.HOURLYHOT_TRENDS_OPEN:
                                 goto case NetDefine.ServiceType.WEEKLYHOT_TRENDS_OPEN;
@@ -674,47 +672,26 @@ namespace TalbeVo
                             case NetDefine.ServiceType.ADD_FAVORITE:
                                 goto case NetDefine.ServiceType.CANCLE_FAVORITE;
                             case NetDefine.ServiceType.CANCLE_FAVORITE:
-                                var fav = JsonConvert.DeserializeObject<JFavorite>(jsonStr);
-                                res = fav;
+                                res = JsonConvert.DeserializeObject<JFavorite>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.DELETE_SINGLE_MESSAGE:
                                 goto case NetDefine.ServiceType.SEND_MESSAGE;
                             case NetDefine.ServiceType.SEND_MESSAGE:
-                                var jDm = JsonConvert.DeserializeObject<JDirectMessage>(jsonStr);
-                                if (jDm == null)
-                                {
-                                    break;
-                                }
-                                res = jDm;
+                                res = JsonConvert.DeserializeObject<JDirectMessage>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.EDIT_GROUP:
                                 goto case NetDefine.ServiceType.DESTROY_GROUP;
                             case NetDefine.ServiceType.CREATE_GROUP:
                                 goto case NetDefine.ServiceType.DESTROY_GROUP;
                             case NetDefine.ServiceType.DESTROY_GROUP:
-                                var jGroup = JsonConvert.DeserializeObject<JGroup>(jsonStr);
-                                if (jGroup == null)
-                                {
-                                    break;
-                                }
-                                res = jGroup;
+                                res = JsonConvert.DeserializeObject<JGroup>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.GET_USER_GROUP:
                                 JObject[] jos = JsonConvert.DeserializeObject<JObject[]>(jsonStr);
-                                JGroupList jGroupList1 = JsonConvert.DeserializeObject<JGroupList>(jos[0].ToString());
-                                if (jGroupList1 == null)
-                                {
-                                    break;
-                                }
-                                res = jGroupList1;
+                                res = JsonConvert.DeserializeObject<JGroupList>(jos[0].ToString());
                                 break;
                             case NetDefine.ServiceType.GROUP_LIST:
-                                JGroupList jGroupList = JsonConvert.DeserializeObject<JGroupList>(jsonStr);
-                                if (jGroupList == null)
-                                {
-                                    break;
-                                }
-                                res = jGroupList;
+                                res = JsonConvert.DeserializeObject<JGroupList>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.MODIFY_USERINFO:
                                 res = JsonConvert.DeserializeObject<JUser>(jsonStr);
@@ -770,12 +747,7 @@ namespace TalbeVo
                                 goto case NetDefine.ServiceType.REPOST_BY_ME;
                             case NetDefine.ServiceType.REPOST_BY_ME:
                                 JObject jobj = JsonConvert.DeserializeObject<JObject>(jsonStr);
-                                List<JStatus> jss = JsonConvert.DeserializeObject<List<JStatus>>(jobj["statuses"].ToString());
-                                if (jss == null)
-                                {
-                                    break;
-                                }
-                                res = jss;
+                                res = JsonConvert.DeserializeObject<List<JStatus>>(jobj["statuses"].ToString());
                                 break;
                             case NetDefine.ServiceType.GET_MESSAGE_BYID:
                                 goto case NetDefine.ServiceType.REPOST_MESSAGE;
@@ -786,16 +758,14 @@ namespace TalbeVo
                             case NetDefine.ServiceType.REPOST_MESSAGE:
                                 goto case NetDefine.ServiceType.DELETE_BLOG;
                             case NetDefine.ServiceType.DELETE_BLOG:
-                                var jstatus = JsonConvert.DeserializeObject<JStatus>(jsonStr);
-                                res = jstatus;
+                                res = JsonConvert.DeserializeObject<JStatus>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.COMMENT_MESSAGE:
                                 goto case NetDefine.ServiceType.REPLY_COMMENT;
                             case NetDefine.ServiceType.REPLY_COMMENT:
                                 goto case NetDefine.ServiceType.DELETE_COMMENT;
                             case NetDefine.ServiceType.DELETE_COMMENT:
-                                var jcomment = JsonConvert.DeserializeObject<JComment>(jsonStr);
-                                res = jcomment;
+                                res = JsonConvert.DeserializeObject<JComment>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.COMMENTS_TIMELINE:
                                 goto case NetDefine.ServiceType.COMMENTS_BYME;
@@ -808,8 +778,7 @@ namespace TalbeVo
                             case NetDefine.ServiceType.COMMENTS_BYID:
                                 goto case NetDefine.ServiceType.COMMENTS_MENTION;
                             case NetDefine.ServiceType.COMMENTS_MENTION:
-                                var jCommentsList = JsonConvert.DeserializeObject<JCommentsList>(jsonStr);
-                                res = jCommentsList;
+                                res = JsonConvert.DeserializeObject<JCommentsList>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.UPDATE_REMARK:
                                 goto case NetDefine.ServiceType.REMOVE_FROM_BLACKLIST;
@@ -824,40 +793,33 @@ namespace TalbeVo
                             case NetDefine.ServiceType.ADD_TO_BLACKLIST:
                                 goto case NetDefine.ServiceType.REMOVE_FROM_BLACKLIST;
                             case NetDefine.ServiceType.REMOVE_FROM_BLACKLIST:
-                                var jUser = JsonConvert.DeserializeObject<JUser>(jsonStr);
-                                res = jUser;
+                                res = JsonConvert.DeserializeObject<JUser>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.NEARYBYUSER:
                                 goto case NetDefine.ServiceType.GET_FRIENDS;
                             case NetDefine.ServiceType.GET_FRIENDS:
                                 goto case NetDefine.ServiceType.GET_FANS;
                             case NetDefine.ServiceType.GET_FANS:
-                                var jul = JsonConvert.DeserializeObject<JUserList>(jsonStr);
-                                res = jul;
+                                res = JsonConvert.DeserializeObject<JUserList>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.VERIFY_CREDENTIALS:
-                                JUser jU1 = JsonConvert.DeserializeObject<JUser>(jsonStr);
-                                res = jU1;
+                                res = JsonConvert.DeserializeObject<JUser>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.SEND_DIRECT_MESSAGE:
                                 goto case NetDefine.ServiceType.MESSAGES_WITH;
                             case NetDefine.ServiceType.MESSAGES_WITH:
-                                var jdm1 = JsonConvert.DeserializeObject<JDirectMessage>(jsonStr);
-                                res = jdm1;
+                                res = JsonConvert.DeserializeObject<JDirectMessage>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.DIRECT_MESSAGES:
                                 goto case NetDefine.ServiceType.DIRECT_MESSAGES_SENT;
                             case NetDefine.ServiceType.DIRECT_MESSAGES_SENT:
-                                var jds1 = JsonConvert.DeserializeObject<List<JDirectMessage>>(jsonStr);
-                                res = jds1;
+                                res = JsonConvert.DeserializeObject<List<JDirectMessage>>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.COMMENT_FOWARD_COUNT:
-                                var jcs = JsonConvert.DeserializeObject<List<JCount>>(jsonStr);
-                                res = jcs;
+                                res = JsonConvert.DeserializeObject<List<JCount>>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.GET_UNREAD_MESSAGE:
-                                var jurs = JsonConvert.DeserializeObject<JUnreadCount>(jsonStr);
-                                res = jurs;
+                                res = JsonConvert.DeserializeObject<JUnreadCount>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.PUSH_INSTALL:
                                 goto case NetDefine.ServiceType.BLACKLIST_EXIST;
@@ -870,23 +832,19 @@ namespace TalbeVo
                             case NetDefine.ServiceType.BLACKLIST_EXIST:
                                 goto case NetDefine.ServiceType.UPLOAD_VCARD;
                             case NetDefine.ServiceType.UPLOAD_VCARD:
-                                var jRsess = JsonConvert.DeserializeObject<JResult>(jsonStr);
-                                res = jRsess;
+                                res = JsonConvert.DeserializeObject<JResult>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.MESSAGE_CONTACT_USERS:
-                                var priv = JsonConvert.DeserializeObject<ContactUserList>(jsonStr);
-                                res = priv;
+                                res = JsonConvert.DeserializeObject<ContactUserList>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.GET_BLACKLIST:
-                                JBlackList jBlackList = JsonConvert.DeserializeObject<JBlackList>(jsonStr);
-                                res = jBlackList;
+                                res = JsonConvert.DeserializeObject<JBlackList>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.SEARCH_USER:
                                 goto case NetDefine.ServiceType.HOT_USER;
                             case NetDefine.ServiceType.HOT_USER:
                                 JObject jsOb = JsonConvert.DeserializeObject<JObject>(jsonStr);
-                                List<JUser> jus = JsonConvert.DeserializeObject<List<JUser>>(jsOb["users"].ToString());
-                                res = jus;
+                                res = JsonConvert.DeserializeObject<List<JUser>>(jsOb["users"].ToString());
                                 break;
                             case NetDefine.ServiceType.AT_USERS:
                                 if (jsonStr == "{}")
@@ -894,17 +852,14 @@ namespace TalbeVo
                                     res= null;
                                     break;
                                 }
-                                var sss = JsonConvert.DeserializeObject<List<Suggestion>>(jsonStr);
-                                res = sss;
+                                res = JsonConvert.DeserializeObject<List<Suggestion>>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.QUERY_MID:
-                                var jResMid = JsonConvert.DeserializeObject<JResMid>(jsonStr);
-                                res = jResMid;
+                                res = JsonConvert.DeserializeObject<JResMid>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.URL_L_TO_S:
                                 JObject jUrlsO = JsonConvert.DeserializeObject<JObject>(jsonStr);
-                                List<LToSUrl> jResUrls = JsonConvert.DeserializeObject<List<LToSUrl>>(jUrlsO.First.First.ToString());
-                                res = jResUrls;
+                                res = JsonConvert.DeserializeObject<List<LToSUrl>>(jUrlsO.First.First.ToString());
                                 break;
                             case NetDefine.ServiceType.UPLOAD_INIT:
                                 goto case NetDefine.ServiceType.UPLOAD_WHOLE;
@@ -934,21 +889,17 @@ namespace TalbeVo
                                 res = jUploadRes;
                                 break;
                             case NetDefine.ServiceType.GET_ATTACHMENT_URL:
-                                var getAttanchResult = JsonConvert.DeserializeObject<GetAttanchmentInfo>(jsonStr);
-                                res = getAttanchResult;
+                                res = JsonConvert.DeserializeObject<GetAttanchmentInfo>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.UPLOADPROFILEIMAGE:
-                                var ju =JsonConvert.DeserializeObject<JUser>(jsonStr);
-                                res =ju;
+                                res = JsonConvert.DeserializeObject<JUser>(jsonStr);
                                 break;
                             case NetDefine.ServiceType.WIDGET_INFO:
                                 var jwo= JObject.Parse(jsonStr);
-                                var jw = JsonConvert.DeserializeObject<JWidget>(jwo.First.First.ToString());
-                                res = jw;
+                                res = JsonConvert.DeserializeObject<JWidget>(jwo.First.First.ToString());
                                 break;
                             case NetDefine.ServiceType.GET_SHORTURLINFO:
-                                var ss = JsonConvert.DeserializeObject<ShortURLInfo[]>(jsonStr); 
-                                res = ss;
+                                res = JsonConvert.DeserializeObject<ShortURLInfo[]>(jsonStr);
                                 break;
                             default:
                                 Logger.Warn("logic is not integrite，message1.");
