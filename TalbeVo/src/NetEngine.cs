@@ -918,30 +918,22 @@ namespace TalbeVo
 
         private static object XMLToObject(NetDefine.ServiceType type, RestResponse response, StateInfo state,out bool ifHasMore)
         {
-            Stream stream = null;
             object res = null;
 
             ifHasMore = true;
-            stream = response.ContentStream;
+            Stream stream = response.ContentStream;
 
-            XmlSerializer xmlSer = null;
-            // Deserialize using varible xmlSer to object
+            // Deserialize the stream to an object
             switch (type)
             {
                 case NetDefine.ServiceType.GET_VERSION:
-                    NetDefine.GetVersionRes getVersionRes = null;
-                    xmlSer = new XmlSerializer(typeof(NetDefine.GetVersionRes));
-                    getVersionRes = (NetDefine.GetVersionRes)xmlSer.Deserialize(stream);
-                    res = getVersionRes;
+                    res = new XmlSerializer(typeof(NetDefine.GetVersionRes)).Deserialize(stream);
                     break;
                 case NetDefine.ServiceType.GET_MAP_IMAGE:
-                    NetDefine.GetMapImageRes mapImageRes = null;
-                    xmlSer = new XmlSerializer(typeof(NetDefine.GetMapImageRes));
-                    mapImageRes = (NetDefine.GetMapImageRes)xmlSer.Deserialize(stream);
-                    res = mapImageRes;
+                    res = new XmlSerializer(typeof(NetDefine.GetMapImageRes)).Deserialize(stream);
                     break;
                 case NetDefine.ServiceType.ISMOBILEBINDED:
-                    res = (NetDefine.PhoneStatus)new XmlSerializer(typeof(NetDefine.PhoneStatus)).Deserialize(stream);
+                    res = new XmlSerializer(typeof(NetDefine.PhoneStatus)).Deserialize(stream);
                     break;
                 case NetDefine.ServiceType.GET_EMOTIONS:
                     res = response.Content;
@@ -954,18 +946,12 @@ namespace TalbeVo
                     goto case NetDefine.ServiceType.DESTORY_TRENDS;
                 case NetDefine.ServiceType.DESTORY_TRENDS:
                     {
-                        NetDefine.Result result = null;
-                        xmlSer = new XmlSerializer(typeof(NetDefine.Result));
-                        result = (NetDefine.Result)xmlSer.Deserialize(stream);
-                        res = result;
+                        res = new XmlSerializer(typeof(NetDefine.Result)).Deserialize(stream);
                         break;
                     }
                 case NetDefine.ServiceType.DEAL_LOG:
                     {
-                        NetDefine.InnerResult result = null;
-                        xmlSer = new XmlSerializer(typeof(NetDefine.InnerResult));
-                        result = (NetDefine.InnerResult)xmlSer.Deserialize(stream);
-                        res = result;
+                        res = new XmlSerializer(typeof(NetDefine.InnerResult)).Deserialize(stream);
                         break;
                     }
                 case NetDefine.ServiceType.INNERID_TO_OPEN:
@@ -981,27 +967,18 @@ namespace TalbeVo
                     var xml = XElement.Parse(response.Content);
                     if (xml.Element("result") != null)
                     {
-                        NetDefine.UrlConvertStoL findResult = null;
-                        xmlSer = new XmlSerializer(typeof(NetDefine.UrlConvertStoL));
-                        findResult = (NetDefine.UrlConvertStoL)xmlSer.Deserialize(stream);
-                        res = findResult;
+                        res = new XmlSerializer(typeof(NetDefine.UrlConvertStoL)).Deserialize(stream);
                     }
                     else
                     {
-                        NetDefine.UrlConvertLtoS findResult = null;
-                        xmlSer = new XmlSerializer(typeof(NetDefine.UrlConvertLtoS));
-                        findResult = (NetDefine.UrlConvertLtoS)xmlSer.Deserialize(stream);
-                        res = findResult;
+                        res = new XmlSerializer(typeof(NetDefine.UrlConvertLtoS)).Deserialize(stream);
                     }
                     break;
                 case NetDefine.ServiceType.DElETE_CONTACT_MESSAGE:
                     goto case NetDefine.ServiceType.DELETE_SINGLE_MESSAGE;
                 case NetDefine.ServiceType.DELETE_SINGLE_MESSAGE:
                     {
-                        NetDefine.InnerResult findResult = null;
-                        xmlSer = new XmlSerializer(typeof(NetDefine.InnerResult));
-                        findResult = (NetDefine.InnerResult)xmlSer.Deserialize(stream);
-                        res = findResult;
+                        res = new XmlSerializer(typeof(NetDefine.InnerResult)).Deserialize(stream);
                     }
                     break;
                 case NetDefine.ServiceType.GET_TRENDS:
