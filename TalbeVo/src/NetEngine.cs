@@ -508,8 +508,7 @@ namespace TalbeVo
                 fsuccess = true;
                 try
                 {
-                    T ds = JsonConvert.DeserializeObject<T>(response.Content);
-                    crs = ds;
+                    crs = JsonConvert.DeserializeObject<T>(response.Content);
                 }
                 catch (Exception ex)
                 {
@@ -2343,8 +2342,7 @@ namespace TalbeVo
                         reportError("param data type error.");
                         return null;
                     }
-                    string contactListPath = "/direct_messages/user_list";
-                    request.Path = contactListPath;
+                    request.Path = "/direct_messages/user_list";
                     request.Method = WebMethod.Get;
                     if (contactListArg.Cursor > 0)
                         request.AddParameter("cursor", contactListArg.Cursor.ToString());
@@ -2358,8 +2356,7 @@ namespace TalbeVo
                         reportError("param data type error.");
                         return null;
                     }
-                    string messagesWithPath = "/direct_messages/with" + ext;
-                    request.Path = messagesWithPath;
+                    request.Path = "/direct_messages/with" + ext;
                     request.Method = WebMethod.Get;
                     if (messagesWithMsg._sinceID.Length > 0)
                         request.AddParameter("since_id", messagesWithMsg._sinceID);
