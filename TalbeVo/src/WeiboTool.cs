@@ -221,26 +221,26 @@ namespace TalbeVo
 			// HIGH maps to 100 and copies the bytes unchanged, MID uses 60, and LOW or any other
 			// value uses 30. The starting 80 is always overwritten.
 			string sendFile = "";
-			int quarty = 80;
+			int quality = 80;
 			NetDefine.ImageQuality q = DataMgr.Instance.imageQuality;
 			switch (q)
 			{
 				case NetDefine.ImageQuality.HIGH:
-					quarty = 100;
+					quality = 100;
 					break;
 				case NetDefine.ImageQuality.MID:
-					quarty = 60;
+					quality = 60;
 					break;
 				case NetDefine.ImageQuality.LOW:
-					quarty = 30;
+					quality = 30;
 					break;
 				default:
-					quarty = 30;
+					quality = 30;
 					break;
 			}
 			try
 			{
-				Logger.Info(string.Format("Quarty:{0}",quarty));
+				Logger.Info(string.Format("Quarty:{0}",quality));
 				// The stream is rewound before decoding and on every exit, so the caller can read
 				// it again.
 				_stream.Position = 0;
@@ -263,13 +263,13 @@ namespace TalbeVo
 					Logger.Info(string.Format("Image width={0}, height={1}.",width, height));
 					// With zero size or HIGH quality, no JPEG is encoded, so the 4 MB check below
 					// can still reject the copy.
-					if (width == 0 || height == 0 || quarty == 100)
+					if (width == 0 || height == 0 || quality == 100)
 					{
 						Logger.Warn("Move orgPic to our storage directly.");
-						bool flag = true;
+						bool moreToRead = true;
 						_stream.Position = 0;
 						// The loop ends at the first read returning fewer than 1024 bytes.
-						while (flag)
+						while (moreToRead)
 						{
 							byte[] _buffer = new byte[1024];
 							int retval = _stream.Read(_buffer, 0, 1024);
@@ -278,7 +278,7 @@ namespace TalbeVo
 							//读完所有流后跳出循环
 							if (retval < 1024)
 							{
-								flag = false;
+								moreToRead = false;
 							}
 						}
 					}
@@ -288,16 +288,16 @@ namespace TalbeVo
 						// 4194304 bytes is 4 × 1024 × 1024. Each pass lowers quality by 10 and
 						// re-encodes into a fresh file, so the old larger bytes don't remain.
 						// Starting at 60, it tries 50, 40, 30, 20 and 10, then stops.
-						wb.SaveJpeg(fs, width, height, 0, quarty);
+						wb.SaveJpeg(fs, width, height, 0, quality);
 						//压缩后图片大于4M，那就再压缩
-						while (fs.Length >= 4194304L && quarty > 10)
+						while (fs.Length >= 4194304L && quality > 10)
 						{
-							Logger.Info(string.Format("Auto Reduce,quarty:{0}",quarty));
-							quarty = quarty - 10;
+							Logger.Info(string.Format("Auto Reduce,quarty:{0}",quality));
+							quality = quality - 10;
 							fs.Close();
 							iso.DeleteFile(sendFile);
 							fs = iso.CreateFile(sendFile);
-							wb.SaveJpeg(fs, width, height, 0, quarty);
+							wb.SaveJpeg(fs, width, height, 0, quality);
 						}
 					}
 					//Try 压缩次数达到10次，如果图片大小还是大于限定大小就不压缩了，返回错误信息
@@ -340,22 +340,22 @@ namespace TalbeVo
 			{
 				return false;
 			}
-			bool flag = false;
+			bool saved = false;
 			try
 			{
 				// This lock is shared with LoadJson, so a load through these methods never reads a
 				// file while it is half written.
 				lock (syncIsolate)
 				{
-					string text = JsonConvert.SerializeObject(data, Formatting.Indented);
+					string json = JsonConvert.SerializeObject(data, Formatting.Indented);
 					using (IsolatedStorageFile isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication())
 					{
 						using (IsolatedStorageFileStream isolatedStorageFileStream = new IsolatedStorageFileStream(filePath, FileMode.Create, isolatedStorageFile))
 						{
 							using (StreamWriter streamWriter = new StreamWriter(isolatedStorageFileStream))
 							{
-								streamWriter.Write(text);
-								flag = true;
+								streamWriter.Write(json);
+								saved = true;
 							}
 						}
 					}
@@ -364,9 +364,9 @@ namespace TalbeVo
 			catch (Exception ex)
 			{
 				Logger.Warn("Exception in SaveJson,message:" + ex.Message + filePath);
-				flag = false;
+				saved = false;
 			}
-			return flag;
+			return saved;
 		}
 
 		/// <summary>
