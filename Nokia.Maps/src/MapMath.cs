@@ -300,15 +300,15 @@ namespace Nokia.Maps
             /* Formulating latitude and longitude needs conversion to radiants */
             double lat1Rad = SupportClass.DegreesToRadians(coord.Latitude);
             double lon1Rad = SupportClass.DegreesToRadians(coord.Longitude);
-            double dist1 = Math.Sin(distance);
-            double dist2 = Math.Cos(distance);
+            double sinDist = Math.Sin(distance);
+            double cosDist = Math.Cos(distance);
             double lat1Cos = Math.Cos(lat1Rad);
             double lat1Sin = Math.Sin(lat1Rad);
-            double lat1SinxDist2 = lat1Sin * dist2;
-            double lat1CosxDist1 = lat1Cos * dist1;
-            double lat1SinxDist1 = lat1Sin * dist1;
+            double lat1SinxCosDist = lat1Sin * cosDist;
+            double lat1CosxSinDist = lat1Cos * sinDist;
+            double lat1SinxSinDist = lat1Sin * sinDist;
             // These products do not depend on teta, so they are computed once outside the loop.
-            double lat1CosxDist2 = lat1Cos * dist2;
+            double lat1CosxCosDist = lat1Cos * cosDist;
 
             /* Calculate points on the circle */
             for (int i = 0; i < steps; i++)
@@ -317,17 +317,17 @@ namespace Nokia.Maps
                 double teta = 2 * Math.PI * i / steps;
                 // Because of the minus sign, teta = 0 lands due south of the center at latitude
                 // lat1 - distance, with the longitude unchanged.
-                double lat2Rad = lat1SinxDist2 - lat1CosxDist1 * Math.Cos(teta);
-                double t11 = -Math.Sin(teta) * dist1;
-                double t12 = lat1CosxDist2 + lat1SinxDist1 * Math.Cos(teta);
+                double sinLat2 = lat1SinxCosDist - lat1CosxSinDist * Math.Cos(teta);
+                double t11 = -Math.Sin(teta) * sinDist;
+                double t12 = lat1CosxCosDist + lat1SinxSinDist * Math.Cos(teta);
                 double t21 = Atan2(t11, t12);
-                // t11, t12 and lat2Rad form a unit vector, so t22 is the cosine of the new
-                // latitude and BOG is that latitude.
-                double t22 = Math.Sqrt(t11 * t11 + t12 * t12);
-                double BOG = Atan2(lat2Rad, t22);
+                // t11, t12 and sinLat2 form a unit vector, so cosLat2 is the cosine of the new
+                // latitude and lat2Rad is that latitude.
+                double cosLat2 = Math.Sqrt(t11 * t11 + t12 * t12);
+                double lat2Rad = Atan2(sinLat2, cosLat2);
                 double lon2Rad = lon1Rad - t21;
 
-                double lat2 = SupportClass.RadiansToDegrees(BOG);
+                double lat2 = SupportClass.RadiansToDegrees(lat2Rad);
                 double lon2 = SupportClass.RadiansToDegrees(lon2Rad);
 
                 /* The calculations won't give the correct results outside the range 90.0 to -90.0 or -180 to 180.0 wrapping around as seen below */
