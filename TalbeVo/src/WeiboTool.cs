@@ -415,8 +415,7 @@ namespace TalbeVo
 			{
 				if (string.IsNullOrEmpty(_userAgent))
 				{
-					string str1 = DeviceStatus.DeviceName;
-					_userAgent = String.Format("Mozilla/4.0 (compatible; MSIE 7.0; Windows Phone OS 7.0; Trident/3.1; IEMobile/7.0; Microsoft; {0})", str1);
+					_userAgent = String.Format("Mozilla/4.0 (compatible; MSIE 7.0; Windows Phone OS 7.0; Trident/3.1; IEMobile/7.0; Microsoft; {0})", DeviceStatus.DeviceName);
 				}
 				return _userAgent;
 			}

@@ -281,13 +281,9 @@ namespace Utils
                         return null;
 
                     IsolatedStorageFileStream isfs = isf.OpenFile(filePath, FileMode.Open);
-                    XmlSerializer mySerializer;
-                    object obj;
                     try
                     {
-                        mySerializer = new XmlSerializer(type);
-                        obj = mySerializer.Deserialize(isfs);                        
-                        return obj;
+                        return new XmlSerializer(type).Deserialize(isfs);
                     }
                     finally
                     {

@@ -50,8 +50,7 @@ namespace Nokia.Maps.Services
             }
 
             // Only creates the request; nothing is sent here.
-            var request = WebRequest.Create(requestURL.ToString());
-            return request;
+            return WebRequest.Create(requestURL.ToString());
         }
 
         private void VerifyWaypoints()

@@ -46,8 +46,7 @@ namespace TalbeVo.Model.JObjectDefine
             /// </summary>
             public string DisplayName { get 
             {
-                string str = ChineseWordHelper.GetString(Name, 14);
-                return str;
+                return ChineseWordHelper.GetString(Name, 14);
             } }
             /// <summary>
             /// Mode, MemberCount and CreatedAt have no [Column], so they come from JSON only and
