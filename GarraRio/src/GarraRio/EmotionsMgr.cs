@@ -156,7 +156,7 @@ namespace GarraRio
                 {
                     // Any database error is reported as null, the same as an unknown phrase, so
                     // callers only see a failed load.
-                    return db.Emotions.FirstOrDefault(p => p.Phrase.Equals(emotion)) as Emotion;
+                    return db.Emotions.FirstOrDefault(p => p.Phrase.Equals(emotion));
                 }
             }
             catch (Exception)

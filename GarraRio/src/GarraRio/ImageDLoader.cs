@@ -780,7 +780,7 @@ namespace GarraRio
             {
                 task.loadCompleted(task.id, task.LocalPath, resImage, sm);
             }
-            Image bindedImg = task.bindedImage as Image;
+            Image bindedImg = task.bindedImage;
             if (bindedImg != null)
             {
                 // An ExtendedImage (GIF) is not a BitmapImage, so the bound control's Source

@@ -161,7 +161,7 @@ namespace Nokia.Maps.Services
                                 // ArgumentOutOfRangeException, and non-hex digits throw
                                 // FormatException.
                                 Color lineColor = new Color();
-                                lineColor.A = (byte)255;
+                                lineColor.A = 255;
                                 lineColor.R = Byte.Parse(m.transitStations[0].line.lineForeground.Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
                                 lineColor.G = Byte.Parse(m.transitStations[0].line.lineForeground.Substring(3, 2), System.Globalization.NumberStyles.HexNumber);
                                 lineColor.B = Byte.Parse(m.transitStations[0].line.lineForeground.Substring(5, 2), System.Globalization.NumberStyles.HexNumber);
@@ -199,7 +199,7 @@ namespace Nokia.Maps.Services
                             tcm.FromStation.LineName = m.transitStations[0].line.lineName;
                             tcm.FromStation.LineStyle = m.transitStations[0].line.lineStyle;
                             Color lineColor1 = new Color();
-                            lineColor1.A = (byte)255;
+                            lineColor1.A = 255;
                             lineColor1.R = Byte.Parse(m.transitStations[0].line.lineForeground.Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
                             lineColor1.G = Byte.Parse(m.transitStations[0].line.lineForeground.Substring(3, 2), System.Globalization.NumberStyles.HexNumber);
                             lineColor1.B = Byte.Parse(m.transitStations[0].line.lineForeground.Substring(5, 2), System.Globalization.NumberStyles.HexNumber);
@@ -210,7 +210,7 @@ namespace Nokia.Maps.Services
                             tcm.ToStation.LineName = m.transitStations[1].line.lineName;
                             tcm.ToStation.LineStyle = m.transitStations[1].line.lineStyle;
                             Color lineColor2 = new Color();
-                            lineColor2.A = (byte)255;
+                            lineColor2.A = 255;
                             lineColor2.R = Byte.Parse(m.transitStations[1].line.lineForeground.Substring(1, 2), System.Globalization.NumberStyles.HexNumber);
                             lineColor2.G = Byte.Parse(m.transitStations[1].line.lineForeground.Substring(3, 2), System.Globalization.NumberStyles.HexNumber);
                             lineColor2.B = Byte.Parse(m.transitStations[1].line.lineForeground.Substring(5, 2), System.Globalization.NumberStyles.HexNumber);
