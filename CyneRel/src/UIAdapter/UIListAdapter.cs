@@ -223,9 +223,9 @@ namespace CyneRel.UIAdapter
                     id = user.Id,
                     url = user.ProfileImageUrl,
                     type = ImageDefine.DImageType.Profile,
-                    loadCompleted = (string a, string b, object c, Stream s) =>
+                    loadCompleted = (string id, string url, object image, Stream stream) =>
                     {
-                        user.SetProfileImageSource(c as BitmapImage);
+                        user.SetProfileImageSource(image as BitmapImage);
                     }
                 };
                 ImageDLoader.InserToPool(task);

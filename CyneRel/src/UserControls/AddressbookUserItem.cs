@@ -206,7 +206,7 @@ namespace CyneRel.UserControls
                 id = Data.User.Id,
                 url = Data.User.ProfileImageUrl,
                 type = ImageDefine.DImageType.Profile,
-                loadCompleted = (string a, string b, object c, Stream s) =>
+                loadCompleted = (string id, string url, object image, Stream stream) =>
                 {
                     // Images that finish while the list is scrolling are not applied.
                     if (!IsScrolling)
@@ -214,9 +214,9 @@ namespace CyneRel.UserControls
                         // The control may have been rebound to another contact during the
                         // download; the image is applied only if its id still matches the current
                         // user.
-                        if (c != null && !string.IsNullOrEmpty(a) && Data.User != null && a.Equals(Data.User.Id))
+                        if (image != null && !string.IsNullOrEmpty(id) && Data.User != null && id.Equals(Data.User.Id))
                         {
-                            var bImg = c as BitmapImage;
+                            var bImg = image as BitmapImage;
                             this.Data.User.SetProfileImageSource(bImg);
                             SetProfileImage(bImg);
                         }

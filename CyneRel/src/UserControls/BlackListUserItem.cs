@@ -245,11 +245,11 @@ namespace CyneRel.UserControls
             {
                 url = Data.User.ProfileImageUrl,
                 type = ImageDefine.DImageType.Profile,
-                loadCompleted = (string a, string b, object c, Stream s) => 
+                loadCompleted = (string id, string url, object image, Stream stream) => 
                 {
-                    if (c != null)
+                    if (image != null)
                     {
-                        var bImg = c as BitmapImage;
+                        var bImg = image as BitmapImage;
                         user.SetProfileImageSource(bImg);
                         if (this.Data != null && this.Data.User == user)
                             SetProfileImage(bImg);

@@ -114,13 +114,13 @@ namespace CyneRel.UserControls
             {
                 url = Data.ProfileImageUrl,
                 type = ImageDefine.DImageType.Profile,
-                loadCompleted = (string a, string b, object c, Stream s) => 
+                loadCompleted = (string id, string url, object image, Stream stream) => 
                 {
-                    if (c != null)
+                    if (image != null)
                     {
                         // Stored on the user object, so later entries bound to the same user can
                         // take ImageSource from it.
-                        user.SetProfileImageSource(c as BitmapImage);
+                        user.SetProfileImageSource(image as BitmapImage);
                         if (Data == user)
                         {
                             ProfileImage.Source = user.ImageSource;

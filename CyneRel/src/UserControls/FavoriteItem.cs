@@ -1007,14 +1007,14 @@ namespace CyneRel.UserControls
                     id = Data.Id,
                     url = Data.Statues.ThumbnailPic,
                     type = ImageDefine.DImageType.Statues,
-                    loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                    loadCompleted = new ImageDLoader.Imageloaded((id, url, loadedImage, stream) =>
                     {
                         // The control may have been rebound to another item, or be scrolling, when
                         // the download finishes. The result is dropped unless the id still matches
                         // the current item.
-                        if (!IsScrolling && !string.IsNullOrEmpty(a) && a.Equals(Data.Id) && c != null)
+                        if (!IsScrolling && !string.IsNullOrEmpty(id) && id.Equals(Data.Id) && loadedImage != null)
                         {
-                            var image = c as BitmapImage;
+                            var image = loadedImage as BitmapImage;
 
                             SetWeiboImageSource(image);
 
@@ -1032,15 +1032,15 @@ namespace CyneRel.UserControls
                     id = Data.Statues.RetweetedStatus.Id,
                     url = Data.Statues.RetweetedStatus.ThumbnailPic,
                     type = ImageDefine.DImageType.Statues,
-                    loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                    loadCompleted = new ImageDLoader.Imageloaded((id, url, loadedImage, stream) =>
                     {
                         // Unlike the branch above, this result is applied even while scrolling. It
                         // still requires the repost id to match.
-                        if (c != null && Data.Statues.RetweetedStatus != null && !string.IsNullOrEmpty(a)
-                            && a.Equals(Data.Statues.RetweetedStatus.Id)
+                        if (loadedImage != null && Data.Statues.RetweetedStatus != null && !string.IsNullOrEmpty(id)
+                            && id.Equals(Data.Statues.RetweetedStatus.Id)
                             )
                         {
-                            var image = c as BitmapImage;
+                            var image = loadedImage as BitmapImage;
 
                             SetWeiboImageSource(image);
 
@@ -1149,13 +1149,13 @@ namespace CyneRel.UserControls
                 id = Data.Statues.User.Id,
                 url = Data.Statues.User.ProfileImageUrl,
                 type = ImageDefine.DImageType.Profile,
-                loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                loadCompleted = new ImageDLoader.Imageloaded((id, url, loadedImage, stream) =>
                 {
                     // Same guard as for the thumbnail: the result is ignored while scrolling or
                     // after the control has been rebound to another user's post.
-                    if (!IsScrolling && c != null && !string.IsNullOrEmpty(a) && a.Equals(Data.Statues.User.Id))
+                    if (!IsScrolling && loadedImage != null && !string.IsNullOrEmpty(id) && id.Equals(Data.Statues.User.Id))
                     {
-                        var image = c as BitmapImage;
+                        var image = loadedImage as BitmapImage;
                         Data.Statues.User.SetProfileImageSource(image);
                         SetProfileImage(image);
                     }

@@ -1006,17 +1006,17 @@ namespace CyneRel.UserControls
                     id = Data.Id,
                     url = Data.ThumbnailPic, 
                     type = DImageType.ORIGINAL,
-                    loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                    loadCompleted = new ImageDLoader.Imageloaded((id, url, image, stream) =>
                     {
                         // The control may have been rebound to another status while the download
                         // was pending, so the result is used only if its id still matches the
                         // current status. A result that arrives during scrolling is dropped
                         // without being cached, and will be requested again.
-                        if (!this.IsScrolling && !string.IsNullOrEmpty(a) && a.Equals(Data.Id))
+                        if (!this.IsScrolling && !string.IsNullOrEmpty(id) && id.Equals(Data.Id))
                         {
-                            if (c != null)
+                            if (image != null)
                             {
-                                var bimg = c as BitmapImage;
+                                var bimg = image as BitmapImage;
                                 SetWeiboImageSource(bimg);
                                 // Keeping the bitmap on the status lets a later binding of the
                                 // same status show it without downloading again.
@@ -1034,13 +1034,13 @@ namespace CyneRel.UserControls
                     id = Data.RetweetedStatus.Id, 
                     url = Data.RetweetedStatus.ThumbnailPic, 
                     type = DImageType.ORIGINAL,
-                    loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                    loadCompleted = new ImageDLoader.Imageloaded((id, url, image, stream) =>
                     {
                         // This callback has no scrolling check, so it applies the picture whenever
                         // the repost id still matches.
-                        if (c != null && Data.RetweetedStatus != null && !string.IsNullOrEmpty(a) && a.Equals(Data.RetweetedStatus.Id))
+                        if (image != null && Data.RetweetedStatus != null && !string.IsNullOrEmpty(id) && id.Equals(Data.RetweetedStatus.Id))
                         {
-                            var bimg = c as BitmapImage;
+                            var bimg = image as BitmapImage;
                             SetWeiboImageSource(bimg);
                             Data.RetweetedStatus.SetImageSource(bimg); // save the source in image status object
                         }
@@ -1160,15 +1160,15 @@ namespace CyneRel.UserControls
                              id = Data.User.Id,
                              url = Data.User.ProfileImageUrl,
                              type = DImageType.HEAD,
-                             loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                             loadCompleted = new ImageDLoader.Imageloaded((id, url, image, stream) =>
                         {
                             if (!this.IsScrolling)
                             {
                                 // The avatar is cached on the user object, so other items showing
                                 // the same user can reuse it.
-                                if (c != null && !string.IsNullOrEmpty(a) && Data.User != null && a.Equals(Data.User.Id))
+                                if (image != null && !string.IsNullOrEmpty(id) && Data.User != null && id.Equals(Data.User.Id))
                                 {
-                                    var bimg = c as BitmapImage;
+                                    var bimg = image as BitmapImage;
                                     Data.User.SetProfileImageSource(bimg);
                                     SetProfileImage(bimg);
                                 }

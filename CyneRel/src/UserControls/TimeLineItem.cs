@@ -1192,14 +1192,14 @@ namespace CyneRel.UserControls
                     id = Data.Id,
                     url = Data.ThumbnailPic,
                     type = ImageDefine.DImageType.HeaderImage,
-                    loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                    loadCompleted = new ImageDLoader.Imageloaded((id, url, loadedImage, stream) =>
                 {
                     // The id check drops a result that arrives after the card has been rebound to
                     // another status. A result that arrives while scrolling is not shown or
                     // cached, so the image counts as not loaded and can be requested again.
-                    if (!IsScrolling && !string.IsNullOrEmpty(a) && a.Equals(Data.Id) && c != null)
+                    if (!IsScrolling && !string.IsNullOrEmpty(id) && id.Equals(Data.Id) && loadedImage != null)
                     {
-                        var image = c as BitmapImage;
+                        var image = loadedImage as BitmapImage;
                         SetWeiboImageSource(image);
                         Data.SetImageSource(image);
                     }
@@ -1214,13 +1214,13 @@ namespace CyneRel.UserControls
                     id = Data.RetweetedStatus.Id,
                     url = Data.RetweetedStatus.ThumbnailPic,
                     type = ImageDefine.DImageType.HeaderImage,
-                    loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                    loadCompleted = new ImageDLoader.Imageloaded((id, url, loadedImage, stream) =>
                 {
                     // Checks the quoted status's id so a late download is not shown on a card
                     // rebound to a different post.
-                    if (c != null && null != Data.RetweetedStatus && !string.IsNullOrEmpty(a) && a.Equals(Data.RetweetedStatus.Id))
+                    if (loadedImage != null && null != Data.RetweetedStatus && !string.IsNullOrEmpty(id) && id.Equals(Data.RetweetedStatus.Id))
                     {
-                        var image = c as BitmapImage;
+                        var image = loadedImage as BitmapImage;
                         SetWeiboImageSource(image);
                         Data.RetweetedStatus.SetImageSource(image);
                     }
@@ -1425,13 +1425,13 @@ namespace CyneRel.UserControls
                 id = Data.User.Id,
                 url = Data.User.ProfileImageUrl,
                 type = ImageDefine.DImageType.ProfileImage,
-                loadCompleted = new ImageDLoader.Imageloaded((a, b, c, s) =>
+                loadCompleted = new ImageDLoader.Imageloaded((id, url, image, stream) =>
                 {
                     // Caches the bitmap on the user before showing it. The id check keeps a late
                     // download from painting another author's avatar on a rebound card.
-                    if (!IsScrolling && c != null && !string.IsNullOrEmpty(a) && Data.User != null && a.Equals(Data.User.Id))
+                    if (!IsScrolling && image != null && !string.IsNullOrEmpty(id) && Data.User != null && id.Equals(Data.User.Id))
                     {
-                        Data.User.SetProfileImageSource(c as BitmapImage);
+                        Data.User.SetProfileImageSource(image as BitmapImage);
                         SetProfileImage(Data.User.ImageSource);
                     }
                 }),
