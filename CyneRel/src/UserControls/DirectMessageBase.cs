@@ -451,11 +451,11 @@ namespace CyneRel.UserControls
                     { 
                         url = Data.AttachPicUrl,
                         type = ImageDefine.DImageType.SMALL,
-                        loadCompleted = (string srcUrl, string dest, object data, Stream s) =>
+                        loadCompleted = (string id, string taskUrl, object image, Stream stream) =>
                         {
-                            if (data != null)
+                            if (image != null)
                             {
-                                msg.SetImageSource(data as BitmapImage);
+                                msg.SetImageSource(image as BitmapImage);
                             }
                         }
                     });

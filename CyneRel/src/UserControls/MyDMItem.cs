@@ -66,14 +66,14 @@ namespace CyneRel.UserControls
                 {
                     url = UserAccount.CurrentUser.User.ProfileImageUrl,
                     type = ImageDefine.DImageType.Profile,
-                    loadCompleted = (url, path, st, s) =>
+                    loadCompleted = (id, url, image, stream) =>
                     {
                         // A failed download leaves the current source in place. A success is
                         // stored on the user so that later items find IsImageLoaded set and skip
                         // the download.
-                        if (st != null)
+                        if (image != null)
                         {
-                            UserAccount.CurrentUser.User.SetProfileImageSource(st as BitmapImage);
+                            UserAccount.CurrentUser.User.SetProfileImageSource(image as BitmapImage);
                             ProfileImage.Source = UserAccount.CurrentUser.User.ImageSource;
                         }
                     }

@@ -424,12 +424,12 @@ namespace CyneRel.UserControls
                 {
                     url = UserAccount.CurrentUser.User.ProfileImageUrl,
                     type = ImageDefine.DImageType.smallpic,
-                    loadCompleted = delegate(string u, string p, object o, System.IO.Stream s)
+                    loadCompleted = delegate(string id, string url, object image, System.IO.Stream stream)
                     {
-                        if (o != null)
+                        if (image != null)
                         {
-                            UserAccount.CurrentUser.User.SetProfileImageSource(o as BitmapImage);
-                            base.ProfileImage.Source = (o as BitmapSource);
+                            UserAccount.CurrentUser.User.SetProfileImageSource(image as BitmapImage);
+                            base.ProfileImage.Source = (image as BitmapSource);
                         }
                     }
                 };

@@ -379,14 +379,14 @@ namespace CyneRel.UserControls
                 id = Data.Id,
                 url = Data.ProfileImageUrl,
                 type = ImageDefine.DImageType.head,
-                loadCompleted = new ImageDLoader.Imageloaded((id, ul, o, s) =>
+                loadCompleted = new ImageDLoader.Imageloaded((id, url, image, stream) =>
                 {
                     // The id check drops results for a user this row no longer shows. Results
                     // arriving while scrolling are dropped too and nothing is cached, so a later
                     // call downloads again.
-                    if (!IsScrolling && o != null && !string.IsNullOrEmpty(id) && id.Equals(Data.Id))
+                    if (!IsScrolling && image != null && !string.IsNullOrEmpty(id) && id.Equals(Data.Id))
                     {
-                        Data.SetProfileImageSource(o as System.Windows.Media.Imaging.BitmapImage);
+                        Data.SetProfileImageSource(image as System.Windows.Media.Imaging.BitmapImage);
                         ProfileImage.Source = Data.ImageSource;
                         ProfileImgStoryboard.Begin();
                     }

@@ -337,13 +337,13 @@ namespace CyneRel.UserControls
                 id = Data.User.Id,
                 url = Data.User.ProfileImageUrl,
                 type = ImageDefine.DImageType.head,
-                loadCompleted = new ImageDLoader.Imageloaded((id, ul, o, s) =>
+                loadCompleted = new ImageDLoader.Imageloaded((id, url, image, stream) =>
                 {
                     // The id check drops an avatar that arrives after the row was rebound to a
                     // different sender. Results arriving while scrolling are not cached either.
-                    if (!IsScrolling && o != null && !string.IsNullOrEmpty(id) && Data != null && Data.User != null && id.Equals(Data.User.Id))
+                    if (!IsScrolling && image != null && !string.IsNullOrEmpty(id) && Data != null && Data.User != null && id.Equals(Data.User.Id))
                     {
-                        var img = o as BitmapImage;
+                        var img = image as BitmapImage;
                         Data.User.SetProfileImageSource(img);
                         SetProfileImage(img);
                     }

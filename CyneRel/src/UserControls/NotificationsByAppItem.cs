@@ -469,14 +469,14 @@ namespace CyneRel.UserControls
                 id = Data.User.Id,
                 url = Data.User.ProfileImageUrl,
                 type = DImageType.Profile,
-                loadCompleted = new GarraRio.ImageDLoader.Imageloaded((i, u, o, s) =>
+                loadCompleted = new GarraRio.ImageDLoader.Imageloaded((id, url, image, stream) =>
                 {
                     // The item may be rebound to another user before the download ends. A result
                     // for a different id, a null image, or one arriving while scrolling is dropped
                     // without being stored on the user.
-                    if (!IsScrolling&&o != null && !string.IsNullOrEmpty(i) && Data.User != null && i.Equals(Data.User.Id))
+                    if (!IsScrolling&&image != null && !string.IsNullOrEmpty(id) && Data.User != null && id.Equals(Data.User.Id))
                     {
-                        BitmapImage img = o as BitmapImage;
+                        BitmapImage img = image as BitmapImage;
                         Data.User.SetProfileImageSource(img);
                         SetProfileImage(img);
                     }

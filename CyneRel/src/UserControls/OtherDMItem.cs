@@ -67,13 +67,13 @@ namespace CyneRel.UserControls
                 {
                     url = Vm.SelectUser.ProfileImageUrl,
                     type = ImageDefine.DImageType.Profile,
-                    loadCompleted = (url, path, st, s) =>
+                    loadCompleted = (id, url, image, stream) =>
                     {
                         // SelectUser is checked again because it may have become null while the
                         // download ran.
-                        if (st != null && Vm.SelectUser != null)
+                        if (image != null && Vm.SelectUser != null)
                         {
-                            Vm.SelectUser.SetProfileImageSource(st as BitmapImage);
+                            Vm.SelectUser.SetProfileImageSource(image as BitmapImage);
                         }
                     }
                 });

@@ -326,11 +326,11 @@ namespace CyneRel.UserControls
               {
                   url = Data.User.Portrait,
                   type = ImageDefine.DImageType.Thumb,
-                  loadCompleted = (url, path, obj, stream) =>
+                  loadCompleted = (id, url, image, stream) =>
                   {
-                      if (obj != null)
+                      if (image != null)
                       {
-                          var img = obj as System.Windows.Media.Imaging.BitmapImage;
+                          var img = image as System.Windows.Media.Imaging.BitmapImage;
                           if (item == Data) SetProfileImage(img);
                           item.SetProfileImageSource(img);
                       };

@@ -132,11 +132,11 @@ namespace CyneRel.UserControls
             {
                 url = this.Data.ProfileImage,
                 type = ImageDefine.DImageType.smallpic,
-                loadCompleted = delegate(string url, string path, object imageSource, Stream stream)
+                loadCompleted = delegate(string id, string url, object image, Stream stream)
                 {
-                    if (imageSource != null)
+                    if (image != null)
                     {
-                        BitmapImage bmpImage = imageSource as BitmapImage;
+                        BitmapImage bmpImage = image as BitmapImage;
                         suggestion.SetProfileImageSource(bmpImage);
                         if (this.Data == suggestion)
                         {
