@@ -82,20 +82,20 @@ namespace CyneRel.Service
                 if (task.type==DAttachType.IMAGE)
                 {
                     var imgTask = new GarraRio.ImageDLoader.ImageTask() { type = ImageDefine.DImageType.ThumbNail, fileName = task.Fid, Dir = task.Dir };
-                    imgTask.DloadProgressNotify = (url, name, receivedSize, totalSize) =>
+                    imgTask.DloadProgressNotify = (id, url, receivedSize, totalSize) =>
                     {
                         if (task.DloadProgress != null)
                         {
                             task.DloadProgress(task.Fid, receivedSize, totalSize);
                         }
                     };
-                    imgTask.loadCompleted = (url, fileName, image, stream) =>
+                    imgTask.loadCompleted = (id, path, image, stream) =>
                     {
                         if (task.loadCompleted != null)
                         {
                             // The cached case reports task.Fid as the id, not the file name the
                             // image loader passes back.
-                            task.loadCompleted(task.Fid, image, fileName);
+                            task.loadCompleted(task.Fid, image, path);
                         }
                     };
                    
@@ -135,18 +135,18 @@ namespace CyneRel.Service
                                 if (task.type == DAttachType.IMAGE)
                                 {
                                     var imgTask = new GarraRio.ImageDLoader.ImageTask() { type = ImageDefine.DImageType.ThumbNail, url = task.url, fileName = task.Fid, Dir = task.Dir };
-                                    imgTask.DloadProgressNotify = (url, name, receivedSize, totalSize) =>
+                                    imgTask.DloadProgressNotify = (id, url, receivedSize, totalSize) =>
                                     {
                                         if (task.DloadProgress != null)
                                         {
-                                            task.DloadProgress(name, receivedSize, totalSize);
+                                            task.DloadProgress(url, receivedSize, totalSize);
                                         }
                                     };
-                                    imgTask.loadCompleted = (url, fileName, image, stream) =>
+                                    imgTask.loadCompleted = (id, path, image, stream) =>
                                     {
                                         if (task.loadCompleted != null)
                                         {
-                                            task.loadCompleted(task.Fid, image, fileName);
+                                            task.loadCompleted(task.Fid, image, path);
                                         }
                                     };
                                     ImageDLoader.InserToPool(imgTask);
