@@ -79,51 +79,51 @@ namespace CyneRel
         typeof(SearchTextblock),
         new PropertyMetadata(null, (obj, e) =>
         {
-            var dd = obj as SearchTextblock;
-            if (dd != null)
+            var control = obj as SearchTextblock;
+            if (control != null)
             {
                 // SearchText and TextBlockStyle are read only here, so they must be set before
                 // Status. Changing them later keeps the old rendering.
-                var ss = e.NewValue == null ? string.Empty : e.NewValue.ToString();
+                var status = e.NewValue == null ? string.Empty : e.NewValue.ToString();
                 var prevIndex = 0;
                 var index = 0;
-                var fif = new TextBlock();
-                fif.TextTrimming = TextTrimming.WordEllipsis;
-                fif.Style = dd.TextBlockStyle;
-                fif.TextWrapping = TextWrapping.Wrap;
+                var textBlock = new TextBlock();
+                textBlock.TextTrimming = TextTrimming.WordEllipsis;
+                textBlock.Style = control.TextBlockStyle;
+                textBlock.TextWrapping = TextWrapping.Wrap;
                 // An empty search string would match at prevIndex again and again without
                 // advancing. So an empty search skips the loop and the whole text becomes one
                 // plain run.
-                if (!string.IsNullOrEmpty(dd.SearchText))
+                if (!string.IsNullOrEmpty(control.SearchText))
                 {
-                    while ((index = ss.IndexOf(dd.SearchText, prevIndex, StringComparison.InvariantCultureIgnoreCase)) >= 0)
+                    while ((index = status.IndexOf(control.SearchText, prevIndex, StringComparison.InvariantCultureIgnoreCase)) >= 0)
                     {
 
 
                         if (index > prevIndex)
                         {
-                            fif.Inlines.Add(new Run { Text = ss.Substring(prevIndex, index - prevIndex) });
+                            textBlock.Inlines.Add(new Run { Text = status.Substring(prevIndex, index - prevIndex) });
                         }
-                        var rd = new Run();
-                        // The coloured run takes its text from ss, so it keeps the status's own
+                        var matchRun = new Run();
+                        // The coloured run takes its text from status, so it keeps the status's own
                         // casing, not the search string's.
-                        rd.Text = ss.Substring(index, dd.SearchText.Length);
-                        rd.Foreground = dd.SearchTextColor;
-                        fif.Inlines.Add(rd);
+                        matchRun.Text = status.Substring(index, control.SearchText.Length);
+                        matchRun.Foreground = control.SearchTextColor;
+                        textBlock.Inlines.Add(matchRun);
 
                         // The next search starts after the match, so matches never overlap. For
                         // "Anna and ann" with "ann" this gives a coloured "Ann", a plain "a and "
                         // and a coloured "ann".
-                        prevIndex = index + dd.SearchText.Length;
-                        if (prevIndex > ss.Length)
+                        prevIndex = index + control.SearchText.Length;
+                        if (prevIndex > status.Length)
                             break;
                     }
                 }
-                if (ss.Length > prevIndex)
+                if (status.Length > prevIndex)
                 {
-                    fif.Inlines.Add(new Run { Text = ss.Substring(prevIndex, ss.Length - prevIndex) });
+                    textBlock.Inlines.Add(new Run { Text = status.Substring(prevIndex, status.Length - prevIndex) });
                 }
-                dd.Content = fif;
+                control.Content = textBlock;
             }
         }));
         private static PropertyChangedCallback vw;
