@@ -339,19 +339,19 @@ namespace CyneRel.UserControls
         /// Runs when LoadMoreCommand changes. It only updates a button that already exists; a
         /// button made later still works because button_Tap reads LoadMoreCommand at tap time.
         /// </summary>
-        static PropertyChangedCallback re = new PropertyChangedCallback((DependencyObject p, DependencyPropertyChangedEventArgs e) =>
+        static PropertyChangedCallback OnLoadMoreCommandChanged = new PropertyChangedCallback((DependencyObject p, DependencyPropertyChangedEventArgs e) =>
             {
-                var person = (RepostTimeLine)p;
-                if (e.NewValue != null && person.btnLoadMore != null)
+                var timeline = (RepostTimeLine)p;
+                if (e.NewValue != null && timeline.btnLoadMore != null)
                 {
-                    person.btnLoadMore.Tap -= person.button_Tap;
-                    person.btnLoadMore.SetCommand(e.NewValue as ICommand);
-                    person.btnLoadMore.Content = Languages.TalnenexLanguages.More;
+                    timeline.btnLoadMore.Tap -= timeline.button_Tap;
+                    timeline.btnLoadMore.SetCommand(e.NewValue as ICommand);
+                    timeline.btnLoadMore.Content = Languages.TalnenexLanguages.More;
                 }
             });
 
         public static readonly DependencyProperty LoadMoreContentProperty = DependencyProperty.Register("LoadMoreContent", typeof(string), typeof(RepostTimeLine), new PropertyMetadata(Languages.TalnenexLanguages.More));
-        public static readonly DependencyProperty LoadMoreCommandProperty = DependencyProperty.Register("LoadMoreCommand", typeof(ICommand), typeof(RepostTimeLine), new PropertyMetadata(null, re));
+        public static readonly DependencyProperty LoadMoreCommandProperty = DependencyProperty.Register("LoadMoreCommand", typeof(ICommand), typeof(RepostTimeLine), new PropertyMetadata(null, OnLoadMoreCommandChanged));
 
         #endregion
 
