@@ -160,12 +160,12 @@ namespace CyneRel.UIAdapter
       try
       {
         int newNums = 0;
-        string text = "";
+        string json = "";
         using (StreamReader streamReader = new StreamReader(response._stream))
         {
-          text = streamReader.ReadToEnd();
+          json = streamReader.ReadToEnd();
         }
-        JObject jObject = JsonConvert.DeserializeObject<JObject>(text);
+        JObject jObject = JsonConvert.DeserializeObject<JObject>(json);
         List<CyneRel.DataBase.MessageItem> resItems = JsonConvert.DeserializeObject<List<CyneRel.DataBase.MessageItem>>(jObject["direct_messages"].ToString());
         if (resItems == null)
         {
@@ -243,17 +243,17 @@ namespace CyneRel.UIAdapter
           // item's time. It falls back to 1970-01-01 when nothing was returned and to UtcNow when
           // the list is empty. Local uploads in that window that are not yet shown are added as
           // pending items.
-          System.DateTime dateTime = new System.DateTime(1970, 1, 1);
+          System.DateTime windowStart = new System.DateTime(1970, 1, 1);
           if (resItems.Count > 0 && this.m_ifHasMore)
           {
-            dateTime = WeiboTool.ConvertStringToDateTime(resItems[resItems.Count - 1].Time);
+            windowStart = WeiboTool.ConvertStringToDateTime(resItems[resItems.Count - 1].Time);
           }
-          System.DateTime dateTime2 = System.DateTime.UtcNow;
+          System.DateTime windowEnd = System.DateTime.UtcNow;
           if (this.m_SourceList.Count > 0)
           {
-            dateTime2 = WeiboTool.ConvertStringToDateTime(this.m_SourceList[0].Time);
+            windowEnd = WeiboTool.ConvertStringToDateTime(this.m_SourceList[0].Time);
           }
-          List<MsgDBItem> attachItems = CyneRel.Service.AttachmentsMgr.GetAttachItems(dateTime, dateTime2, this.m_UserId);
+          List<MsgDBItem> attachItems = CyneRel.Service.AttachmentsMgr.GetAttachItems(windowStart, windowEnd, this.m_UserId);
           if (attachItems != null)
           {
             for (int j = 0; j < attachItems.Count; j++)
@@ -320,16 +320,16 @@ namespace CyneRel.UIAdapter
               CyneRel.DataBase.MessageItem item = resItems[k];
               if (this.m_SourceList.Count > 0)
               {
-                System.DateTime dateTime3 = WeiboTool.ConvertStringToDateTime(item.Time);
-                System.DateTime dateTime4 = WeiboTool.ConvertStringToDateTime(this.m_SourceList[this.m_SourceList.Count - 1].Time);
+                System.DateTime itemTime = WeiboTool.ConvertStringToDateTime(item.Time);
+                System.DateTime lastTime = WeiboTool.ConvertStringToDateTime(this.m_SourceList[this.m_SourceList.Count - 1].Time);
                 // Appended items must never sort above the current last item, so earlier
                 // timestamps are raised to one second after it. Example: last item 12:00:05,
                 // fetched item 12:00:03, stored as 12:00:06.
-                if (dateTime3 < dateTime4)
+                if (itemTime < lastTime)
                 {
-                  dateTime3 = dateTime4;
-                  dateTime3 = dateTime4.AddSeconds(1.0);
-                  item.Time = WeiboTool.ConverDateTimeToString(dateTime3);
+                  itemTime = lastTime;
+                  itemTime = lastTime.AddSeconds(1.0);
+                  item.Time = WeiboTool.ConverDateTimeToString(itemTime);
                 }
               }
               if (item != null)
@@ -477,15 +477,15 @@ namespace CyneRel.UIAdapter
       string result = "";
       if (this.m_SourceList != null && this.m_SourceList.Count > 0)
       {
-        int num = this.m_SourceList.Count - 1;
-        while (string.IsNullOrEmpty(result) && num >= 0)
+        int index = this.m_SourceList.Count - 1;
+        while (string.IsNullOrEmpty(result) && index >= 0)
         {
-          CyneRel.DataBase.MessageItem messageItem = this.m_SourceList[num];
+          CyneRel.DataBase.MessageItem messageItem = this.m_SourceList[index];
           if (messageItem.MsgToSend == null)
           {
             result = messageItem.Msgid;
           }
-          num--;
+          index--;
         }
       }
       return result;
@@ -636,10 +636,10 @@ namespace CyneRel.UIAdapter
             {
               // On success, the uploaded file is moved to the download location of the first
               // returned attachment, and the stored path follows it.
-              string text = AttachDLoader.MoveUploadingToDownloadPath(message.MsgToSend, msg.Attachments[0]);
+              string newPath = AttachDLoader.MoveUploadingToDownloadPath(message.MsgToSend, msg.Attachments[0]);
               if ("-1" != message.UpDBItemId)
               {
-                AttachmentsMgr.UpdateFilePath(message.UpDBItemId, text);
+                AttachmentsMgr.UpdateFilePath(message.UpDBItemId, newPath);
               }
             }
             Deployment.Current.Dispatcher.BeginInvoke(delegate
@@ -656,7 +656,7 @@ namespace CyneRel.UIAdapter
         }
         else
         {
-          object o;
+          object error;
           if (!string.IsNullOrEmpty(code))
           {
             NetDefine.ErrorRes errorRes = new NetDefine.ErrorRes
@@ -669,13 +669,13 @@ namespace CyneRel.UIAdapter
             {
               return;
             }
-            o = errorRes;
+            error = errorRes;
           }
           else
           {
-            o = res;
+            error = res;
           }
-          ErrorHandler.DisplayError(o, NetDefine.ServiceType.notification);
+          ErrorHandler.DisplayError(error, NetDefine.ServiceType.notification);
         }
       };
       this.SenderList.Add(sender);
@@ -762,26 +762,26 @@ namespace CyneRel.UIAdapter
     public static void DeleteUserCache(string userId)
     {
       // These formats must match KEY_SINCEID and KEY_MAXID.
-      string key = string.Format("MessageKeySinceId{0}_{1}", DataMgr.Instance.CurrentUserID, userId);
-      string key2 = string.Format("MessageKeyMaxId{0}_{1}", DataMgr.Instance.CurrentUserID, userId);
-      PersistData.RemoveKey(key);
-      PersistData.RemoveKey(key2);
+      string sinceIdKey = string.Format("MessageKeySinceId{0}_{1}", DataMgr.Instance.CurrentUserID, userId);
+      string maxIdKey = string.Format("MessageKeyMaxId{0}_{1}", DataMgr.Instance.CurrentUserID, userId);
+      PersistData.RemoveKey(sinceIdKey);
+      PersistData.RemoveKey(maxIdKey);
       MessageMgr.RmoveMessageByToUser(userId, true);
       List<MsgDBItem> userAllAttachItems = AttachmentsMgr.GetUserAllAttachItems(userId);
       if (userAllAttachItems != null && userAllAttachItems.Count > 0)
       {
-        using (IsolatedStorageFile userStoreForApplication = IsolatedStorageFile.GetUserStoreForApplication())
+        using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
         {
-					for (int num = userAllAttachItems.Count - 1; num >= 0; num--)
+					for (int i = userAllAttachItems.Count - 1; i >= 0; i--)
           {
-            string filePath = userAllAttachItems[num].FilePath;
-            if (userStoreForApplication.FileExists(filePath))
+            string filePath = userAllAttachItems[i].FilePath;
+            if (store.FileExists(filePath))
             {
-              userStoreForApplication.DeleteFile(filePath);
+              store.DeleteFile(filePath);
             }
-            if (userAllAttachItems[num] != null)
+            if (userAllAttachItems[i] != null)
             {
-              AttachmentsMgr.RemoveItem(userAllAttachItems[num]);
+              AttachmentsMgr.RemoveItem(userAllAttachItems[i]);
             }
           }
         }
