@@ -174,10 +174,10 @@ namespace CyneRel.Service
                         break;
                     case EUpStep.STATE_INIT:
                     case EUpStep.STATE_CHUNK:
-                        TimeSpan meg = DateTime.UtcNow - m_DBItem.Date;
+                        TimeSpan age = DateTime.UtcNow - m_DBItem.Date;
                         // A record older than 47 hours by its Date starts over with a new init
                         // instead of resuming.
-                        if (meg.TotalHours > 47)
+                        if (age.TotalHours > 47)
                         {
                             UpLoadInit();
                             break;
@@ -346,10 +346,10 @@ namespace CyneRel.Service
                         m_DBItem.UploadKey = rsp.Data.UploadKey;
 
                         // 计算send num
-                        int num = (int)m_FileStream.Length / MAX_PACKAGE;
-                        if (m_FileStream.Length % MAX_PACKAGE > 0) num++;
+                        int partCount = (int)m_FileStream.Length / MAX_PACKAGE;
+                        if (m_FileStream.Length % MAX_PACKAGE > 0) partCount++;
                         m_DBItem.SendedNum = 0;
-                        m_DBItem.TotalNum = num;
+                        m_DBItem.TotalNum = partCount;
                         AttachmentsMgr.m_AttachDB.SubmitChanges();
                     }
                     Utils.Logger.Info("UploadInit Sucess,file:" + m_DBItem.FilePath);
@@ -689,29 +689,29 @@ namespace CyneRel.Service
         /// <summary>
         /// 利用stream流cope需要k的stream
         /// </summary>
-        MemoryStream GetStream(int num)
+        MemoryStream GetStream(int partNumber)
         {
             MemoryStream streamNeed = new MemoryStream();
-            // Parts are numbered from 1. For the 716800-byte file, part 3 starts at 614400 and max
-            // becomes 716800 - 614400 = 102400.
-            long start = MAX_PACKAGE * (num - 1);
+            // Parts are numbered from 1. For the 716800-byte file, part 3 starts at 614400 and
+            // partLength becomes 716800 - 614400 = 102400.
+            long start = MAX_PACKAGE * (partNumber - 1);
             if (m_FileStream == null) return null;
             // A start equal to the length passes this check and gives an empty stream.
             if (m_FileStream.Length < start) return null;//开始位置大于流的长度
             m_FileStream.Position = start;
-            int max = 0;
+            int partLength = 0;
             if (m_FileStream.Position + MAX_PACKAGE > m_FileStream.Length)
             {
-                max = (int)(m_FileStream.Length - m_FileStream.Position);
+                partLength = (int)(m_FileStream.Length - m_FileStream.Position);
             }
             else
             {
-                max = MAX_PACKAGE;
+                partLength = MAX_PACKAGE;
             }
 
-            byte[] minBytes = new byte[max];
-            m_FileStream.Read(minBytes, 0, max);
-            streamNeed.Write(minBytes, 0, max);
+            byte[] partBytes = new byte[partLength];
+            m_FileStream.Read(partBytes, 0, partLength);
+            streamNeed.Write(partBytes, 0, partLength);
             return streamNeed;
         }
         void HandleApplicationExit(object sender, EventArgs e)
