@@ -165,35 +165,35 @@ namespace CyneRel.UserControls
             this.sbAnimation = new System.Windows.Media.Animation.Storyboard();
             this.sbAnimation.FillBehavior = System.Windows.Media.Animation.FillBehavior.HoldEnd;
             this.sbAnimation.RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever;
-            System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames obj0 = new System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames();
+            System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames img2Visibility = new System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames();
 
-            System.Windows.Media.Animation.Storyboard.SetTargetProperty(obj0, new PropertyPath("(UIElement.Visibility)"));
-            obj0.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
+            System.Windows.Media.Animation.Storyboard.SetTargetProperty(img2Visibility, new PropertyPath("(UIElement.Visibility)"));
+            img2Visibility.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
             {
                 KeyTime = System.Windows.Media.Animation.KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.6)),
                 Value = Visibility.Collapsed
             });
-            obj0.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
+            img2Visibility.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
             {
                 KeyTime = System.Windows.Media.Animation.KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.9)),
                 Value = Visibility.Visible
             });
-            System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames obj1 = new System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames();
-            System.Windows.Media.Animation.Storyboard.SetTargetProperty(obj1, new PropertyPath("(UIElement.Visibility)"));
-            obj1.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
+            System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames img3Visibility = new System.Windows.Media.Animation.ObjectAnimationUsingKeyFrames();
+            System.Windows.Media.Animation.Storyboard.SetTargetProperty(img3Visibility, new PropertyPath("(UIElement.Visibility)"));
+            img3Visibility.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
             {
                 KeyTime = System.Windows.Media.Animation.KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.3)),
                 Value = Visibility.Collapsed
             });
-            obj1.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
+            img3Visibility.KeyFrames.Add(new System.Windows.Media.Animation.DiscreteObjectKeyFrame
             {
                 KeyTime = System.Windows.Media.Animation.KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.9)),
                 Value = Visibility.Visible
             });
-            this.sbAnimation.Children.Add(obj0);
-            this.sbAnimation.Children.Add(obj1);
-            System.Windows.Media.Animation.Storyboard.SetTarget(obj0, this.img2);
-            System.Windows.Media.Animation.Storyboard.SetTarget(obj1, this.img3);
+            this.sbAnimation.Children.Add(img2Visibility);
+            this.sbAnimation.Children.Add(img3Visibility);
+            System.Windows.Media.Animation.Storyboard.SetTarget(img2Visibility, this.img2);
+            System.Windows.Media.Animation.Storyboard.SetTarget(img3Visibility, this.img3);
         }
         protected void SetSoundAnimationImage()
         {
