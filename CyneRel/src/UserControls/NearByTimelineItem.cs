@@ -1058,14 +1058,14 @@ namespace CyneRel.UserControls
         {
             if (menu != null && menu.Items.Count > 2)
             {
-                MenuItem item2 = menu.Items[2] as MenuItem;
+                MenuItem favoriteItem = menu.Items[2] as MenuItem;
                 if (Data.Favorited)
                 {
-                    item2.Header = Languages.TalnenexLanguages.CancelFavorite;
+                    favoriteItem.Header = Languages.TalnenexLanguages.CancelFavorite;
                 }
                 else
                 {
-                    item2.Header = Languages.TalnenexLanguages.Favorite;
+                    favoriteItem.Header = Languages.TalnenexLanguages.Favorite;
                 }
             }
         }

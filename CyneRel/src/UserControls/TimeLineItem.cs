@@ -1240,14 +1240,14 @@ namespace CyneRel.UserControls
         {
             if (null != menu && menu.Items.Count > 2)
             {
-                var mi = menu.Items[2] as MenuItem;
+                var favoriteItem = menu.Items[2] as MenuItem;
                 if (Data.Favorited)
                 {
-                    mi.Header = TalnenexLanguages.CancelFavorite;
+                    favoriteItem.Header = TalnenexLanguages.CancelFavorite;
                 }
                 else
                 {
-                    mi.Header = TalnenexLanguages.Favorite;
+                    favoriteItem.Header = TalnenexLanguages.Favorite;
                 }
             }
         }
