@@ -346,19 +346,19 @@ namespace CyneRel.UIAdapter
             }
             ThreadPool.QueueUserWorkItem(p =>
             {
-                object obj = DataMgr.Instance.GetJsonCacheData(type, m_UserId, "", Feature);
-                if (obj != null)
+                object cached = DataMgr.Instance.GetJsonCacheData(type, m_UserId, "", Feature);
+                if (cached != null)
                 {
                     {
-                        IList<T> temList = obj as IList<T>;
+                        IList<T> cachedList = cached as IList<T>;
                         // i is shared by all queued calls and changed only on the UI thread. The
                         // calls run in queue order, so i equals the item's index when each call
                         // runs.
                         int i = 0;
 
-                        for (int ind = 0; ind < temList.Count; ind++)
+                        for (int index = 0; index < cachedList.Count; index++)
                         {
-                            T item = temList[ind];
+                            T item = cachedList[index];
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {
                                 // Cached items are never shown as new.
@@ -378,7 +378,7 @@ namespace CyneRel.UIAdapter
                                         m_Page = item.CurPage;
                                     }
                                 }
-                                if (temList.Count - 1 == i)
+                                if (cachedList.Count - 1 == i)
                                 {
                                     // The last item shows the load-more marker only while more
                                     // pages exist.

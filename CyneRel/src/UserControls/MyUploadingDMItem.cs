@@ -289,16 +289,16 @@ namespace CyneRel.UserControls
         {
             if (Data.MsgToSend.TotalSize != 0 && Data.MsgToSend.IsAttachmentIsImage)
             {
-                double num = Data.MsgToSend.SendedSize / (double)Data.MsgToSend.TotalSize * 100.0;
+                double percent = Data.MsgToSend.SendedSize / (double)Data.MsgToSend.TotalSize * 100.0;
                 // The cast truncates, so 99.9 still counts as in progress. Only a full 100 leaves
                 // the overlay untouched, and HideSendingState clears it once the state becomes
                 // Successful.
-                if ((int)num != 100)
+                if ((int)percent != 100)
                 {
                     this.alphaRec.Visibility = Visibility.Visible;
                     this.sendingProgress.Visibility = Visibility.Visible;
                     this.sendingProgress.Opacity = 1.0;
-                    this.sendingProgress.Value = (num < 10.0) ? 10.0 : num;
+                    this.sendingProgress.Value = (percent < 10.0) ? 10.0 : percent;
                 }
             }
         }

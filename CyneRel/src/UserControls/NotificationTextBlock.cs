@@ -45,12 +45,12 @@ namespace CyneRel.UserControls
                     block.Inlines.Add(run);
                     // endOf is just past the digits; the last run goes from there to the end.
                     int endOf = ind + number.ToString().Length;
-                    Run num = new Run()
+                    Run numberRun = new Run()
                     {
                         Text = txt.Substring(ind, number.ToString().Length),
                         Foreground = Application.Current.Resources["S_NewNumber_Foreground"] as SolidColorBrush,
                     };
-                    block.Inlines.Add(num);
+                    block.Inlines.Add(numberRun);
                     Run remain = new Run() { Text = txt.Substring(endOf, txt.Length - endOf) };
                     block.Inlines.Add(remain);
                 }
