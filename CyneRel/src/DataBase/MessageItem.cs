@@ -14,7 +14,6 @@ using System.Windows.Resources;
 using System.Windows;
 using Newtonsoft.Json;
 using Utils;
-using Langulage = Languages;
 
 namespace CyneRel.DataBase
 {
@@ -629,7 +628,7 @@ namespace CyneRel.DataBase
                 if (isHasLocation == null)
                 {
                     isHasLocation = false;
-                    if (Content.StartsWith(Langulage.TalnenexLanguages.ShareLocation + "http"))
+                    if (Content.StartsWith(Languages.TalnenexLanguages.ShareLocation + "http"))
                     {
                         isHasLocation = true;
                     }

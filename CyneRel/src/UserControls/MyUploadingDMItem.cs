@@ -11,7 +11,6 @@ using CyneRel.DataBase;
 using CyneRel.Common;
 using Languages;
 using GarraRio;
-using SIMC = GarraRio.ImageDLoader.ImageTask;
 using System.Windows.Media.Imaging;
 using CyneRel.ViewModel;
 using CyneRel.Helper;
@@ -420,7 +419,7 @@ namespace CyneRel.UserControls
         {
             if (!this.IsNoImage && !UserAccount.CurrentUser.User.IsImageLoaded)
             {
-                SIMC imageTask = new SIMC
+                ImageDLoader.ImageTask imageTask = new ImageDLoader.ImageTask
                 {
                     url = UserAccount.CurrentUser.User.ProfileImageUrl,
                     type = ImageDefine.DImageType.smallpic,

@@ -6,7 +6,6 @@ using J_Suggestion = TalbeVo.Model.JObjectDefine.Suggestion;
 using Microsoft.Phone.Controls;
 using CyneRel.Common;
 using CyneRel.ViewModel;
-using SIMC=GarraRio.ImageDLoader.ImageTask;
 using GarraRio;
 using System.Windows.Media.Imaging;
 using System.IO;
@@ -128,7 +127,7 @@ namespace CyneRel.UserControls
                 return;
             }
             J_Suggestion suggestion = this.Data;
-            SIMC imageTask = new SIMC
+            ImageDLoader.ImageTask imageTask = new ImageDLoader.ImageTask
             {
                 url = this.Data.ProfileImage,
                 type = ImageDefine.DImageType.smallpic,
