@@ -16,7 +16,7 @@ using CyneRel.ViewModel;
 using CyneRel.Helper;
 using CyneRel.Model;
 using CyneRel.Audio;
-using WBimage = System.Windows.Controls.Image;
+using Image = System.Windows.Controls.Image;
 using System.Windows.Media.Animation;
 using System.IO;
 using NetDefine;
@@ -30,7 +30,7 @@ namespace CyneRel.UserControls
     {
         private Border bd;
 
-        private WBimage imgState;
+        private Image imgState;
 
         protected override void DirectMessageBase_Loaded(object sender, RoutedEventArgs e)
         {
@@ -132,7 +132,7 @@ namespace CyneRel.UserControls
             Grid.SetRow(this.btnContent, 1);
             Microsoft.Phone.Controls.TiltEffect.SetIsTiltEnabled(this.btnContent, true);
             // Shows the error icon when the upload failed and is collapsed in every other state.
-            this.imgState = new WBimage
+            this.imgState = new Image
             {
                 Stretch = System.Windows.Media.Stretch.None,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Right
