@@ -9,7 +9,6 @@ using TalbeVo;
 using TalbeVo.Model.JObjectDefine;
 using NetDefine;
 
-using WeiId = System.String;
 using System.Collections.Generic;
 using CyneRel.Model;
 using WeiId2 = System.Int64;

@@ -1,6 +1,5 @@
 using CyneRel.Model;
 using CyneRel.ViewModel;
-using WeiId = System.String;
 using CyneRel.Common;
 using System;
 using TalbeVo.Model.JObjectDefine;

@@ -28,7 +28,6 @@ using TalbeVo;
 using CyneRel.Model;
 using CyneRel.Helper;
 
-using IMAGE_DOWN_data = System.String;
 using GestureEventArgs = System.Windows.Input.GestureEventArgs;
 
 namespace CyneRel.UserControls
