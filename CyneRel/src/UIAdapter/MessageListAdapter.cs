@@ -269,8 +269,8 @@ namespace CyneRel.UIAdapter
                   content = item.Content,
                   ToUserId = item.ToUserId,
                   curDate = item.Date,
-                  SendedSize = (double)(item.SendedNum * 300 * 1024),
-                  TotalSize = (double)(item.TotalNum * 300 * 1024),
+                  SendedSize = item.SendedNum * MessageSender.MAX_PACKAGE,
+                  TotalSize = item.TotalNum * MessageSender.MAX_PACKAGE,
                   UpState = ((item.SendStep == EUpStep.STATE_SUCCESS) ? NetDefine.UploadState.STATE_SUCCESS : NetDefine.UploadState.STATE_HALTED)
                 };
                 CyneRel.DataBase.MessageItem messageItem = new CyneRel.DataBase.MessageItem
@@ -549,8 +549,8 @@ namespace CyneRel.UIAdapter
                 msg.ToUserId = speccificDbItem.ToUserId;
                 msg.curDate = speccificDbItem.Date;
                 msg.UpState = ((speccificDbItem.SendStep == EUpStep.STATE_SUCCESS) ? NetDefine.UploadState.STATE_SUCCESS : NetDefine.UploadState.STATE_HALTED);
-                msg.SendedSize = (double)(speccificDbItem.SendedNum * 300 * 1024);
-                msg.TotalSize = (double)(speccificDbItem.TotalNum * 300 * 1024);
+                msg.SendedSize = speccificDbItem.SendedNum * MessageSender.MAX_PACKAGE;
+                msg.TotalSize = speccificDbItem.TotalNum * MessageSender.MAX_PACKAGE;
               }
               else
               {
