@@ -762,8 +762,8 @@ namespace CyneRel.UIAdapter
     public static void DeleteUserCache(string userId)
     {
       // These formats must match KEY_SINCEID and KEY_MAXID.
-      string sinceIdKey = string.Format("MessageKeySinceId{0}_{1}", DataMgr.Instance.CurrentUserID, userId);
-      string maxIdKey = string.Format("MessageKeyMaxId{0}_{1}", DataMgr.Instance.CurrentUserID, userId);
+      string sinceIdKey = string.Format(KEY_SINCEID, DataMgr.Instance.CurrentUserID, userId);
+      string maxIdKey = string.Format(KEY_MAXID, DataMgr.Instance.CurrentUserID, userId);
       PersistData.RemoveKey(sinceIdKey);
       PersistData.RemoveKey(maxIdKey);
       MessageMgr.RmoveMessageByToUser(userId, true);
