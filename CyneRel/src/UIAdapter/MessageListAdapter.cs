@@ -175,11 +175,11 @@ namespace CyneRel.UIAdapter
         {
           // Only the zero ListAct value moves m_SinceId. It takes the first item of the unsorted
           // response.
-          if (resItems.Count > 0 && act == 0)
+          if (resItems.Count > 0 && act == ListAct.LIST_UP)
           {
             this.m_SinceId = resItems[0].Msgid;
           }
-          if (act == 0)
+          if (act == ListAct.LIST_UP)
           {
             if (resItems.Count > 0 && this.m_SourceList.Count > 0)
             {
@@ -222,7 +222,7 @@ namespace CyneRel.UIAdapter
         this.m_ifHasMore = true;
         // For the zero ListAct value, more is always assumed once the list has items. Otherwise
         // more exists only if this response added something.
-        if (act == 0)
+        if (act == ListAct.LIST_UP)
         {
           if (this.m_SourceList.Count > 0)
           {
@@ -304,7 +304,7 @@ namespace CyneRel.UIAdapter
             Logger.Warn("Exception in JsonToList-ac,message:" + ex.Message);
           }
         };
-        if (act == 0)
+        if (act == ListAct.LIST_UP)
         {
           // A response shorter than the requested page is appended after the existing items. A
           // full page instead clears this user's cached messages and the on-screen list, then
@@ -430,7 +430,7 @@ namespace CyneRel.UIAdapter
       string sinceID = "";
       string maxID = "";
       int count = 20;
-      if (act == 0)
+      if (act == ListAct.LIST_UP)
       {
         // The sinceID comes from m_SinceId, then from the newest server-backed item in the list,
         // then from the stored latest message. It may remain empty.
