@@ -37,7 +37,7 @@ namespace CyneRel.UIAdapter
     {
       public NetDefine.CmdBase cmdParam;
 
-      public int count = 20;
+      public int count = m_Count;
 
       public string RefleshUserId = "";
     }
@@ -429,7 +429,7 @@ namespace CyneRel.UIAdapter
       NetDefine.CmdBase result = null;
       string sinceID = "";
       string maxID = "";
-      int count = 20;
+      int count = m_Count;
       if (act == ListAct.LIST_UP)
       {
         // The sinceID comes from m_SinceId, then from the newest server-backed item in the list,
@@ -513,7 +513,7 @@ namespace CyneRel.UIAdapter
 
     public void FillListCache(CacheComplete callBack = null)
     {
-      List<CyneRel.DataBase.MessageItem> topMessages = MessageMgr.GetTopMessages(this.m_UserId, 20);
+      List<CyneRel.DataBase.MessageItem> topMessages = MessageMgr.GetTopMessages(this.m_UserId, m_Count);
       this.FillToSourceList(topMessages, callBack);
     }
 
