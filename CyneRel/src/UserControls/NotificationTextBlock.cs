@@ -18,7 +18,6 @@ namespace CyneRel.UserControls
                 NotificationTextBlock nt = obj as NotificationTextBlock;
                 if (nt != null)
                 {
-                    string txt = nt.Title;
                     nt.Content = CreateTextBlock(nt.Title, nt.Number);
                 }
             }));
@@ -72,7 +71,6 @@ namespace CyneRel.UserControls
                NotificationTextBlock nt = obj as NotificationTextBlock;
                if (nt != null)
                {
-                   string txt = nt.Title;
                    nt.Content = CreateTextBlock(nt.Title, nt.Number);
                }
            }));
