@@ -409,9 +409,7 @@ namespace CyneRel.Service
                     return;
                 }
 
-                string netType = "";
-                NetworkInterfaceType inf = NetworkInterface.NetworkInterfaceType;
-                netType = inf.ToString();
+                string netType = NetworkInterface.NetworkInterfaceType.ToString();
 
                 Logger.Warn("Web excetpion,message," + e.Message + "NetType:" + netType);
             }

@@ -196,8 +196,7 @@ namespace CyneRel.UIAdapter
                 }
                 else
                 {
-                  ObservableCollection<CyneRel.DataBase.MessageItem> sourceList = this.m_SourceList;
-                  if (item.SenderUid.Equals(CyneRel.Model.UserAccount.CurrentUser.Uid) && sourceList.Any((CyneRel.DataBase.MessageItem p) => p.Msgid == item.Msgid))
+                  if (item.SenderUid.Equals(CyneRel.Model.UserAccount.CurrentUser.Uid) && this.m_SourceList.Any((CyneRel.DataBase.MessageItem p) => p.Msgid == item.Msgid))
                   {
                     resItems.Remove(item);
                   }
@@ -259,8 +258,7 @@ namespace CyneRel.UIAdapter
             for (int j = 0; j < attachItems.Count; j++)
             {
               MsgDBItem item = attachItems[j];
-              ObservableCollection<CyneRel.DataBase.MessageItem> sourceList = this.m_SourceList;
-              if (!sourceList.Any((CyneRel.DataBase.MessageItem p) => p.Msgid == item.MsgID))
+              if (!this.m_SourceList.Any((CyneRel.DataBase.MessageItem p) => p.Msgid == item.MsgID))
               {
                 JObjectDefine.MsgSend msgToSend = new JObjectDefine.MsgSend
                 {
@@ -327,7 +325,6 @@ namespace CyneRel.UIAdapter
                 // fetched item 12:00:03, stored as 12:00:06.
                 if (itemTime < lastTime)
                 {
-                  itemTime = lastTime;
                   itemTime = lastTime.AddSeconds(1.0);
                   item.Time = WeiboTool.ConverDateTimeToString(itemTime);
                 }
