@@ -188,8 +188,7 @@ namespace CyneRel.DataBase
             get
             {
                 // Uses the current culture's default date and time format.
-                string str = _date.ToString();
-                return str;
+                return _date.ToString();
             }
         }
 

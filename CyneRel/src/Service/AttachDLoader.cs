@@ -51,11 +51,9 @@ namespace CyneRel.Service
                     var filenameList = iso.GetFileNames(path);
                     if (filenameList != null && filenameList.Length > 0)
                     {
-                        var patharr = filenameList;
                         // GetFileNames returns bare names, so the directory is put back in front.
                         // Only the first match is used.
-                        string ret = task.Dir + patharr[0];
-                        return ret;
+                        return task.Dir + filenameList[0];
                     }
                     else
                     {

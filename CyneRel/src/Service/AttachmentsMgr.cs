@@ -187,8 +187,7 @@ namespace CyneRel.Service
                     select todo;
                 // Returns the last match in mirror order (Id order at load, then insertion order),
                 // or null.
-                var last = dbItems.LastOrDefault();
-                return last;
+                return dbItems.LastOrDefault();
             }
 
         }
@@ -209,8 +208,7 @@ namespace CyneRel.Service
                     from todo in XAttachItems
                     where (todo.Id == dbId)
                     select todo;
-                var last = dbItems.LastOrDefault();
-                return last;
+                return dbItems.LastOrDefault();
             }
         }
 

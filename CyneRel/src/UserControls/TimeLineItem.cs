@@ -842,8 +842,7 @@ namespace CyneRel.UserControls
                 imgVerified.Visibility = System.Windows.Visibility.Visible;
                 if (Data.User.IsPersonnalVerified)
                 {
-                    var imgVIPUserImageSoruce = ResourceConstants.VipImage;
-                    imgVerified.Source = imgVIPUserImageSoruce;
+                    imgVerified.Source = ResourceConstants.VipImage;
                 }
                 else if (Data.User.IsEnterpriseVerified)
                 {
