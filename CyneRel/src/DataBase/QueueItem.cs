@@ -222,7 +222,7 @@ namespace CyneRel.DataBase
             // example, 512 of 2048 bytes gives "25%".
             Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    var per = (float) e.BytesWritten/(float) e.TotalBytes;
+                    var per = (float) e.BytesWritten/e.TotalBytes;
                     int percent = (int) (per*100);
                     ProgessString = string.Format("{0}%", percent);
                     Utils.Logger.Warn(String.Format("!!!Writen:{0},Total:{1}.", e.BytesWritten.ToString(),

@@ -173,7 +173,6 @@ namespace CyneRel.Service
             try
             {
                 HttpWebRequest request =
-                                   (HttpWebRequest)
                                    System.Net.WebRequest.CreateHttp(task.url);
                 // With buffering off, the callback gets the stream before the body arrives, and
                 // reading happens on the callback thread.

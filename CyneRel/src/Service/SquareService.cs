@@ -86,8 +86,8 @@ namespace CyneRel.Service
                 isRequesting = true;
                 NetEngine net = new NetEngine();
                 net.insideCallBack += new NetEngine.NetCallback(NetCallback);
-                net.NetRequest((ServiceType)(NetDefine.ServiceType.HTTP_REQUEST_GET_SQUARETILES),
-                    null, (DataType)(NetDefine.DataType.JSON), null);
+                net.NetRequest(NetDefine.ServiceType.HTTP_REQUEST_GET_SQUARETILES,
+                    null, NetDefine.DataType.JSON, null);
             }
         }
         private static void NetCallback(ServiceType type, bool isSucess, object response, ResState state)

@@ -433,7 +433,7 @@ namespace CyneRel.UserControls
         /// </summary>
         protected override void LoadWeiboImage()
         {
-            var url = Data.AttachPicUrl as string;
+            var url = Data.AttachPicUrl;
             if (!string.IsNullOrEmpty(url) && !Data.IsImageDownloaded)
             {
                 var msg = Data;

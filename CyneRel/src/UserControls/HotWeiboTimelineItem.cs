@@ -14,7 +14,7 @@ namespace CyneRel.UserControls
                 {
                     // Read once from the DataContext of the page the root frame shows, then
                     // cached; stays null if that DataContext isn't a HotWeiboViewModel.
-                    _vm = ((System.Windows.FrameworkElement)(((System.Windows.Controls.ContentControl)(System.Windows.Application.Current.RootVisual as System.Windows.Controls.Frame)).Content as Microsoft.Phone.Controls.PhoneApplicationPage)).DataContext as ViewModel.HotWeiboViewModel;
+                    _vm = ((System.Windows.Application.Current.RootVisual as System.Windows.Controls.Frame).Content as Microsoft.Phone.Controls.PhoneApplicationPage).DataContext as ViewModel.HotWeiboViewModel;
                 }
                 return _vm;
             }        

@@ -288,7 +288,7 @@ namespace CyneRel.UserControls
         {
             if (Data.MsgToSend.TotalSize != 0 && Data.MsgToSend.IsAttachmentIsImage)
             {
-                double percent = Data.MsgToSend.SendedSize / (double)Data.MsgToSend.TotalSize * 100.0;
+                double percent = Data.MsgToSend.SendedSize / Data.MsgToSend.TotalSize * 100.0;
                 // The cast truncates, so 99.9 still counts as in progress. Only a full 100 leaves
                 // the overlay untouched, and HideSendingState clears it once the state becomes
                 // Successful.

@@ -167,9 +167,9 @@ namespace CyneRel.UserControls
             // is applied. Changing the mode later does not add or remove these handlers.
             if (viwerMode == ViewMode.PictureListViewer)
             {
-                GestureListener leftImagelisnter = Microsoft.Phone.Controls.GestureService.GetGestureListener(this.LeftImage.image) as GestureListener;
-                GestureListener rightImagelisnter = Microsoft.Phone.Controls.GestureService.GetGestureListener(this.RightImage.image) as GestureListener;
-                GestureListener centerImagelisnter = Microsoft.Phone.Controls.GestureService.GetGestureListener(this.CenterImage.image) as GestureListener;
+                GestureListener leftImagelisnter = Microsoft.Phone.Controls.GestureService.GetGestureListener(this.LeftImage.image);
+                GestureListener rightImagelisnter = Microsoft.Phone.Controls.GestureService.GetGestureListener(this.RightImage.image);
+                GestureListener centerImagelisnter = Microsoft.Phone.Controls.GestureService.GetGestureListener(this.CenterImage.image);
                 leftImagelisnter.PinchStarted += new EventHandler<PinchStartedGestureEventArgs>(leftImagelisnter_PinchStarted);
                 rightImagelisnter.PinchStarted += new EventHandler<PinchStartedGestureEventArgs>(leftImagelisnter_PinchStarted);
                 centerImagelisnter.PinchStarted += new EventHandler<PinchStartedGestureEventArgs>(leftImagelisnter_PinchStarted);

@@ -193,7 +193,7 @@ namespace CyneRel.UserControls
             {
                 FontSize = 24.0,
                 VerticalAlignment = VerticalAlignment.Top,
-                Foreground = (Brush)ResourceConstants.DisplayNameForeground
+                Foreground = ResourceConstants.DisplayNameForeground
             };
             this.panUserName.Children.Add(this.tbkUserName);
             Grid.SetColumn(this.panUserName, 1);

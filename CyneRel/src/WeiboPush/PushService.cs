@@ -137,7 +137,7 @@ namespace WeiboPush
                     // right. Bit 0 is comment, bit 2 @me, bit 3 messages and bit 4 followers.
                     // Example: 45 gives "000101101", so comment, @me and messages are on and
                     // followers is off.
-                    String number = Convert.ToString((int)pushSwitchResponse.Rule.Switch,2);
+                    String number = Convert.ToString(pushSwitchResponse.Rule.Switch,2);
                     // Padding keeps index - 5 in range for small values.
                     int zero2addCount = 9 - number.Length;
                     for (int i = zero2addCount; i > 0; i--)
