@@ -351,11 +351,11 @@ namespace CyneRel.ViewModel
                             {
                                 url = user.InnerUser.User.ProfileImageUrl,
                                 type = ImageDefine.DImageType.IMG_USER_HEAD,
-                                loadCompleted = (a, b, c, s) =>
+                                loadCompleted = (id, url, image, stream) =>
                                 {
-                                    if (c != null)
+                                    if (image != null)
                                     {
-                                        user.InnerUser.User.SetProfileImageSource(c as BitmapImage);
+                                        user.InnerUser.User.SetProfileImageSource(image as BitmapImage);
                                     }
                                 }
                             });

@@ -222,16 +222,16 @@ namespace CyneRel.ViewModel
                             id = SelectStatus.Id,
                             url = url,
                             type = ImageDefine.DImageType.IMG_STATUS_BIG,
-                            loadCompleted = (a, b, c, s) =>
+                            loadCompleted = (id, imageUrl, image, stream) =>
                                 {
                                     // Results are dropped after Clear, or when the id no longer
                                     // matches the selected status. On failure IsImageDownloaded
                                     // stays false, so a later read retries.
-                                    if (!isCanceled && SelectStatus != null &&  SelectStatus.Id.Equals(a))
+                                    if (!isCanceled && SelectStatus != null &&  SelectStatus.Id.Equals(id))
                                     {
-                                        if (c != null)
+                                        if (image != null)
                                         {
-                                            gifImage.Target = c as ExtendedImage;
+                                            gifImage.Target = image as ExtendedImage;
                                             IsImageDownloaded = true;
                                             RaisePropertyChanged(() => GifImageSource);
                                         }
@@ -325,13 +325,13 @@ namespace CyneRel.ViewModel
                             id = SelectStatus.Id,
                             url = url,
                             type = ImageDefine.DImageType.IMG_STATUS_BIG,
-                            loadCompleted = (a, b, c, s) =>
+                            loadCompleted = (id, imageUrl, image, stream) =>
                             {
-                                if (!isCanceled && SelectStatus != null && SelectStatus.Id.Equals(a))
+                                if (!isCanceled && SelectStatus != null && SelectStatus.Id.Equals(id))
                                 {
-                                    if (c != null)
+                                    if (image != null)
                                     {
-                                        bitmapImage.Target = c as BitmapImage;
+                                        bitmapImage.Target = image as BitmapImage;
                                         IsImageDownloaded = true;
                                         // The status is marked as well, so its big picture is
                                         // recorded as downloaded.

@@ -184,18 +184,18 @@ namespace CyneRel.ViewModel
                             id = SelectStatus.User.Id,
                             url = SelectStatus.User.ProfileImageUrl,
                             type = ImageDefine.DImageType.Default,
-                            loadCompleted = (a, b, c, s) =>
+                            loadCompleted = (id, url, image, stream) =>
                             {
-                                if (c != null)
+                                if (image != null)
                                 {
                                     if (SelectStatus != null && SelectStatus.User != null && SelectStatus.User.Id != null)
                                     {
                                         // The avatar is applied only if the same user is still
                                         // shown, because the status may change while the download
                                         // runs.
-                                        if (SelectStatus.User.Id.Equals(a))
+                                        if (SelectStatus.User.Id.Equals(id))
                                         {
-                                            SelectStatus.User.SetProfileImageSource(c as BitmapImage);
+                                            SelectStatus.User.SetProfileImageSource(image as BitmapImage);
                                         }
                                     }
                                 }
@@ -516,24 +516,24 @@ namespace CyneRel.ViewModel
                         id = TaskID,
                         url = this.PicturePath,
                         type = ImageDefine.DImageType.Image,
-                        loadCompleted = (a, b, c, s) =>
+                        loadCompleted = (id, url, image, stream) =>
                         {
                             Utils.Logger.Info("imagesource end");
                             // TaskID is read again when the callback runs. If the shown status
                             // changed meanwhile, the ids differ and the result is dropped.
-                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(a))
+                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(id))
                             {
-                                // The picture is marked as downloaded even when c is null, so the
+                                // The picture is marked as downloaded even when image is null, so the
                                 // getter does not queue it again. RefreshCommand clears the mark
                                 // to allow a new attempt.
                                 IsImageDownloaded = true;
                                 IsDownLoadingImage = false;
-                                if (c== null)
+                                if (image== null)
                                 {
                                     ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                                     return;
                                 }
-                                bitmapImage.Target = c as BitmapImage;
+                                bitmapImage.Target = image as BitmapImage;
                                 RaisePropertyChanged("ImageSource");
                             }
                         },
@@ -637,15 +637,15 @@ namespace CyneRel.ViewModel
                         id = MapTaskID,
                         url = url,
                         type = ImageDefine.DImageType.Image,
-                        loadCompleted = (a, b, c, s) =>
+                        loadCompleted = (id, mapUrl, image, stream) =>
                         {
-                            if (!string.IsNullOrEmpty(MapTaskID) && MapTaskID.Equals(a))
+                            if (!string.IsNullOrEmpty(MapTaskID) && MapTaskID.Equals(id))
                             {
                                 // AdapterCallBack receives every list's result through the shared
                                 // callback.
                                 IsMapDownloading = false;
                                 IsDownLoadingImage = false;
-                                if (c == null)
+                                if (image == null)
                                 {
                                     ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                                     // After a failure both flags are false, so the next read of
@@ -654,7 +654,7 @@ namespace CyneRel.ViewModel
                                     return;
                                 }
                                 IsMapDownloaded = true;
-                                _imgMap.Target = c as BitmapImage;
+                                _imgMap.Target = image as BitmapImage;
                                 RaisePropertyChanged("ImgMapSource");
                             }
                         }
@@ -706,20 +706,20 @@ namespace CyneRel.ViewModel
                         id = TaskID,
                         url = this.PicturePath,
                         type = ImageDefine.DImageType.Image,
-                        loadCompleted = (a, b, c, s) =>
+                        loadCompleted = (id, url, image, stream) =>
                         {
                             // As in ImageSource, a result for a status that is no longer shown is
                             // dropped, and a failed download still counts as done.
-                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(a))
+                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(id))
                             {
                                 IsImageDownloaded = true;
                                 IsDownLoadingImage = false;
-                                if (c== null)
+                                if (image== null)
                                 {
                                     ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
                                     return;
                                 }
-                                gifbitmapImage.Target = c as ExtendedImage;
+                                gifbitmapImage.Target = image as ExtendedImage;
                                 RaisePropertyChanged("GifImageSource");
                             }
                         },
