@@ -244,13 +244,13 @@ namespace CyneRel.ViewModel
                                     }
 
                                 },
-                            DloadProgressNotify = (id, s, current, final) =>
+                            DloadProgressNotify = (id, imageUrl, receivedSize, totalSize) =>
                             {
                                 if (!isCanceled && SelectStatus != null && SelectStatus.Id.Equals(id))
                                 {
                                     // The value is a whole percentage: 512 of 2048 bytes gives
                                     // "25".
-                                    DownloadedImageRate = (Convert.ToInt32((current/(double)final)*100)).ToString();
+                                    DownloadedImageRate = (Convert.ToInt32((receivedSize/(double)totalSize)*100)).ToString();
                                 }
                             }
                         };
@@ -347,11 +347,11 @@ namespace CyneRel.ViewModel
                                 }
 
                             },
-                            DloadProgressNotify = (id, s, current, final) =>
+                            DloadProgressNotify = (id, imageUrl, receivedSize, totalSize) =>
                             {
                                 if (!isCanceled && SelectStatus != null && SelectStatus.Id.Equals(id))
                                 {
-                                    DownloadedImageRate = (Convert.ToInt32((current/(double)final)*100)).ToString();
+                                    DownloadedImageRate = (Convert.ToInt32((receivedSize/(double)totalSize)*100)).ToString();
                                 }
                             }
                         };

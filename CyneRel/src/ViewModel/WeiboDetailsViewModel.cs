@@ -537,13 +537,13 @@ namespace CyneRel.ViewModel
                                 RaisePropertyChanged("ImageSource");
                             }
                         },
-                        DloadProgressNotify = (a, s, e, f) =>
+                        DloadProgressNotify = (id, url, receivedSize, totalSize) =>
                         {
-                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(a))
+                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(id))
                             {
-                                // e of f bytes as a whole percent. For example, e = 512 and f =
-                                // 2048 gives 25, shown as "25%".
-                                DownloadedImageRate = Convert.ToInt32(((double)e / (double)f) * 100).ToString();
+                                // receivedSize of totalSize bytes as a whole percent. For example,
+                                // receivedSize = 512 and totalSize = 2048 gives 25, shown as "25%".
+                                DownloadedImageRate = Convert.ToInt32(((double)receivedSize / (double)totalSize) * 100).ToString();
                             }
                         }
                     };
@@ -723,11 +723,11 @@ namespace CyneRel.ViewModel
                                 RaisePropertyChanged("GifImageSource");
                             }
                         },
-                        DloadProgressNotify = (a, s, e, f) =>
+                        DloadProgressNotify = (id, url, receivedSize, totalSize) =>
                         {
-                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(a))
+                            if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(id))
                             {
-                                DownloadedImageRate = Convert.ToInt32(((double)e / (double)f) * 100).ToString();
+                                DownloadedImageRate = Convert.ToInt32(((double)receivedSize / (double)totalSize) * 100).ToString();
                             }
                         }
                     };
