@@ -299,13 +299,13 @@ namespace CyneRel.ViewModel
                 {
                     type = CyneRel.Service.DAttachType.IMAGE,
                     Fid = id,
-                    loadCompleted = (string uid, object bm, string imageName) =>
+                    loadCompleted = (string fid, object image, string fileName) =>
                     {
                         // Completions for any other attachment id are ignored so a stale download
                         // cannot replace the current picture.
-                        if (id.Equals(uid))
+                        if (id.Equals(fid))
                         {
-                            this.ImageDownloaded(bm as ExtendedImage, imageName);
+                            this.ImageDownloaded(image as ExtendedImage, fileName);
                         }
                     },
                     DloadProgress = (string fid, long receivedSize, long totalSize) =>
@@ -439,10 +439,10 @@ namespace CyneRel.ViewModel
                 {
                     type = CyneRel.Service.DAttachType.IMAGE,
                     Fid = id,
-                    loadCompleted = (string uid, object bm, string imageName) =>
+                    loadCompleted = (string fid, object image, string fileName) =>
                     {
-                        if (id.Equals(uid))
-                            this.ImageDownloaded(bm as BitmapImage);
+                        if (id.Equals(fid))
+                            this.ImageDownloaded(image as BitmapImage);
                     },
                     DloadProgress = (string fid, long receivedSize, long totalSize) =>
                     {
@@ -631,28 +631,28 @@ namespace CyneRel.ViewModel
                     url = druL,
                     type = ImageDefine.DImageType.MIDDLE_IMAGE_TYPE,
 
-                    loadCompleted = delegate(string isDlid, string filepath, object bm, Stream s)
+                    loadCompleted = delegate(string statusId, string path, object image, Stream stream)
                     {
                         // Results arriving after Clear, or for a status other than the current
                         // one, are dropped.
                         if (this.isCanceled) return;
-                        if (this.SelectStatus != null && this._selectStatus.Id.Equals(isDlid))
+                        if (this.SelectStatus != null && this._selectStatus.Id.Equals(statusId))
                         {
-                            if (bm != null)
+                            if (image != null)
                             {
-                                ExtendedImage img = bm as ExtendedImage;
+                                ExtendedImage img = image as ExtendedImage;
                                 if (img.PixelHeight > maxHeight || img.PixelWidth > maxHeight)
                                 {
                                     IsBigImage = true;
-                                    this.bigJpgImagePath = filepath;
+                                    this.bigJpgImagePath = path;
                                     string baseUrl = string.Format("file:///Applications/Data/{0}/Data/IsolatedStore", "57bfcb96-d1d0-4659-b42c-af6868807fd5");
-                                    string html = this.AddHtmlTheme(baseUrl + filepath.Replace("\\", "/"));
+                                    string html = this.AddHtmlTheme(baseUrl + path.Replace("\\", "/"));
                                     JalvabexUI.Messaging.Messenger.Default.Send<string>(html, "ViewBigImage");
                                 }
                                 else
                                 {
                                     IsSmallGifImage = true;
-                                    gifImage.Target = bm as ExtendedImage;
+                                    gifImage.Target = image as ExtendedImage;
                                     RaisePropertyChanged(() => GifImageSource);
                                     // Marks the status so its full-size picture is known to be
                                     // downloaded.
@@ -669,11 +669,11 @@ namespace CyneRel.ViewModel
                             RaisePropertyChanged("GifImageSource");
                         }
                     },
-                    DloadProgressNotify = (string drlId, string sent, long downloaded, long total) =>
+                    DloadProgressNotify = (string statusId, string url, long downloaded, long total) =>
                     {
                         if (!this.isCanceled)
                         {
-                            if (_selectStatus != null && this._selectStatus.Id.Equals(drlId))
+                            if (_selectStatus != null && this._selectStatus.Id.Equals(statusId))
                             {
                                 DownloadedImageRate = Convert.ToInt32(downloaded * 1.0 / (total * 1.0) * 100).ToString();
                             }
@@ -705,20 +705,20 @@ namespace CyneRel.ViewModel
                     url = druL,
                     type = ImageDefine.DImageType.MIDDLE_IMAGE_TYPE,
 
-                    loadCompleted = delegate(string isDlid, string filepath, object bm, Stream s)
+                    loadCompleted = delegate(string statusId, string path, object image, Stream stream)
                     {
                         if (this.isCanceled) return;
-                        if (this._selectStatus != null && this._selectStatus.Id.Equals(isDlid))
+                        if (this._selectStatus != null && this._selectStatus.Id.Equals(statusId))
                         {
-                            if (s != null)
+                            if (stream != null)
                             {
                                 // The decoder may have read the stream already, so it is rewound
                                 // before the size test.
-                                s.Seek(0, SeekOrigin.Begin);
-                                if (IsSmallImage(s))
+                                stream.Seek(0, SeekOrigin.Begin);
+                                if (IsSmallImage(stream))
                                 {
                                     IsSmallJpgImage = true;
-                                    bitmapImage.Target = bm as BitmapImage;
+                                    bitmapImage.Target = image as BitmapImage;
                                     RaisePropertyChanged(() => ImageSource);
                                     this.IsImageDownloaded = true;
                                     IsBusy = false;
@@ -733,9 +733,9 @@ namespace CyneRel.ViewModel
                                             Thread.Sleep(1000);
                                         Deployment.Current.Dispatcher.BeginInvoke(() =>
                                             {
-                                                this.bigJpgImagePath = filepath;
+                                                this.bigJpgImagePath = path;
                                                 string baseUrl = string.Format("file:///Applications/Data/{0}/Data/IsolatedStore", "57bfcb96-d1d0-4659-b42c-af6868807fd5");
-                                                string html = this.AddHtmlTheme(baseUrl + filepath.Replace("\\", "/"));
+                                                string html = this.AddHtmlTheme(baseUrl + path.Replace("\\", "/"));
                                                 JalvabexUI.Messaging.Messenger.Default.Send<string>(html, "ViewBigImage");
                                                 this.IsBigImage = true;
                                                 this.IsImageDownloaded = true;
@@ -754,11 +754,11 @@ namespace CyneRel.ViewModel
 
                         }
                     },
-                    DloadProgressNotify = (string drlId, string sent, long downloaded, long total) =>
+                    DloadProgressNotify = (string statusId, string url, long downloaded, long total) =>
                     {
                         if (!this.isCanceled)
                         {
-                            if (_selectStatus != null && this._selectStatus.Id.Equals(drlId))
+                            if (_selectStatus != null && this._selectStatus.Id.Equals(statusId))
                             {
                                 DownloadedImageRate = Convert.ToInt32(downloaded * 1.0 / (total * 1.0) * 100).ToString();
                             }
