@@ -25,7 +25,7 @@ namespace CyneRel.ViewModel
         /// Pixel limit applied to both width and height. A picture wider or taller than this goes
         /// to the web view instead of an Image control.
         /// </summary>
-        private const Int32 maxHeight = 2048;
+        private const Int32 maxSide = 2048;
         private bool _isLoading;
 
         public bool IsLoading
@@ -464,7 +464,7 @@ namespace CyneRel.ViewModel
         {
             if (img != null)
             {
-                if (img.PixelHeight > maxHeight || img.PixelWidth > maxHeight)
+                if (img.PixelHeight > maxSide || img.PixelWidth > maxSide)
                 {
                     IsBigImage = true;
                     this.bigJpgImagePath = path;
@@ -641,7 +641,7 @@ namespace CyneRel.ViewModel
                             if (image != null)
                             {
                                 ExtendedImage img = image as ExtendedImage;
-                                if (img.PixelHeight > maxHeight || img.PixelWidth > maxHeight)
+                                if (img.PixelHeight > maxSide || img.PixelWidth > maxSide)
                                 {
                                     IsBigImage = true;
                                     this.bigJpgImagePath = path;
@@ -787,7 +787,7 @@ namespace CyneRel.ViewModel
                 int imageHeight = imageSource.PixelHeight;
                 // Either side over the limit counts as big. For example, 1500 x 3000 gives false
                 // because 3000 > 2048.
-                if (imageWidth > maxHeight || imageHeight > maxHeight)
+                if (imageWidth > maxSide || imageHeight > maxSide)
                 {
                     return false;
                 }
