@@ -1360,8 +1360,8 @@ namespace CyneRel.ViewModel
             {
                 return _deleteCommentCommand ?? (_deleteCommentCommand = new DelegateCommand<JComment>((p) =>
                 {
-                    var fff = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
-                    if (fff != MessageBoxResult.OK)
+                    var answer = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
+                    if (answer != MessageBoxResult.OK)
                     {
                         return;
 
@@ -1381,8 +1381,8 @@ namespace CyneRel.ViewModel
             {
                 return _deleteRepostCommand ?? (_deleteRepostCommand = new DelegateCommand<JStatus>((p) =>
                 {
-                    var fff = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
-                    if (fff != MessageBoxResult.OK)
+                    var answer = MessageBox.Show(Languages.TalnenexLanguages.DeleteConfirmMsg, Languages.TalnenexLanguages.DeleteConfirm, MessageBoxButton.OKCancel);
+                    if (answer != MessageBoxResult.OK)
                     {
                         return;
                     }
