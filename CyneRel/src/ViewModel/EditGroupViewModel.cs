@@ -161,15 +161,15 @@ namespace CyneRel.ViewModel
         {
             // Reset so a save shows one toast, however many add requests succeed.
             _isToastShowed = false;
-            var temList = new List<JGroup>();
+            var checkedGroups = new List<JGroup>();
             foreach (EditGroupModel item in Groups)
             {
                 if (item.IsChecked)
                 {
                     if (inGroups != null)
                     {
-                        JGroup item1 = inGroups.FirstOrDefault(p => p.Id.Equals(item.Group.Id));
-                        if (item1 == null)
+                        JGroup alreadyIn = inGroups.FirstOrDefault(p => p.Id.Equals(item.Group.Id));
+                        if (alreadyIn == null)
                         {
                             RequestAddToGroup(item);
                         }
@@ -180,14 +180,14 @@ namespace CyneRel.ViewModel
                     }
                     // Every checked group is collected, whether or not a request was sent, so the
                     // quit pass below keeps them.
-                    temList.Add(item.Group);
+                    checkedGroups.Add(item.Group);
                 }
             }
             if (inGroups != null)
             {
                 foreach (JGroup group in inGroups)
                 {
-                    var itemGroup = temList.FirstOrDefault(p => p.Id.Equals(group.Id));
+                    var itemGroup = checkedGroups.FirstOrDefault(p => p.Id.Equals(group.Id));
                     // Entries with id "0" are never quit.
                     if (itemGroup == null && !group.Id.Equals("0"))
                     {
