@@ -965,7 +965,6 @@ namespace CyneRel.ViewModel
             Logger.Info("begin save status into sending queue..");
 #region save weibo
             CmdBase data = null;
-            ServiceType svType = ServiceType.UploadMessageLocation;
             string preText = TalnenexLanguages.Me;
 
             if (string.IsNullOrEmpty(Status) && string.IsNullOrEmpty(UploadImagePath) && string.IsNullOrEmpty(latitude) && string.IsNullOrEmpty(longitude))
@@ -997,7 +996,7 @@ namespace CyneRel.ViewModel
             string poiID = SelectPOI != null ? SelectPOI.POIId : null;
             string poiTitle = SelectPOI != null ? SelectPOI.Title : null;
 
-            ServiceType svType1 = ServiceType.UploadMessageLocation;
+            ServiceType svType = ServiceType.UploadMessageLocation;
 
             if (!string.IsNullOrEmpty(UploadImagePath))
             {
@@ -1010,7 +1009,7 @@ namespace CyneRel.ViewModel
                     _poiID = poiID,
                     _poiTitle = poiTitle
                 };
-                svType1 = ServiceType.UploadPicLocation;
+                svType = ServiceType.UploadPicLocation;
             }
             else
             {
@@ -1023,7 +1022,7 @@ namespace CyneRel.ViewModel
                     _poiTitle = poiTitle
                 };
             }
-            RequestQueue.InserNetRequest(svType1, data, preText, this.SendingQueueId, true);
+            RequestQueue.InserNetRequest(svType, data, preText, this.SendingQueueId, true);
             Logger.Info("end save status into sending queue..");
             #endregion
         }
