@@ -983,8 +983,8 @@ namespace CyneRel.ViewModel
             try
             {
                 CultureInfo provider = CultureInfo.InvariantCulture;
-                DateTime da = DateTime.ParseExact(date, "ddd MMM dd HH':'mm':'ss zzzz yyyy", provider);
-                datetime = TimeSpan.FromTicks(da.Ticks).TotalMinutes;
+                DateTime parsed = DateTime.ParseExact(date, "ddd MMM dd HH':'mm':'ss zzzz yyyy", provider);
+                datetime = TimeSpan.FromTicks(parsed.Ticks).TotalMinutes;
             }
             catch
             {
@@ -1028,10 +1028,10 @@ namespace CyneRel.ViewModel
 
             else
             {
-                var errinerrer = errObject as NetDefine.InnErrorRes;
-                if (errinerrer != null)
+                var innerError = errObject as NetDefine.InnErrorRes;
+                if (innerError != null)
                 {
-                    Logger.Warn(errinerrer.ErrMsg);
+                    Logger.Warn(innerError.ErrMsg);
                 }
             }
 

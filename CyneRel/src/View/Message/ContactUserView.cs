@@ -103,7 +103,7 @@ namespace CyneRel.View.Message
             this._chatButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_message.png",
                 UriKind.Relative));
             this._chatButton.Text = TalnenexLanguages.PrivateMessage;
-            this._chatButton.Click += delegate (object e1, EventArgs e2)
+            this._chatButton.Click += delegate (object sender, EventArgs e)
             {
                 // A factory is passed instead of a ready model, so the selection page's view model
                 // is built with the main page's navigation service.
