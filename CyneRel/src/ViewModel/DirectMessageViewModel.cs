@@ -988,9 +988,7 @@ namespace CyneRel.ViewModel
             }
             catch
             {
-                double num = 0d;
-                double.TryParse(date, out num);
-                datetime = num;
+                double.TryParse(date, out datetime);
             }
 
             return datetime;
