@@ -887,19 +887,19 @@ namespace CyneRel.View
                 return;
             double angle = cells[TappedIndex].RotateTrans.Angle;
             angle += 90;
-            bool flag = false;
+            bool sidesKept = false;
             // Width and height are swapped when the quarter count is odd. ActualWidth/ActualHeight
             // still report the pre-rotation layout, while the bitmap below is turned by 90
             // degrees.
             int count = (int)angle / 90;
             //原图选一半是相同位置
             if (count % 2 == 0)
-                flag = true;
+                sidesKept = true;
             Canvas inner = cells[TappedIndex].SV.Content as Canvas;
             Image imgSet = inner.Children[0] as Image;
             double wPixel = imgSet.ActualWidth;
             double hPixel = imgSet.ActualHeight;
-            if (!flag)
+            if (!sidesKept)
             {
                 wPixel = imgSet.ActualHeight;
                 hPixel = imgSet.ActualWidth;
