@@ -515,10 +515,10 @@ namespace CyneRel.View {
         private void InsertTextToStatus(string text) {
             // The inserted text replaces the current selection. Example: with "abc", the caret at
             // 1, no selection and "@x " inserted, the result is "a@x bc" with the caret at 4.
-            int num = tbxStatus.SelectionStart;
+            int start = tbxStatus.SelectionStart;
             int selectionLength = tbxStatus.SelectionLength;
-            tbxStatus.Text = tbxStatus.Text.Substring(0, num) + text + tbxStatus.Text.Substring(num + selectionLength);
-            tbxStatus.SelectionStart = num + text.Length;
+            tbxStatus.Text = tbxStatus.Text.Substring(0, start) + text + tbxStatus.Text.Substring(start + selectionLength);
+            tbxStatus.SelectionStart = start + text.Length;
             // Status and the saved caret are updated straight away, so a later navigation or
             // tombstone keeps the inserted text and its position.
             ViewModelLocator.Instance.SendWeiBoViewModel.Status = tbxStatus.Text;
