@@ -452,10 +452,7 @@ namespace CyneRel.View
         private void SelectEmotion(object sender, EventArgs e)
         {
             // The panel passes the selected emoticon text as the sender.
-            string sign = (string)sender;
-            string text = sign;
-
-            this.InsertTextToStatus(text);
+            this.InsertTextToStatus((string)sender);
         }
         /// <summary>
         /// Replaces the current selection with the text and puts the caret after it. For example,

@@ -502,10 +502,7 @@ namespace CyneRel.View {
         }
 
         private void SelectEmotion(object sender, EventArgs e) {
-            var picUri = (string)sender;
-
-            var txt = picUri;
-            this.InsertTextToStatus(txt);
+            this.InsertTextToStatus((string)sender);
         }
 
         /// <summary>
