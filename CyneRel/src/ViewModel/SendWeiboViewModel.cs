@@ -101,7 +101,7 @@ namespace CyneRel.ViewModel
         private string _refreshLoadingTitle = TalnenexLanguages.SendingTalnenex;
         private int _cursorPosition = -1;
         private string _title = TalnenexLanguages.NewTalnenex;
-        private int _remainCount = 140;
+        private int _remainCount = totalCount;
 
         public SendWeiboViewModel(INavigationService service)
             : base(service)
