@@ -35,8 +35,7 @@ namespace CyneRel.View
                 tbCurrent.Text = engine.ServerUrl;
                 // IndexOf gives -1 when the current server is not in the list, which leaves
                 // nothing selected.
-                int index = list.IndexOf(engine.ServerUrl);
-                lbServer.SelectedIndex = index;
+                lbServer.SelectedIndex = list.IndexOf(engine.ServerUrl);
             }
         }
 

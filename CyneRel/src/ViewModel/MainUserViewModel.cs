@@ -274,8 +274,7 @@ namespace CyneRel.ViewModel
                     {
                         NavigationService.Navigate(new Uri("/View/Square/HotWeiboView.xaml", UriKind.Relative), () =>
                         {
-                            var vm = new HotWeiboViewModel(NavigationService);
-                            return vm;
+                            return new HotWeiboViewModel(NavigationService);
                         });
                     }
                     else if (p.Link == "nearbyweibo://")
@@ -477,8 +476,7 @@ namespace CyneRel.ViewModel
                     var url = string.Format("/View/WeiboDetailsView.xaml?id={0}", p.Id);
                     NavigationService.Navigate(new Uri(url, UriKind.Relative), () =>
                     {
-                        var weiboDetailsViewModel = new WeiboDetailsViewModel(NavigationService, url) { SelectStatus = p };
-                        return weiboDetailsViewModel;
+                        return new WeiboDetailsViewModel(NavigationService, url) { SelectStatus = p };
                     });
                 }));
             }
@@ -615,8 +613,7 @@ namespace CyneRel.ViewModel
                 {
                     NavigationService.Navigate(new Uri("/View/SearchView.xaml?keyword={0}", UriKind.Relative), () =>
                         {
-                            var vm = new SearchViewModel(NavigationService, "") { SearchSelectIndex = 0 };
-                            return vm;
+                            return new SearchViewModel(NavigationService, "") { SearchSelectIndex = 0 };
                         });
                 }));
             }

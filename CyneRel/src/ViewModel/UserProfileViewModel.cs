@@ -1050,8 +1050,7 @@ namespace CyneRel.ViewModel
             }
             // ChineseWordHelper.GetString is given 15 for the back content and 7 for the back
             // title.
-            string back = ChineseWordHelper.GetString(msg, 15);
-            std.BackContent = back;
+            std.BackContent = ChineseWordHelper.GetString(msg, 15);
             std.BackTitle = ChineseWordHelper.GetString(screenName, 7);
 
             std.BackBackgroundImage = new Uri("/Skins/Image/Common/TileBackBackground.png", UriKind.RelativeOrAbsolute);
