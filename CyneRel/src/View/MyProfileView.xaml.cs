@@ -200,24 +200,19 @@ namespace CyneRel.View
             switch (ViewModelLocator.Instance.MyProfileVM.MyProfileSelectIndex)
             {
                 case 0:
-                    var view = CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(profilePivotItem);
-                    view.ScrollToVerticalOffset(0);
+                    CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(profilePivotItem).ScrollToVerticalOffset(0);
                     break;
                 case 1:
-                   var view1 = CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxTimelines);
-                    view1.ScrollToVerticalOffset(0);
+                    CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxTimelines).ScrollToVerticalOffset(0);
                     break;
                 case 2:
-                    var view2 = CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxFriends);
-                    view2.ScrollToVerticalOffset(0);
+                    CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxFriends).ScrollToVerticalOffset(0);
                     break;
                 case 3:
-                    var view3 =CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxFans);
-                    view3.ScrollToVerticalOffset(0);
+                    CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxFans).ScrollToVerticalOffset(0);
                     break;
                 case 4:
-                    var view4 = CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxFavorites);
-                    view4.ScrollToVerticalOffset(0);
+                    CyneRel.Common.FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxFavorites).ScrollToVerticalOffset(0);
                     break;
                 default:
                     break;

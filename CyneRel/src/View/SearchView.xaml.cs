@@ -153,12 +153,10 @@ namespace CyneRel.View
             switch (VM.SearchSelectIndex)
             {
                 case 0:
-                    ScrollViewer sc = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchTalnenex);
-                    sc.ScrollToVerticalOffset(0);
+                    FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchTalnenex).ScrollToVerticalOffset(0);
                     break;
                 case 1:
-                    ScrollViewer sc1 = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchUser);
-                    sc1.ScrollToVerticalOffset(0);
+                    FindVisualTreeHelper.FindChildOfType<ScrollViewer>(lbxSearchUser).ScrollToVerticalOffset(0);
                     break;
             }
             VM.RefreshCommand.Execute(null);

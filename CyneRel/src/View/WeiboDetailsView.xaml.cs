@@ -563,20 +563,16 @@ namespace CyneRel.View
             switch (vm.SelectIndex)
             {
                 case 1:
-                    ScrollViewer vw = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxComment);
-                    vw.ScrollToVerticalOffset(0);
+                    FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxComment).ScrollToVerticalOffset(0);
                     break;
                 case 2:
-                    ScrollViewer vw2 = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxRepost);
-                    vw2.ScrollToVerticalOffset(0);
+                    FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxRepost).ScrollToVerticalOffset(0);
                     break;
                 case 3:
-                    ScrollViewer vw3 = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxOriginComment);
-                    vw3.ScrollToVerticalOffset(0);
+                    FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxOriginComment).ScrollToVerticalOffset(0);
                     break;
                 case 4:
-                    ScrollViewer vw4 = FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxOriginRepost);
-                    vw4.ScrollToVerticalOffset(0);
+                    FindVisualTreeHelper.FindChildOfType<ScrollViewer>(this.lbxOriginRepost).ScrollToVerticalOffset(0);
                     break;
             }
             vm.RefreshCommand.Execute(null);
