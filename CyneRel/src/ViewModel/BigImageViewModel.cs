@@ -624,11 +624,10 @@ namespace CyneRel.ViewModel
             IsBusy = true;
             if (this._selectStatus != null)
             {
-                string druL = this._selectStatus.OriginalPic;
                 GarraRio.ImageDLoader.InserToPool(new GarraRio.ImageDLoader.ImageTask
                 {
                     id = this._selectStatus.Id,
-                    url = druL,
+                    url = this._selectStatus.OriginalPic,
                     type = ImageDefine.DImageType.MIDDLE_IMAGE_TYPE,
 
                     loadCompleted = delegate(string statusId, string path, object image, Stream stream)
@@ -697,12 +696,11 @@ namespace CyneRel.ViewModel
             if (this._selectStatus != null)
             {
                 IsBusy = true;
-                String druL = this._selectStatus.OriginalPic;
 
                 GarraRio.ImageDLoader.InserToPool(new GarraRio.ImageDLoader.ImageTask
                 {
                     id = this._selectStatus.Id,
-                    url = druL,
+                    url = this._selectStatus.OriginalPic,
                     type = ImageDefine.DImageType.MIDDLE_IMAGE_TYPE,
 
                     loadCompleted = delegate(string statusId, string path, object image, Stream stream)
