@@ -424,13 +424,13 @@ namespace CyneRel.View
         /// </summary>
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            Deployment.Current.Dispatcher.BeginInvoke((Action)(
+            Deployment.Current.Dispatcher.BeginInvoke(
                 () =>
                 {
                     this.EmotionPanelContainer.Content = null;
                     this.EmotionPanelContainer.Content = this._emotionPanel;
                 }
-                ));
+                );
         }
 
         /// <summary>
@@ -439,14 +439,14 @@ namespace CyneRel.View
         /// </summary>
         private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Deployment.Current.Dispatcher.BeginInvoke((Action)(
+            Deployment.Current.Dispatcher.BeginInvoke(
                 () =>
                 {
                     this._emotionPanel = new WeiboEmotionPanel();
                     this._emotionPanel.Margin = new Thickness(8, 0, 0, 0);
                     this._emotionPanel.SelectEvent += new EventHandler(SelectEmotion);
                 }
-                ));
+                );
 
         }
         private void SelectEmotion(object sender, EventArgs e)

@@ -90,7 +90,7 @@ namespace CyneRel.View
         /// </summary>
         private void InitAppbar()
         {
-            this.ApplicationBar = new ApplicationBar() as IApplicationBar;
+            this.ApplicationBar = new ApplicationBar();
 
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
             _refreshButton.Text = Languages.TalnenexLanguages.Refresh;

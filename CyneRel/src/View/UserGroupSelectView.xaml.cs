@@ -21,7 +21,7 @@ namespace CyneRel.View
 
         private void initAppbar()
         {
-            this.ApplicationBar = new ApplicationBar() as IApplicationBar;
+            this.ApplicationBar = new ApplicationBar();
             _searchButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_Search.png", UriKind.Relative));
             _searchButton.Text = Languages.TalnenexLanguages.Search;
             _searchButton.Click += new EventHandler((e1, e2) =>

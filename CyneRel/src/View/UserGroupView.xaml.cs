@@ -32,7 +32,7 @@ namespace CyneRel.View
 
         private void initAppbar()
         {
-            this.ApplicationBar = new ApplicationBar() as IApplicationBar;
+            this.ApplicationBar = new ApplicationBar();
             _editButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_edit_group.png", UriKind.Relative));
             _editButton.Text = Languages.TalnenexLanguages.Edit;
             _editButton.Click += new EventHandler((e1, e2) =>

@@ -543,7 +543,7 @@ namespace CyneRel.ViewModel
                             {
                                 // receivedSize of totalSize bytes as a whole percent. For example,
                                 // receivedSize = 512 and totalSize = 2048 gives 25, shown as "25%".
-                                DownloadedImageRate = Convert.ToInt32(((double)receivedSize / (double)totalSize) * 100).ToString();
+                                DownloadedImageRate = Convert.ToInt32(((double)receivedSize / totalSize) * 100).ToString();
                             }
                         }
                     };
@@ -727,7 +727,7 @@ namespace CyneRel.ViewModel
                         {
                             if (!string.IsNullOrEmpty(TaskID) && TaskID.Equals(id))
                             {
-                                DownloadedImageRate = Convert.ToInt32(((double)receivedSize / (double)totalSize) * 100).ToString();
+                                DownloadedImageRate = Convert.ToInt32(((double)receivedSize / totalSize) * 100).ToString();
                             }
                         }
                     };

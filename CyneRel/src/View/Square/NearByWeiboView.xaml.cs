@@ -33,7 +33,7 @@ namespace CyneRel.View.Square
         {
             // This replaces any application bar declared in XAML. All buttons and menu items are
             // added below in code, with texts taken from the language strings.
-            this.ApplicationBar = new ApplicationBar() as IApplicationBar;
+            this.ApplicationBar = new ApplicationBar();
             // The cast holds because the bar was just created as an ApplicationBar. The concrete
             // type is used below for Buttons, MenuItems and BackgroundColor.
             var bar = this.ApplicationBar as ApplicationBar;

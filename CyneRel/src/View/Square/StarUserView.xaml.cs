@@ -33,7 +33,7 @@ namespace CyneRel.View.Square
         {
             // This replaces any XAML bar. Buttons and menu items are built below with localized
             // texts.
-            this.ApplicationBar = new ApplicationBar() as IApplicationBar;
+            this.ApplicationBar = new ApplicationBar();
             var bar = this.ApplicationBar as ApplicationBar;
             _refreshButton = new ApplicationBarIconButton(new Uri("/Skins/Image/Common/appbar_refresh.png", UriKind.Relative));
             _refreshButton.Text = Languages.TalnenexLanguages.Refresh;
