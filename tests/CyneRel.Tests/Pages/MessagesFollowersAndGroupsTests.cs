@@ -88,7 +88,9 @@ namespace CyneRel.Tests.Pages
             {
                 As(bob, "direct_messages/new", "uid", phone.User.Uid, "text", hi);
                 OpenBobFromFans(phone, bob);
-                phone.Do("appbar 2");
+                // the button's place depends on whether the phone's account follows bob
+                string button = phone.ShowUntil(": " + Languages.TalnenexLanguages.PrivateMessage).Split('\n').First(l => l.StartsWith("appbar ") && l.EndsWith(": " + Languages.TalnenexLanguages.PrivateMessage));
+                phone.Do(button.Substring(0, button.IndexOf(':')));
                 phone.ShowUntil("page /View/DirectMessageView.xaml");
                 phone.Until(() => Messages(phone).Contains(hi), "bob's message in the conversation");
                 phone.Do("type tbxMsg " + reply, "appbar 0");

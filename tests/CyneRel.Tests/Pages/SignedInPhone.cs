@@ -55,6 +55,8 @@ namespace CyneRel.Tests.Pages
             object queue = verify.GetField("_syncQueue", S).GetValue(null);
             lock (queue) Monitor.PulseAll(queue);
             typeof(CyneRel.Service.AddressBookService).GetField("isRequesting", S).SetValue(null, false);
+            // the group list's waiting caller is the last app's (its edit-group dialog would open on the next download)
+            typeof(CyneRel.Service.GroupService).GetField("groupList", S).SetValue(null, null);
             Host = Host.Start(server.ServerUri, startUri);
             Host.App.UnhandledException += (s, e) => { lock (_errors) _errors.Add(e.ExceptionObject.ToString()); };
         }
