@@ -13,36 +13,27 @@ namespace CyneRel
     /// </summary>
     public class SearchTextblock : ContentControl
     {
-        public readonly DependencyProperty SearchTextProperty;
-        private static readonly DependencyProperty SharedSearchTextProperty =
+        public static readonly DependencyProperty SearchTextProperty =
             DependencyProperty.Register("SearchText",
             typeof(string),
             typeof(SearchTextblock),
             new PropertyMetadata(null));
-        private static readonly DependencyProperty SharedTextBlockStyleProperty =
+        public static readonly DependencyProperty TextBlockStyleProperty =
             DependencyProperty.Register("TextBlockStyle",
             typeof(Style),
             typeof(SearchTextblock),
             new PropertyMetadata(null));
-        private static readonly DependencyProperty SharedSearchTextColorProperty =
+        public static readonly DependencyProperty SearchTextColorProperty =
             DependencyProperty.Register("SearchTextColor",
             typeof(SolidColorBrush),
             typeof(SearchTextblock),
             new PropertyMetadata(new SolidColorBrush(Colors.Red)));
-        public SearchTextblock()
-        {
-            SearchTextProperty = SharedSearchTextProperty;
-            TextBlockStyleProperty = SharedTextBlockStyleProperty;
-            SearchTextColorProperty = SharedSearchTextColorProperty;
-
-        }
         public SolidColorBrush SearchTextColor
         {
             get { return (SolidColorBrush)GetValue(SearchTextColorProperty); }
             set { SetValue(SearchTextColorProperty, value); }
         }
-        public readonly DependencyProperty TextBlockStyleProperty;
-        public readonly DependencyProperty SearchTextColorProperty;
+
         public Style TextBlockStyle
         {
             get { return (Style)GetValue(TextBlockStyleProperty); }

@@ -21,12 +21,12 @@ namespace CyneRel
     /// </summary>
     public class WeiboTextBlock : RichTextBox
     {
-        private static readonly DependencyProperty textBlockStyleProperty =
-            DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
-        private static readonly DependencyProperty screenNameStyleProperty =
-            DependencyProperty.Register("ScreenNameStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
-        public readonly DependencyProperty TextBlockStyleProperty;
-        public readonly DependencyProperty ScreenNameStyleProperty;
+        /// <summary>
+        /// Despite the name, this brush is the foreground of every plain run and of emoticon codes
+        /// that show as text.
+        /// </summary>
+        public static readonly DependencyProperty TextBlockStyleProperty = DependencyProperty.Register("TextBlockStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
+        public static readonly DependencyProperty ScreenNameStyleProperty = DependencyProperty.Register("ScreenNameStyle", typeof(SolidColorBrush), typeof(WeiboTextBlock), new PropertyMetadata(null));
         /// <summary>
         /// Holds the "&amp;uid=..&amp;mid.." fragment of the most recently set status or comment
         /// that had a user. It is static, so every instance shares it. Url entities built later, on
@@ -40,12 +40,11 @@ namespace CyneRel
         /// Defaults to the app's S_HyperLinkForeground brush. Each hyperlink copies the brush when
         /// it is built, so a later change only affects text built afterwards.
         /// </summary>
-        private static readonly DependencyProperty hyperLinkForegroundProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty HyperLinkForegroundProperty = DependencyProperty.Register(
             "HyperLinkForeground", 
             typeof(SolidColorBrush), 
             typeof(WeiboTextBlock), 
             new PropertyMetadata((SolidColorBrush)Application.Current.Resources["S_HyperLinkForeground"]));
-        public DependencyProperty HyperLinkForegroundProperty = hyperLinkForegroundProperty;
 
         public WeiboTextBlock()
         {
@@ -54,10 +53,6 @@ namespace CyneRel
             VerticalContentAlignment = VerticalAlignment.Top;
             HorizontalAlignment = HorizontalAlignment.Left;
             TextAlignment = TextAlignment.Left;
-            // Despite the name, this brush is the foreground of every plain run and of emoticon
-            // codes that show as text.
-            TextBlockStyleProperty = textBlockStyleProperty;
-            ScreenNameStyleProperty = screenNameStyleProperty;
 
             // The control keeps this one paragraph. Every rebuild clears its inlines rather than
             // replacing blocks.

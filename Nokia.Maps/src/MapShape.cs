@@ -307,16 +307,6 @@ namespace Nokia.Maps
                         this.observeZoomEvent = true;
                     }
                 }
-                else
-                {
-                    // Ensure that AutoThickness event handler is removed
-                    // in the case it was added, but the Thickness is not autoscaled
-                    if (value != null && this.observeZoomEvent)
-                    {
-                        this.Map.ZoomLevelChanged -= this.MapZoomLevelChanged;
-                        this.observeZoomEvent = false;
-                    }
-                }
             }
         }
 

@@ -112,7 +112,6 @@ namespace CyneRel.Helper
             }
             else
             {
-                j = 0;
                 (Application.Current.RootVisual as Frame).Source = new Uri(string.Format(
                     "{0}{1}count={2}", currentSource, currentSource.Contains("?") ? "&" : "?", j), UriKind.Relative);
             }

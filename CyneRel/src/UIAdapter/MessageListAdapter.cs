@@ -173,7 +173,7 @@ namespace CyneRel.UIAdapter
         }
         else
         {
-          // Only the zero ListAct value moves m_SinceId. It takes the first item of the unsorted
+          // Only LIST_UP moves m_SinceId. It takes the first item of the unsorted
           // response.
           if (resItems.Count > 0 && act == ListAct.LIST_UP)
           {
@@ -219,7 +219,7 @@ namespace CyneRel.UIAdapter
         }
         newNums = resItems.Count;
         this.m_ifHasMore = true;
-        // For the zero ListAct value, more is always assumed once the list has items. Otherwise
+        // For LIST_UP, more is always assumed once the list has items. Otherwise
         // more exists only if this response added something.
         if (act == ListAct.LIST_UP)
         {
@@ -363,14 +363,8 @@ namespace CyneRel.UIAdapter
                 }
               });
             }
-            this.m_SinceId = "";
-            for (int n = resItems.Count - 1; n >= 0 && string.IsNullOrEmpty(this.m_SinceId); n--)
-            {
-              if (resItems[n] != null && resItems[n].MsgToSend == null)
-              {
-                this.m_SinceId = resItems[n].Msgid;
-              }
-            }
+            // Taken from resItems, since the list is filled only once the queued adds run.
+            this.m_SinceId = this.GetSinceID(resItems);
             callback();
           }
           return;
@@ -434,7 +428,7 @@ namespace CyneRel.UIAdapter
         sinceID = this.m_SinceId;
         if (string.IsNullOrEmpty(sinceID))
         {
-          sinceID = this.GetSinceID();
+          sinceID = this.GetSinceID(this.m_SourceList);
           if (string.IsNullOrEmpty(sinceID))
           {
             sinceID = MessageMgr.GetLatestMessage(this.m_UserId);
@@ -469,16 +463,16 @@ namespace CyneRel.UIAdapter
     /// Scans from the end and skips items carrying MsgToSend. Returns an empty string when none is
     /// found.
     /// </summary>
-    private string GetSinceID()
+    private string GetSinceID(IList<CyneRel.DataBase.MessageItem> list)
     {
       string result = "";
-      if (this.m_SourceList != null && this.m_SourceList.Count > 0)
+      if (list != null && list.Count > 0)
       {
-        int index = this.m_SourceList.Count - 1;
+        int index = list.Count - 1;
         while (string.IsNullOrEmpty(result) && index >= 0)
         {
-          CyneRel.DataBase.MessageItem messageItem = this.m_SourceList[index];
-          if (messageItem.MsgToSend == null)
+          CyneRel.DataBase.MessageItem messageItem = list[index];
+          if (messageItem != null && messageItem.MsgToSend == null)
           {
             result = messageItem.Msgid;
           }
@@ -696,7 +690,7 @@ namespace CyneRel.UIAdapter
         // If the deleted message was the sinceID anchor, the next one is taken from the list.
         if (message.Msgid == this.m_SinceId)
         {
-          this.m_SinceId = this.GetSinceID();
+          this.m_SinceId = this.GetSinceID(this.m_SourceList);
         }
       };
       // Messages with a server id are deleted on the server first. Local records go only after the
@@ -758,7 +752,6 @@ namespace CyneRel.UIAdapter
     /// </summary>
     public static void DeleteUserCache(string userId)
     {
-      // These formats must match KEY_SINCEID and KEY_MAXID.
       string sinceIdKey = string.Format(KEY_SINCEID, DataMgr.Instance.CurrentUserID, userId);
       string maxIdKey = string.Format(KEY_MAXID, DataMgr.Instance.CurrentUserID, userId);
       PersistData.RemoveKey(sinceIdKey);

@@ -41,9 +41,9 @@ namespace CyneRel.UserControls
             if (Data != null)
             {
                 Data.PropertyChanged -= newValue_PropertyChanged;
+                UpdateLoadMoreButton();
+                ClearMenuCommand();
             }
-            UpdateLoadMoreButton();
-            ClearMenuCommand();
         }
 
         /// <summary>
@@ -55,9 +55,9 @@ namespace CyneRel.UserControls
             {
                 Data.PropertyChanged -= newValue_PropertyChanged;
                 Data.PropertyChanged += newValue_PropertyChanged;
+                UpdateLoadMoreButton();
+                SetupMenuCommand();
             }
-            UpdateLoadMoreButton();
-            SetupMenuCommand();
         }
 
         #endregion
@@ -307,15 +307,11 @@ namespace CyneRel.UserControls
         #endregion
         #region Use For Count
         /// <summary>
-        /// Does nothing while Data is null; once Data is set, root is set too. The button is
-        /// created once and then kept, only being added to or removed from the grid.
+        /// Expects Data and root to be set. The button is created once and then kept, only being
+        /// added to or removed from the grid.
         /// </summary>
         private void UpdateLoadMoreButton()
         {
-            if (Data == null)
-            {
-                return;
-            }
             if (Data.IsMore)
             {
                 if (btnLoadMore == null)
@@ -394,10 +390,6 @@ namespace CyneRel.UserControls
         /// </summary>
         private void SetupMenuCommand()
         {
-            if (root == null)
-            {
-                return;
-            }
             ContextMenuService.SetContextMenu(root, menu);
             if (miRepost != null)
             {
@@ -412,10 +404,6 @@ namespace CyneRel.UserControls
 
         private void ClearMenuCommand()
         {
-            if (root == null)
-            {
-                return;
-            }
             ContextMenuService.SetContextMenu(root, null);
             if (miRepost != null)
             {

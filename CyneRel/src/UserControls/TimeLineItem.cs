@@ -938,8 +938,8 @@ namespace CyneRel.UserControls
         /// <summary>
         /// Keeps the rule that a warning panel is in the tree exactly when the shown status (or its
         /// quoted status) is a rumour. Removal checks whether each panel is still a child, since
-        /// oldValue may not be the status that was last rendered. Otherwise a panel could be added while it is still a child,
-        /// which throws. The quoted warning is inserted at index 0 so it sits above the quoted
+        /// oldValue may not be the status that was last rendered, and adding a panel that is still
+        /// a child throws. The quoted warning is inserted at index 0 so it sits above the quoted
         /// text.
         /// </summary>
         private void UpdateRumourPanel(JStatus newValue, JStatus oldValue)

@@ -911,9 +911,10 @@ namespace CyneRel.ViewModel
         }
 
         /// <summary>
-        /// Runs on a pool thread and only reads a snapshot of Messages there. Every visibility change is queued
-        /// to the dispatcher, which runs the queued actions in order. An item's collapse is always
-        /// queued before any later "visible" for it, so the final state is correct.
+        /// Runs on a pool thread and only reads a snapshot of Messages there. Every visibility
+        /// change is queued to the dispatcher, which runs the queued actions in order. An item's
+        /// collapse is always queued before any later "visible" for it, so the final state is
+        /// correct.
         /// </summary>
         private void GroupByCreatedTime()
         {
