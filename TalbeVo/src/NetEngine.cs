@@ -309,6 +309,7 @@ namespace TalbeVo
                         try
                         {
                             res = DeserializeErrorRes(response.Content);
+                            ret = res;
                         }
                         catch
                         {

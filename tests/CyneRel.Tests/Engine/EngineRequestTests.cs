@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CyneRel.Tests.Engine
 {
-    /// <summary>How the engine builds requests: the s/i values and the OAuth signature.</summary>
+    /// <summary>How the engine builds requests (the s/i values and the OAuth signature) and reads some replies.</summary>
     [Collection("StubServer")]
     public class EngineRequestTests
     {
@@ -60,6 +60,27 @@ namespace CyneRel.Tests.Engine
                     PersistData.AddOrUpdateValue("server_uri", _server.ServerUri);
                 }
             }
+        }
+
+        private StubServerFixture.Reply CallListener(string body, string status, Func<StubServerFixture.Reply> call)
+        {
+            SaveUser("reply");
+            using (var listener = new OneRequestListener(body, status))
+            {
+                PersistData.AddOrUpdateValue("server_uri", listener.Url + "/2/");
+                try { return call(); }
+                finally { PersistData.AddOrUpdateValue("server_uri", _server.ServerUri); }
+            }
+        }
+
+        [Fact]
+        public void ErrorStatusWithErrnoBodyIsAnError()
+        {
+            var reply = CallListener("{\"errno\":\"20003\",\"errmsg\":\"20003:no\",\"errurl\":\"\"}", "400 Bad Request",
+                () => StubServerFixture.Call<JStatuesList>(ServiceType.HOME_TIMELINE, new NormalMessages()));
+
+            Assert.False(reply.Success);
+            Assert.Equal("20003", Assert.IsType<ErrorRes>(reply.Response).ErrCode);
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace CyneRel.Tests.Engine
 {
     /// <summary>
-    /// Answers one HTTP request on a free loopback port with a fixed JSON body and keeps the request
+    /// Answers one HTTP request on a free loopback port with a fixed JSON body (and status) and keeps the request
     /// line and headers, so a test can read exactly what the engine sent.
     /// </summary>
     public sealed class OneRequestListener : IDisposable
@@ -15,7 +15,7 @@ namespace CyneRel.Tests.Engine
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly Task<string> _head;
 
-        public OneRequestListener(string body)
+        public OneRequestListener(string body, string status = "200 OK")
         {
             _listener.Start();
             _head = Task.Run(async () =>
@@ -32,7 +32,7 @@ namespace CyneRel.Tests.Engine
                         head.Append(Encoding.UTF8.GetString(buffer, 0, n));
                     }
                     byte[] bytes = Encoding.UTF8.GetBytes(body);
-                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nConnection: close\r\nContent-Length: " + bytes.Length + "\r\n\r\n");
+                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/json\r\nConnection: close\r\nContent-Length: " + bytes.Length + "\r\n\r\n");
                     await stream.WriteAsync(reply, 0, reply.Length);
                     await stream.WriteAsync(bytes, 0, bytes.Length);
                     return head.ToString();
