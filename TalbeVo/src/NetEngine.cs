@@ -291,6 +291,8 @@ namespace TalbeVo
                     {
                         if (WebExceptionStatus.RequestCanceled == exception.Status)
                             ret = GetErrorRes("009");
+                        else
+                            ret = GetErrorRes("005", "网络异常");
                         return ret;
                     }
                     ret = GetErrorRes("005", "网络异常");
@@ -302,6 +304,7 @@ namespace TalbeVo
                     if (exception != null)
                     {
                         if (WebExceptionStatus.RequestCanceled == exception.Status) ret = GetErrorRes("009");
+                        else ret = GetErrorRes("005", "网络异常");
                     }
                     else
                     {
