@@ -575,9 +575,9 @@ namespace TalbeVo
                                 if (contacts.Contacts.Count > 0)
                                 {
                                     contacts.Contacts.ForEach((p) => {
-                                        JObject jo = JsonConvert.DeserializeObject<JObject>(p.UserStr);
                                         if (!string.IsNullOrEmpty(p.UserStr))
                                         {
+                                            JObject jo = JsonConvert.DeserializeObject<JObject>(p.UserStr);
                                             p.User = JsonConvert.DeserializeObject<JUser>(p.UserStr);
                                             p.User.Id = jo["id"].ToString();
                                         }

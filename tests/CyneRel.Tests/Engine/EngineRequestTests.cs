@@ -84,6 +84,16 @@ namespace CyneRel.Tests.Engine
         }
 
         [Fact]
+        public void ContactWithoutAccountStringIsRead()
+        {
+            var reply = CallListener("{\"page\":1,\"remain\":0,\"data\":[{\"name\":\"Dora\",\"phone\":\"136\",\"flag\":-1,\"full\":null}]}", "200 OK",
+                () => StubServerFixture.Call(ServiceType.GET_CONTACTS, new CmdBase(), DataType.JSON));
+
+            Assert.True(reply.Success);
+            Assert.Null(Assert.Single(Assert.IsType<ContactRes>(reply.Response).Contacts).User);
+        }
+
+        [Fact]
         public void AttachmentRequestIsSignedWithOAuthHmacSha1()
         {
             var user = SaveUser("oauth");
