@@ -719,6 +719,7 @@ namespace CyneRel.ViewModel
                                     bitmapImage.Target = image as BitmapImage;
                                     RaisePropertyChanged(() => ImageSource);
                                     this.IsImageDownloaded = true;
+                                    IsLoading = false;
                                     IsBusy = false;
                                 }
                                 else
@@ -737,6 +738,7 @@ namespace CyneRel.ViewModel
                                                 JalvabexUI.Messaging.Messenger.Default.Send<string>(html, "ViewBigImage");
                                                 this.IsBigImage = true;
                                                 this.IsImageDownloaded = true;
+                                                IsLoading = false;
                                                 IsBusy = false;
                                             });
                                         }
@@ -747,6 +749,8 @@ namespace CyneRel.ViewModel
                             else
                             {
                                 ToastPrompt.Show(Languages.TalnenexLanguages.DownloadImageFailed);
+                                IsLoading = false;
+                                IsBusy = false;
                             }
 
 

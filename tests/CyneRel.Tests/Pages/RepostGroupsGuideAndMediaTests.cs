@@ -204,6 +204,7 @@ namespace CyneRel.Tests.Pages
                 phone.Do("tap btnStatusImage");
                 phone.ShowUntil("page /View/BigImageView.xaml");
                 phone.Until(() => VM<BigImageViewModel>(phone).IsImageDownloaded, "the picture downloaded");
+                Assert.False(VM<BigImageViewModel>(phone).IsLoading, "the loading indicator still shows");
                 phone.Do("appbar 1");
                 phone.ShowUntil("toast: " + Languages.TalnenexLanguages.SavedSuccessfully);
             }
