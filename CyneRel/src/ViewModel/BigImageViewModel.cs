@@ -107,6 +107,9 @@ namespace CyneRel.ViewModel
             set
             {
                 _selectMessage = value;
+                // A status the constructor restored from tombstoning is dropped, so its download
+                // cannot fill or name this message's picture.
+                _selectStatus = null;
                 IsLoading = true;
                 DownloadedImageRate = "0";
                 isCanceled = false;
