@@ -574,10 +574,10 @@ namespace CyneRel.DataBase
                     if (AttachType.Contains(imgTag))
                         _attachPicUrl = AttachThumbnail;
                 }
-                else if (MsgToSend != null)
+                else if (MsgToSend != null && !string.IsNullOrEmpty(MsgToSend.fileName))
                 {
-                    if (MsgToSend.fileName.EndsWith(".jpg") ||
-                         MsgToSend.fileName.EndsWith(".png"))
+                    if (MsgToSend.fileName.EndsWith(".jpg", StringComparison.InvariantCultureIgnoreCase) ||
+                         MsgToSend.fileName.EndsWith(".png", StringComparison.InvariantCultureIgnoreCase))
                     {
                         _attachPicUrl = MsgToSend.filePath;
                     }
@@ -628,12 +628,12 @@ namespace CyneRel.DataBase
                 if (isHasLocation == null)
                 {
                     isHasLocation = false;
-                    if (Content.StartsWith(Languages.TalnenexLanguages.ShareLocation + "http"))
+                    if (Content != null && Content.StartsWith(Languages.TalnenexLanguages.ShareLocation + "http"))
                     {
                         isHasLocation = true;
                     }
                 }
-                return true;
+                return isHasLocation.Value;
             }
         }
 

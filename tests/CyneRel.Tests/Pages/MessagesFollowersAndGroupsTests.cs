@@ -153,16 +153,35 @@ namespace CyneRel.Tests.Pages
             }
         }
 
+        /// <summary>Opens a conversation with the official account.</summary>
+        private void ChatWithOfficial(SignedInPhone phone)
+        {
+            As(phone.User, "friendships/destroy", "uid", "2004287405"); // not following: no group button in the app bar
+            phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
+            phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
+            phone.Do("appbar 2");
+            phone.ShowUntil("page /View/DirectMessageView.xaml");
+        }
+
+        [Fact] // a photo whose file name ends in upper case ".JPG"
+        public void SendAPictureInADirectMessage()
+        {
+            using (var phone = Phone())
+            {
+                ChatWithOfficial(phone);
+                phone.Do("appbar 1", "photo " + StatusActionsAndPhotoTests.JpegFile("ME.JPG"));
+                phone.ShowUntil("page /View/PhotoEffectsView.xaml");
+                phone.Do("appbar 0");
+                phone.Until(() => Host.OnUI(() => VM<DirectMessageViewModel>(phone).Messages.Any(m => m.MsgToSend != null && m.IsImageDownloaded)), "the sent picture shown in the conversation");
+            }
+        }
+
         [Fact]
         public void RecordAndSendAVoiceMessage()
         {
             using (var phone = Phone())
             {
-                As(phone.User, "friendships/destroy", "uid", "2004287405"); // not following: no group button in the app bar
-                phone.Do("menu 0", "tap pivotSetting[3]", "tap btnOfficialProfile");
-                phone.ShowUntil("page /View/UserProfileView.xaml", "usernameTextBlock: CyneRel", "appbar 2: " + Languages.TalnenexLanguages.PrivateMessage);
-                phone.Do("appbar 2");
-                phone.ShowUntil("page /View/DirectMessageView.xaml");
+                ChatWithOfficial(phone);
                 phone.Do("appbar 2"); // voice instead of text: the hold-to-talk panel
                 phone.Do("press pan_Recorder");
                 System.Threading.Thread.Sleep(1200);
