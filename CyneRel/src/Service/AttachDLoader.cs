@@ -147,6 +147,7 @@ namespace CyneRel.Service
                                             task.loadCompleted(task.Fid, image, path);
                                         }
                                     };
+                                    task.imageTask = imgTask;
                                     ImageDLoader.InserToPool(imgTask);
                                     return;
                                 }
@@ -492,7 +493,7 @@ namespace CyneRel.Service
             private String _extension = "";
             private String _Dir = "";
             public WebRequest webRequest;
-            private ImageDLoader.ImageTask imageTask;
+            public ImageDLoader.ImageTask imageTask;
             public Int64 totalSize = 0;
             public Attachloaded loadCompleted;
             public ProgressNotify DloadProgress;
