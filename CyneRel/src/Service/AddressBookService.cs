@@ -442,7 +442,7 @@ namespace CyneRel.Service
             {
                 lock (_obj)
                 {
-                    oldUser = newUser;
+                    oldUser.GroupId = newUser.GroupId;
                     attachDB.SubmitChanges();
                 }
             }

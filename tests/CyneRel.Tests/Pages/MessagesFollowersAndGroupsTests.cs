@@ -267,6 +267,31 @@ namespace CyneRel.Tests.Pages
             }
         }
 
+        [Fact] // the search page keeps the users it listed before the address book was synced again
+        public void AddAMemberFoundBySearchAfterTheAddressBookIsSynced()
+        {
+            var bob = Bob();
+            string group = "k" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (var phone = Phone())
+            {
+                phone.PostForm("friendships/create", "uid", bob.Uid);
+                phone.PostForm("groups/create", "name", group);
+                string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
+                phone.Do("appbar 3", "type tb_keyword bo");
+                phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
+                phone.Do("back", "appbar 0");
+                phone.Until(() => Host.OnUI(() => !ViewModelLocator.Instance.MainUserPageVM.IsSyncingAB), "the address book synced");
+                string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
+                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group, "appbar 0", "tap btnAddUser");
+                phone.ShowUntil("page /View/UserGroupSelectView.xaml");
+                phone.Do("appbar 0", "type tb_keyword bo");
+                phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
+                phone.Do("tap lbxUsers[0] bob");
+                phone.Until(() => phone.Get("groups").Contains("\"name\":\"" + group + "\",\"mode\":\"private\",\"member_count\":\"1\""), "bob in the group on the server");
+                phone.Until(() => Host.OnUI(() => !string.IsNullOrEmpty(Service.AddressBookService.GetUser(bob.Uid).GroupId)), "the group kept with bob in the address book");
+            }
+        }
+
         [Fact]
         public void AddAMemberAndRenameAGroupFromTheContactsTab()
         {
