@@ -404,7 +404,7 @@ namespace CyneRel.ViewModel
                     (_favoriteCommand = new DelegateCommand<JStatus>(
                         (p) =>
                         {
-                            OperateByServiceType(NetDefine.ServiceType.SERVICE_STATUS_FAVORITE_DELETE, new NetDefine.BlogID()
+                            OperateByServiceType(NetDefine.ServiceType.Favorite, new NetDefine.BlogID()
                             {
                                 _blogID = p.Id
                             });
@@ -1088,8 +1088,8 @@ namespace CyneRel.ViewModel
             }
         }
         /// <summary>
-        /// Shared by user-info, delete and favourite-delete requests. ResetRequestFlag has no flag
-        /// for these types, and IsBusy is lowered for all of them.
+        /// Shared by user-info, delete, favourite and favourite-delete requests. ResetRequestFlag has
+        /// no flag for these types, and IsBusy is lowered for all of them.
         /// </summary>
         private void netCallback(NetDefine.ServiceType type, bool isSucess, object response, ResState state)
         {
