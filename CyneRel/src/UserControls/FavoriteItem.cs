@@ -18,7 +18,6 @@ using CyneRel.Model;
 using CyneRel.ViewModel;
 using TalbeVo.Model;
 using TalbeVo.Model.JObjectDefine;
-using JalvabexUI.Command;
 using Languages;
 using JalvabexUI;
 
@@ -577,7 +576,6 @@ namespace CyneRel.UserControls
             Grid.SetRow(btnLoadMore, 6);
             Grid.SetColumnSpan(btnLoadMore, 2);
 
-            btnLoadMore.SetCommand(LoadMoreCommand);
             return btnLoadMore;
         }
 
