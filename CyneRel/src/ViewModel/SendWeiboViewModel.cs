@@ -1553,6 +1553,7 @@ namespace CyneRel.ViewModel
                         DispatcherTimer dt = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(2) };
                         dt.Tick += new EventHandler((e1, e2) =>
                         {
+                            dt.Stop();
                             if (this.NavigationService.CanGoBack)
                             {
                                 this.NavigationService.GoBack();
