@@ -28,8 +28,8 @@ namespace CyneRel.View
     {
         /// <summary>
         /// Event wiring happens once here. The "InitNokiaAd" message can come from any thread, so
-        /// the ad is created through the dispatcher on the UI thread. The empty-container check
-        /// keeps repeated messages from stacking a second banner.
+        /// the container is checked and the ad created through the dispatcher on the UI thread. The
+        /// empty-container check keeps repeated messages from stacking a second banner.
         /// </summary>
         public MainUserView()
         {
@@ -43,13 +43,13 @@ namespace CyneRel.View
 
             Messenger.Default.Register<bool>(this, "InitNokiaAd", p =>
             {
-                if (grdAdContainer != null && grdAdContainer.Children.Count == 0)
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    Deployment.Current.Dispatcher.BeginInvoke(() =>
+                    if (grdAdContainer != null && grdAdContainer.Children.Count == 0)
                     {
                         InitNokiaAd();
-                    });
-                }
+                    }
+                });
             });
         }
 
