@@ -443,10 +443,16 @@ namespace GarraRio
                 if (curItems.Count > 0)
                 {
                     // Only one task per URL is kept in the download list. A later task for the
-                    // same URL returns here and is never added.
-                    if (curItems.FirstOrDefault<ImageDLoader.ImageTask>(p => !string.IsNullOrEmpty(p.url)
-                        && p.url.Equals(task.url))!=null)
+                    // same URL is not added; it is told, under its own id, when the pending one is.
+                    var pending = curItems.FirstOrDefault<ImageDLoader.ImageTask>(p => !string.IsNullOrEmpty(p.url)
+                        && p.url.Equals(task.url));
+                    if (pending != null)
                     {//下载队列中存在对应资源，返回等待通知即可
+                        pending.loadCompleted += (id, path, image, sm) =>
+                        {
+                            if (task.bindedImage != null && image is BitmapImage) task.bindedImage.Source = (BitmapImage)image;
+                            if (task.loadCompleted != null) task.loadCompleted(task.id, path, image, sm);
+                        };
                         return;
                     }
                 }

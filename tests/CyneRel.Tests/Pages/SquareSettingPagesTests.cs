@@ -146,6 +146,21 @@ namespace CyneRel.Tests.Pages
             }
         }
 
+        [Fact] // two nearby posts of one author ask for the same avatar at once: both rows get it
+        public void NearbyPostsOfOneAuthorBothShowTheAvatar()
+        {
+            using (var phone = new SignedInPhone(_server))
+            {
+                phone.Do("menu 0", "tap pivotSetting[1]", "tap btnClearCache");
+                phone.ShowUntil("toast: " + Languages.TalnenexLanguages.ClearSucess);
+                phone.Do("back", "position 39.9,116.4");
+                for (int i = 0; i < 2; i++) phone.PostForm("statuses/update", "status", "near " + i, "lat", "39.9", "long", "116.4");
+                phone.Do("tap mainPivot[3]", "tap lbxSquareTile[5]");
+                phone.ShowUntil("lbxNearByWeibo[1] ");
+                phone.Until(() => VM<NearByWeiboViewModel>(phone).NearByWeibo.Take(2).All(s => s.User.IsImageLoaded), "both avatars");
+            }
+        }
+
         [Fact]
         public void SettingsPickerStoresTheFontSize()
         {
