@@ -686,7 +686,9 @@ namespace Nokia.Maps
                 layer.Children.Clear();
             }
 
-            (Layers as ObservableCollection<MapLayer>).Clear();
+            // Layers leave one by one: a Reset carries no old items, and each Remove takes the
+            // layer's content out of layoutRoot and its Map reference away.
+            while (Layers.Count > 0) Layers.RemoveAt(Layers.Count - 1);
             (MapObjects as ObservableCollection<MapObject>).Clear();
         }
 

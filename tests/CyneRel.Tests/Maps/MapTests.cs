@@ -100,6 +100,20 @@ namespace CyneRel.Tests.Maps
         }
 
         [Fact]
+        public void DisposingTheMapTakesItsLayersOff()
+        {
+            Deployment.Current.Dispatcher.Invoke(() =>
+            {
+                var map = new Map();
+                var root = (Panel)map.Content;
+                int before = root.Children.Count;
+                map.Layers.Add(new MapLayer());
+                map.Dispose();
+                Assert.Equal(before, root.Children.Count);
+            });
+        }
+
+        [Fact]
         public void MapIconOnALayerStaysAtItsCoordinate()
         {
             var coordinate = new GeoCoordinate(30.2774, 120.1330);
