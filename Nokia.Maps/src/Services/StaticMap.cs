@@ -18,7 +18,7 @@ namespace Nokia.Maps.Services
         /// <summary>
         /// Throws before any request is sent if a request is already pending, a size is negative,
         /// the coordinate is unknown or a credential is blank. A size of zero passes the check. The
-        /// callback runs on the response thread, and only when the image was read.
+        /// callback runs on the response thread, with null when the image could not be read.
         /// </summary>
         public void GetStaticMap(int width, int height, GeoCoordinate coordinate, int zoomLevel, StaticMapCallback cb)
         {
@@ -55,6 +55,7 @@ namespace Nokia.Maps.Services
             httpWR.Accept = "image/*";
             httpWR.BeginGetResponse(handle =>
                                         {
+                                            MemoryStream mem = null;
                                             try
                                             {
                                                 using (WebResponse response = httpWR.EndGetResponse(handle))
@@ -70,8 +71,7 @@ namespace Nokia.Maps.Services
                                                         reader.Read(data, 0, len);
                                                     }
 
-                                                    MemoryStream mem = new MemoryStream(data);
-                                                    cb(mem);
+                                                    mem = new MemoryStream(data);
                                                 }
                                             }
                                             catch (Exception)
@@ -83,6 +83,9 @@ namespace Nokia.Maps.Services
                                                 // another map can be requested afterwards.
                                                 httpWR = null;
                                             }
+                                            // Called outside the try, so an exception thrown by the
+                                            // callback is not swallowed as a failed request.
+                                            cb(mem);
                                         }, null);
         }
     }
