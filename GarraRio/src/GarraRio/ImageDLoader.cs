@@ -450,8 +450,8 @@ namespace GarraRio
                     {//下载队列中存在对应资源，返回等待通知即可
                         pending.loadCompleted += (id, path, image, sm) =>
                         {
-                            if (task.bindedImage != null && image is BitmapImage) task.bindedImage.Source = (BitmapImage)image;
-                            if (task.loadCompleted != null) task.loadCompleted(task.id, path, image, sm);
+                            task.LocalPath = path;
+                            TaskCompleted(task, image, sm);
                         };
                         return;
                     }

@@ -267,6 +267,20 @@ namespace CyneRel.Tests.Pages
             }
         }
 
+        /// <summary>Follows bob, makes the group and opens the contacts tab, whose search page lists bob;
+        /// returns the command that taps the group's row there.</summary>
+        private static string ContactsWithGroup(SignedInPhone phone, JInnerUser bob, string group)
+        {
+            phone.PostForm("friendships/create", "uid", bob.Uid);
+            phone.PostForm("groups/create", "name", group);
+            string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
+            phone.Do("appbar 3", "type tb_keyword bo");
+            phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
+            phone.Do("back");
+            string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")")).Trim();
+            return "tap " + row.Substring(0, row.IndexOf(' ')) + " " + group;
+        }
+
         [Fact] // the search page keeps the users it listed before the address book was synced again
         public void AddAMemberFoundBySearchAfterTheAddressBookIsSynced()
         {
@@ -274,15 +288,10 @@ namespace CyneRel.Tests.Pages
             string group = "k" + Guid.NewGuid().ToString("N").Substring(0, 6);
             using (var phone = Phone())
             {
-                phone.PostForm("friendships/create", "uid", bob.Uid);
-                phone.PostForm("groups/create", "name", group);
-                string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
-                phone.Do("appbar 3", "type tb_keyword bo");
-                phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
-                phone.Do("back", "appbar 0");
+                string tapGroup = ContactsWithGroup(phone, bob, group);
+                phone.Do("appbar 0");
                 phone.Until(() => Host.OnUI(() => !ViewModelLocator.Instance.MainUserPageVM.IsSyncingAB), "the address book synced");
-                string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
-                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group, "appbar 0", "tap btnAddUser");
+                phone.Do(tapGroup, "appbar 0", "tap btnAddUser");
                 phone.ShowUntil("page /View/UserGroupSelectView.xaml");
                 phone.Do("appbar 0", "type tb_keyword bo");
                 phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
@@ -299,21 +308,14 @@ namespace CyneRel.Tests.Pages
             string group = "h" + Guid.NewGuid().ToString("N").Substring(0, 6);
             using (var phone = Phone())
             {
-                phone.PostForm("friendships/create", "uid", bob.Uid);
-                phone.PostForm("groups/create", "name", group);
                 string renamed = group + "x";
-                string contacts = phone.Do("tap mainPivot[2]") + phone.ShowUntil("(" + group + ")");
-                phone.Do("appbar 3", "type tb_keyword bo");
-                phone.ShowUntil("page /View/UserGroupSearchView.xaml", "lbxUsers[0] (bob)");
-                phone.Do("back");
-                string row = contacts.Split('\n').First(l => l.Contains("(" + group + ")"));
-                phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " " + group);
+                phone.Do(ContactsWithGroup(phone, bob, group));
                 phone.ShowUntil("page /View/UserGroupView.xaml", "tbkGroupName: " + group);
                 phone.Do("appbar 0");
                 phone.ShowUntil("page /View/UserGroupEditView.xaml", "tbGroupName: [" + group + "]");
                 phone.Do("tap btnAddUser");
                 string users = phone.ShowUntil("page /View/UserGroupSelectView.xaml", "bob");
-                row = users.Split('\n').First(l => l.Contains("lbxGroups[") && l.Contains("bob"));
+                string row = users.Split('\n').First(l => l.Contains("lbxGroups[") && l.Contains("bob"));
                 phone.Do("tap " + row.Trim().Substring(0, row.Trim().IndexOf(' ')) + " bob");
                 phone.Until(() => phone.Get("groups").Contains("\"name\":\"" + group + "\",\"mode\":\"private\",\"member_count\":\"1\""), "bob in the group on the server");
                 phone.ShowUntil("page /View/UserGroupEditView.xaml", "lbxGroupUsers[0] bob");
