@@ -512,8 +512,8 @@ namespace CyneRel.ViewModel
                     if (addedLength > shortUrlMaxLenght)
                     {
                         // SelectionStart must already point at the insertion point. A stale value
-                        // past the end makes Substring throw.
-                        string addedText = value.Substring(SelectionStart, addedLength);
+                        // left from an earlier, longer text is taken back so the added text fits.
+                        string addedText = value.Substring(Math.Min(SelectionStart, value.Length - addedLength), addedLength);
                         if (!string.IsNullOrEmpty(addedText) && addedText.StartsWith("http://", StringComparison.InvariantCultureIgnoreCase))
                         {
                             ConvertUrlToShort(addedText);
@@ -1204,6 +1204,7 @@ namespace CyneRel.ViewModel
                 {
                     latitude = "";
                     longitude = "";
+                    SelectPOI = null;
                     HasLocation = false;
                     IsGif = false;
                     string locationText = TalnenexLanguages.ShareLocation + "#" + Address + "#";

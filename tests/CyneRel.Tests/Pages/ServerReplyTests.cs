@@ -118,6 +118,24 @@ namespace CyneRel.Tests.Pages
             }
         }
 
+        /// <summary>Opens a new post and picks the nearest seeded place for it.</summary>
+        private static void NewPostAtTheSquare(SignedInPhone phone)
+        {
+            phone.Do("appbar 2");
+            phone.ShowUntil("page /View/SendWeiboView.xaml");
+            phone.Menu(Languages.TalnenexLanguages.AttachLocation);
+            phone.Do("appbar 1", "tap btnSelectPOI");
+            phone.ShowUntil("page /View/POISelectView.xaml", "lbxPOIs[0] Tiananmen Square", "] Forbidden City");
+            phone.Do("tap lbxPOIs[0] Tiananmen Square");
+            phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: Tiananmen Square");
+        }
+
+        private static JToken PostOnTheServer(SignedInPhone phone, string text)
+        {
+            phone.Until(() => phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post on the server");
+            return JObject.Parse(phone.Get("statuses/user_timeline?uid=" + phone.User.Uid))["statuses"].First(s => (string)s["text"] == text);
+        }
+
         [Fact]
         public void TheNearestSeededPlaceIsAttachedToAPost()
         {
@@ -125,15 +143,16 @@ namespace CyneRel.Tests.Pages
             using (var phone = new SignedInPhone(_server))
             {
                 phone.Do("position 39.9042,116.3975"); // near Tiananmen Square
-                phone.Do("appbar 2");
-                phone.ShowUntil("page /View/SendWeiboView.xaml");
-                phone.Menu(Languages.TalnenexLanguages.AttachLocation);
-                phone.Do("appbar 1", "tap btnSelectPOI");
-                phone.ShowUntil("page /View/POISelectView.xaml", "lbxPOIs[0] Tiananmen Square", "] Forbidden City");
-                phone.Do("tap lbxPOIs[0] Tiananmen Square");
-                phone.ShowUntil("page /View/SendWeiboView.xaml", "tbkAddress: Tiananmen Square");
+                NewPostAtTheSquare(phone);
                 phone.Do("type tbxStatus " + text, "appbar 0");
-                phone.Until(() => phone.Get("statuses/user_timeline?uid=" + phone.User.Uid).Contains(text), "the post on the server");
+                Assert.NotNull(PostOnTheServer(phone, text)["geo"]);
+
+                // the place is picked, then the location is taken off again
+                string plain = Unique("place taken off");
+                NewPostAtTheSquare(phone);
+                phone.Menu(Languages.TalnenexLanguages.DeleteLocation);
+                phone.Do("type tbxStatus " + plain, "appbar 0");
+                Assert.Null(PostOnTheServer(phone, plain)["geo"]);
             }
         }
 
