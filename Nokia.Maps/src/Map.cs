@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Device.Location;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows;
@@ -554,7 +555,7 @@ namespace Nokia.Maps
                 }
 
                 RequestURL sharingUrl = new RequestURL(Nokia.Maps.Services.Configuration.UseChinaServers ? Uris.SharingManagerBaseUrlChina : Uris.SharingManagerBaseUrl);
-                sharingUrl.AppendQuery("c", Center.Latitude + "," + Center.Longitude);
+                sharingUrl.AppendQuery("c", Center.Latitude.ToString(CultureInfo.InvariantCulture) + "," + Center.Longitude.ToString(CultureInfo.InvariantCulture));
                 sharingUrl.AppendQuery("z", ZoomLevel);
                 return sharingUrl.ToString();
             }
@@ -1251,7 +1252,8 @@ namespace Nokia.Maps
                 zoomLevel = Math.Abs(Math.Pow(2, zoomLevel) - Scale) > Math.Abs(actualZoom - Scale) ? ZoomLevel : zoomLevel;
 
                 actualZoom = Math.Pow(2, zoomLevel) / Scale;
-                ZoomTo(actualZoom, new Point(e.ManipulationOrigin.X * actualZoom, e.ManipulationOrigin.Y * actualZoom));
+                // The origin is converted into map element coordinates, as in the pinch itself.
+                ZoomTo(actualZoom, e.ManipulationContainer.TransformToVisual(map).Transform(e.ManipulationOrigin));
             }
 
             // Runs after the snap so the clamp sees the final zoom.

@@ -497,7 +497,7 @@ namespace TalbeVo
         {
             if (RequestHttpWhenHttpsFailed(response.RequestUri.ToString(), response.Content, response.StatusCode))
             {
-                NetRequest(type, state.requestParam, state.dataType);//重新发送http请求
+                NetRequest<T>(type, state.requestParam, state.dataType);//重新发送http请求
                 return;
             }
 
@@ -1563,7 +1563,7 @@ namespace TalbeVo
                             }
                             string portraitExtension = Path.GetExtension(modifyUser._portraitPath);
                             string portraitFileName = Path.GetFileName(modifyUser._portraitPath);
-                            if ("png" == portraitExtension)
+                            if (".png" == portraitExtension)
                             {
                                 reportError("image type not support png.");
                                 return null;
@@ -2688,11 +2688,11 @@ namespace TalbeVo
                         if (1 == queryMid._ids.Length)
                         {
                             queryIds = queryMid._ids[0];
-                            request.AddParameter("is_batch", "1");
+                            request.AddParameter("is_batch", "0");
                         }
                         else
                         {
-                            request.AddParameter("is_batch", "0");
+                            request.AddParameter("is_batch", "1");
                             for (int i = 0; i < queryMid._ids.Length; i++)
                             {
                                 queryIds += queryMid._ids[i];
@@ -2800,7 +2800,7 @@ namespace TalbeVo
                     string avatarPath = (data as NetDefine.UploadProfileImageArg).PortraitPath;
                     string avatarExtension = Path.GetExtension(avatarPath);
                     string avatarFileName = Path.GetFileName(avatarPath);
-                    if ("png" == avatarExtension)
+                    if (".png" == avatarExtension)
                     {
                         reportError("image type not support png.");
                         return null;
@@ -2984,6 +2984,7 @@ namespace TalbeVo
                                         this.insideCallBack = (e1, e2, e3, e4) => {};
 
                                         NetDefine.BatchCmd temCmd = new NetDefine.BatchCmd();
+                                        Array.Resize(ref idTems, index + 1);
                                         temCmd.idsArray = idTems;
                                         this.NetRequest(type, temCmd);
 
