@@ -287,12 +287,9 @@ namespace TalbeVo
                 else if (response.UnKnowException != null)
                 {
                     var exception = response.UnKnowException as WebException;
-                    if (exception != null)
+                    if (exception != null && WebExceptionStatus.RequestCanceled == exception.Status)
                     {
-                        if (WebExceptionStatus.RequestCanceled == exception.Status)
-                            ret = GetErrorRes("009");
-                        else
-                            ret = GetErrorRes("005", "网络异常");
+                        ret = GetErrorRes("009");
                         return ret;
                     }
                     ret = GetErrorRes("005", "网络异常");
